@@ -1,0 +1,6 @@
+using System.Net.Sockets;
+using UnityEngine;
+
+public class CSyncLayerClient
+{
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public enum NodeSkinOption : byte
+{
+    DEFAULT = 0,
+    BEHAVIORTREE = 1,
+}
+
+public enum NodeState : byte
+{
+    Start = 0,
+    End,
+    Idle,
+    Checked,
+    Checking,
+    IsWay,
+}

@@ -1,0 +1,4 @@
+public class CJsonMapInfo
+{
+    public CRuneData Rune { get; set; }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CRewardAchievementEvent : MonoBehaviour 
+{
+    public Text RewardRankLabel;
+    public Text[] RewardText;
+    public Image[] RewardImage;
+}

@@ -1,0 +1,94 @@
+using System.Collections.Generic;
+
+public class CGuildWarMatchInfo
+{
+	private int mVersion;
+
+	private int mRandomSeed;
+
+	private string mMatchID;
+
+	private string mDefenseNode;
+
+	private JNodeInfo mNodeInfo;
+
+	private List<int> mListSelectedIndex = new List<int>();
+
+	public int Version
+	{
+		get
+		{
+			return mVersion;
+		}
+		set
+		{
+			mVersion = value;
+		}
+	}
+
+	public int RandomSeed
+	{
+		get
+		{
+			return mRandomSeed;
+		}
+		set
+		{
+			mRandomSeed = value;
+		}
+	}
+
+	public string MatchID
+	{
+		get
+		{
+			return mMatchID;
+		}
+		set
+		{
+			mMatchID = value;
+		}
+	}
+
+	public string DefenseNode
+	{
+		get
+		{
+			return mDefenseNode;
+		}
+		set
+		{
+			mDefenseNode = value;
+		}
+	}
+
+	public JNodeInfo NodeInfo
+	{
+		get
+		{
+			return mNodeInfo;
+		}
+		set
+		{
+			mNodeInfo = value;
+		}
+	}
+
+	public List<int> ListSelectedIndex
+	{
+		get
+		{
+			return mListSelectedIndex;
+		}
+		set
+		{
+			mListSelectedIndex = value;
+		}
+	}
+
+	public void SetSelectedIndexes(int[] indexes)
+	{
+		mListSelectedIndex.Clear();
+		mListSelectedIndex.AddRange(indexes);
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CUGUIConfig : MonoBehaviour
+{
+	public string DefaultScene = string.Empty;
+
+	// Use this for initialization
+	private void Start () {
+		CUGUIManager.Init(DefaultScene);
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class RuneProperty : MonoBehaviour
+{
+    public string buff;
+    public CharacterType CharacterType;
+}

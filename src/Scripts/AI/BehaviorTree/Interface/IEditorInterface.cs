@@ -1,0 +1,6 @@
+using JBehaviorTree;
+
+public interface IBehaviorTreeEditor
+{
+	CEntity GetObjectEntity ();
+}

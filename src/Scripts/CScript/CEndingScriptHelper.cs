@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace MOBA
+{
+    public enum EMatchEnding : byte
+    {
+        Beginning,
+        ShowResult,
+        Win,
+        Lose,
+        Error,
+        ClearParticle,
+        Tracking,
+        Ending
+    }
+}

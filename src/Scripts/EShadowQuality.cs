@@ -1,0 +1,5 @@
+public enum EShadowQuality
+{
+	Low = 0,
+	High = 1,
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+interface ISyncLayer
+{
+    int GetSyncTime();
+    void Update();
+}

@@ -1,0 +1,15 @@
+namespace HTTP
+{
+    using System.Net.Security;
+    using System.Security.Cryptography.X509Certificates;
+    using TCPSocket;
+
+    public delegate void ContentsChangedDelegate();
+
+    public enum RequestState
+    {
+        Waiting,
+        Reading,
+        Done
+    }
+}

@@ -1,0 +1,5 @@
+public interface JUnityControllerInterface
+{
+    CEntity GetEntity();
+    void SetEntity(CEntity value);
+}

@@ -1,0 +1,8 @@
+namespace JNetworkLayer
+{
+    public interface JTimeDelegate
+    {
+        float GetSimulateTime();
+    }
+
+}

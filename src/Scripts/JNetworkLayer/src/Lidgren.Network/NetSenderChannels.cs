@@ -1,0 +1,10 @@
+namespace Lidgren.Network
+{
+	public enum NetSendResult
+	{
+		FailedNotConnected = 0,
+		Sent = 1,
+		Queued = 2,
+		Dropped = 3,
+	}
+}

@@ -1,0 +1,9 @@
+namespace Lidgren.Network
+{
+	public enum UPnPStatus
+	{
+		Discovering,
+		NotAvailable,
+		Available
+	}
+}

@@ -1,0 +1,6 @@
+public interface IState
+{
+	void EnterState (IState PreviousState);
+	void UpdateState (float dt);
+	void ExitState ();
+}

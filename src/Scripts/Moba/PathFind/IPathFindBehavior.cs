@@ -1,0 +1,7 @@
+using UnityEngine;
+
+interface IPathFindBehavior
+{
+    void SetTarget(Vector3 target);
+    void ManualFixedUpdate(float dt);
+}

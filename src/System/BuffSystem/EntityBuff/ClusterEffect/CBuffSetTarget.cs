@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+
+public class CBuffSetTarget : CBuffBase
+{
+    private CCharacter target;
+
+    public CBuffSetTarget(CCharacter character, int id, Dictionary<string, object> values)
+      : base(character, id, values)
+    {
+    }
+
+    public override void InitBuff()
+    {
+      this.GetParticle("buffparticle");
+      this.target = (CCharacter) CEntityManager.Instance.FindEntityByUDID((ushort) ushort.Parse(this.Values["targetudid"].ToString()));
+    }
+
+    public override void InstanceBuff()
+    {
+      this.PlayParticle((CEntity) null);
+      this.PlayParticle((CEntity) this.target);
+      this.buffTimer.SetCountDown(float.Parse(this.Values["bufftime"].ToString()));
+    }
+
+    public override void UpgradeBuff()
+    {
+    }
+
+    public override void UpdateBuff(float deltaTime)
+    {
+      this.buffTimer.Update(deltaTime);
+      if (this.buffTimer.IsJustDone() || !this.target.IsAlive())
+      {
+        this.eState = CBuffBase.EBuffState.Stop;
+      }
+      this.Character.SetTargetUDID(this.target.UDID);
+      this.target.SetTargetUDID(this.Character.UDID);
+    }
+
+    public override void StopBuff()
+    {
+      this.StopParticle((CEntity) null);
+      this.StopParticle((CEntity) this.target);
+    }
+
+    public override void DestroyBuff()
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace WebSocketSharp
+{
+  internal enum Fin : byte
+  {
+    More  = 0x0,
+    Final = 0x1
+  }
+}

@@ -1,0 +1,8 @@
+namespace WebSocketSharp
+{
+  internal enum Mask : byte
+  {
+    Unmask = 0x0,
+    Mask   = 0x1
+  }
+}

@@ -1,0 +1,10 @@
+namespace WebSocketSharp.Net
+{
+  internal enum InputChunkState
+  {
+    None,
+    Body,
+    BodyFinished,
+    Trailer
+  }
+}

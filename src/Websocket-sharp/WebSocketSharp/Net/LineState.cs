@@ -1,0 +1,9 @@
+namespace WebSocketSharp.Net
+{
+  internal enum LineState
+  {
+    None,
+    CR,
+    LF
+  }
+}
