@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Http;
-using JDefine;
 using JCore;
 using JClientV2;
 using MOBA;

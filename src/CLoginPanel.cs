@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Http;
 using JClientV2;
 using UnityEngine.EventSystems;
 using Facebook.Unity;

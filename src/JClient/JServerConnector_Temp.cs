@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using JCore.JPayment;
 using JCore.Net.HTTP;
-using JCore.Net.WebSocket;
 
 namespace JClientV2
 {

@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 
 using JCore;
 using JClientV2;
-using JClientResource;
 
 public class CGuildWarReportPanel{
 	public class Checkpoint

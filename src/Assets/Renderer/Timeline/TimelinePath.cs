@@ -1,5 +1,3 @@
-using DG.Tweening;
-using DG.Tweening.Core;
 using UnityEngine;
 
 namespace JAnimationPath

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using JEventManager;
+using static JEventManager;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using JCore;
 using MOBA;
-using MOBA.Action;
-using MOBA.Entity;
 
 // 게임 진행에 따른 관리
 public class CMatchManager : MonoBehaviour

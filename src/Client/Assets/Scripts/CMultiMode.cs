@@ -6,8 +6,6 @@ using JNetworkLayer;
 using JCore;
 using System.Linq;
 using MOBA;
-using TreeSharpPlus;
-using DG.Tweening;
 
 public class CMultiMode
 {

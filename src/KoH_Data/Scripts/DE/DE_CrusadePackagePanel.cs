@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
-using KingsOfHeroes.CrusadePackage;
-using DE;
 
 public class CCrusadePackagePanel : CUGUIBase
 {

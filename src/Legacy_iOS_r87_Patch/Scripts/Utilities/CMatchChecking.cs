@@ -4,7 +4,6 @@ using System.Text;
 using MOBA;
 using System.Net;
 using System.IO;
-using Ionic.Zlib;
 using JClientV2;
 using JNetworkLayer;
 using JCore;

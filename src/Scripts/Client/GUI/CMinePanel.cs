@@ -7,7 +7,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 using JCore;
-using JSON;
 using MOBA;
 
 public class CMinePanel : CUGUIBase

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using MOBA;
 using UnityEngine;
 
-using JNetworkLayer.JSerializeProperties;
+using static JNetworkLayer.JSerializeProperties;
 
 public class CBuffModifyDataStatPercentWithStatCompare : CBuffBase
 {

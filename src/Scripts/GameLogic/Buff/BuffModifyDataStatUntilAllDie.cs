@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 using MOBA;
 
-using JNetworkLayer.JSerializeProperties;
+using static JNetworkLayer.JSerializeProperties;
 
 public class CBuffModifyDataStatUntilAllDie : CBuffBase
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using MOBA;
 
-using JNetworkLayer.JSerializeProperties;
+using static JNetworkLayer.JSerializeProperties;
 
 public class CBuffModifyDataStatWhenEnemyDie : CBuffBase
 {

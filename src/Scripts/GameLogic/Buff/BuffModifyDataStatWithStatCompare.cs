@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using MOBA;
 using UnityEngine;
 
-using JNetworkLayer.JSerializeProperties;
+using static JNetworkLayer.JSerializeProperties;
 
 public class CBuffModifyDataStatWithStatCompare : CBuffBase
 {

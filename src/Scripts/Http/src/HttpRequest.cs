@@ -2,7 +2,6 @@ namespace HTTP
 {
     using System.Net.Security;
     using System.Security.Cryptography.X509Certificates;
-    using TCPSocket;
 
     public delegate void ContentsChangedDelegate();
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Net.NetworkInformation;
 using EB;
-using Kernel.BugReport;
 
 namespace JClientV2 
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using JFrame;
 
 public class CPoolerObjectLineRenderer : CPoolerObject {
     public CCustomLineRenderer lineRenderer;

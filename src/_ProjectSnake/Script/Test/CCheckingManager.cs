@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Net.Sockets;
-using ClassLibrary;
 using JClientV2;
 
 public class CCheckingManager : MonoBehaviour

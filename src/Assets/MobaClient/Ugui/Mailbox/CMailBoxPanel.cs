@@ -1,6 +1,3 @@
-using MobaProtocol;
-using MobaProtocol.Data;
-using MobaProtocol.Message;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using JCore;
 using JCore.MiniJSON;
 using JClientV2;
-using DarkTonic.MasterAudio;
 
 /// <summary>
 /// Chế độ Vòng đấu chiến thuật

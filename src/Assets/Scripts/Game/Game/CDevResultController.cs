@@ -2,8 +2,6 @@ using UnityEngine;
 using MOBA;
 using JCore;
 using JNetworkLayer;
-using JSimulation;
-using CCLib;
 using UnityEngine.UI;
 
 public class CHookSkybox : MonoBehaviour

@@ -2,9 +2,8 @@ using MOBA;
 
 using UnityEngine;
 using System.Collections.Generic;
-using JSerializer;
 using JNetworkLayer;
-using JNetworkLayer.JSerializeProperties;
+using static JNetworkLayer.JSerializeProperties;
 
 public class CBuffExtendHPPercent : CBuffBase
 {

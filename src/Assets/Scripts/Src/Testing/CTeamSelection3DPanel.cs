@@ -1,8 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using JSONClass;
-using SimpleJSON;
-using DigitalRuby.Tween;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

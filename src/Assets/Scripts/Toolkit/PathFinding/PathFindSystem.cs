@@ -3,7 +3,6 @@ using System.Threading;
 using System.Collections.Generic;
 using System.IO;
 
-using com.ootii.Geometry;
 using JCore.Priority_Queue;
 
 using UnityEngine;

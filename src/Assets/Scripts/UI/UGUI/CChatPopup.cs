@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
 using JCore;
-using Spine.Unity;
 
 public class CChatPopup : CUGUIBase
 {

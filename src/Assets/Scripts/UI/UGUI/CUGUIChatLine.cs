@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
 using JCore;
-using JsonFx.Json;
 
 public class CUGUIChatLine : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using JHttpService;
-using JCore.Utilities;
 using JCore.MiniJSON;
 using JCore;
 namespace JClientV2

@@ -4,14 +4,10 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
-using MOBA.Network.SmartFoxMessage;
 
 using MOBA;
-using MOBA.Network;
-using MOBA.Network.Protocol;
 
 using JCore;
-using JClientV2.JAdmin;
 
 public class CNodeInfoPanel : CUGUIBase {
 

@@ -1,4 +1,4 @@
-using JNetworkLayer.JSerializeProperties;
+using static JNetworkLayer.JSerializeProperties;
 using MOBA;
 using System;
 using System.Collections.Generic;

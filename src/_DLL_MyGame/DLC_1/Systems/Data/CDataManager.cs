@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using MOBA;
-using Pathfinding.IO;
 using JBehaviorTree;
 using JBehaviorTree.Factory;
 using JBehaviorTree.CommonData;

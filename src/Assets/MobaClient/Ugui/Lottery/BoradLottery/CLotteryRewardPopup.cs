@@ -1,4 +1,3 @@
-using Moba.Client;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Obsanex.JsonContracts;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Obsanex.JsonContracts;
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;

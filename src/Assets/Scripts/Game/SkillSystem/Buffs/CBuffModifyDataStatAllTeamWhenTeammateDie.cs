@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using JNetworkLayer.JSerializeProperties;
+using static JNetworkLayer.JSerializeProperties;
 using JCore;
 using MOBA;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using JCore;
 using System.Collections.Generic;
-using JNetworkLayer.JSerializeProperties;
+using static JNetworkLayer.JSerializeProperties;
 using MOBA;
 
 public class CBuffModifyDataStatIncreaseByTime : CBuffBase

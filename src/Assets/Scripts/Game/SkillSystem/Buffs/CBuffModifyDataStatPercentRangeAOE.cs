@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using JCore;
-using JNetworkLayer.JSerializeProperties;
+using static JNetworkLayer.JSerializeProperties;
 using MOBA;
 using UnityEngine;
 

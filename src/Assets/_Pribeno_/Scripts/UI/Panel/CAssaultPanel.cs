@@ -2,12 +2,8 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using MOBA;
-using JChara;
-using JPlayer;
-using JMaster;
 using JClientV2;
 using JCore;
-using JPlayData;
 public class CAssaultPanel : CUGUIBase
 {
     public enum ETab

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using JCore;
-using JPlayData;
 
 public class CAssaultRulePanel
 {

@@ -1,6 +1,3 @@
-using MOBA.Enum;
-using MOBA.Event;
-using MOBA.Event.Message;
 
 namespace MOBA.NPC
 {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 
 using JCore;
 using JClientV2;
-using JNetworkV3;
 
 using MOBA;
 

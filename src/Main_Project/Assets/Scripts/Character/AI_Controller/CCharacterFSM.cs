@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using JFSM;
 using EB.Math;
-using JCompiler;
 
 public class CCharacterFSM : IContext, INotification
 {

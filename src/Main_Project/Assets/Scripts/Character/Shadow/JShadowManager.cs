@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using JCore.Util.PerfAnalysis;
 public class JShadowManager : MonoBehaviour
 {
     public EShadowQuality m_CurrentQuality = EShadowQuality.High;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using Ionic.Zlib;
 using JClientV2;
 using JCore;
 using JCore.MiniJSON;

@@ -1,0 +1,418 @@
+// Stand-in for the Unity engine: Animator and the animation assets, plain holders of their values (nothing is animated).
+// Play sets the current state of a layer; a state lasts one second, so its normalizedTime is the seconds (times speed)
+// of Time.time since Play while the Animator is enabled.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+	public enum AnimatorCullingMode
+	{
+		AlwaysAnimate = 0,
+		CullUpdateTransforms = 1,
+		CullCompletely = 2
+	}
+
+	public sealed class AnimationEvent
+	{
+		public string functionName = string.Empty;
+
+		public float time;
+
+		public float floatParameter;
+
+		public int intParameter;
+
+		public string stringParameter = string.Empty;
+
+		public Object objectReferenceParameter;
+
+		public SendMessageOptions messageOptions = SendMessageOptions.RequireReceiver;
+
+		public AnimationEvent()
+		{
+		}
+	}
+
+	public sealed class AnimationClip : Object
+	{
+		private readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
+
+		/// <summary>A placeholder (Resources' blank art): one second long, like the Animator's states.</summary>
+		public AnimationClip()
+		{
+		}
+
+		public float length { get; set; } = 1f;
+
+		public AnimationEvent[] events
+		{
+			get { return m_Events.ToArray(); }
+			set
+			{
+				m_Events.Clear();
+				if (value != null)
+				{
+					m_Events.AddRange(value);
+				}
+				m_Events.Sort((a, b) => a.time.CompareTo(b.time));
+			}
+		}
+
+		public void AddEvent(AnimationEvent evt)
+		{
+			if (evt == null)
+			{
+				throw new ArgumentNullException("evt");
+			}
+			m_Events.Add(evt);
+			m_Events.Sort((a, b) => a.time.CompareTo(b.time));
+		}
+	}
+
+	public class RuntimeAnimatorController : Object
+	{
+		private AnimationClip[] m_AnimationClips = new AnimationClip[0];
+
+		/// <summary>A placeholder (Resources' blank art): a controller of no clips.</summary>
+		public RuntimeAnimatorController()
+		{
+		}
+
+		public AnimationClip[] animationClips
+		{
+			get { return m_AnimationClips; }
+			internal set { m_AnimationClips = value ?? new AnimationClip[0]; }
+		}
+	}
+
+	public struct AnimatorStateInfo
+	{
+		internal int m_FullPathHash;
+
+		internal int m_ShortNameHash;
+
+		internal float m_NormalizedTime;
+
+		internal float m_Length;
+
+		public int fullPathHash
+		{
+			get { return m_FullPathHash; }
+		}
+
+		public int shortNameHash
+		{
+			get { return m_ShortNameHash; }
+		}
+
+		public float normalizedTime
+		{
+			get { return m_NormalizedTime; }
+		}
+
+		public float length
+		{
+			get { return m_Length; }
+		}
+
+		/// <summary>True for the state's name or its full path ("Base Layer.Name").</summary>
+		public bool IsName(string name)
+		{
+			int hash = Animator.StringToHash(name);
+			return m_ShortNameHash != 0 && (hash == m_FullPathHash || hash == m_ShortNameHash);
+		}
+	}
+
+	public class Animator : Behaviour
+	{
+		private sealed class LayerState
+		{
+			public int FullPathHash;
+
+			public int ShortNameHash;
+
+			public float Time;
+		}
+
+		private readonly Dictionary<int, LayerState> m_Layers = new Dictionary<int, LayerState>();
+
+		private readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
+
+		private readonly Dictionary<int, int> m_Integers = new Dictionary<int, int>();
+
+		private readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
+
+		[NonSerialized]
+		private float m_LastTime = float.NaN;
+
+		private float m_Speed = 1f;
+
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+		public AnimatorCullingMode cullingMode { get; set; }
+
+		public float speed
+		{
+			get { return m_Speed; }
+			set
+			{
+				Advance();
+				m_Speed = value;
+			}
+		}
+
+		/// <summary>Unity's hash of a name: the CRC-32 of its UTF-8 bytes.</summary>
+		public static int StringToHash(string name)
+		{
+			byte[] bytes = Encoding.UTF8.GetBytes(name ?? string.Empty);
+			return (int)Crc32.Compute(bytes, 0, bytes.Length);
+		}
+
+		internal override void OnEnabledChanged()
+		{
+			// The time of a disabled Animator stands still: count up to now, or skip the time it was disabled.
+			if (enabled)
+			{
+				m_LastTime = Time.time;
+			}
+			else
+			{
+				Advance(false);
+			}
+		}
+
+		private void Advance()
+		{
+			Advance(!enabled);
+		}
+
+		private void Advance(bool wasDisabled)
+		{
+			float now = Time.time;
+			if (!float.IsNaN(m_LastTime) && !wasDisabled)
+			{
+				Step((now - m_LastTime) * m_Speed);
+			}
+			m_LastTime = now;
+		}
+
+		private void Step(float seconds)
+		{
+			foreach (LayerState state in m_Layers.Values)
+			{
+				state.Time += seconds;
+			}
+		}
+
+		private LayerState Layer(int layer)
+		{
+			LayerState state;
+			if (layer < 0)
+			{
+				layer = 0;
+			}
+			if (!m_Layers.TryGetValue(layer, out state))
+			{
+				state = new LayerState();
+				m_Layers[layer] = state;
+			}
+			return state;
+		}
+
+		private static string LayerName(int layer)
+		{
+			return layer <= 0 ? "Base Layer" : "Layer " + layer;
+		}
+
+		#region States
+
+		public void Play(string stateName)
+		{
+			Play(stateName, -1, float.NegativeInfinity);
+		}
+
+		public void Play(string stateName, int layer)
+		{
+			Play(stateName, layer, float.NegativeInfinity);
+		}
+
+		public void Play(string stateName, int layer, float normalizedTime)
+		{
+			int dot = stateName.LastIndexOf('.');
+			string shortName = dot < 0 ? stateName : stateName.Substring(dot + 1);
+			string fullPath = dot < 0 ? LayerName(layer) + "." + stateName : stateName;
+			SetState(layer, StringToHash(fullPath), StringToHash(shortName), normalizedTime);
+		}
+
+		public void Play(int stateNameHash)
+		{
+			Play(stateNameHash, -1, float.NegativeInfinity);
+		}
+
+		public void Play(int stateNameHash, int layer)
+		{
+			Play(stateNameHash, layer, float.NegativeInfinity);
+		}
+
+		/// <summary>A hash names the state by its short name or by its full path: the state answers to both.</summary>
+		public void Play(int stateNameHash, int layer, float normalizedTime)
+		{
+			SetState(layer, stateNameHash, stateNameHash, normalizedTime);
+		}
+
+		public void CrossFade(string stateName, float transitionDuration)
+		{
+			Play(stateName, -1, float.NegativeInfinity);
+		}
+
+		public void CrossFade(string stateName, float transitionDuration, int layer)
+		{
+			Play(stateName, layer, float.NegativeInfinity);
+		}
+
+		public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime)
+		{
+			Play(stateName, layer, normalizedTime);
+		}
+
+		public void CrossFade(int stateNameHash, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			Play(stateNameHash, layer, normalizedTime);
+		}
+
+		public void CrossFadeInFixedTime(string stateName, float transitionDuration, int layer = -1, float fixedTime = 0f)
+		{
+			Play(stateName, layer, fixedTime);
+		}
+
+		public void CrossFadeInFixedTime(int stateNameHash, float transitionDuration, int layer = -1, float fixedTime = 0f)
+		{
+			Play(stateNameHash, layer, fixedTime);
+		}
+
+		// Without a normalizedTime the state that is playing goes on, and another one starts at 0.
+		private void SetState(int layer, int fullPathHash, int shortNameHash, float normalizedTime)
+		{
+			Advance();
+			LayerState state = Layer(layer);
+			bool same = state.ShortNameHash == shortNameHash || state.FullPathHash == fullPathHash;
+			if (float.IsNegativeInfinity(normalizedTime))
+			{
+				if (!same)
+				{
+					state.Time = 0f;
+				}
+			}
+			else
+			{
+				state.Time = normalizedTime;
+			}
+			state.FullPathHash = fullPathHash;
+			state.ShortNameHash = shortNameHash;
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			Advance();
+			LayerState state = Layer(layerIndex);
+			AnimatorStateInfo info = new AnimatorStateInfo();
+			info.m_FullPathHash = state.FullPathHash;
+			info.m_ShortNameHash = state.ShortNameHash;
+			info.m_NormalizedTime = state.Time;
+			info.m_Length = 1f;
+			return info;
+		}
+
+		#endregion
+
+		#region Parameters
+
+		public void SetTrigger(string name)
+		{
+			SetTrigger(StringToHash(name));
+		}
+
+		/// <summary>A trigger stays set until ResetTrigger: no state machine consumes it.</summary>
+		public void SetTrigger(int id)
+		{
+			m_Bools[id] = true;
+		}
+
+		public void ResetTrigger(string name)
+		{
+			ResetTrigger(StringToHash(name));
+		}
+
+		public void ResetTrigger(int id)
+		{
+			m_Bools[id] = false;
+		}
+
+		public void SetBool(string name, bool value)
+		{
+			SetBool(StringToHash(name), value);
+		}
+
+		public void SetBool(int id, bool value)
+		{
+			m_Bools[id] = value;
+		}
+
+		public bool GetBool(string name)
+		{
+			return GetBool(StringToHash(name));
+		}
+
+		public bool GetBool(int id)
+		{
+			bool value;
+			return m_Bools.TryGetValue(id, out value) && value;
+		}
+
+		public void SetFloat(string name, float value)
+		{
+			SetFloat(StringToHash(name), value);
+		}
+
+		public void SetFloat(int id, float value)
+		{
+			m_Floats[id] = value;
+		}
+
+		public float GetFloat(string name)
+		{
+			return GetFloat(StringToHash(name));
+		}
+
+		public float GetFloat(int id)
+		{
+			float value;
+			return m_Floats.TryGetValue(id, out value) ? value : 0f;
+		}
+
+		public void SetInteger(string name, int value)
+		{
+			SetInteger(StringToHash(name), value);
+		}
+
+		public void SetInteger(int id, int value)
+		{
+			m_Integers[id] = value;
+		}
+
+		public int GetInteger(string name)
+		{
+			return GetInteger(StringToHash(name));
+		}
+
+		public int GetInteger(int id)
+		{
+			int value;
+			return m_Integers.TryGetValue(id, out value) ? value : 0;
+		}
+
+		#endregion
+	}
+}

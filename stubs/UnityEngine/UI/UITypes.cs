@@ -1,0 +1,115 @@
+// Part of the plain stand-in of the Unity engine: the UnityEngine types that the UI's text and layout use.
+using System;
+
+namespace UnityEngine
+{
+	public enum TextAnchor
+	{
+		UpperLeft = 0,
+		UpperCenter = 1,
+		UpperRight = 2,
+		MiddleLeft = 3,
+		MiddleCenter = 4,
+		MiddleRight = 5,
+		LowerLeft = 6,
+		LowerCenter = 7,
+		LowerRight = 8
+	}
+
+	public enum FontStyle
+	{
+		Normal = 0,
+		Bold = 1,
+		Italic = 2,
+		BoldAndItalic = 3
+	}
+
+	public enum HorizontalWrapMode
+	{
+		Wrap = 0,
+		Overflow = 1
+	}
+
+	public enum VerticalWrapMode
+	{
+		Truncate = 0,
+		Overflow = 1
+	}
+
+	[Serializable]
+	public class RectOffset
+	{
+		[SerializeField]
+		private int m_Left;
+
+		[SerializeField]
+		private int m_Right;
+
+		[SerializeField]
+		private int m_Top;
+
+		[SerializeField]
+		private int m_Bottom;
+
+		public RectOffset()
+		{
+		}
+
+		public RectOffset(int left, int right, int top, int bottom)
+		{
+			m_Left = left;
+			m_Right = right;
+			m_Top = top;
+			m_Bottom = bottom;
+		}
+
+		public int left
+		{
+			get { return m_Left; }
+			set { m_Left = value; }
+		}
+
+		public int right
+		{
+			get { return m_Right; }
+			set { m_Right = value; }
+		}
+
+		public int top
+		{
+			get { return m_Top; }
+			set { m_Top = value; }
+		}
+
+		public int bottom
+		{
+			get { return m_Bottom; }
+			set { m_Bottom = value; }
+		}
+
+		public int horizontal
+		{
+			get { return m_Left + m_Right; }
+		}
+
+		public int vertical
+		{
+			get { return m_Top + m_Bottom; }
+		}
+
+		public Rect Add(Rect rect)
+		{
+			return new Rect(rect.x - m_Left, rect.y - m_Bottom, rect.width + horizontal, rect.height + vertical);
+		}
+
+		public Rect Remove(Rect rect)
+		{
+			return new Rect(rect.x + m_Left, rect.y + m_Bottom, rect.width - horizontal, rect.height - vertical);
+		}
+
+		public override string ToString()
+		{
+			return string.Format("RectOffset (l:{0} r:{1} t:{2} b:{3})", m_Left, m_Right, m_Top, m_Bottom);
+		}
+	}
+}
