@@ -503,16 +503,35 @@ namespace UnityEngine
 			set { m_Pivot = value; }
 		}
 
+		private Vector2 AnchorReference
+		{
+			get
+			{
+				RectTransform parentRect = parent as RectTransform;
+				if (parentRect == null)
+				{
+					return Vector2.zero;
+				}
+				Rect r = parentRect.rect;
+				Vector2 anchor = m_AnchorMin + Vector2.Scale(m_AnchorMax - m_AnchorMin, m_Pivot);
+				return r.min + Vector2.Scale(r.size, anchor);
+			}
+		}
+
 		public Vector2 anchoredPosition
 		{
-			get { return new Vector2(localPosition.x, localPosition.y); }
-			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+			get { return new Vector2(localPosition.x, localPosition.y) - AnchorReference; }
+			set
+			{
+				Vector2 local = value + AnchorReference;
+				localPosition = new Vector3(local.x, local.y, localPosition.z);
+			}
 		}
 
 		public Vector3 anchoredPosition3D
 		{
-			get { return localPosition; }
-			set { localPosition = value; }
+			get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
+			set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
 		}
 
 		public Vector2 offsetMin
