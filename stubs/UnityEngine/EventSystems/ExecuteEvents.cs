@@ -1,4 +1,4 @@
-// Part of the plain stand-in of the Unity engine: ExecuteEvents, which sends an event to the handlers on a GameObject or up its hierarchy.
+// Part of the plain stand-in of the Unity engine: ExecuteEvents, which sends a UI event to the components that handle it.
 using System;
 using System.Collections.Generic;
 
@@ -8,257 +8,95 @@ namespace UnityEngine.EventSystems
 	{
 		public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
-		public static T ValidateEventData<T>(BaseEventData data) where T : class
-		{
-			T result = data as T;
-			if (result == null)
-			{
-				throw new ArgumentException(string.Format("Invalid type: {0} passed to event expecting {1}", data == null ? "null" : data.GetType().ToString(), typeof(T)));
-			}
-			return result;
-		}
-
-		#region Handlers
-
-		private static readonly EventFunction<IPointerEnterHandler> s_PointerEnterHandler = Execute;
-
-		private static readonly EventFunction<IPointerExitHandler> s_PointerExitHandler = Execute;
-
-		private static readonly EventFunction<IPointerDownHandler> s_PointerDownHandler = Execute;
-
-		private static readonly EventFunction<IPointerUpHandler> s_PointerUpHandler = Execute;
-
-		private static readonly EventFunction<IPointerClickHandler> s_PointerClickHandler = Execute;
-
-		private static readonly EventFunction<IInitializePotentialDragHandler> s_InitializePotentialDragHandler = Execute;
-
-		private static readonly EventFunction<IBeginDragHandler> s_BeginDragHandler = Execute;
-
-		private static readonly EventFunction<IDragHandler> s_DragHandler = Execute;
-
-		private static readonly EventFunction<IEndDragHandler> s_EndDragHandler = Execute;
-
-		private static readonly EventFunction<IDropHandler> s_DropHandler = Execute;
-
-		private static readonly EventFunction<IScrollHandler> s_ScrollHandler = Execute;
-
-		private static readonly EventFunction<IUpdateSelectedHandler> s_UpdateSelectedHandler = Execute;
-
-		private static readonly EventFunction<ISelectHandler> s_SelectHandler = Execute;
-
-		private static readonly EventFunction<IDeselectHandler> s_DeselectHandler = Execute;
-
-		private static readonly EventFunction<ISubmitHandler> s_SubmitHandler = Execute;
-
-		private static readonly EventFunction<ICancelHandler> s_CancelHandler = Execute;
-
-		private static void Execute(IPointerEnterHandler handler, BaseEventData eventData)
-		{
-			handler.OnPointerEnter(ValidateEventData<PointerEventData>(eventData));
-		}
-
-		private static void Execute(IPointerExitHandler handler, BaseEventData eventData)
-		{
-			handler.OnPointerExit(ValidateEventData<PointerEventData>(eventData));
-		}
-
-		private static void Execute(IPointerDownHandler handler, BaseEventData eventData)
-		{
-			handler.OnPointerDown(ValidateEventData<PointerEventData>(eventData));
-		}
-
-		private static void Execute(IPointerUpHandler handler, BaseEventData eventData)
-		{
-			handler.OnPointerUp(ValidateEventData<PointerEventData>(eventData));
-		}
-
-		private static void Execute(IPointerClickHandler handler, BaseEventData eventData)
-		{
-			handler.OnPointerClick(ValidateEventData<PointerEventData>(eventData));
-		}
-
-		private static void Execute(IInitializePotentialDragHandler handler, BaseEventData eventData)
-		{
-			handler.OnInitializePotentialDrag(ValidateEventData<PointerEventData>(eventData));
-		}
-
-		private static void Execute(IBeginDragHandler handler, BaseEventData eventData)
-		{
-			handler.OnBeginDrag(ValidateEventData<PointerEventData>(eventData));
-		}
-
-		private static void Execute(IDragHandler handler, BaseEventData eventData)
-		{
-			handler.OnDrag(ValidateEventData<PointerEventData>(eventData));
-		}
-
-		private static void Execute(IEndDragHandler handler, BaseEventData eventData)
-		{
-			handler.OnEndDrag(ValidateEventData<PointerEventData>(eventData));
-		}
-
-		private static void Execute(IDropHandler handler, BaseEventData eventData)
-		{
-			handler.OnDrop(ValidateEventData<PointerEventData>(eventData));
-		}
-
-		private static void Execute(IScrollHandler handler, BaseEventData eventData)
-		{
-			handler.OnScroll(ValidateEventData<PointerEventData>(eventData));
-		}
-
-		private static void Execute(IUpdateSelectedHandler handler, BaseEventData eventData)
-		{
-			handler.OnUpdateSelected(eventData);
-		}
-
-		private static void Execute(ISelectHandler handler, BaseEventData eventData)
-		{
-			handler.OnSelect(eventData);
-		}
-
-		private static void Execute(IDeselectHandler handler, BaseEventData eventData)
-		{
-			handler.OnDeselect(eventData);
-		}
-
-		private static void Execute(ISubmitHandler handler, BaseEventData eventData)
-		{
-			handler.OnSubmit(eventData);
-		}
-
-		private static void Execute(ICancelHandler handler, BaseEventData eventData)
-		{
-			handler.OnCancel(eventData);
-		}
-
 		public static EventFunction<IPointerEnterHandler> pointerEnterHandler
 		{
-			get { return s_PointerEnterHandler; }
+			get { return (h, e) => h.OnPointerEnter((PointerEventData)e); }
 		}
 
 		public static EventFunction<IPointerExitHandler> pointerExitHandler
 		{
-			get { return s_PointerExitHandler; }
+			get { return (h, e) => h.OnPointerExit((PointerEventData)e); }
 		}
 
 		public static EventFunction<IPointerDownHandler> pointerDownHandler
 		{
-			get { return s_PointerDownHandler; }
+			get { return (h, e) => h.OnPointerDown((PointerEventData)e); }
 		}
 
 		public static EventFunction<IPointerUpHandler> pointerUpHandler
 		{
-			get { return s_PointerUpHandler; }
+			get { return (h, e) => h.OnPointerUp((PointerEventData)e); }
 		}
 
 		public static EventFunction<IPointerClickHandler> pointerClickHandler
 		{
-			get { return s_PointerClickHandler; }
+			get { return (h, e) => h.OnPointerClick((PointerEventData)e); }
 		}
 
 		public static EventFunction<IInitializePotentialDragHandler> initializePotentialDrag
 		{
-			get { return s_InitializePotentialDragHandler; }
+			get { return (h, e) => h.OnInitializePotentialDrag((PointerEventData)e); }
 		}
 
 		public static EventFunction<IBeginDragHandler> beginDragHandler
 		{
-			get { return s_BeginDragHandler; }
+			get { return (h, e) => h.OnBeginDrag((PointerEventData)e); }
 		}
 
 		public static EventFunction<IDragHandler> dragHandler
 		{
-			get { return s_DragHandler; }
+			get { return (h, e) => h.OnDrag((PointerEventData)e); }
 		}
 
 		public static EventFunction<IEndDragHandler> endDragHandler
 		{
-			get { return s_EndDragHandler; }
+			get { return (h, e) => h.OnEndDrag((PointerEventData)e); }
 		}
 
 		public static EventFunction<IDropHandler> dropHandler
 		{
-			get { return s_DropHandler; }
+			get { return (h, e) => h.OnDrop((PointerEventData)e); }
 		}
 
 		public static EventFunction<IScrollHandler> scrollHandler
 		{
-			get { return s_ScrollHandler; }
+			get { return (h, e) => h.OnScroll((PointerEventData)e); }
 		}
 
 		public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler
 		{
-			get { return s_UpdateSelectedHandler; }
+			get { return (h, e) => h.OnUpdateSelected(e); }
 		}
 
 		public static EventFunction<ISelectHandler> selectHandler
 		{
-			get { return s_SelectHandler; }
+			get { return (h, e) => h.OnSelect(e); }
 		}
 
 		public static EventFunction<IDeselectHandler> deselectHandler
 		{
-			get { return s_DeselectHandler; }
+			get { return (h, e) => h.OnDeselect(e); }
 		}
 
 		public static EventFunction<ISubmitHandler> submitHandler
 		{
-			get { return s_SubmitHandler; }
+			get { return (h, e) => h.OnSubmit(e); }
 		}
 
 		public static EventFunction<ICancelHandler> cancelHandler
 		{
-			get { return s_CancelHandler; }
+			get { return (h, e) => h.OnCancel(e); }
 		}
 
-		#endregion
-
-		private static bool ShouldSendToComponent<T>(Component component) where T : IEventSystemHandler
-		{
-			if (!(component is T))
-			{
-				return false;
-			}
-			Behaviour behaviour = component as Behaviour;
-			return behaviour == null || behaviour.isActiveAndEnabled;
-		}
-
-		private static List<IEventSystemHandler> GetEventList<T>(GameObject go) where T : IEventSystemHandler
-		{
-			List<IEventSystemHandler> results = new List<IEventSystemHandler>();
-			if (go == null || !go.activeInHierarchy)
-			{
-				return results;
-			}
-			foreach (Component component in go.GetComponents<Component>())
-			{
-				if (ShouldSendToComponent<T>(component))
-				{
-					results.Add(component as IEventSystemHandler);
-				}
-			}
-			return results;
-		}
-
+		// Calls the function on each enabled component of target that implements T; true when there was one.
 		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
 		{
-			List<IEventSystemHandler> handlers = GetEventList<T>(target);
-			foreach (IEventSystemHandler handler in handlers)
+			List<T> handlers = HandlersOn<T>(target);
+			foreach (T handler in handlers)
 			{
-				T arg;
 				try
 				{
-					arg = (T)handler;
-				}
-				catch (Exception e)
-				{
-					Debug.LogException(new Exception(string.Format("Type {0} expected {1} received.", typeof(T).Name, handler.GetType().Name), e));
-					continue;
-				}
-				try
-				{
-					functor(arg, eventData);
+					functor(handler, eventData);
 				}
 				catch (Exception e)
 				{
@@ -268,39 +106,25 @@ namespace UnityEngine.EventSystems
 			return handlers.Count > 0;
 		}
 
+		// Sends the event to the first object, from root up through its parents, that handles T, and returns it.
 		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
 		{
-			if (root == null)
+			GameObject handler = GetEventHandler<T>(root);
+			if (handler != null)
 			{
-				return null;
+				Execute(handler, eventData, callbackFunction);
 			}
-			List<Transform> chain = new List<Transform>();
-			for (Transform t = root.transform; t != null; t = t.parent)
-			{
-				chain.Add(t);
-			}
-			foreach (Transform t in chain)
-			{
-				if (Execute(t.gameObject, eventData, callbackFunction))
-				{
-					return t.gameObject;
-				}
-			}
-			return null;
+			return handler;
 		}
 
 		public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler
 		{
-			return GetEventList<T>(go).Count != 0;
+			return HandlersOn<T>(go).Count > 0;
 		}
 
 		public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
 		{
-			if (root == null)
-			{
-				return null;
-			}
-			for (Transform t = root.transform; t != null; t = t.parent)
+			for (Transform t = root == null ? null : root.transform; t != null; t = t.parent)
 			{
 				if (CanHandleEvent<T>(t.gameObject))
 				{
@@ -308,6 +132,24 @@ namespace UnityEngine.EventSystems
 				}
 			}
 			return null;
+		}
+
+		private static List<T> HandlersOn<T>(GameObject go)
+		{
+			List<T> handlers = new List<T>();
+			if (go == null)
+			{
+				return handlers;
+			}
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				Behaviour behaviour = c as Behaviour;
+				if (c is T && (behaviour == null || behaviour.isActiveAndEnabled))
+				{
+					handlers.Add((T)(object)c);
+				}
+			}
+			return handlers;
 		}
 	}
 }

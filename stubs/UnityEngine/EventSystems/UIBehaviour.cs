@@ -1,12 +1,9 @@
-// Part of the plain stand-in of the Unity engine: UIBehaviour, whose protected virtual messages the frame loop calls as any script's.
+// Part of the plain stand-in of the Unity engine: UIBehaviour, the base of the UI components.
 namespace UnityEngine.EventSystems
 {
+	// The frame loop finds these messages by name; the UI classes and the game's override them.
 	public abstract class UIBehaviour : MonoBehaviour
 	{
-		protected UIBehaviour()
-		{
-		}
-
 		protected virtual void Awake()
 		{
 		}
@@ -30,35 +27,6 @@ namespace UnityEngine.EventSystems
 		public virtual bool IsActive()
 		{
 			return isActiveAndEnabled;
-		}
-
-		protected virtual void OnRectTransformDimensionsChange()
-		{
-		}
-
-		protected virtual void OnBeforeTransformParentChanged()
-		{
-		}
-
-		protected virtual void OnTransformParentChanged()
-		{
-		}
-
-		protected virtual void OnDidApplyAnimationProperties()
-		{
-		}
-
-		protected virtual void OnCanvasGroupChanged()
-		{
-		}
-
-		protected virtual void OnCanvasHierarchyChanged()
-		{
-		}
-
-		public bool IsDestroyed()
-		{
-			return this == null;
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Part of the plain stand-in of the Unity engine: UnityAction, the delegates that a UnityEvent calls.
+// Part of the plain stand-in of the Unity engine: the UnityAction delegates that UnityEvent calls.
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();

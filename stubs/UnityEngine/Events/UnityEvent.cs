@@ -1,55 +1,44 @@
-// Part of the plain stand-in of the Unity engine: UnityEvent, whose runtime listeners are called for real.
+// Part of the plain stand-in of the Unity engine: UnityEvent, a list of listeners added at run time and called in order.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-	// There are no persistent (inspector) listeners; the runtime list is not serialized, so the copy that Instantiate
-	// makes of a component starts with a fresh event, as in Unity.
+	// Only run-time listeners exist. Their list is not serialized, so the copy that Instantiate makes of a component
+	// gets an event with no listeners.
 	[Serializable]
 	public abstract class UnityEventBase
 	{
 		[NonSerialized]
-		private List<Delegate> m_Calls = new List<Delegate>();
+		private List<Delegate> m_Listeners;
 
-		private List<Delegate> calls
+		private List<Delegate> listeners
 		{
-			get
+			get { return m_Listeners ?? (m_Listeners = new List<Delegate>()); }
+		}
+
+		internal void Add(Delegate listener)
+		{
+			if (listener != null)
 			{
-				if (m_Calls == null)
-				{
-					m_Calls = new List<Delegate>();
-				}
-				return m_Calls;
+				listeners.Add(listener);
 			}
 		}
 
-		protected void AddCall(Delegate call)
+		internal void Remove(Delegate listener)
 		{
-			if (call != null)
-			{
-				calls.Add(call);
-			}
+			listeners.RemoveAll(l => l.Equals(listener));
 		}
 
-		protected void RemoveCall(Delegate call)
+		// A copy, so that a listener that adds or removes listeners changes the next call only.
+		internal Delegate[] Current()
 		{
-			if (call != null)
-			{
-				calls.RemoveAll(c => c.Equals(call));
-			}
-		}
-
-		// The listeners as they are when the invocation starts: a listener that adds or removes listeners
-		// changes the next invocation, not this one (Unity's InvokableCallList does the same).
-		protected Delegate[] PrepareInvoke()
-		{
-			return calls.ToArray();
+			return m_Listeners == null ? new Delegate[0] : m_Listeners.ToArray();
 		}
 
 		public void RemoveAllListeners()
 		{
-			calls.Clear();
+			listeners.Clear();
 		}
 	}
 
@@ -58,19 +47,19 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction call)
 		{
-			AddCall(call);
+			Add(call);
 		}
 
 		public void RemoveListener(UnityAction call)
 		{
-			RemoveCall(call);
+			Remove(call);
 		}
 
 		public void Invoke()
 		{
-			foreach (Delegate call in PrepareInvoke())
+			foreach (Delegate d in Current())
 			{
-				((UnityAction)call)();
+				((UnityAction)d)();
 			}
 		}
 	}
@@ -80,19 +69,19 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction<T0> call)
 		{
-			AddCall(call);
+			Add(call);
 		}
 
 		public void RemoveListener(UnityAction<T0> call)
 		{
-			RemoveCall(call);
+			Remove(call);
 		}
 
 		public void Invoke(T0 arg0)
 		{
-			foreach (Delegate call in PrepareInvoke())
+			foreach (Delegate d in Current())
 			{
-				((UnityAction<T0>)call)(arg0);
+				((UnityAction<T0>)d)(arg0);
 			}
 		}
 	}
@@ -102,19 +91,19 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction<T0, T1> call)
 		{
-			AddCall(call);
+			Add(call);
 		}
 
 		public void RemoveListener(UnityAction<T0, T1> call)
 		{
-			RemoveCall(call);
+			Remove(call);
 		}
 
 		public void Invoke(T0 arg0, T1 arg1)
 		{
-			foreach (Delegate call in PrepareInvoke())
+			foreach (Delegate d in Current())
 			{
-				((UnityAction<T0, T1>)call)(arg0, arg1);
+				((UnityAction<T0, T1>)d)(arg0, arg1);
 			}
 		}
 	}
@@ -124,19 +113,19 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction<T0, T1, T2> call)
 		{
-			AddCall(call);
+			Add(call);
 		}
 
 		public void RemoveListener(UnityAction<T0, T1, T2> call)
 		{
-			RemoveCall(call);
+			Remove(call);
 		}
 
 		public void Invoke(T0 arg0, T1 arg1, T2 arg2)
 		{
-			foreach (Delegate call in PrepareInvoke())
+			foreach (Delegate d in Current())
 			{
-				((UnityAction<T0, T1, T2>)call)(arg0, arg1, arg2);
+				((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
 			}
 		}
 	}
@@ -146,19 +135,19 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction<T0, T1, T2, T3> call)
 		{
-			AddCall(call);
+			Add(call);
 		}
 
 		public void RemoveListener(UnityAction<T0, T1, T2, T3> call)
 		{
-			RemoveCall(call);
+			Remove(call);
 		}
 
 		public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
 		{
-			foreach (Delegate call in PrepareInvoke())
+			foreach (Delegate d in Current())
 			{
-				((UnityAction<T0, T1, T2, T3>)call)(arg0, arg1, arg2, arg3);
+				((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3);
 			}
 		}
 	}

@@ -1,7 +1,7 @@
-// Part of the plain stand-in of the Unity engine: Image and RawImage, holders of their sprite or texture and fill settings.
+// Part of the plain stand-in of the Unity engine: Image and RawImage, holders of a sprite or a texture.
 namespace UnityEngine.UI
 {
-	public class Image : MaskableGraphic, ILayoutElement, ICanvasRaycastFilter
+	public class Image : MaskableGraphic
 	{
 		public enum Type
 		{
@@ -18,42 +18,6 @@ namespace UnityEngine.UI
 			Radial90,
 			Radial180,
 			Radial360
-		}
-
-		public enum OriginHorizontal
-		{
-			Left,
-			Right
-		}
-
-		public enum OriginVertical
-		{
-			Bottom,
-			Top
-		}
-
-		public enum Origin90
-		{
-			BottomLeft,
-			TopLeft,
-			TopRight,
-			BottomRight
-		}
-
-		public enum Origin180
-		{
-			Bottom,
-			Left,
-			Top,
-			Right
-		}
-
-		public enum Origin360
-		{
-			Bottom,
-			Right,
-			Top,
-			Left
 		}
 
 		[SerializeField]
@@ -83,306 +47,82 @@ namespace UnityEngine.UI
 		[SerializeField]
 		private int m_FillOrigin;
 
-		[SerializeField]
-		private float m_AlphaHitTestMinimumThreshold;
-
-		protected Image()
-		{
-		}
-
 		public Sprite sprite
 		{
 			get { return m_Sprite; }
-			set
-			{
-				if (ReferenceEquals(m_Sprite, value))
-				{
-					return;
-				}
-				m_Sprite = value;
-				SetAllDirty();
-			}
+			set { m_Sprite = value; }
 		}
 
+		// Shown instead of sprite while set (a button's SpriteSwap state).
 		public Sprite overrideSprite
 		{
-			get { return activeSprite; }
-			set
-			{
-				if (ReferenceEquals(m_OverrideSprite, value))
-				{
-					return;
-				}
-				m_OverrideSprite = value;
-				SetAllDirty();
-			}
-		}
-
-		private Sprite activeSprite
-		{
 			get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; }
+			set { m_OverrideSprite = value; }
 		}
 
 		public Type type
 		{
 			get { return m_Type; }
-			set
-			{
-				if (m_Type == value)
-				{
-					return;
-				}
-				m_Type = value;
-				SetVerticesDirty();
-			}
+			set { m_Type = value; }
 		}
 
 		public bool preserveAspect
 		{
 			get { return m_PreserveAspect; }
-			set
-			{
-				m_PreserveAspect = value;
-				SetVerticesDirty();
-			}
+			set { m_PreserveAspect = value; }
 		}
 
 		public bool fillCenter
 		{
 			get { return m_FillCenter; }
-			set
-			{
-				m_FillCenter = value;
-				SetVerticesDirty();
-			}
+			set { m_FillCenter = value; }
 		}
 
 		public FillMethod fillMethod
 		{
 			get { return m_FillMethod; }
-			set
-			{
-				if (m_FillMethod == value)
-				{
-					return;
-				}
-				m_FillMethod = value;
-				m_FillOrigin = 0;
-				SetVerticesDirty();
-			}
+			set { m_FillMethod = value; }
 		}
 
 		public float fillAmount
 		{
 			get { return m_FillAmount; }
-			set
-			{
-				float clamped = Mathf.Clamp01(value);
-				if (m_FillAmount == clamped)
-				{
-					return;
-				}
-				m_FillAmount = clamped;
-				SetVerticesDirty();
-			}
+			set { m_FillAmount = Mathf.Clamp01(value); }
 		}
 
 		public bool fillClockwise
 		{
 			get { return m_FillClockwise; }
-			set
-			{
-				m_FillClockwise = value;
-				SetVerticesDirty();
-			}
+			set { m_FillClockwise = value; }
 		}
 
 		public int fillOrigin
 		{
 			get { return m_FillOrigin; }
-			set
-			{
-				m_FillOrigin = value;
-				SetVerticesDirty();
-			}
-		}
-
-		public float alphaHitTestMinimumThreshold
-		{
-			get { return m_AlphaHitTestMinimumThreshold; }
-			set { m_AlphaHitTestMinimumThreshold = value; }
-		}
-
-		public float eventAlphaThreshold
-		{
-			get { return 1f - m_AlphaHitTestMinimumThreshold; }
-			set { m_AlphaHitTestMinimumThreshold = 1f - value; }
+			set { m_FillOrigin = value; }
 		}
 
 		public override Texture mainTexture
 		{
-			get
-			{
-				Sprite s = activeSprite;
-				if (s == null)
-				{
-					if (material != null && material.mainTexture != null)
-					{
-						return material.mainTexture;
-					}
-					return base.mainTexture;
-				}
-				return s.texture;
-			}
+			get { return overrideSprite == null ? null : overrideSprite.texture; }
 		}
 
-		public bool hasBorder
+		public float preferredWidth
 		{
-			get
-			{
-				Sprite s = activeSprite;
-				return s != null && s.border.sqrMagnitude > 0f;
-			}
+			get { return overrideSprite == null ? 0f : overrideSprite.rect.width; }
 		}
 
-		public float pixelsPerUnit
+		public float preferredHeight
 		{
-			get
-			{
-				float spritePixelsPerUnit = 100f;
-				Sprite s = activeSprite;
-				if (s != null)
-				{
-					spritePixelsPerUnit = s.pixelsPerUnit;
-				}
-				float referencePixelsPerUnit = 100f;
-				Canvas localCanvas = canvas;
-				if (localCanvas != null)
-				{
-					referencePixelsPerUnit = localCanvas.referencePixelsPerUnit;
-				}
-				return spritePixelsPerUnit / referencePixelsPerUnit;
-			}
+			get { return overrideSprite == null ? 0f : overrideSprite.rect.height; }
 		}
 
 		public override void SetNativeSize()
 		{
-			Sprite s = activeSprite;
-			if (s == null)
+			if (overrideSprite != null && rectTransform != null)
 			{
-				return;
-			}
-			float w = s.rect.width / pixelsPerUnit;
-			float h = s.rect.height / pixelsPerUnit;
-			rectTransform.anchorMax = rectTransform.anchorMin;
-			rectTransform.sizeDelta = new Vector2(w, h);
-			SetAllDirty();
-		}
-
-		public virtual void CalculateLayoutInputHorizontal()
-		{
-		}
-
-		public virtual void CalculateLayoutInputVertical()
-		{
-		}
-
-		public virtual float minWidth
-		{
-			get { return 0f; }
-		}
-
-		public virtual float preferredWidth
-		{
-			get
-			{
-				Sprite s = activeSprite;
-				if (s == null)
-				{
-					return 0f;
-				}
-				if (m_Type == Type.Sliced || m_Type == Type.Tiled)
-				{
-					return (s.border.x + s.border.z) / pixelsPerUnit;
-				}
-				return s.rect.width / pixelsPerUnit;
-			}
-		}
-
-		public virtual float flexibleWidth
-		{
-			get { return -1f; }
-		}
-
-		public virtual float minHeight
-		{
-			get { return 0f; }
-		}
-
-		public virtual float preferredHeight
-		{
-			get
-			{
-				Sprite s = activeSprite;
-				if (s == null)
-				{
-					return 0f;
-				}
-				if (m_Type == Type.Sliced || m_Type == Type.Tiled)
-				{
-					return (s.border.y + s.border.w) / pixelsPerUnit;
-				}
-				return s.rect.height / pixelsPerUnit;
-			}
-		}
-
-		public virtual float flexibleHeight
-		{
-			get { return -1f; }
-		}
-
-		public virtual int layoutPriority
-		{
-			get { return 0; }
-		}
-
-		// With a hit-test threshold, a raycast reaches the image only where the sprite's alpha is at least the threshold.
-		public virtual bool IsRaycastLocationValid(Vector2 screenPoint, Camera eventCamera)
-		{
-			if (m_AlphaHitTestMinimumThreshold <= 0f)
-			{
-				return true;
-			}
-			if (m_AlphaHitTestMinimumThreshold > 1f)
-			{
-				return false;
-			}
-			Sprite s = activeSprite;
-			if (s == null || s.texture == null)
-			{
-				return true;
-			}
-			Vector2 local;
-			if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform, screenPoint, eventCamera, out local))
-			{
-				return false;
-			}
-			Rect rect = GetPixelAdjustedRect();
-			if (rect.width <= 0f || rect.height <= 0f)
-			{
-				return false;
-			}
-			Rect textureRect = s.textureRect;
-			float u = (textureRect.x + textureRect.width * (local.x - rect.x) / rect.width) / s.texture.width;
-			float v = (textureRect.y + textureRect.height * (local.y - rect.y) / rect.height) / s.texture.height;
-			try
-			{
-				return s.texture.GetPixelBilinear(u, v).a >= m_AlphaHitTestMinimumThreshold;
-			}
-			catch (UnityException e)
-			{
-				Debug.LogError("Using alphaHitTestMinimumThreshold greater than 0 on Image whose sprite texture cannot be read. " + e.Message, this);
-				return true;
+				rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, preferredWidth);
+				rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, preferredHeight);
 			}
 		}
 	}
@@ -395,66 +135,30 @@ namespace UnityEngine.UI
 		[SerializeField]
 		private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
-		protected RawImage()
-		{
-		}
-
-		public override Texture mainTexture
-		{
-			get
-			{
-				if (m_Texture == null)
-				{
-					if (material != null && material.mainTexture != null)
-					{
-						return material.mainTexture;
-					}
-					return base.mainTexture;
-				}
-				return m_Texture;
-			}
-		}
-
 		public Texture texture
 		{
 			get { return m_Texture; }
-			set
-			{
-				if (ReferenceEquals(m_Texture, value))
-				{
-					return;
-				}
-				m_Texture = value;
-				SetVerticesDirty();
-				SetMaterialDirty();
-			}
+			set { m_Texture = value; }
 		}
 
 		public Rect uvRect
 		{
 			get { return m_UVRect; }
-			set
-			{
-				if (m_UVRect == value)
-				{
-					return;
-				}
-				m_UVRect = value;
-				SetVerticesDirty();
-			}
+			set { m_UVRect = value; }
+		}
+
+		public override Texture mainTexture
+		{
+			get { return m_Texture; }
 		}
 
 		public override void SetNativeSize()
 		{
-			Texture tex = mainTexture;
-			if (tex == null)
+			if (m_Texture != null && rectTransform != null)
 			{
-				return;
+				rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, m_Texture.width * m_UVRect.width);
+				rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, m_Texture.height * m_UVRect.height);
 			}
-			int w = Mathf.RoundToInt(tex.width * uvRect.width);
-			int h = Mathf.RoundToInt(tex.height * uvRect.height);
-			rectTransform.anchorMax = rectTransform.anchorMin;
-			rectTransform.sizeDelta = new Vector2(w, h);
 		}
 	}
 }

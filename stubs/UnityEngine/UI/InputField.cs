@@ -1,4 +1,4 @@
-// Part of the plain stand-in of the Unity engine: InputField, with Unity's validation, focus and end-edit events; the host types by setting text.
+// Part of the plain stand-in of the Unity engine: InputField, an editable text shown on its Text component.
 using System;
 using System.Text;
 using UnityEngine.Events;
@@ -6,10 +6,8 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	// Setting text validates it (content type, characterLimit, onValidateInput), shows it on the text component and
-	// raises onValueChanged; a click, a submit, selection or ActivateInputField focuses the field, and
-	// DeactivateInputField ends the edit and raises onEndEdit. There is no on-screen keyboard.
-	public class InputField : Selectable, IUpdateSelectedHandler, IPointerClickHandler, ISubmitHandler
+	// No keyboard: the host focuses the field (a tap), sets text and ends the edit (StandaloneInputModule.Type).
+	public class InputField : Selectable, IPointerClickHandler, ISubmitHandler
 	{
 		public enum ContentType
 		{
@@ -25,31 +23,12 @@ namespace UnityEngine.UI
 			Custom
 		}
 
-		public enum InputType
-		{
-			Standard,
-			AutoCorrect,
-			Password
-		}
-
-		public enum CharacterValidation
-		{
-			None,
-			Integer,
-			Decimal,
-			Alphanumeric,
-			Name,
-			EmailAddress
-		}
-
 		public enum LineType
 		{
 			SingleLine,
 			MultiLineSubmit,
 			MultiLineNewline
 		}
-
-		public delegate char OnValidateInput(string text, int charIndex, char addedChar);
 
 		[Serializable]
 		public class SubmitEvent : UnityEvent<string>
@@ -61,31 +40,31 @@ namespace UnityEngine.UI
 		{
 		}
 
-		private const string kEmailSpecialCharacters = "!#$%&'*+-/=?^_`{|}~";
+		private const string EmailSymbols = "!#$%&'*+-/=?^_`{|}~.";
 
 		[SerializeField]
-		protected Text m_TextComponent;
+		private Text m_TextComponent;
 
 		[SerializeField]
-		protected Graphic m_Placeholder;
+		private Graphic m_Placeholder;
 
 		[SerializeField]
 		private ContentType m_ContentType = ContentType.Standard;
 
 		[SerializeField]
-		private InputType m_InputType = InputType.Standard;
+		private LineType m_LineType = LineType.SingleLine;
+
+		[SerializeField]
+		private int m_CharacterLimit;
+
+		[SerializeField]
+		private bool m_ReadOnly;
 
 		[SerializeField]
 		private char m_AsteriskChar = '*';
 
 		[SerializeField]
-		private LineType m_LineType = LineType.SingleLine;
-
-		[SerializeField]
-		private CharacterValidation m_CharacterValidation = CharacterValidation.None;
-
-		[SerializeField]
-		private int m_CharacterLimit;
+		private string m_Text = string.Empty;
 
 		[SerializeField]
 		private SubmitEvent m_OnEndEdit = new SubmitEvent();
@@ -94,53 +73,75 @@ namespace UnityEngine.UI
 		private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
 		[NonSerialized]
-		private OnValidateInput m_OnValidateInput;
+		private bool m_Focused;
 
-		[SerializeField]
-		protected string m_Text = string.Empty;
-
-		[NonSerialized]
-		private bool m_AllowInput;
-
-		[NonSerialized]
-		private bool m_WasCanceled;
-
-		[NonSerialized]
-		private string m_OriginalText = string.Empty;
-
-		protected InputField()
-		{
-		}
-
+		// What the content type, the line type and the limit allow of the value; onValueChanged when it changes.
 		public string text
 		{
 			get { return m_Text; }
-			set { SetText(value); }
+			set
+			{
+				string kept = Filter(value);
+				if (kept == m_Text)
+				{
+					return;
+				}
+				m_Text = kept;
+				ShowText();
+				m_OnValueChanged.Invoke(m_Text);
+			}
 		}
 
 		public bool isFocused
 		{
-			get { return m_AllowInput; }
+			get { return m_Focused; }
 		}
 
 		public Text textComponent
 		{
 			get { return m_TextComponent; }
-			set
-			{
-				m_TextComponent = value;
-				UpdateLabel();
-			}
+			set { m_TextComponent = value; ShowText(); }
 		}
 
 		public Graphic placeholder
 		{
 			get { return m_Placeholder; }
-			set
-			{
-				m_Placeholder = value;
-				UpdateLabel();
-			}
+			set { m_Placeholder = value; ShowText(); }
+		}
+
+		public ContentType contentType
+		{
+			get { return m_ContentType; }
+			set { m_ContentType = value; text = m_Text; ShowText(); }
+		}
+
+		public LineType lineType
+		{
+			get { return m_LineType; }
+			set { m_LineType = value; text = m_Text; }
+		}
+
+		public bool multiLine
+		{
+			get { return m_LineType != LineType.SingleLine; }
+		}
+
+		public int characterLimit
+		{
+			get { return m_CharacterLimit; }
+			set { m_CharacterLimit = Math.Max(0, value); text = m_Text; }
+		}
+
+		public bool readOnly
+		{
+			get { return m_ReadOnly; }
+			set { m_ReadOnly = value; }
+		}
+
+		public char asteriskChar
+		{
+			get { return m_AsteriskChar; }
+			set { m_AsteriskChar = value; ShowText(); }
 		}
 
 		public SubmitEvent onEndEdit
@@ -155,380 +156,29 @@ namespace UnityEngine.UI
 			set { m_OnValueChanged = value; }
 		}
 
-		public OnValidateInput onValidateInput
-		{
-			get { return m_OnValidateInput; }
-			set { m_OnValidateInput = value; }
-		}
-
-		public int characterLimit
-		{
-			get { return m_CharacterLimit; }
-			set
-			{
-				m_CharacterLimit = Math.Max(0, value);
-				if (m_CharacterLimit > 0 && m_Text.Length > m_CharacterLimit)
-				{
-					SetText(m_Text);
-				}
-			}
-		}
-
-		public ContentType contentType
-		{
-			get { return m_ContentType; }
-			set
-			{
-				m_ContentType = value;
-				EnforceContentType();
-			}
-		}
-
-		public LineType lineType
-		{
-			get { return m_LineType; }
-			set
-			{
-				m_LineType = value;
-				SetToCustomIfContentTypeIsNot(ContentType.Standard, ContentType.Autocorrected);
-			}
-		}
-
-		public InputType inputType
-		{
-			get { return m_InputType; }
-			set
-			{
-				m_InputType = value;
-				SetToCustom();
-			}
-		}
-
-		public CharacterValidation characterValidation
-		{
-			get { return m_CharacterValidation; }
-			set
-			{
-				m_CharacterValidation = value;
-				SetToCustom();
-			}
-		}
-
-		public char asteriskChar
-		{
-			get { return m_AsteriskChar; }
-			set
-			{
-				m_AsteriskChar = value;
-				UpdateLabel();
-			}
-		}
-
-		// In the editor Unity's default input field comes with its Text and Placeholder wired; the stand-in's views
-		// are built without the editor, so the field finds the children of those names here.
-		protected override void Awake()
-		{
-			base.Awake();
-			foreach (Graphic g in GetComponentsInChildren<Graphic>(true))
-			{
-				if (g.gameObject == gameObject)
-				{
-					continue;
-				}
-				if (m_TextComponent == null && g.name == "Text" && g is Text)
-				{
-					m_TextComponent = (Text)g;
-				}
-				else if (m_Placeholder == null && g.name == "Placeholder")
-				{
-					m_Placeholder = g;
-				}
-			}
-		}
-
-		protected override void OnEnable()
-		{
-			base.OnEnable();
-			if (m_Text == null)
-			{
-				m_Text = string.Empty;
-			}
-			UpdateLabel();
-		}
-
-		protected override void OnDisable()
-		{
-			DeactivateInputField();
-			base.OnDisable();
-		}
-
-		private void SetText(string value)
-		{
-			if (text == value)
-			{
-				return;
-			}
-			if (value == null)
-			{
-				value = string.Empty;
-			}
-			value = value.Replace("\0", string.Empty);
-			if (m_LineType == LineType.SingleLine)
-			{
-				value = value.Replace("\n", string.Empty).Replace("\t", string.Empty);
-			}
-			if (onValidateInput != null || characterValidation != CharacterValidation.None)
-			{
-				OnValidateInput validate = onValidateInput != null ? onValidateInput : Validate;
-				StringBuilder validated = new StringBuilder();
-				foreach (char c in value)
-				{
-					if (m_CharacterLimit > 0 && validated.Length >= m_CharacterLimit)
-					{
-						break;
-					}
-					char accepted = validate(validated.ToString(), validated.Length, c);
-					if (accepted != 0)
-					{
-						validated.Append(accepted);
-					}
-				}
-				m_Text = validated.ToString();
-			}
-			else
-			{
-				m_Text = m_CharacterLimit > 0 && value.Length > m_CharacterLimit ? value.Substring(0, m_CharacterLimit) : value;
-			}
-			SendOnValueChangedAndUpdateLabel();
-		}
-
-		private void SendOnValueChangedAndUpdateLabel()
-		{
-			SendOnValueChanged();
-			UpdateLabel();
-		}
-
-		private void SendOnValueChanged()
-		{
-			if (m_OnValueChanged != null)
-			{
-				m_OnValueChanged.Invoke(m_Text);
-			}
-		}
-
-		protected void SendOnSubmit()
-		{
-			if (m_OnEndEdit != null)
-			{
-				m_OnEndEdit.Invoke(m_Text);
-			}
-		}
-
-		// Shows the text (as asterisks for a password) on the text component; the placeholder shows while it is empty.
-		protected void UpdateLabel()
-		{
-			if (m_TextComponent != null)
-			{
-				m_TextComponent.text = m_InputType == InputType.Password ? new string(m_AsteriskChar, m_Text.Length) : m_Text;
-			}
-			if (m_Placeholder != null)
-			{
-				m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
-			}
-		}
-
-		protected char Validate(string text, int pos, char ch)
-		{
-			if (characterValidation == CharacterValidation.None || !enabled)
-			{
-				return ch;
-			}
-			if (characterValidation == CharacterValidation.Integer || characterValidation == CharacterValidation.Decimal)
-			{
-				bool cursorBeforeDash = pos == 0 && text.Length > 0 && text[0] == '-';
-				if (!cursorBeforeDash)
-				{
-					if (ch >= '0' && ch <= '9')
-					{
-						return ch;
-					}
-					if (ch == '-' && pos == 0)
-					{
-						return ch;
-					}
-					if (ch == '.' && characterValidation == CharacterValidation.Decimal && !text.Contains("."))
-					{
-						return ch;
-					}
-				}
-			}
-			else if (characterValidation == CharacterValidation.Alphanumeric)
-			{
-				if ((ch >= 'A' && ch <= 'Z') || (ch >= 'a' && ch <= 'z') || (ch >= '0' && ch <= '9'))
-				{
-					return ch;
-				}
-			}
-			else if (characterValidation == CharacterValidation.Name)
-			{
-				char lastChar = text.Length > 0 ? text[Mathf.Clamp(pos - 1, 0, text.Length - 1)] : ' ';
-				if (char.IsLetter(ch))
-				{
-					if (char.IsLower(ch) && lastChar == ' ')
-					{
-						return char.ToUpper(ch);
-					}
-					if (char.IsUpper(ch) && lastChar != ' ' && lastChar != '\'')
-					{
-						return char.ToLower(ch);
-					}
-					return ch;
-				}
-				if (ch == '\'' && lastChar != ' ' && lastChar != '\'' && !text.Contains("'"))
-				{
-					return ch;
-				}
-				if (ch == ' ' && lastChar != ' ' && lastChar != '\'')
-				{
-					return ch;
-				}
-			}
-			else if (characterValidation == CharacterValidation.EmailAddress)
-			{
-				if ((ch >= 'A' && ch <= 'Z') || (ch >= 'a' && ch <= 'z') || (ch >= '0' && ch <= '9'))
-				{
-					return ch;
-				}
-				if (ch == '@' && text.IndexOf('@') == -1)
-				{
-					return ch;
-				}
-				if (kEmailSpecialCharacters.IndexOf(ch) != -1)
-				{
-					return ch;
-				}
-				if (ch == '.')
-				{
-					char lastChar = text.Length > 0 ? text[Mathf.Clamp(pos, 0, text.Length - 1)] : ' ';
-					char nextChar = text.Length > 0 ? text[Mathf.Clamp(pos + 1, 0, text.Length - 1)] : '\n';
-					if (lastChar != '.' && nextChar != '.')
-					{
-						return ch;
-					}
-				}
-			}
-			return (char)0;
-		}
-
-		private void EnforceContentType()
-		{
-			switch (contentType)
-			{
-				case ContentType.Standard:
-					m_InputType = InputType.Standard;
-					m_CharacterValidation = CharacterValidation.None;
-					break;
-				case ContentType.Autocorrected:
-					m_InputType = InputType.AutoCorrect;
-					m_CharacterValidation = CharacterValidation.None;
-					break;
-				case ContentType.IntegerNumber:
-					m_LineType = LineType.SingleLine;
-					m_InputType = InputType.Standard;
-					m_CharacterValidation = CharacterValidation.Integer;
-					break;
-				case ContentType.DecimalNumber:
-					m_LineType = LineType.SingleLine;
-					m_InputType = InputType.Standard;
-					m_CharacterValidation = CharacterValidation.Decimal;
-					break;
-				case ContentType.Alphanumeric:
-					m_LineType = LineType.SingleLine;
-					m_InputType = InputType.Standard;
-					m_CharacterValidation = CharacterValidation.Alphanumeric;
-					break;
-				case ContentType.Name:
-					m_LineType = LineType.SingleLine;
-					m_InputType = InputType.Standard;
-					m_CharacterValidation = CharacterValidation.Name;
-					break;
-				case ContentType.EmailAddress:
-					m_LineType = LineType.SingleLine;
-					m_InputType = InputType.Standard;
-					m_CharacterValidation = CharacterValidation.EmailAddress;
-					break;
-				case ContentType.Password:
-					m_LineType = LineType.SingleLine;
-					m_InputType = InputType.Password;
-					m_CharacterValidation = CharacterValidation.None;
-					break;
-				case ContentType.Pin:
-					m_LineType = LineType.SingleLine;
-					m_InputType = InputType.Password;
-					m_CharacterValidation = CharacterValidation.Integer;
-					break;
-			}
-			UpdateLabel();
-		}
-
-		private void SetToCustomIfContentTypeIsNot(params ContentType[] allowedContentTypes)
-		{
-			if (contentType == ContentType.Custom)
-			{
-				return;
-			}
-			if (Array.IndexOf(allowedContentTypes, contentType) < 0)
-			{
-				contentType = ContentType.Custom;
-			}
-		}
-
-		private void SetToCustom()
-		{
-			if (contentType != ContentType.Custom)
-			{
-				m_ContentType = ContentType.Custom;
-			}
-			UpdateLabel();
-		}
-
-		// Focuses the field at once (Unity waits for the next LateUpdate) and selects it in the EventSystem.
 		public void ActivateInputField()
 		{
-			if (!IsActive() || !IsInteractable() || isFocused)
+			if (m_Focused || !IsActive() || !IsInteractable())
 			{
 				return;
 			}
-			m_AllowInput = true;
-			m_OriginalText = m_Text;
-			m_WasCanceled = false;
-			if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject != gameObject && !EventSystem.current.alreadySelecting)
+			m_Focused = true;
+			EventSystem system = EventSystem.current;
+			if (system != null && system.currentSelectedGameObject != gameObject)
 			{
-				EventSystem.current.SetSelectedGameObject(gameObject);
+				system.SetSelectedGameObject(gameObject);
 			}
-			UpdateLabel();
 		}
 
-		// Ends the edit: a canceled edit restores the text it started from; onEndEdit gets the text.
+		// Ends the edit: onEndEdit gets the text.
 		public void DeactivateInputField()
 		{
-			if (!m_AllowInput)
+			if (!m_Focused)
 			{
 				return;
 			}
-			m_AllowInput = false;
-			if (m_Placeholder != null)
-			{
-				m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
-			}
-			if (IsInteractable())
-			{
-				if (m_WasCanceled)
-				{
-					text = m_OriginalText;
-				}
-				SendOnSubmit();
-			}
+			m_Focused = false;
+			m_OnEndEdit.Invoke(m_Text);
 		}
 
 		public override void OnSelect(BaseEventData eventData)
@@ -545,54 +195,89 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (eventData.button != PointerEventData.InputButton.Left)
-			{
-				return;
-			}
 			ActivateInputField();
 		}
 
 		public virtual void OnSubmit(BaseEventData eventData)
 		{
-			if (!IsActive() || !IsInteractable())
+			ActivateInputField();
+		}
+
+		protected override void OnEnable()
+		{
+			base.OnEnable();
+			ShowText();
+		}
+
+		protected override void OnDisable()
+		{
+			DeactivateInputField();
+			base.OnDisable();
+		}
+
+		// The text component shows the value (a password as asterisks); the placeholder shows while it is empty.
+		private void ShowText()
+		{
+			if (m_TextComponent != null)
 			{
-				return;
+				m_TextComponent.text = m_ContentType == ContentType.Password ? new string(m_AsteriskChar, m_Text.Length) : m_Text;
 			}
-			if (!isFocused)
+			if (m_Placeholder != null)
 			{
-				ActivateInputField();
+				m_Placeholder.enabled = m_Text.Length == 0;
 			}
 		}
 
-		// The keys of a focused field, with the caret at the end of the text: Escape cancels the edit, Return ends it
-		// (or adds a line to a multi-line field), Backspace deletes the last character.
-		public virtual void OnUpdateSelected(BaseEventData eventData)
+		private string Filter(string value)
 		{
-			if (!isFocused)
+			StringBuilder kept = new StringBuilder();
+			foreach (char c in value ?? string.Empty)
 			{
-				return;
-			}
-			if (Input.GetKeyDown(KeyCode.Escape))
-			{
-				m_WasCanceled = true;
-				DeactivateInputField();
-			}
-			else if (Input.GetKeyDown(KeyCode.Return))
-			{
-				if (m_LineType == LineType.MultiLineNewline)
+				if (m_CharacterLimit > 0 && kept.Length >= m_CharacterLimit)
 				{
-					text = m_Text + "\n";
+					break;
 				}
-				else
+				if ((c == '\n' || c == '\r') && m_LineType == LineType.SingleLine)
 				{
-					DeactivateInputField();
+					continue;
+				}
+				char accepted = Accept(kept, c);
+				if (accepted != '\0')
+				{
+					kept.Append(accepted);
 				}
 			}
-			else if (Input.GetKeyDown(KeyCode.Backspace) && m_Text.Length > 0)
+			return kept.ToString();
+		}
+
+		// The character as the content type takes it, or '\0' when it refuses it.
+		private char Accept(StringBuilder before, char c)
+		{
+			bool digit = c >= '0' && c <= '9';
+			bool letter = (c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z');
+			string typed = before.ToString();
+			switch (m_ContentType)
 			{
-				text = m_Text.Substring(0, m_Text.Length - 1);
+				case ContentType.IntegerNumber:
+					return digit || (c == '-' && before.Length == 0) ? c : '\0';
+				case ContentType.DecimalNumber:
+					return digit || (c == '-' && before.Length == 0) || (c == '.' && typed.IndexOf('.') < 0) ? c : '\0';
+				case ContentType.Pin:
+					return digit ? c : '\0';
+				case ContentType.Alphanumeric:
+					return digit || letter ? c : '\0';
+				case ContentType.Name:
+					if (char.IsLetter(c))
+					{
+						bool wordStart = before.Length == 0 || before[before.Length - 1] == ' ';
+						return wordStart ? char.ToUpperInvariant(c) : c;
+					}
+					return (c == ' ' || c == '\'') && before.Length > 0 && before[before.Length - 1] != c ? c : '\0';
+				case ContentType.EmailAddress:
+					return digit || letter || EmailSymbols.IndexOf(c) >= 0 || (c == '@' && typed.IndexOf('@') < 0) ? c : '\0';
+				default:
+					return c;
 			}
-			eventData.Use();
 		}
 	}
 }

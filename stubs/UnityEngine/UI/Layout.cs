@@ -1,279 +1,68 @@
-// Part of the plain stand-in of the Unity engine: the UI's auto layout: layout elements, LayoutUtility, LayoutRebuilder, LayoutElement, ContentSizeFitter.
-using System;
+// Part of the plain stand-in of the Unity engine: LayoutRebuilder, LayoutElement and ContentSizeFitter.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public interface ILayoutElement
+	public static class LayoutRebuilder
 	{
-		void CalculateLayoutInputHorizontal();
-
-		void CalculateLayoutInputVertical();
-
-		float minWidth { get; }
-
-		float preferredWidth { get; }
-
-		float flexibleWidth { get; }
-
-		float minHeight { get; }
-
-		float preferredHeight { get; }
-
-		float flexibleHeight { get; }
-
-		int layoutPriority { get; }
-	}
-
-	public interface ILayoutController
-	{
-		void SetLayoutHorizontal();
-
-		void SetLayoutVertical();
-	}
-
-	public interface ILayoutGroup : ILayoutController
-	{
-	}
-
-	public interface ILayoutSelfController : ILayoutController
-	{
-	}
-
-	public interface ILayoutIgnorer
-	{
-		bool ignoreLayout { get; }
-	}
-
-	public static class LayoutUtility
-	{
-		public static float GetMinSize(RectTransform rect, int axis)
-		{
-			return axis == 0 ? GetMinWidth(rect) : GetMinHeight(rect);
-		}
-
-		public static float GetPreferredSize(RectTransform rect, int axis)
-		{
-			return axis == 0 ? GetPreferredWidth(rect) : GetPreferredHeight(rect);
-		}
-
-		public static float GetFlexibleSize(RectTransform rect, int axis)
-		{
-			return axis == 0 ? GetFlexibleWidth(rect) : GetFlexibleHeight(rect);
-		}
-
-		public static float GetMinWidth(RectTransform rect)
-		{
-			return GetLayoutProperty(rect, e => e.minWidth, 0f);
-		}
-
-		public static float GetPreferredWidth(RectTransform rect)
-		{
-			return Mathf.Max(GetLayoutProperty(rect, e => e.minWidth, 0f), GetLayoutProperty(rect, e => e.preferredWidth, 0f));
-		}
-
-		public static float GetFlexibleWidth(RectTransform rect)
-		{
-			return GetLayoutProperty(rect, e => e.flexibleWidth, 0f);
-		}
-
-		public static float GetMinHeight(RectTransform rect)
-		{
-			return GetLayoutProperty(rect, e => e.minHeight, 0f);
-		}
-
-		public static float GetPreferredHeight(RectTransform rect)
-		{
-			return Mathf.Max(GetLayoutProperty(rect, e => e.minHeight, 0f), GetLayoutProperty(rect, e => e.preferredHeight, 0f));
-		}
-
-		public static float GetFlexibleHeight(RectTransform rect)
-		{
-			return GetLayoutProperty(rect, e => e.flexibleHeight, 0f);
-		}
-
-		public static float GetLayoutProperty(RectTransform rect, Func<ILayoutElement, float> property, float defaultValue)
-		{
-			ILayoutElement dummy;
-			return GetLayoutProperty(rect, property, defaultValue, out dummy);
-		}
-
-		// The value of the enabled layout element with the highest priority that gives one (negative means none);
-		// among equal priorities, the largest.
-		public static float GetLayoutProperty(RectTransform rect, Func<ILayoutElement, float> property, float defaultValue, out ILayoutElement source)
-		{
-			source = null;
-			if (rect == null)
-			{
-				return 0f;
-			}
-			float min = defaultValue;
-			int maxPriority = int.MinValue;
-			foreach (Component component in rect.GetComponents(typeof(ILayoutElement)))
-			{
-				ILayoutElement layoutComp = (ILayoutElement)component;
-				Behaviour behaviour = component as Behaviour;
-				if (behaviour != null && !behaviour.isActiveAndEnabled)
-				{
-					continue;
-				}
-				int priority = layoutComp.layoutPriority;
-				if (priority < maxPriority)
-				{
-					continue;
-				}
-				float prop = property(layoutComp);
-				if (prop < 0f)
-				{
-					continue;
-				}
-				if (priority > maxPriority)
-				{
-					min = prop;
-					maxPriority = priority;
-					source = layoutComp;
-				}
-				else if (prop > min)
-				{
-					min = prop;
-					source = layoutComp;
-				}
-			}
-			return min;
-		}
-	}
-
-	public class LayoutRebuilder
-	{
-		private LayoutRebuilder()
-		{
-		}
-
+		// Sizes are worked out from the deepest groups up, then set from the root down.
 		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
 		{
 			if (layoutRoot == null)
 			{
 				return;
 			}
-			Rebuild(layoutRoot);
-		}
-
-		internal static void Rebuild(RectTransform layoutRoot)
-		{
-			PerformLayoutCalculation(layoutRoot, e => ((ILayoutElement)e).CalculateLayoutInputHorizontal());
-			PerformLayoutControl(layoutRoot, e => ((ILayoutController)e).SetLayoutHorizontal());
-			PerformLayoutCalculation(layoutRoot, e => ((ILayoutElement)e).CalculateLayoutInputVertical());
-			PerformLayoutControl(layoutRoot, e => ((ILayoutController)e).SetLayoutVertical());
-		}
-
-		private static List<Component> EnabledComponents(RectTransform rect, Type type)
-		{
-			List<Component> components = new List<Component>();
-			foreach (Component component in rect.GetComponents(type))
+			List<UIBehaviour> controllers = new List<UIBehaviour>();
+			Collect(layoutRoot, controllers);
+			for (int i = controllers.Count - 1; i >= 0; i--)
 			{
-				Behaviour behaviour = component as Behaviour;
-				if (behaviour == null || behaviour.isActiveAndEnabled)
+				LayoutGroup group = controllers[i] as LayoutGroup;
+				if (group != null)
 				{
-					components.Add(component);
+					group.CalculateLayoutInputHorizontal();
+					group.CalculateLayoutInputVertical();
 				}
 			}
-			return components;
-		}
-
-		// Top down: the self-controllers first (a fitter sizes the rect), then the groups (which place the children).
-		private static void PerformLayoutControl(RectTransform rect, Action<Component> action)
-		{
-			if (rect == null)
+			foreach (UIBehaviour controller in controllers)
 			{
-				return;
-			}
-			List<Component> components = EnabledComponents(rect, typeof(ILayoutController));
-			if (components.Count == 0)
-			{
-				return;
-			}
-			foreach (Component component in components)
-			{
-				if (component is ILayoutSelfController)
+				ContentSizeFitter fitter = controller as ContentSizeFitter;
+				if (fitter != null)
 				{
-					action(component);
+					fitter.SetLayoutHorizontal();
+					fitter.SetLayoutVertical();
 				}
-			}
-			foreach (Component component in components)
-			{
-				if (!(component is ILayoutSelfController))
+				LayoutGroup group = controller as LayoutGroup;
+				if (group != null)
 				{
-					action(component);
+					group.SetLayoutHorizontal();
+					group.SetLayoutVertical();
 				}
-			}
-			foreach (Transform child in rect)
-			{
-				PerformLayoutControl(child as RectTransform, action);
 			}
 		}
 
-		// Bottom up: the children's sizes are known before their parent's.
-		private static void PerformLayoutCalculation(RectTransform rect, Action<Component> action)
+		private static void Collect(Transform t, List<UIBehaviour> controllers)
 		{
-			if (rect == null)
+			if (!t.gameObject.activeInHierarchy)
 			{
 				return;
 			}
-			List<Component> components = EnabledComponents(rect, typeof(ILayoutElement));
-			if (components.Count == 0 && rect.GetComponent(typeof(ILayoutGroup)) == null)
+			foreach (UIBehaviour b in t.GetComponents<UIBehaviour>())
 			{
-				return;
-			}
-			foreach (Transform child in rect)
-			{
-				PerformLayoutCalculation(child as RectTransform, action);
-			}
-			foreach (Component component in components)
-			{
-				action(component);
-			}
-		}
-
-		// Marks the outermost enabled layout group above rect (or rect itself when it controls a layout).
-		public static void MarkLayoutForRebuild(RectTransform rect)
-		{
-			if (rect == null)
-			{
-				return;
-			}
-			RectTransform layoutRoot = rect;
-			for (RectTransform parent = layoutRoot.parent as RectTransform; parent != null; parent = parent.parent as RectTransform)
-			{
-				if (!HasEnabled(parent, typeof(ILayoutGroup)))
+				if ((b is LayoutGroup || b is ContentSizeFitter) && b.enabled)
 				{
-					break;
-				}
-				layoutRoot = parent;
-			}
-			if (layoutRoot == rect && !HasEnabled(layoutRoot, typeof(ILayoutController)))
-			{
-				return;
-			}
-			CanvasUpdateRegistry.RegisterLayoutRoot(layoutRoot);
-		}
-
-		private static bool HasEnabled(RectTransform rect, Type type)
-		{
-			foreach (Component component in rect.GetComponents(type))
-			{
-				Behaviour behaviour = component as Behaviour;
-				if (behaviour != null && behaviour.isActiveAndEnabled)
-				{
-					return true;
+					controllers.Add(b);
 				}
 			}
-			return false;
+			for (int i = 0; i < t.childCount; i++)
+			{
+				Collect(t.GetChild(i), controllers);
+			}
 		}
 	}
 
-	[RequireComponent(typeof(RectTransform))]
-	public class LayoutElement : UIBehaviour, ILayoutElement, ILayoutIgnorer
+	// The sizes a layout group gives this object; a negative value means "not set".
+	public class LayoutElement : UIBehaviour
 	{
 		[SerializeField]
 		private bool m_IgnoreLayout;
@@ -296,125 +85,51 @@ namespace UnityEngine.UI
 		[SerializeField]
 		private float m_FlexibleHeight = -1f;
 
-		[SerializeField]
-		private int m_LayoutPriority = 1;
-
-		protected LayoutElement()
-		{
-		}
-
-		public virtual bool ignoreLayout
+		public bool ignoreLayout
 		{
 			get { return m_IgnoreLayout; }
-			set
-			{
-				m_IgnoreLayout = value;
-				SetDirty();
-			}
+			set { m_IgnoreLayout = value; }
 		}
 
-		public virtual void CalculateLayoutInputHorizontal()
-		{
-		}
-
-		public virtual void CalculateLayoutInputVertical()
-		{
-		}
-
-		public virtual float minWidth
+		public float minWidth
 		{
 			get { return m_MinWidth; }
-			set
-			{
-				m_MinWidth = value;
-				SetDirty();
-			}
+			set { m_MinWidth = value; }
 		}
 
-		public virtual float minHeight
+		public float minHeight
 		{
 			get { return m_MinHeight; }
-			set
-			{
-				m_MinHeight = value;
-				SetDirty();
-			}
+			set { m_MinHeight = value; }
 		}
 
-		public virtual float preferredWidth
+		public float preferredWidth
 		{
 			get { return m_PreferredWidth; }
-			set
-			{
-				m_PreferredWidth = value;
-				SetDirty();
-			}
+			set { m_PreferredWidth = value; }
 		}
 
-		public virtual float preferredHeight
+		public float preferredHeight
 		{
 			get { return m_PreferredHeight; }
-			set
-			{
-				m_PreferredHeight = value;
-				SetDirty();
-			}
+			set { m_PreferredHeight = value; }
 		}
 
-		public virtual float flexibleWidth
+		public float flexibleWidth
 		{
 			get { return m_FlexibleWidth; }
-			set
-			{
-				m_FlexibleWidth = value;
-				SetDirty();
-			}
+			set { m_FlexibleWidth = value; }
 		}
 
-		public virtual float flexibleHeight
+		public float flexibleHeight
 		{
 			get { return m_FlexibleHeight; }
-			set
-			{
-				m_FlexibleHeight = value;
-				SetDirty();
-			}
-		}
-
-		public virtual int layoutPriority
-		{
-			get { return m_LayoutPriority; }
-			set
-			{
-				m_LayoutPriority = value;
-				SetDirty();
-			}
-		}
-
-		protected override void OnEnable()
-		{
-			base.OnEnable();
-			SetDirty();
-		}
-
-		protected override void OnDisable()
-		{
-			SetDirty();
-			base.OnDisable();
-		}
-
-		protected void SetDirty()
-		{
-			if (!IsActive())
-			{
-				return;
-			}
-			LayoutRebuilder.MarkLayoutForRebuild(transform as RectTransform);
+			set { m_FlexibleHeight = value; }
 		}
 	}
 
-	[RequireComponent(typeof(RectTransform))]
-	public class ContentSizeFitter : UIBehaviour, ILayoutSelfController
+	// Sizes its own rectangle to the minimum or preferred size of what it holds (its layout group, text or image).
+	public class ContentSizeFitter : UIBehaviour
 	{
 		public enum FitMode
 		{
@@ -424,80 +139,116 @@ namespace UnityEngine.UI
 		}
 
 		[SerializeField]
-		protected FitMode m_HorizontalFit = FitMode.Unconstrained;
+		private FitMode m_HorizontalFit = FitMode.Unconstrained;
 
 		[SerializeField]
-		protected FitMode m_VerticalFit = FitMode.Unconstrained;
-
-		protected ContentSizeFitter()
-		{
-		}
+		private FitMode m_VerticalFit = FitMode.Unconstrained;
 
 		public FitMode horizontalFit
 		{
 			get { return m_HorizontalFit; }
-			set
-			{
-				m_HorizontalFit = value;
-				SetDirty();
-			}
+			set { m_HorizontalFit = value; }
 		}
 
 		public FitMode verticalFit
 		{
 			get { return m_VerticalFit; }
-			set
-			{
-				m_VerticalFit = value;
-				SetDirty();
-			}
-		}
-
-		private RectTransform rectTransform
-		{
-			get { return transform as RectTransform; }
-		}
-
-		protected override void OnEnable()
-		{
-			base.OnEnable();
-			SetDirty();
-		}
-
-		protected override void OnDisable()
-		{
-			LayoutRebuilder.MarkLayoutForRebuild(rectTransform);
-			base.OnDisable();
-		}
-
-		private void HandleSelfFittingAlongAxis(int axis)
-		{
-			FitMode fitting = axis == 0 ? m_HorizontalFit : m_VerticalFit;
-			if (fitting == FitMode.Unconstrained)
-			{
-				return;
-			}
-			float size = fitting == FitMode.MinSize ? LayoutUtility.GetMinSize(rectTransform, axis) : LayoutUtility.GetPreferredSize(rectTransform, axis);
-			rectTransform.SetSizeWithCurrentAnchors((RectTransform.Axis)axis, size);
+			set { m_VerticalFit = value; }
 		}
 
 		public virtual void SetLayoutHorizontal()
 		{
-			HandleSelfFittingAlongAxis(0);
+			Fit(0, m_HorizontalFit);
 		}
 
 		public virtual void SetLayoutVertical()
 		{
-			HandleSelfFittingAlongAxis(1);
+			Fit(1, m_VerticalFit);
 		}
 
-		protected void SetDirty()
+		private void Fit(int axis, FitMode mode)
 		{
-			if (!IsActive())
+			RectTransform rect = transform as RectTransform;
+			if (rect == null || mode == FitMode.Unconstrained)
 			{
 				return;
 			}
-			LayoutRebuilder.MarkLayoutForRebuild(rectTransform);
+			float size = mode == FitMode.MinSize ? LayoutSizes.Min(rect, axis) : LayoutSizes.Preferred(rect, axis);
+			rect.SetSizeWithCurrentAnchors((RectTransform.Axis)axis, size);
+		}
+	}
+
+	// What an object asks of a layout: from its LayoutElement, else from its own layout group, text or image, else nothing.
+	internal static class LayoutSizes
+	{
+		internal static bool Ignored(RectTransform rect)
+		{
+			LayoutElement element = Element(rect);
+			return element != null && element.ignoreLayout;
+		}
+
+		internal static float Min(RectTransform rect, int axis)
+		{
+			LayoutElement element = Element(rect);
+			float set = element == null ? -1f : (axis == 0 ? element.minWidth : element.minHeight);
+			if (set >= 0f)
+			{
+				return set;
+			}
+			LayoutGroup group = Group(rect);
+			return group == null ? 0f : (axis == 0 ? group.minWidth : group.minHeight);
+		}
+
+		internal static float Preferred(RectTransform rect, int axis)
+		{
+			LayoutElement element = Element(rect);
+			float set = element == null ? -1f : (axis == 0 ? element.preferredWidth : element.preferredHeight);
+			return Mathf.Max(set >= 0f ? set : Content(rect, axis), Min(rect, axis));
+		}
+
+		internal static float Flexible(RectTransform rect, int axis)
+		{
+			LayoutElement element = Element(rect);
+			float set = element == null ? -1f : (axis == 0 ? element.flexibleWidth : element.flexibleHeight);
+			if (set >= 0f)
+			{
+				return set;
+			}
+			LayoutGroup group = Group(rect);
+			return group == null ? 0f : (axis == 0 ? group.flexibleWidth : group.flexibleHeight);
+		}
+
+		// The preferred size of the object's own content; 0 when it has none to measure.
+		private static float Content(RectTransform rect, int axis)
+		{
+			LayoutGroup group = Group(rect);
+			if (group != null)
+			{
+				return axis == 0 ? group.preferredWidth : group.preferredHeight;
+			}
+			Text text = rect.GetComponent<Text>();
+			if (text != null && text.enabled)
+			{
+				return axis == 0 ? text.preferredWidth : text.preferredHeight;
+			}
+			Image image = rect.GetComponent<Image>();
+			if (image != null && image.enabled && image.overrideSprite != null)
+			{
+				return axis == 0 ? image.preferredWidth : image.preferredHeight;
+			}
+			return 0f;
+		}
+
+		private static LayoutElement Element(RectTransform rect)
+		{
+			LayoutElement element = rect.GetComponent<LayoutElement>();
+			return element != null && element.enabled ? element : null;
+		}
+
+		private static LayoutGroup Group(RectTransform rect)
+		{
+			LayoutGroup group = rect.GetComponent<LayoutGroup>();
+			return group != null && group.enabled ? group : null;
 		}
 	}
 }

@@ -1,132 +1,98 @@
-// Part of the plain stand-in of the Unity engine: the layout groups, which size and place their active children as Unity's do.
-using System;
+// Part of the plain stand-in of the Unity engine: the layout groups, which place their active children in a row, a column or a grid.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	[DisallowMultipleComponent]
-	[RequireComponent(typeof(RectTransform))]
-	public abstract class LayoutGroup : UIBehaviour, ILayoutElement, ILayoutGroup
+	// Positions are measured from the top-left corner inside the padding; each placed child is anchored there.
+	// A group lays out when it is enabled, when a setting changes, and through LayoutRebuilder or
+	// Canvas.ForceUpdateCanvases: first CalculateLayoutInput* (its own sizes), then SetLayout* (the children's).
+	public abstract class LayoutGroup : UIBehaviour
 	{
-		private static readonly List<LayoutGroup> s_EnabledGroups = new List<LayoutGroup>();
+		[SerializeField]
+		private RectOffset m_Padding = new RectOffset();
 
 		[SerializeField]
-		protected RectOffset m_Padding = new RectOffset();
+		private TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
 
-		[SerializeField]
-		protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
+		private readonly List<RectTransform> m_RectChildren = new List<RectTransform>();
 
-		[NonSerialized]
-		private Vector2 m_TotalMinSize = Vector2.zero;
+		[System.NonSerialized]
+		private Vector2 m_Min;
 
-		[NonSerialized]
-		private Vector2 m_TotalPreferredSize = Vector2.zero;
+		[System.NonSerialized]
+		private Vector2 m_Preferred;
 
-		[NonSerialized]
-		private Vector2 m_TotalFlexibleSize = Vector2.zero;
-
-		[NonSerialized]
-		private List<RectTransform> m_RectChildren = new List<RectTransform>();
-
-		[NonSerialized]
-		private int m_ChildrenSignature;
-
-		protected LayoutGroup()
-		{
-			if (m_Padding == null)
-			{
-				m_Padding = new RectOffset();
-			}
-		}
+		[System.NonSerialized]
+		private Vector2 m_Flexible;
 
 		public RectOffset padding
 		{
 			get { return m_Padding; }
-			set { SetProperty(ref m_Padding, value); }
+			set { m_Padding = value ?? new RectOffset(); Relayout(); }
 		}
 
 		public TextAnchor childAlignment
 		{
 			get { return m_ChildAlignment; }
-			set { SetProperty(ref m_ChildAlignment, value); }
+			set { m_ChildAlignment = value; Relayout(); }
 		}
 
-		protected RectTransform rectTransform
+		public RectTransform rectTransform
 		{
 			get { return transform as RectTransform; }
 		}
 
+		// The active children that take part in the layout, as of the last CalculateLayoutInputHorizontal.
 		protected List<RectTransform> rectChildren
 		{
 			get { return m_RectChildren; }
 		}
 
-		// The active children that do not ignore the layout.
+		public float minWidth
+		{
+			get { return m_Min.x; }
+		}
+
+		public float preferredWidth
+		{
+			get { return m_Preferred.x; }
+		}
+
+		public float flexibleWidth
+		{
+			get { return m_Flexible.x; }
+		}
+
+		public float minHeight
+		{
+			get { return m_Min.y; }
+		}
+
+		public float preferredHeight
+		{
+			get { return m_Preferred.y; }
+		}
+
+		public float flexibleHeight
+		{
+			get { return m_Flexible.y; }
+		}
+
 		public virtual void CalculateLayoutInputHorizontal()
 		{
 			m_RectChildren.Clear();
-			foreach (Transform child in rectTransform)
+			for (int i = 0; i < transform.childCount; i++)
 			{
-				RectTransform rect = child as RectTransform;
-				if (rect == null || !rect.gameObject.activeInHierarchy)
+				RectTransform child = transform.GetChild(i) as RectTransform;
+				if (child != null && child.gameObject.activeInHierarchy && !LayoutSizes.Ignored(child))
 				{
-					continue;
-				}
-				bool ignore = false;
-				foreach (Component component in rect.GetComponents(typeof(ILayoutIgnorer)))
-				{
-					Behaviour behaviour = component as Behaviour;
-					if ((behaviour == null || behaviour.isActiveAndEnabled) && ((ILayoutIgnorer)component).ignoreLayout)
-					{
-						ignore = true;
-						break;
-					}
-				}
-				if (!ignore)
-				{
-					m_RectChildren.Add(rect);
+					m_RectChildren.Add(child);
 				}
 			}
-			m_ChildrenSignature = ChildrenSignature();
 		}
 
 		public abstract void CalculateLayoutInputVertical();
-
-		public virtual float minWidth
-		{
-			get { return GetTotalMinSize(0); }
-		}
-
-		public virtual float preferredWidth
-		{
-			get { return GetTotalPreferredSize(0); }
-		}
-
-		public virtual float flexibleWidth
-		{
-			get { return GetTotalFlexibleSize(0); }
-		}
-
-		public virtual float minHeight
-		{
-			get { return GetTotalMinSize(1); }
-		}
-
-		public virtual float preferredHeight
-		{
-			get { return GetTotalPreferredSize(1); }
-		}
-
-		public virtual float flexibleHeight
-		{
-			get { return GetTotalFlexibleSize(1); }
-		}
-
-		public virtual int layoutPriority
-		{
-			get { return 0; }
-		}
 
 		public abstract void SetLayoutHorizontal();
 
@@ -135,584 +101,434 @@ namespace UnityEngine.UI
 		protected override void OnEnable()
 		{
 			base.OnEnable();
-			if (!s_EnabledGroups.Contains(this))
+			Relayout();
+		}
+
+		internal void Relayout()
+		{
+			if (rectTransform != null && isActiveAndEnabled)
 			{
-				s_EnabledGroups.Add(this);
+				LayoutRebuilder.ForceRebuildLayoutImmediate(rectTransform);
 			}
-			SetDirty();
 		}
 
-		protected override void OnDisable()
+		internal void SetSizes(int axis, float min, float preferred, float flexible)
 		{
-			s_EnabledGroups.Remove(this);
-			LayoutRebuilder.MarkLayoutForRebuild(rectTransform);
-			base.OnDisable();
+			m_Min = With(m_Min, axis, min);
+			m_Preferred = With(m_Preferred, axis, preferred);
+			m_Flexible = With(m_Flexible, axis, flexible);
 		}
 
-		protected override void OnDidApplyAnimationProperties()
+		internal float PaddingOn(int axis)
 		{
-			SetDirty();
+			return axis == 0 ? m_Padding.horizontal : m_Padding.vertical;
 		}
 
-		protected virtual void OnTransformChildrenChanged()
+		internal float InnerSize(int axis)
 		{
-			SetDirty();
+			Rect r = rectTransform.rect;
+			return (axis == 0 ? r.width : r.height) - PaddingOn(axis);
 		}
 
-		protected float GetTotalMinSize(int axis)
+		// Where content of the given length starts on the axis, after the padding and the alignment.
+		internal float StartOf(int axis, float used)
 		{
-			return AxisUtility.Get(m_TotalMinSize, axis);
+			int anchor = (int)m_ChildAlignment;
+			float along = axis == 0 ? (anchor % 3) * 0.5f : (anchor / 3) * 0.5f;
+			return (axis == 0 ? m_Padding.left : m_Padding.top) + (InnerSize(axis) - used) * along;
 		}
 
-		protected float GetTotalPreferredSize(int axis)
+		// Puts child at position (from the top-left) with the given size on the axis.
+		internal static void Place(RectTransform child, int axis, float position, float size)
 		{
-			return AxisUtility.Get(m_TotalPreferredSize, axis);
+			float corner = axis == 0 ? 0f : 1f;
+			child.anchorMin = With(child.anchorMin, axis, corner);
+			child.anchorMax = With(child.anchorMax, axis, corner);
+			child.sizeDelta = With(child.sizeDelta, axis, size);
+			float anchored = axis == 0 ? position + size * child.pivot.x : -(position + size * (1f - child.pivot.y));
+			child.anchoredPosition = With(child.anchoredPosition, axis, anchored);
 		}
 
-		protected float GetTotalFlexibleSize(int axis)
+		internal static float SizeOf(RectTransform child, int axis)
 		{
-			return AxisUtility.Get(m_TotalFlexibleSize, axis);
+			return axis == 0 ? child.rect.width : child.rect.height;
 		}
 
-		protected float GetStartOffset(int axis, float requiredSpaceWithoutPadding)
+		internal static float On(Vector2 v, int axis)
 		{
-			float requiredSpace = requiredSpaceWithoutPadding + (axis == 0 ? padding.horizontal : padding.vertical);
-			float availableSpace = AxisUtility.Get(rectTransform.rect.size, axis);
-			float surplusSpace = availableSpace - requiredSpace;
-			return (axis == 0 ? padding.left : padding.top) + surplusSpace * GetAlignmentOnAxis(axis);
+			return axis == 0 ? v.x : v.y;
 		}
 
-		protected float GetAlignmentOnAxis(int axis)
+		internal static Vector2 With(Vector2 v, int axis, float value)
 		{
-			return axis == 0 ? ((int)childAlignment % 3) * 0.5f : ((int)childAlignment / 3) * 0.5f;
-		}
-
-		protected void SetLayoutInputForAxis(float totalMin, float totalPreferred, float totalFlexible, int axis)
-		{
-			m_TotalMinSize = AxisUtility.With(m_TotalMinSize, axis, totalMin);
-			m_TotalPreferredSize = AxisUtility.With(m_TotalPreferredSize, axis, totalPreferred);
-			m_TotalFlexibleSize = AxisUtility.With(m_TotalFlexibleSize, axis, totalFlexible);
-		}
-
-		protected void SetChildAlongAxis(RectTransform rect, int axis, float pos)
-		{
-			if (rect == null)
-			{
-				return;
-			}
-			SetInsetAndSizeFromParentEdge(rect, axis, pos, AxisUtility.Get(rect.sizeDelta, axis));
-		}
-
-		protected void SetChildAlongAxis(RectTransform rect, int axis, float pos, float size)
-		{
-			if (rect == null)
-			{
-				return;
-			}
-			SetInsetAndSizeFromParentEdge(rect, axis, pos, size);
-		}
-
-		// Unity's RectTransform.SetInsetAndSizeFromParentEdge for the left (axis 0) or top (axis 1) edge: anchored to
-		// that edge, inset from it by pos, size long.
-		private static void SetInsetAndSizeFromParentEdge(RectTransform rect, int axis, float inset, float size)
-		{
-			float anchor = axis == 1 ? 1f : 0f;
-			rect.anchorMin = AxisUtility.With(rect.anchorMin, axis, anchor);
-			rect.anchorMax = AxisUtility.With(rect.anchorMax, axis, anchor);
-			rect.sizeDelta = AxisUtility.With(rect.sizeDelta, axis, size);
-			float pivot = AxisUtility.Get(rect.pivot, axis);
-			float position = axis == 1 ? -inset - size * (1f - pivot) : inset + size * pivot;
-			rect.anchoredPosition = AxisUtility.With(rect.anchoredPosition, axis, position);
-		}
-
-		protected void SetProperty<T>(ref T currentValue, T newValue)
-		{
-			if ((currentValue == null && newValue == null) || (currentValue != null && currentValue.Equals(newValue)))
-			{
-				return;
-			}
-			currentValue = newValue;
-			SetDirty();
-		}
-
-		protected void SetDirty()
-		{
-			if (!IsActive())
-			{
-				return;
-			}
-			LayoutRebuilder.MarkLayoutForRebuild(rectTransform);
-		}
-
-		private int ChildrenSignature()
-		{
-			int signature = 17;
-			foreach (Transform child in rectTransform)
-			{
-				signature = signature * 31 + (child.gameObject.activeSelf ? child.GetInstanceID() : -child.GetInstanceID());
-			}
-			return signature;
-		}
-
-		// Unity lays a group out again when its children change (OnTransformChildrenChanged); the stand-in compares
-		// the children before each canvas update.
-		internal static void MarkGroupsWithChangedChildren()
-		{
-			foreach (LayoutGroup group in s_EnabledGroups.ToArray())
-			{
-				if (group == null)
-				{
-					s_EnabledGroups.Remove(group);
-					continue;
-				}
-				if (group.IsActive() && group.ChildrenSignature() != group.m_ChildrenSignature)
-				{
-					group.SetDirty();
-				}
-			}
+			return axis == 0 ? new Vector2(value, v.y) : new Vector2(v.x, value);
 		}
 	}
 
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
 		[SerializeField]
-		protected float m_Spacing;
+		private float m_Spacing;
 
 		[SerializeField]
-		protected bool m_ChildForceExpandWidth = true;
+		private bool m_ChildForceExpandWidth = true;
 
 		[SerializeField]
-		protected bool m_ChildForceExpandHeight = true;
+		private bool m_ChildForceExpandHeight = true;
 
 		[SerializeField]
-		protected bool m_ChildControlWidth = true;
+		private bool m_ChildControlWidth = true;
 
 		[SerializeField]
-		protected bool m_ChildControlHeight = true;
+		private bool m_ChildControlHeight = true;
 
 		public float spacing
 		{
 			get { return m_Spacing; }
-			set { SetProperty(ref m_Spacing, value); }
+			set { m_Spacing = value; Relayout(); }
 		}
 
 		public bool childForceExpandWidth
 		{
 			get { return m_ChildForceExpandWidth; }
-			set { SetProperty(ref m_ChildForceExpandWidth, value); }
+			set { m_ChildForceExpandWidth = value; Relayout(); }
 		}
 
 		public bool childForceExpandHeight
 		{
 			get { return m_ChildForceExpandHeight; }
-			set { SetProperty(ref m_ChildForceExpandHeight, value); }
+			set { m_ChildForceExpandHeight = value; Relayout(); }
 		}
 
 		public bool childControlWidth
 		{
 			get { return m_ChildControlWidth; }
-			set { SetProperty(ref m_ChildControlWidth, value); }
+			set { m_ChildControlWidth = value; Relayout(); }
 		}
 
 		public bool childControlHeight
 		{
 			get { return m_ChildControlHeight; }
-			set { SetProperty(ref m_ChildControlHeight, value); }
+			set { m_ChildControlHeight = value; Relayout(); }
 		}
 
-		protected void CalcAlongAxis(int axis, bool isVertical)
+		// The axis along which the children follow each other: 0 for a row, 1 for a column.
+		internal virtual int MainAxis
 		{
-			float combinedPadding = axis == 0 ? padding.horizontal : padding.vertical;
-			bool controlSize = axis == 0 ? m_ChildControlWidth : m_ChildControlHeight;
-			bool childForceExpandSize = axis == 0 ? m_ChildForceExpandWidth : m_ChildForceExpandHeight;
-			float totalMin = combinedPadding;
-			float totalPreferred = combinedPadding;
-			float totalFlexible = 0f;
-			bool alongOtherAxis = isVertical ^ (axis == 1);
-			foreach (RectTransform child in rectChildren)
-			{
-				float min;
-				float preferred;
-				float flexible;
-				GetChildSizes(child, axis, controlSize, childForceExpandSize, out min, out preferred, out flexible);
-				if (alongOtherAxis)
-				{
-					totalMin = Mathf.Max(min + combinedPadding, totalMin);
-					totalPreferred = Mathf.Max(preferred + combinedPadding, totalPreferred);
-					totalFlexible = Mathf.Max(flexible, totalFlexible);
-				}
-				else
-				{
-					totalMin += min + spacing;
-					totalPreferred += preferred + spacing;
-					totalFlexible += flexible;
-				}
-			}
-			if (!alongOtherAxis && rectChildren.Count > 0)
-			{
-				totalMin -= spacing;
-				totalPreferred -= spacing;
-			}
-			totalPreferred = Mathf.Max(totalMin, totalPreferred);
-			SetLayoutInputForAxis(totalMin, totalPreferred, totalFlexible, axis);
+			get { return 1; }
 		}
 
-		protected void SetChildrenAlongAxis(int axis, bool isVertical)
+		public override void CalculateLayoutInputHorizontal()
 		{
-			float size = AxisUtility.Get(rectTransform.rect.size, axis);
-			bool controlSize = axis == 0 ? m_ChildControlWidth : m_ChildControlHeight;
-			bool childForceExpandSize = axis == 0 ? m_ChildForceExpandWidth : m_ChildForceExpandHeight;
-			float alignmentOnAxis = GetAlignmentOnAxis(axis);
-			bool alongOtherAxis = isVertical ^ (axis == 1);
-			if (alongOtherAxis)
-			{
-				float innerSize = size - (axis == 0 ? padding.horizontal : padding.vertical);
-				foreach (RectTransform child in rectChildren)
-				{
-					float min;
-					float preferred;
-					float flexible;
-					GetChildSizes(child, axis, controlSize, childForceExpandSize, out min, out preferred, out flexible);
-					float requiredSpace = Mathf.Clamp(innerSize, min, flexible > 0f ? size : preferred);
-					float startOffset = GetStartOffset(axis, requiredSpace);
-					if (controlSize)
-					{
-						SetChildAlongAxis(child, axis, startOffset, requiredSpace);
-					}
-					else
-					{
-						float offsetInCell = (requiredSpace - AxisUtility.Get(child.sizeDelta, axis)) * alignmentOnAxis;
-						SetChildAlongAxis(child, axis, startOffset + offsetInCell);
-					}
-				}
-				return;
-			}
-			float pos = axis == 0 ? padding.left : padding.top;
-			if (GetTotalFlexibleSize(axis) == 0f && GetTotalPreferredSize(axis) < size)
-			{
-				pos = GetStartOffset(axis, GetTotalPreferredSize(axis) - (axis == 0 ? padding.horizontal : padding.vertical));
-			}
-			float minMaxLerp = 0f;
-			if (GetTotalMinSize(axis) != GetTotalPreferredSize(axis))
-			{
-				minMaxLerp = Mathf.Clamp01((size - GetTotalMinSize(axis)) / (GetTotalPreferredSize(axis) - GetTotalMinSize(axis)));
-			}
-			float itemFlexibleMultiplier = 0f;
-			if (size > GetTotalPreferredSize(axis) && GetTotalFlexibleSize(axis) > 0f)
-			{
-				itemFlexibleMultiplier = (size - GetTotalPreferredSize(axis)) / GetTotalFlexibleSize(axis);
-			}
-			foreach (RectTransform child in rectChildren)
-			{
-				float min;
-				float preferred;
-				float flexible;
-				GetChildSizes(child, axis, controlSize, childForceExpandSize, out min, out preferred, out flexible);
-				float childSize = Mathf.Lerp(min, preferred, minMaxLerp) + flexible * itemFlexibleMultiplier;
-				if (controlSize)
-				{
-					SetChildAlongAxis(child, axis, pos, childSize);
-				}
-				else
-				{
-					float offsetInCell = (childSize - AxisUtility.Get(child.sizeDelta, axis)) * alignmentOnAxis;
-					SetChildAlongAxis(child, axis, pos + offsetInCell);
-				}
-				pos += childSize + spacing;
-			}
+			base.CalculateLayoutInputHorizontal();
+			Measure(0);
 		}
 
-		private static void GetChildSizes(RectTransform child, int axis, bool controlSize, bool childForceExpand, out float min, out float preferred, out float flexible)
+		public override void CalculateLayoutInputVertical()
 		{
-			if (!controlSize)
+			Measure(1);
+		}
+
+		public override void SetLayoutHorizontal()
+		{
+			Arrange(0);
+		}
+
+		public override void SetLayoutVertical()
+		{
+			Arrange(1);
+		}
+
+		private bool Controls(int axis)
+		{
+			return axis == 0 ? m_ChildControlWidth : m_ChildControlHeight;
+		}
+
+		private bool Expands(int axis)
+		{
+			return axis == 0 ? m_ChildForceExpandWidth : m_ChildForceExpandHeight;
+		}
+
+		private void ChildSizes(RectTransform child, int axis, out float min, out float preferred, out float flexible)
+		{
+			if (Controls(axis))
 			{
-				min = AxisUtility.Get(child.sizeDelta, axis);
-				preferred = min;
-				flexible = 0f;
+				min = LayoutSizes.Min(child, axis);
+				preferred = LayoutSizes.Preferred(child, axis);
 			}
 			else
 			{
-				min = LayoutUtility.GetMinSize(child, axis);
-				preferred = LayoutUtility.GetPreferredSize(child, axis);
-				flexible = LayoutUtility.GetFlexibleSize(child, axis);
+				min = preferred = SizeOf(child, axis);
 			}
-			if (childForceExpand)
+			flexible = LayoutSizes.Flexible(child, axis);
+			if (Expands(axis))
 			{
 				flexible = Mathf.Max(flexible, 1f);
+			}
+		}
+
+		// Along the main axis the sizes add up with the spacing; across it the largest child counts.
+		private void Measure(int axis)
+		{
+			bool along = axis == MainAxis;
+			float min = 0f;
+			float preferred = 0f;
+			float flexible = 0f;
+			foreach (RectTransform child in rectChildren)
+			{
+				float childMin, childPreferred, childFlexible;
+				ChildSizes(child, axis, out childMin, out childPreferred, out childFlexible);
+				min = along ? min + childMin : Mathf.Max(min, childMin);
+				preferred = along ? preferred + childPreferred : Mathf.Max(preferred, childPreferred);
+				flexible = along ? flexible + childFlexible : Mathf.Max(flexible, childFlexible);
+			}
+			if (along && rectChildren.Count > 1)
+			{
+				min += m_Spacing * (rectChildren.Count - 1);
+				preferred += m_Spacing * (rectChildren.Count - 1);
+			}
+			SetSizes(axis, min + PaddingOn(axis), preferred + PaddingOn(axis), flexible);
+		}
+
+		private void Arrange(int axis)
+		{
+			float inner = InnerSize(axis);
+			if (axis != MainAxis)
+			{
+				foreach (RectTransform child in rectChildren)
+				{
+					float min, preferred, flexible;
+					ChildSizes(child, axis, out min, out preferred, out flexible);
+					float size = !Controls(axis) ? preferred : flexible > 0f ? Mathf.Max(min, inner) : Mathf.Max(min, Mathf.Min(preferred, inner));
+					Place(child, axis, StartOf(axis, size), size);
+				}
+				return;
+			}
+
+			int count = rectChildren.Count;
+			float[] mins = new float[count];
+			float[] sizes = new float[count];
+			float[] weights = new float[count];
+			float minTotal = 0f;
+			float preferredTotal = 0f;
+			float weightTotal = 0f;
+			for (int i = 0; i < count; i++)
+			{
+				ChildSizes(rectChildren[i], axis, out mins[i], out sizes[i], out weights[i]);
+				minTotal += mins[i];
+				preferredTotal += sizes[i];
+				weightTotal += weights[i];
+			}
+			float gaps = m_Spacing * Mathf.Max(0, count - 1);
+			float room = inner - gaps;
+			float used = preferredTotal;
+			if (Controls(axis) && room < preferredTotal && preferredTotal > minTotal)
+			{
+				// Too little room: every child gives up the same share of what it has above its minimum.
+				float keep = Mathf.Clamp01((room - minTotal) / (preferredTotal - minTotal));
+				used = 0f;
+				for (int i = 0; i < count; i++)
+				{
+					sizes[i] = Mathf.Lerp(mins[i], sizes[i], keep);
+					used += sizes[i];
+				}
+			}
+			// Room left over goes to the slots by their flexible weights; a controlled child fills its slot, any
+			// other sits in the middle of it.
+			float[] slots = (float[])sizes.Clone();
+			if (room > used && weightTotal > 0f)
+			{
+				for (int i = 0; i < count; i++)
+				{
+					slots[i] += (room - used) * weights[i] / weightTotal;
+				}
+				used = room;
+			}
+			float position = StartOf(axis, used + gaps);
+			for (int i = 0; i < count; i++)
+			{
+				float size = Controls(axis) ? slots[i] : sizes[i];
+				Place(rectChildren[i], axis, position + (slots[i] - size) * 0.5f, size);
+				position += slots[i] + m_Spacing;
 			}
 		}
 	}
 
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
 	{
-		protected HorizontalLayoutGroup()
+		internal override int MainAxis
 		{
-		}
-
-		public override void CalculateLayoutInputHorizontal()
-		{
-			base.CalculateLayoutInputHorizontal();
-			CalcAlongAxis(0, false);
-		}
-
-		public override void CalculateLayoutInputVertical()
-		{
-			CalcAlongAxis(1, false);
-		}
-
-		public override void SetLayoutHorizontal()
-		{
-			SetChildrenAlongAxis(0, false);
-		}
-
-		public override void SetLayoutVertical()
-		{
-			SetChildrenAlongAxis(1, false);
+			get { return 0; }
 		}
 	}
 
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
 	{
-		protected VerticalLayoutGroup()
-		{
-		}
-
-		public override void CalculateLayoutInputHorizontal()
-		{
-			base.CalculateLayoutInputHorizontal();
-			CalcAlongAxis(0, true);
-		}
-
-		public override void CalculateLayoutInputVertical()
-		{
-			CalcAlongAxis(1, true);
-		}
-
-		public override void SetLayoutHorizontal()
-		{
-			SetChildrenAlongAxis(0, true);
-		}
-
-		public override void SetLayoutVertical()
-		{
-			SetChildrenAlongAxis(1, true);
-		}
 	}
 
+	// Children in cells of cellSize, filled along startAxis from startCorner.
 	public class GridLayoutGroup : LayoutGroup
 	{
 		public enum Corner
 		{
-			UpperLeft = 0,
-			UpperRight = 1,
-			LowerLeft = 2,
-			LowerRight = 3
+			UpperLeft,
+			UpperRight,
+			LowerLeft,
+			LowerRight
 		}
 
 		public enum Axis
 		{
-			Horizontal = 0,
-			Vertical = 1
+			Horizontal,
+			Vertical
 		}
 
 		public enum Constraint
 		{
-			Flexible = 0,
-			FixedColumnCount = 1,
-			FixedRowCount = 2
+			Flexible,
+			FixedColumnCount,
+			FixedRowCount
 		}
 
 		[SerializeField]
-		protected Corner m_StartCorner = Corner.UpperLeft;
+		private Corner m_StartCorner = Corner.UpperLeft;
 
 		[SerializeField]
-		protected Axis m_StartAxis = Axis.Horizontal;
+		private Axis m_StartAxis = Axis.Horizontal;
 
 		[SerializeField]
-		protected Vector2 m_CellSize = new Vector2(100f, 100f);
+		private Vector2 m_CellSize = new Vector2(100f, 100f);
 
 		[SerializeField]
-		protected Vector2 m_Spacing = Vector2.zero;
+		private Vector2 m_Spacing = Vector2.zero;
 
 		[SerializeField]
-		protected Constraint m_Constraint = Constraint.Flexible;
+		private Constraint m_Constraint = Constraint.Flexible;
 
 		[SerializeField]
-		protected int m_ConstraintCount = 2;
-
-		protected GridLayoutGroup()
-		{
-		}
+		private int m_ConstraintCount = 2;
 
 		public Corner startCorner
 		{
 			get { return m_StartCorner; }
-			set { SetProperty(ref m_StartCorner, value); }
+			set { m_StartCorner = value; Relayout(); }
 		}
 
 		public Axis startAxis
 		{
 			get { return m_StartAxis; }
-			set { SetProperty(ref m_StartAxis, value); }
+			set { m_StartAxis = value; Relayout(); }
 		}
 
 		public Vector2 cellSize
 		{
 			get { return m_CellSize; }
-			set { SetProperty(ref m_CellSize, value); }
+			set { m_CellSize = value; Relayout(); }
 		}
 
 		public Vector2 spacing
 		{
 			get { return m_Spacing; }
-			set { SetProperty(ref m_Spacing, value); }
+			set { m_Spacing = value; Relayout(); }
 		}
 
 		public Constraint constraint
 		{
 			get { return m_Constraint; }
-			set { SetProperty(ref m_Constraint, value); }
+			set { m_Constraint = value; Relayout(); }
 		}
 
 		public int constraintCount
 		{
 			get { return m_ConstraintCount; }
-			set { SetProperty(ref m_ConstraintCount, Mathf.Max(1, value)); }
+			set { m_ConstraintCount = Mathf.Max(1, value); Relayout(); }
 		}
 
 		public override void CalculateLayoutInputHorizontal()
 		{
 			base.CalculateLayoutInputHorizontal();
-			int minColumns;
-			int preferredColumns;
-			if (m_Constraint == Constraint.FixedColumnCount)
-			{
-				minColumns = preferredColumns = m_ConstraintCount;
-			}
-			else if (m_Constraint == Constraint.FixedRowCount)
-			{
-				minColumns = preferredColumns = Mathf.CeilToInt(rectChildren.Count / (float)m_ConstraintCount - 0.001f);
-			}
-			else
-			{
-				minColumns = 1;
-				preferredColumns = Mathf.CeilToInt(Mathf.Sqrt(rectChildren.Count));
-			}
-			SetLayoutInputForAxis(
-				padding.horizontal + (cellSize.x + spacing.x) * minColumns - spacing.x,
-				padding.horizontal + (cellSize.x + spacing.x) * preferredColumns - spacing.x,
-				-1f, 0);
+			int columns = m_Constraint == Constraint.Flexible ? Mathf.CeilToInt(Mathf.Sqrt(rectChildren.Count)) : Shape()[0];
+			float min = m_Constraint == Constraint.Flexible ? Span(0, 1) : Span(0, columns);
+			SetSizes(0, min, Span(0, columns), 0f);
 		}
 
 		public override void CalculateLayoutInputVertical()
 		{
-			int minRows;
-			if (m_Constraint == Constraint.FixedColumnCount)
-			{
-				minRows = Mathf.CeilToInt(rectChildren.Count / (float)m_ConstraintCount - 0.001f);
-			}
-			else if (m_Constraint == Constraint.FixedRowCount)
-			{
-				minRows = m_ConstraintCount;
-			}
-			else
-			{
-				float width = rectTransform.rect.size.x;
-				int cellCountX = Mathf.Max(1, Mathf.FloorToInt((width - padding.horizontal + spacing.x + 0.001f) / (cellSize.x + spacing.x)));
-				minRows = Mathf.CeilToInt(rectChildren.Count / (float)cellCountX);
-			}
-			float minSpace = padding.vertical + (cellSize.y + spacing.y) * minRows - spacing.y;
-			SetLayoutInputForAxis(minSpace, minSpace, -1f, 1);
+			float height = Span(1, Shape()[1]);
+			SetSizes(1, height, height, 0f);
 		}
 
 		public override void SetLayoutHorizontal()
 		{
-			SetCellsAlongAxis(0);
+			Arrange(0);
 		}
 
 		public override void SetLayoutVertical()
 		{
-			SetCellsAlongAxis(1);
+			Arrange(1);
 		}
 
-		private void SetCellsAlongAxis(int axis)
+		// Padding plus the cells and the gaps between them.
+		private float Span(int axis, int cells)
 		{
-			// The horizontal pass only sizes the cells; the vertical pass places them, once both sizes are known.
-			if (axis == 0)
-			{
-				foreach (RectTransform rect in rectChildren)
-				{
-					rect.anchorMin = Vector2.up;
-					rect.anchorMax = Vector2.up;
-					rect.sizeDelta = cellSize;
-				}
-				return;
-			}
-			float width = rectTransform.rect.size.x;
-			float height = rectTransform.rect.size.y;
-			int count = rectChildren.Count;
-			int cellCountX;
-			int cellCountY;
+			return PaddingOn(axis) + cells * On(m_CellSize, axis) + Mathf.Max(0, cells - 1) * On(m_Spacing, axis);
+		}
+
+		// Columns and rows that the children fill.
+		private int[] Shape()
+		{
+			int count = Mathf.Max(1, rectChildren.Count);
+			int columns;
+			int rows;
 			if (m_Constraint == Constraint.FixedColumnCount)
 			{
-				cellCountX = m_ConstraintCount;
-				cellCountY = count > cellCountX ? count / cellCountX + (count % cellCountX > 0 ? 1 : 0) : 1;
+				columns = Mathf.Min(m_ConstraintCount, count);
+				rows = Mathf.CeilToInt(count / (float)m_ConstraintCount);
 			}
 			else if (m_Constraint == Constraint.FixedRowCount)
 			{
-				cellCountY = m_ConstraintCount;
-				cellCountX = count > cellCountY ? count / cellCountY + (count % cellCountY > 0 ? 1 : 0) : 1;
+				rows = Mathf.Min(m_ConstraintCount, count);
+				columns = Mathf.CeilToInt(count / (float)m_ConstraintCount);
+			}
+			else if (m_StartAxis == Axis.Horizontal)
+			{
+				columns = Mathf.Clamp(CellsThatFit(0), 1, count);
+				rows = Mathf.CeilToInt(count / (float)columns);
 			}
 			else
 			{
-				cellCountX = cellSize.x + spacing.x <= 0f ? int.MaxValue : Mathf.Max(1, Mathf.FloorToInt((width - padding.horizontal + spacing.x + 0.001f) / (cellSize.x + spacing.x)));
-				cellCountY = cellSize.y + spacing.y <= 0f ? int.MaxValue : Mathf.Max(1, Mathf.FloorToInt((height - padding.vertical + spacing.y + 0.001f) / (cellSize.y + spacing.y)));
+				rows = Mathf.Clamp(CellsThatFit(1), 1, count);
+				columns = Mathf.CeilToInt(count / (float)rows);
 			}
-			int cornerX = (int)startCorner % 2;
-			int cornerY = (int)startCorner / 2;
-			int cellsPerMainAxis;
-			int actualCellCountX;
-			int actualCellCountY;
-			if (startAxis == Axis.Horizontal)
+			return new int[] { columns, rows };
+		}
+
+		private int CellsThatFit(int axis)
+		{
+			float step = On(m_CellSize, axis) + On(m_Spacing, axis);
+			return step <= 0f ? int.MaxValue : Mathf.FloorToInt((InnerSize(axis) + On(m_Spacing, axis) + 0.001f) / step);
+		}
+
+		private void Arrange(int axis)
+		{
+			int[] shape = Shape();
+			int columns = shape[0];
+			int rows = shape[1];
+			float start = StartOf(axis, Span(axis, shape[axis]) - PaddingOn(axis));
+			for (int i = 0; i < rectChildren.Count; i++)
 			{
-				cellsPerMainAxis = cellCountX;
-				actualCellCountX = Mathf.Clamp(cellCountX, 1, Mathf.Max(1, count));
-				actualCellCountY = Mathf.Clamp(cellCountY, 1, Mathf.Max(1, Mathf.CeilToInt(count / (float)cellsPerMainAxis)));
-			}
-			else
-			{
-				cellsPerMainAxis = cellCountY;
-				actualCellCountY = Mathf.Clamp(cellCountY, 1, Mathf.Max(1, count));
-				actualCellCountX = Mathf.Clamp(cellCountX, 1, Mathf.Max(1, Mathf.CeilToInt(count / (float)cellsPerMainAxis)));
-			}
-			Vector2 requiredSpace = new Vector2(
-				actualCellCountX * cellSize.x + (actualCellCountX - 1) * spacing.x,
-				actualCellCountY * cellSize.y + (actualCellCountY - 1) * spacing.y);
-			Vector2 startOffset = new Vector2(GetStartOffset(0, requiredSpace.x), GetStartOffset(1, requiredSpace.y));
-			for (int i = 0; i < count; i++)
-			{
-				int positionX;
-				int positionY;
-				if (startAxis == Axis.Horizontal)
+				int column = m_StartAxis == Axis.Horizontal ? i % columns : i / rows;
+				int row = m_StartAxis == Axis.Horizontal ? i / columns : i % rows;
+				if (m_StartCorner == Corner.UpperRight || m_StartCorner == Corner.LowerRight)
 				{
-					positionX = i % cellsPerMainAxis;
-					positionY = i / cellsPerMainAxis;
+					column = columns - 1 - column;
 				}
-				else
+				if (m_StartCorner == Corner.LowerLeft || m_StartCorner == Corner.LowerRight)
 				{
-					positionX = i / cellsPerMainAxis;
-					positionY = i % cellsPerMainAxis;
+					row = rows - 1 - row;
 				}
-				if (cornerX == 1)
-				{
-					positionX = actualCellCountX - 1 - positionX;
-				}
-				if (cornerY == 1)
-				{
-					positionY = actualCellCountY - 1 - positionY;
-				}
-				SetChildAlongAxis(rectChildren[i], 0, startOffset.x + (cellSize.x + spacing.x) * positionX, cellSize.x);
-				SetChildAlongAxis(rectChildren[i], 1, startOffset.y + (cellSize.y + spacing.y) * positionY, cellSize.y);
+				int cell = axis == 0 ? column : row;
+				Place(rectChildren[i], axis, start + cell * (On(m_CellSize, axis) + On(m_Spacing, axis)), On(m_CellSize, axis));
 			}
 		}
 	}

@@ -1,57 +1,44 @@
-// Part of the plain stand-in of the Unity engine: RectTransformUtility, the screen <-> rectangle conversions, computed for real.
+// Part of the plain stand-in of the Unity engine: RectTransformUtility, between screen points and rectangles.
 namespace UnityEngine
 {
+	// Without a camera (an overlay canvas) a screen point is the world point's x and y.
 	public static class RectTransformUtility
 	{
 		public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
 		{
-			if (cam == null)
-			{
-				return new Vector2(worldPoint.x, worldPoint.y);
-			}
-			return cam.WorldToScreenPoint(worldPoint);
+			return cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);
 		}
 
-		public static Ray ScreenPointToRay(Camera cam, Vector2 screenPos)
-		{
-			if (cam != null)
-			{
-				return cam.ScreenPointToRay(screenPos);
-			}
-			Vector3 pos = screenPos;
-			pos.z -= 100f;
-			return new Ray(pos, Vector3.forward);
-		}
-
+		// Where the line of sight through the screen point meets the rectangle's plane.
 		public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
 		{
-			worldPoint = Vector2.zero;
-			Ray ray = ScreenPointToRay(cam, screenPoint);
-			Vector3 normal = rect.rotation * Vector3.back;
-			float along = Vector3.Dot(ray.direction, normal);
-			if (Mathf.Approximately(along, 0f))
+			worldPoint = Vector3.zero;
+			if (rect == null)
 			{
 				return false;
 			}
-			float distance = Vector3.Dot(rect.position - ray.origin, normal) / along;
-			if (distance <= 0f)
+			Ray ray = cam == null ? new Ray(new Vector3(screenPoint.x, screenPoint.y, -1000f), Vector3.forward) : cam.ScreenPointToRay(screenPoint);
+			Vector3 normal = rect.rotation * Vector3.forward;
+			float facing = Vector3.Dot(ray.direction, normal);
+			if (Mathf.Abs(facing) < 1e-6f)
 			{
 				return false;
 			}
-			worldPoint = ray.GetPoint(distance);
+			float distance = Vector3.Dot(rect.position - ray.origin, normal) / facing;
+			if (distance < 0f)
+			{
+				return false;
+			}
+			worldPoint = ray.origin + ray.direction * distance;
 			return true;
 		}
 
 		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
 		{
-			localPoint = Vector2.zero;
 			Vector3 worldPoint;
-			if (ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out worldPoint))
-			{
-				localPoint = rect.InverseTransformPoint(worldPoint);
-				return true;
-			}
-			return false;
+			bool hit = ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out worldPoint);
+			localPoint = hit ? (Vector2)rect.InverseTransformPoint(worldPoint) : Vector2.zero;
+			return hit;
 		}
 
 		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
@@ -62,11 +49,7 @@ namespace UnityEngine
 		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
 		{
 			Vector2 localPoint;
-			if (rect == null || !ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out localPoint))
-			{
-				return false;
-			}
-			return rect.rect.Contains(localPoint);
+			return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out localPoint) && rect.rect.Contains(localPoint);
 		}
 	}
 }

@@ -1,6 +1,5 @@
-// Part of the plain stand-in of the Unity engine: Selectable, the base of the UI controls, with ColorBlock, SpriteState and Navigation.
+// Part of the plain stand-in of the Unity engine: Selectable, the base of the controls, with its states.
 using System;
-using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -66,14 +65,14 @@ namespace UnityEngine.UI
 		{
 			get
 			{
-				ColorBlock c = new ColorBlock();
-				c.m_NormalColor = new Color32(255, 255, 255, 255);
-				c.m_HighlightedColor = new Color32(245, 245, 245, 255);
-				c.m_PressedColor = new Color32(200, 200, 200, 255);
-				c.m_DisabledColor = new Color32(200, 200, 200, 128);
-				c.colorMultiplier = 1f;
-				c.fadeDuration = 0.1f;
-				return c;
+				ColorBlock block = new ColorBlock();
+				block.m_NormalColor = Color.white;
+				block.m_HighlightedColor = new Color(0.96f, 0.96f, 0.96f, 1f);
+				block.m_PressedColor = new Color(0.78f, 0.78f, 0.78f, 1f);
+				block.m_DisabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f);
+				block.m_ColorMultiplier = 1f;
+				block.m_FadeDuration = 0.1f;
+				return block;
 			}
 		}
 	}
@@ -109,10 +108,10 @@ namespace UnityEngine.UI
 		}
 	}
 
+	// Only held: the stand-in moves no selection with keys or a pad.
 	[Serializable]
 	public struct Navigation
 	{
-		[Flags]
 		public enum Mode
 		{
 			None = 0,
@@ -125,46 +124,10 @@ namespace UnityEngine.UI
 		[SerializeField]
 		private Mode m_Mode;
 
-		[SerializeField]
-		private Selectable m_SelectOnUp;
-
-		[SerializeField]
-		private Selectable m_SelectOnDown;
-
-		[SerializeField]
-		private Selectable m_SelectOnLeft;
-
-		[SerializeField]
-		private Selectable m_SelectOnRight;
-
 		public Mode mode
 		{
 			get { return m_Mode; }
 			set { m_Mode = value; }
-		}
-
-		public Selectable selectOnUp
-		{
-			get { return m_SelectOnUp; }
-			set { m_SelectOnUp = value; }
-		}
-
-		public Selectable selectOnDown
-		{
-			get { return m_SelectOnDown; }
-			set { m_SelectOnDown = value; }
-		}
-
-		public Selectable selectOnLeft
-		{
-			get { return m_SelectOnLeft; }
-			set { m_SelectOnLeft = value; }
-		}
-
-		public Selectable selectOnRight
-		{
-			get { return m_SelectOnRight; }
-			set { m_SelectOnRight = value; }
 		}
 
 		public static Navigation defaultNavigation
@@ -178,9 +141,8 @@ namespace UnityEngine.UI
 		}
 	}
 
-	// Unity's interactable rules (CanvasGroups included), selection, pointer handlers and state transitions: a color
-	// tint is set on the target graphic's CanvasRenderer at once, a sprite swap sets the image's overrideSprite.
-	[DisallowMultipleComponent]
+	// The state comes from the pointer (down, over), the selection and interactable; each change goes through
+	// DoStateTransition, which tints targetGraphic or swaps the image's sprite at once.
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
 	{
 		public enum Transition
@@ -198,8 +160,6 @@ namespace UnityEngine.UI
 			Pressed,
 			Disabled
 		}
-
-		private static readonly List<Selectable> s_List = new List<Selectable>();
 
 		[SerializeField]
 		private Navigation m_Navigation = Navigation.defaultNavigation;
@@ -220,74 +180,59 @@ namespace UnityEngine.UI
 		private Graphic m_TargetGraphic;
 
 		[NonSerialized]
-		private SelectionState m_CurrentSelectionState;
+		private bool m_Down;
 
 		[NonSerialized]
-		private bool m_PointerInside;
+		private bool m_Over;
 
 		[NonSerialized]
-		private bool m_PointerDown;
+		private bool m_Selected;
 
 		[NonSerialized]
-		private bool m_HasSelection;
-
-		protected Selectable()
-		{
-		}
-
-		public static List<Selectable> allSelectables
-		{
-			get { return s_List; }
-		}
+		private SelectionState m_State;
 
 		public Navigation navigation
 		{
 			get { return m_Navigation; }
-			set
-			{
-				m_Navigation = value;
-				OnSetProperty();
-			}
+			set { m_Navigation = value; }
 		}
 
 		public Transition transition
 		{
 			get { return m_Transition; }
-			set
-			{
-				m_Transition = value;
-				OnSetProperty();
-			}
+			set { m_Transition = value; }
 		}
 
 		public ColorBlock colors
 		{
 			get { return m_Colors; }
-			set
-			{
-				m_Colors = value;
-				OnSetProperty();
-			}
+			set { m_Colors = value; Refresh(true); }
 		}
 
 		public SpriteState spriteState
 		{
 			get { return m_SpriteState; }
-			set
-			{
-				m_SpriteState = value;
-				OnSetProperty();
-			}
+			set { m_SpriteState = value; Refresh(true); }
 		}
 
+		// The Graphic of the same object when none was set.
 		public Graphic targetGraphic
 		{
-			get { return m_TargetGraphic; }
-			set
+			get
 			{
-				m_TargetGraphic = value;
-				OnSetProperty();
+				if (m_TargetGraphic == null)
+				{
+					m_TargetGraphic = GetComponent<Graphic>();
+				}
+				return m_TargetGraphic;
 			}
+			set { m_TargetGraphic = value; }
+		}
+
+		public Image image
+		{
+			get { return targetGraphic as Image; }
+			set { m_TargetGraphic = value; }
 		}
 
 		public bool interactable
@@ -300,305 +245,153 @@ namespace UnityEngine.UI
 					return;
 				}
 				m_Interactable = value;
-				if (!m_Interactable && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject)
+				if (!value && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject)
 				{
 					EventSystem.current.SetSelectedGameObject(null);
 				}
-				OnSetProperty();
+				Refresh(false);
 			}
-		}
-
-		public Image image
-		{
-			get { return m_TargetGraphic as Image; }
-			set { m_TargetGraphic = value; }
-		}
-
-		private bool isPointerInside
-		{
-			get { return m_PointerInside; }
-			set { m_PointerInside = value; }
-		}
-
-		private bool isPointerDown
-		{
-			get { return m_PointerDown; }
-			set { m_PointerDown = value; }
-		}
-
-		private bool hasSelection
-		{
-			get { return m_HasSelection; }
-			set { m_HasSelection = value; }
 		}
 
 		protected SelectionState currentSelectionState
 		{
-			get { return m_CurrentSelectionState; }
+			get { return m_State; }
 		}
 
-		// In the editor Unity points a new Selectable at the Graphic beside it; the stand-in's views are built
-		// without the editor, so it does that here.
-		protected override void Awake()
-		{
-			if (m_TargetGraphic == null)
-			{
-				m_TargetGraphic = GetComponent<Graphic>();
-			}
-		}
-
-		protected override void OnCanvasGroupChanged()
-		{
-			OnSetProperty();
-		}
-
-		// Interactable when the flag is set and no enabled CanvasGroup above forbids it (up to one that ignores its
-		// parent groups).
+		// False when interactable is off here or on an enabled CanvasGroup above (up to one that ignores its parents).
 		public virtual bool IsInteractable()
 		{
-			return m_Interactable && InteractableByGroups();
-		}
-
-		private bool InteractableByGroups()
-		{
+			if (!m_Interactable)
+			{
+				return false;
+			}
 			for (Transform t = transform; t != null; t = t.parent)
 			{
-				bool stop = false;
 				foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
 				{
-					if (group.enabled && !group.interactable)
+					if (!group.enabled)
+					{
+						continue;
+					}
+					if (!group.interactable)
 					{
 						return false;
 					}
-					stop |= group.ignoreParentGroups;
-				}
-				if (stop)
-				{
-					break;
+					if (group.ignoreParentGroups)
+					{
+						return true;
+					}
 				}
 			}
 			return true;
 		}
 
-		protected override void OnDidApplyAnimationProperties()
-		{
-			OnSetProperty();
-		}
-
 		protected override void OnEnable()
 		{
 			base.OnEnable();
-			if (!s_List.Contains(this))
-			{
-				s_List.Add(this);
-			}
-			m_CurrentSelectionState = hasSelection ? SelectionState.Highlighted : SelectionState.Normal;
-			InternalEvaluateAndTransitionToSelectionState(true);
-		}
-
-		private void OnSetProperty()
-		{
-			InternalEvaluateAndTransitionToSelectionState(false);
+			Refresh(true);
 		}
 
 		protected override void OnDisable()
 		{
-			s_List.Remove(this);
-			InstantClearState();
+			m_Down = false;
+			m_Over = false;
+			m_Selected = false;
+			m_State = SelectionState.Normal;
 			base.OnDisable();
 		}
 
-		protected virtual void InstantClearState()
+		public virtual void Select()
 		{
-			isPointerInside = false;
-			isPointerDown = false;
-			hasSelection = false;
-			switch (m_Transition)
+			if (EventSystem.current != null && !EventSystem.current.alreadySelecting)
 			{
-				case Transition.ColorTint:
-					StartColorTween(Color.white, true);
-					break;
-				case Transition.SpriteSwap:
-					DoSpriteSwap(null);
-					break;
+				EventSystem.current.SetSelectedGameObject(gameObject);
+			}
+		}
+
+		public virtual void OnPointerDown(PointerEventData eventData)
+		{
+			if (!IsInteractable())
+			{
+				return;
+			}
+			if (m_Navigation.mode != Navigation.Mode.None && EventSystem.current != null)
+			{
+				EventSystem.current.SetSelectedGameObject(gameObject, eventData);
+			}
+			m_Down = true;
+			Refresh(false);
+		}
+
+		public virtual void OnPointerUp(PointerEventData eventData)
+		{
+			m_Down = false;
+			Refresh(false);
+		}
+
+		public virtual void OnPointerEnter(PointerEventData eventData)
+		{
+			m_Over = true;
+			Refresh(false);
+		}
+
+		public virtual void OnPointerExit(PointerEventData eventData)
+		{
+			m_Over = false;
+			Refresh(false);
+		}
+
+		public virtual void OnSelect(BaseEventData eventData)
+		{
+			m_Selected = true;
+			Refresh(false);
+		}
+
+		public virtual void OnDeselect(BaseEventData eventData)
+		{
+			m_Selected = false;
+			Refresh(false);
+		}
+
+		private void Refresh(bool instant)
+		{
+			SelectionState state = SelectionState.Normal;
+			if (!IsInteractable())
+			{
+				state = SelectionState.Disabled;
+			}
+			else if (m_Down)
+			{
+				state = SelectionState.Pressed;
+			}
+			else if (m_Over || m_Selected)
+			{
+				state = SelectionState.Highlighted;
+			}
+			if (instant || state != m_State)
+			{
+				DoStateTransition(state, instant);
 			}
 		}
 
 		protected virtual void DoStateTransition(SelectionState state, bool instant)
 		{
-			Color tintColor;
-			Sprite transitionSprite;
-			switch (state)
+			m_State = state;
+			if (m_Transition == Transition.ColorTint && targetGraphic != null)
 			{
-				case SelectionState.Normal:
-					tintColor = m_Colors.normalColor;
-					transitionSprite = null;
-					break;
-				case SelectionState.Highlighted:
-					tintColor = m_Colors.highlightedColor;
-					transitionSprite = m_SpriteState.highlightedSprite;
-					break;
-				case SelectionState.Pressed:
-					tintColor = m_Colors.pressedColor;
-					transitionSprite = m_SpriteState.pressedSprite;
-					break;
-				case SelectionState.Disabled:
-					tintColor = m_Colors.disabledColor;
-					transitionSprite = m_SpriteState.disabledSprite;
-					break;
-				default:
-					tintColor = Color.black;
-					transitionSprite = null;
-					break;
+				Color tint = state == SelectionState.Pressed ? m_Colors.pressedColor
+					: state == SelectionState.Highlighted ? m_Colors.highlightedColor
+					: state == SelectionState.Disabled ? m_Colors.disabledColor
+					: m_Colors.normalColor;
+				targetGraphic.CrossFadeColor(tint * m_Colors.colorMultiplier, instant ? 0f : m_Colors.fadeDuration, true, true);
 			}
-			if (gameObject.activeInHierarchy)
+			else if (m_Transition == Transition.SpriteSwap && image != null)
 			{
-				switch (m_Transition)
-				{
-					case Transition.ColorTint:
-						StartColorTween(tintColor * m_Colors.colorMultiplier, instant);
-						break;
-					case Transition.SpriteSwap:
-						DoSpriteSwap(transitionSprite);
-						break;
-				}
+				image.overrideSprite = state == SelectionState.Pressed ? m_SpriteState.pressedSprite
+					: state == SelectionState.Highlighted ? m_SpriteState.highlightedSprite
+					: state == SelectionState.Disabled ? m_SpriteState.disabledSprite
+					: null;
 			}
-		}
-
-		private void StartColorTween(Color targetColor, bool instant)
-		{
-			if (m_TargetGraphic == null)
-			{
-				return;
-			}
-			m_TargetGraphic.CrossFadeColor(targetColor, instant ? 0f : m_Colors.fadeDuration, true, true);
-		}
-
-		private void DoSpriteSwap(Sprite newSprite)
-		{
-			if (image == null)
-			{
-				return;
-			}
-			image.overrideSprite = newSprite;
-		}
-
-		protected bool IsHighlighted(BaseEventData eventData)
-		{
-			if (!IsActive() || IsPressed())
-			{
-				return false;
-			}
-			bool selected = hasSelection;
-			PointerEventData pointerData = eventData as PointerEventData;
-			if (pointerData != null)
-			{
-				selected |= (isPointerDown && !isPointerInside && pointerData.pointerPress == gameObject)
-					|| (!isPointerDown && isPointerInside && pointerData.pointerPress == gameObject)
-					|| (!isPointerDown && isPointerInside && pointerData.pointerPress == null);
-			}
-			else
-			{
-				selected |= isPointerInside;
-			}
-			return selected;
-		}
-
-		protected bool IsPressed()
-		{
-			return IsActive() && isPointerInside && isPointerDown;
-		}
-
-		protected void UpdateSelectionState(BaseEventData eventData)
-		{
-			if (IsPressed())
-			{
-				m_CurrentSelectionState = SelectionState.Pressed;
-				return;
-			}
-			if (IsHighlighted(eventData))
-			{
-				m_CurrentSelectionState = SelectionState.Highlighted;
-				return;
-			}
-			m_CurrentSelectionState = SelectionState.Normal;
-		}
-
-		private void EvaluateAndTransitionToSelectionState(BaseEventData eventData)
-		{
-			if (!IsActive() || !IsInteractable())
-			{
-				return;
-			}
-			UpdateSelectionState(eventData);
-			InternalEvaluateAndTransitionToSelectionState(false);
-		}
-
-		private void InternalEvaluateAndTransitionToSelectionState(bool instant)
-		{
-			SelectionState transitionState = m_CurrentSelectionState;
-			if (IsActive() && !IsInteractable())
-			{
-				transitionState = SelectionState.Disabled;
-			}
-			DoStateTransition(transitionState, instant);
-		}
-
-		public virtual void OnPointerDown(PointerEventData eventData)
-		{
-			if (eventData.button != PointerEventData.InputButton.Left)
-			{
-				return;
-			}
-			if (IsInteractable() && navigation.mode != Navigation.Mode.None && EventSystem.current != null)
-			{
-				EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-			}
-			isPointerDown = true;
-			EvaluateAndTransitionToSelectionState(eventData);
-		}
-
-		public virtual void OnPointerUp(PointerEventData eventData)
-		{
-			if (eventData.button != PointerEventData.InputButton.Left)
-			{
-				return;
-			}
-			isPointerDown = false;
-			EvaluateAndTransitionToSelectionState(eventData);
-		}
-
-		public virtual void OnPointerEnter(PointerEventData eventData)
-		{
-			isPointerInside = true;
-			EvaluateAndTransitionToSelectionState(eventData);
-		}
-
-		public virtual void OnPointerExit(PointerEventData eventData)
-		{
-			isPointerInside = false;
-			EvaluateAndTransitionToSelectionState(eventData);
-		}
-
-		public virtual void OnSelect(BaseEventData eventData)
-		{
-			hasSelection = true;
-			EvaluateAndTransitionToSelectionState(eventData);
-		}
-
-		public virtual void OnDeselect(BaseEventData eventData)
-		{
-			hasSelection = false;
-			EvaluateAndTransitionToSelectionState(eventData);
-		}
-
-		public virtual void Select()
-		{
-			if (EventSystem.current == null || EventSystem.current.alreadySelecting)
-			{
-				return;
-			}
-			EventSystem.current.SetSelectedGameObject(gameObject);
 		}
 	}
 }

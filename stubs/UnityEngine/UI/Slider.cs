@@ -1,4 +1,4 @@
-// Part of the plain stand-in of the Unity engine: Slider and Scrollbar, whose clamped value raises onValueChanged and moves the fill and handle.
+// Part of the plain stand-in of the Unity engine: Slider, a value between a minimum and a maximum.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -20,12 +20,6 @@ namespace UnityEngine.UI
 		{
 		}
 
-		private enum Axis
-		{
-			Horizontal = 0,
-			Vertical = 1
-		}
-
 		[SerializeField]
 		private RectTransform m_FillRect;
 
@@ -45,121 +39,45 @@ namespace UnityEngine.UI
 		private bool m_WholeNumbers;
 
 		[SerializeField]
-		protected float m_Value;
+		private float m_Value;
 
 		[SerializeField]
 		private SliderEvent m_OnValueChanged = new SliderEvent();
 
-		[NonSerialized]
-		private Image m_FillImage;
-
-		[NonSerialized]
-		private RectTransform m_FillContainerRect;
-
-		[NonSerialized]
-		private RectTransform m_HandleContainerRect;
-
-		[NonSerialized]
-		private Vector2 m_Offset = Vector2.zero;
-
-		protected Slider()
-		{
-		}
-
 		public RectTransform fillRect
 		{
 			get { return m_FillRect; }
-			set
-			{
-				m_FillRect = value;
-				UpdateCachedReferences();
-				UpdateVisuals();
-			}
+			set { m_FillRect = value; ShowValue(); }
 		}
 
 		public RectTransform handleRect
 		{
 			get { return m_HandleRect; }
-			set
-			{
-				m_HandleRect = value;
-				UpdateCachedReferences();
-				UpdateVisuals();
-			}
+			set { m_HandleRect = value; ShowValue(); }
 		}
 
 		public Direction direction
 		{
 			get { return m_Direction; }
-			set
-			{
-				m_Direction = value;
-				UpdateVisuals();
-			}
+			set { m_Direction = value; ShowValue(); }
 		}
 
 		public float minValue
 		{
 			get { return m_MinValue; }
-			set
-			{
-				if (m_MinValue == value)
-				{
-					return;
-				}
-				m_MinValue = value;
-				Set(m_Value);
-				UpdateVisuals();
-			}
+			set { m_MinValue = value; Change(m_Value, true); }
 		}
 
 		public float maxValue
 		{
 			get { return m_MaxValue; }
-			set
-			{
-				if (m_MaxValue == value)
-				{
-					return;
-				}
-				m_MaxValue = value;
-				Set(m_Value);
-				UpdateVisuals();
-			}
+			set { m_MaxValue = value; Change(m_Value, true); }
 		}
 
 		public bool wholeNumbers
 		{
 			get { return m_WholeNumbers; }
-			set
-			{
-				if (m_WholeNumbers == value)
-				{
-					return;
-				}
-				m_WholeNumbers = value;
-				Set(m_Value);
-				UpdateVisuals();
-			}
-		}
-
-		public virtual float value
-		{
-			get { return wholeNumbers ? Mathf.Round(m_Value) : m_Value; }
-			set { Set(value); }
-		}
-
-		public float normalizedValue
-		{
-			get
-			{
-				if (Mathf.Approximately(minValue, maxValue))
-				{
-					return 0f;
-				}
-				return Mathf.InverseLerp(minValue, maxValue, value);
-			}
-			set { this.value = Mathf.Lerp(minValue, maxValue, value); }
+			set { m_WholeNumbers = value; Change(m_Value, true); }
 		}
 
 		public SliderEvent onValueChanged
@@ -168,338 +86,110 @@ namespace UnityEngine.UI
 			set { m_OnValueChanged = value; }
 		}
 
-		private Axis axis
+		// Kept between minValue and maxValue (rounded with wholeNumbers); onValueChanged when it changes.
+		public virtual float value
 		{
-			get { return m_Direction == Direction.LeftToRight || m_Direction == Direction.RightToLeft ? Axis.Horizontal : Axis.Vertical; }
+			get { return m_Value; }
+			set { Change(value, true); }
 		}
 
-		private bool reverseValue
+		public float normalizedValue
 		{
-			get { return m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom; }
+			get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); }
+			set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
 		}
 
-		// In the editor Unity's default slider comes with its Fill and Handle wired; the stand-in's views are built
-		// without the editor, so the slider finds the children of those names here.
-		protected override void Awake()
+		private void Change(float input, bool sendCallback)
 		{
-			base.Awake();
-			if (m_FillRect == null)
+			float low = Mathf.Min(m_MinValue, m_MaxValue);
+			float high = Mathf.Max(m_MinValue, m_MaxValue);
+			float next = Mathf.Clamp(input, low, high);
+			if (m_WholeNumbers)
 			{
-				m_FillRect = FindChildRect("Fill");
+				next = Mathf.Round(next);
 			}
-			if (m_HandleRect == null)
+			if (next == m_Value)
 			{
-				m_HandleRect = FindChildRect("Handle");
+				return;
 			}
-		}
-
-		private RectTransform FindChildRect(string childName)
-		{
-			foreach (RectTransform rect in GetComponentsInChildren<RectTransform>(true))
+			m_Value = next;
+			ShowValue();
+			if (sendCallback)
 			{
-				if (rect != transform && rect.name == childName)
-				{
-					return rect;
-				}
+				m_OnValueChanged.Invoke(m_Value);
 			}
-			return null;
 		}
 
 		protected override void OnEnable()
 		{
 			base.OnEnable();
-			UpdateCachedReferences();
-			Set(m_Value, false);
-			UpdateVisuals();
-		}
-
-		private void UpdateCachedReferences()
-		{
-			if (m_FillRect != null && m_FillRect != transform)
-			{
-				m_FillImage = m_FillRect.GetComponent<Image>();
-				m_FillContainerRect = m_FillRect.parent as RectTransform;
-			}
-			else
-			{
-				m_FillRect = null;
-				m_FillContainerRect = null;
-				m_FillImage = null;
-			}
-			if (m_HandleRect != null && m_HandleRect != transform)
-			{
-				m_HandleContainerRect = m_HandleRect.parent as RectTransform;
-			}
-			else
-			{
-				m_HandleRect = null;
-				m_HandleContainerRect = null;
-			}
-		}
-
-		private float ClampValue(float input)
-		{
-			float newValue = Mathf.Clamp(input, minValue, maxValue);
-			if (wholeNumbers)
-			{
-				newValue = Mathf.Round(newValue);
-			}
-			return newValue;
-		}
-
-		private void Set(float input)
-		{
-			Set(input, true);
-		}
-
-		protected virtual void Set(float input, bool sendCallback)
-		{
-			float newValue = ClampValue(input);
-			if (m_Value == newValue)
-			{
-				return;
-			}
-			m_Value = newValue;
-			UpdateVisuals();
-			if (sendCallback)
-			{
-				m_OnValueChanged.Invoke(newValue);
-			}
-		}
-
-		private void UpdateVisuals()
-		{
-			int a = (int)axis;
-			if (m_FillContainerRect != null)
-			{
-				Vector2 anchorMin = Vector2.zero;
-				Vector2 anchorMax = Vector2.one;
-				if (m_FillImage != null && m_FillImage.type == Image.Type.Filled)
-				{
-					m_FillImage.fillAmount = normalizedValue;
-				}
-				else if (reverseValue)
-				{
-					anchorMin = AxisUtility.With(anchorMin, a, 1f - normalizedValue);
-				}
-				else
-				{
-					anchorMax = AxisUtility.With(anchorMax, a, normalizedValue);
-				}
-				m_FillRect.anchorMin = anchorMin;
-				m_FillRect.anchorMax = anchorMax;
-			}
-			if (m_HandleContainerRect != null)
-			{
-				float position = reverseValue ? 1f - normalizedValue : normalizedValue;
-				m_HandleRect.anchorMin = AxisUtility.With(Vector2.zero, a, position);
-				m_HandleRect.anchorMax = AxisUtility.With(Vector2.one, a, position);
-			}
-		}
-
-		private void UpdateDrag(PointerEventData eventData, Camera cam)
-		{
-			RectTransform clickRect = m_HandleContainerRect != null ? m_HandleContainerRect : m_FillContainerRect;
-			int a = (int)axis;
-			if (clickRect == null || AxisUtility.Get(clickRect.rect.size, a) <= 0f)
-			{
-				return;
-			}
-			Vector2 localCursor;
-			if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(clickRect, eventData.position, cam, out localCursor))
-			{
-				return;
-			}
-			localCursor -= clickRect.rect.position;
-			float val = Mathf.Clamp01(AxisUtility.Get(localCursor - m_Offset, a) / AxisUtility.Get(clickRect.rect.size, a));
-			normalizedValue = reverseValue ? 1f - val : val;
-		}
-
-		private bool MayDrag(PointerEventData eventData)
-		{
-			return IsActive() && IsInteractable() && eventData.button == PointerEventData.InputButton.Left;
-		}
-
-		public override void OnPointerDown(PointerEventData eventData)
-		{
-			if (!MayDrag(eventData))
-			{
-				return;
-			}
-			base.OnPointerDown(eventData);
-			m_Offset = Vector2.zero;
-			Vector2 localMousePos;
-			if (m_HandleContainerRect != null && RectTransformUtility.RectangleContainsScreenPoint(m_HandleRect, eventData.position, eventData.enterEventCamera)
-				&& RectTransformUtility.ScreenPointToLocalPointInRectangle(m_HandleRect, eventData.position, eventData.pressEventCamera, out localMousePos))
-			{
-				m_Offset = localMousePos;
-			}
-			else
-			{
-				UpdateDrag(eventData, eventData.pressEventCamera);
-			}
-		}
-
-		public virtual void OnDrag(PointerEventData eventData)
-		{
-			if (!MayDrag(eventData))
-			{
-				return;
-			}
-			UpdateDrag(eventData, eventData.pressEventCamera);
+			Change(m_Value, false);
+			ShowValue();
 		}
 
 		public virtual void OnInitializePotentialDrag(PointerEventData eventData)
 		{
 			eventData.useDragThreshold = false;
 		}
-	}
 
-	public class Scrollbar : Selectable
-	{
-		public enum Direction
+		// A drag moves the value by the part of the slider's length the finger moved.
+		public virtual void OnDrag(PointerEventData eventData)
 		{
-			LeftToRight,
-			RightToLeft,
-			BottomToTop,
-			TopToBottom
-		}
-
-		[Serializable]
-		public class ScrollEvent : UnityEvent<float>
-		{
-		}
-
-		[SerializeField]
-		private RectTransform m_HandleRect;
-
-		[SerializeField]
-		private Direction m_Direction = Direction.LeftToRight;
-
-		[SerializeField]
-		private float m_Value;
-
-		[SerializeField]
-		private float m_Size = 0.2f;
-
-		[SerializeField]
-		private int m_NumberOfSteps;
-
-		[SerializeField]
-		private ScrollEvent m_OnValueChanged = new ScrollEvent();
-
-		protected Scrollbar()
-		{
-		}
-
-		public RectTransform handleRect
-		{
-			get { return m_HandleRect; }
-			set
+			RectTransform rect = transform as RectTransform;
+			if (!IsActive() || !IsInteractable() || rect == null)
 			{
-				m_HandleRect = value;
-				UpdateVisuals();
+				return;
+			}
+			bool horizontal = m_Direction == Direction.LeftToRight || m_Direction == Direction.RightToLeft;
+			float length = horizontal ? rect.rect.width : rect.rect.height;
+			float moved = horizontal ? eventData.delta.x : eventData.delta.y;
+			if (m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom)
+			{
+				moved = -moved;
+			}
+			if (length > 0f)
+			{
+				normalizedValue += moved / length;
 			}
 		}
 
-		public Direction direction
+		// The fill spans from the start to the value; the handle sits at the value.
+		private void ShowValue()
 		{
-			get { return m_Direction; }
-			set
+			float t = normalizedValue;
+			bool horizontal = m_Direction == Direction.LeftToRight || m_Direction == Direction.RightToLeft;
+			bool reversed = m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom;
+			if (m_FillRect != null)
 			{
-				m_Direction = value;
-				UpdateVisuals();
-			}
-		}
-
-		public float value
-		{
-			get
-			{
-				float val = m_Value;
-				if (m_NumberOfSteps > 1)
+				Vector2 min = Vector2.zero;
+				Vector2 max = Vector2.one;
+				if (horizontal && reversed)
 				{
-					val = Mathf.Round(val * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1);
+					min.x = 1f - t;
 				}
-				return val;
+				else if (horizontal)
+				{
+					max.x = t;
+				}
+				else if (reversed)
+				{
+					min.y = 1f - t;
+				}
+				else
+				{
+					max.y = t;
+				}
+				m_FillRect.anchorMin = min;
+				m_FillRect.anchorMax = max;
 			}
-			set { Set(value); }
-		}
-
-		public float size
-		{
-			get { return m_Size; }
-			set
+			if (m_HandleRect != null)
 			{
-				m_Size = Mathf.Clamp01(value);
-				UpdateVisuals();
+				float at = reversed ? 1f - t : t;
+				Vector2 min = horizontal ? new Vector2(at, 0f) : new Vector2(0f, at);
+				Vector2 max = horizontal ? new Vector2(at, 1f) : new Vector2(1f, at);
+				m_HandleRect.anchorMin = min;
+				m_HandleRect.anchorMax = max;
 			}
-		}
-
-		public int numberOfSteps
-		{
-			get { return m_NumberOfSteps; }
-			set
-			{
-				m_NumberOfSteps = value;
-				Set(m_Value);
-				UpdateVisuals();
-			}
-		}
-
-		public ScrollEvent onValueChanged
-		{
-			get { return m_OnValueChanged; }
-			set { m_OnValueChanged = value; }
-		}
-
-		private int axis
-		{
-			get { return m_Direction == Direction.LeftToRight || m_Direction == Direction.RightToLeft ? 0 : 1; }
-		}
-
-		private bool reverseValue
-		{
-			get { return m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom; }
-		}
-
-		protected override void OnEnable()
-		{
-			base.OnEnable();
-			Set(m_Value, false);
-			UpdateVisuals();
-		}
-
-		private void Set(float input)
-		{
-			Set(input, true);
-		}
-
-		private void Set(float input, bool sendCallback)
-		{
-			float currentValue = m_Value;
-			m_Value = Mathf.Clamp01(input);
-			if (currentValue == value)
-			{
-				return;
-			}
-			UpdateVisuals();
-			if (sendCallback)
-			{
-				m_OnValueChanged.Invoke(value);
-			}
-		}
-
-		private void UpdateVisuals()
-		{
-			if (m_HandleRect == null || !(m_HandleRect.parent is RectTransform))
-			{
-				return;
-			}
-			float movement = value * (1f - size);
-			float start = reverseValue ? 1f - movement - size : movement;
-			m_HandleRect.anchorMin = AxisUtility.With(Vector2.zero, axis, start);
-			m_HandleRect.anchorMax = AxisUtility.With(Vector2.one, axis, start + size);
 		}
 	}
 }

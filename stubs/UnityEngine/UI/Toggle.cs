@@ -1,4 +1,4 @@
-// Part of the plain stand-in of the Unity engine: Toggle and ToggleGroup, with Unity's isOn, onValueChanged and group rules.
+// Part of the plain stand-in of the Unity engine: Toggle and ToggleGroup, where at most one toggle of a group is on.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -19,20 +19,37 @@ namespace UnityEngine.UI
 		{
 		}
 
-		public ToggleTransition toggleTransition = ToggleTransition.Fade;
-
-		public Graphic graphic;
+		[SerializeField]
+		private bool m_IsOn;
 
 		[SerializeField]
 		private ToggleGroup m_Group;
 
-		public ToggleEvent onValueChanged = new ToggleEvent();
+		[SerializeField]
+		private Graphic m_Graphic;
 
 		[SerializeField]
-		private bool m_IsOn;
+		private ToggleTransition m_ToggleTransition = ToggleTransition.Fade;
 
-		protected Toggle()
+		[SerializeField]
+		private ToggleEvent m_OnValueChanged = new ToggleEvent();
+
+		public Graphic graphic
 		{
+			get { return m_Graphic; }
+			set { m_Graphic = value; ShowState(); }
+		}
+
+		public ToggleTransition toggleTransition
+		{
+			get { return m_ToggleTransition; }
+			set { m_ToggleTransition = value; }
+		}
+
+		public ToggleEvent onValueChanged
+		{
+			get { return m_OnValueChanged; }
+			set { m_OnValueChanged = value; }
 		}
 
 		public ToggleGroup group
@@ -40,136 +57,103 @@ namespace UnityEngine.UI
 			get { return m_Group; }
 			set
 			{
+				if (m_Group != null)
+				{
+					m_Group.UnregisterToggle(this);
+				}
 				m_Group = value;
-				SetToggleGroup(m_Group, true);
-				PlayEffect(true);
+				if (m_Group != null && IsActive())
+				{
+					m_Group.RegisterToggle(this);
+					if (m_IsOn)
+					{
+						m_Group.NotifyToggleOn(this);
+					}
+				}
 			}
 		}
 
+		// Setting it raises onValueChanged when it changes. In a group, turning one on turns the others off, and the
+		// last one on stays on unless the group allows none.
 		public bool isOn
 		{
 			get { return m_IsOn; }
-			set { Set(value); }
+			set { Change(value, true); }
 		}
 
-		// Unity's default toggle shows its state with a child graphic named Checkmark; the stand-in's views are
-		// built without the editor, so the toggle finds it here.
-		protected override void Awake()
+		internal void Change(bool value, bool notify)
 		{
-			base.Awake();
-			if (graphic == null)
+			if (!value && m_IsOn && m_Group != null && IsActive() && !m_Group.allowSwitchOff && !m_Group.AnyOtherOn(this))
 			{
-				foreach (Graphic g in GetComponentsInChildren<Graphic>(true))
-				{
-					if (g.name == "Checkmark")
-					{
-						graphic = g;
-						break;
-					}
-				}
+				return;
+			}
+			if (m_IsOn == value)
+			{
+				return;
+			}
+			m_IsOn = value;
+			if (value && m_Group != null && IsActive())
+			{
+				m_Group.NotifyToggleOn(this);
+			}
+			ShowState();
+			if (notify)
+			{
+				m_OnValueChanged.Invoke(m_IsOn);
+			}
+		}
+
+		public virtual void OnPointerClick(PointerEventData eventData)
+		{
+			Flip();
+		}
+
+		public virtual void OnSubmit(BaseEventData eventData)
+		{
+			Flip();
+		}
+
+		private void Flip()
+		{
+			if (IsActive() && IsInteractable())
+			{
+				isOn = !isOn;
 			}
 		}
 
 		protected override void OnEnable()
 		{
 			base.OnEnable();
-			SetToggleGroup(m_Group, false);
-			PlayEffect(true);
+			if (m_Group != null)
+			{
+				m_Group.RegisterToggle(this);
+				if (m_IsOn)
+				{
+					m_Group.NotifyToggleOn(this);
+				}
+			}
+			ShowState();
 		}
 
 		protected override void OnDisable()
 		{
-			SetToggleGroup(null, false);
-			base.OnDisable();
-		}
-
-		protected override void Start()
-		{
-			PlayEffect(true);
-		}
-
-		private void SetToggleGroup(ToggleGroup newGroup, bool setMemberValue)
-		{
-			ToggleGroup oldGroup = m_Group;
 			if (m_Group != null)
 			{
 				m_Group.UnregisterToggle(this);
 			}
-			if (setMemberValue)
-			{
-				m_Group = newGroup;
-			}
-			if (newGroup != null && IsActive())
-			{
-				newGroup.RegisterToggle(this);
-			}
-			if (newGroup != null && newGroup != oldGroup && isOn && IsActive())
-			{
-				newGroup.NotifyToggleOn(this);
-			}
+			base.OnDisable();
 		}
 
-		private void Set(bool value)
+		// The checkmark shows while the toggle is on.
+		private void ShowState()
 		{
-			Set(value, true);
-		}
-
-		private void Set(bool value, bool sendCallback)
-		{
-			if (m_IsOn == value)
+			if (m_Graphic != null && m_Graphic.gameObject != null)
 			{
-				return;
+				m_Graphic.CrossFadeAlpha(m_IsOn ? 1f : 0f, 0f, true);
 			}
-			m_IsOn = value;
-			if (m_Group != null && IsActive())
-			{
-				if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
-				{
-					m_IsOn = true;
-					m_Group.NotifyToggleOn(this);
-				}
-			}
-			PlayEffect(toggleTransition == ToggleTransition.None);
-			if (sendCallback)
-			{
-				onValueChanged.Invoke(m_IsOn);
-			}
-		}
-
-		private void PlayEffect(bool instant)
-		{
-			if (graphic == null)
-			{
-				return;
-			}
-			graphic.CrossFadeAlpha(m_IsOn ? 1f : 0f, instant ? 0f : 0.1f, true);
-		}
-
-		private void InternalToggle()
-		{
-			if (!IsActive() || !IsInteractable())
-			{
-				return;
-			}
-			isOn = !isOn;
-		}
-
-		public virtual void OnPointerClick(PointerEventData eventData)
-		{
-			if (eventData.button != PointerEventData.InputButton.Left)
-			{
-				return;
-			}
-			InternalToggle();
-		}
-
-		public virtual void OnSubmit(BaseEventData eventData)
-		{
-			InternalToggle();
 		}
 	}
 
-	[DisallowMultipleComponent]
 	public class ToggleGroup : UIBehaviour
 	{
 		[SerializeField]
@@ -177,40 +161,10 @@ namespace UnityEngine.UI
 
 		private readonly List<Toggle> m_Toggles = new List<Toggle>();
 
-		protected ToggleGroup()
-		{
-		}
-
 		public bool allowSwitchOff
 		{
 			get { return m_AllowSwitchOff; }
 			set { m_AllowSwitchOff = value; }
-		}
-
-		private void ValidateToggleIsInGroup(Toggle toggle)
-		{
-			if (toggle == null || !m_Toggles.Contains(toggle))
-			{
-				throw new ArgumentException(string.Format("Toggle {0} is not part of ToggleGroup {1}", new object[] { toggle, this }));
-			}
-		}
-
-		public void NotifyToggleOn(Toggle toggle)
-		{
-			ValidateToggleIsInGroup(toggle);
-			foreach (Toggle other in m_Toggles.ToArray())
-			{
-				if (other == toggle)
-				{
-					continue;
-				}
-				other.isOn = false;
-			}
-		}
-
-		public void UnregisterToggle(Toggle toggle)
-		{
-			m_Toggles.Remove(toggle);
 		}
 
 		public void RegisterToggle(Toggle toggle)
@@ -221,25 +175,47 @@ namespace UnityEngine.UI
 			}
 		}
 
+		public void UnregisterToggle(Toggle toggle)
+		{
+			m_Toggles.Remove(toggle);
+		}
+
+		// toggle was turned on: the others go off.
+		public void NotifyToggleOn(Toggle toggle)
+		{
+			foreach (Toggle other in m_Toggles.ToArray())
+			{
+				if (other != toggle && other.isOn)
+				{
+					other.Change(false, true);
+				}
+			}
+		}
+
 		public bool AnyTogglesOn()
 		{
-			return m_Toggles.Find(x => x.isOn) != null;
+			return m_Toggles.Exists(t => t.isOn);
+		}
+
+		internal bool AnyOtherOn(Toggle toggle)
+		{
+			return m_Toggles.Exists(t => t != toggle && t.isOn);
 		}
 
 		public IEnumerable<Toggle> ActiveToggles()
 		{
-			return m_Toggles.FindAll(x => x.isOn);
+			return m_Toggles.FindAll(t => t.isOn);
 		}
 
 		public void SetAllTogglesOff()
 		{
-			bool oldAllowSwitchOff = m_AllowSwitchOff;
+			bool allow = m_AllowSwitchOff;
 			m_AllowSwitchOff = true;
 			foreach (Toggle toggle in m_Toggles.ToArray())
 			{
 				toggle.isOn = false;
 			}
-			m_AllowSwitchOff = oldAllowSwitchOff;
+			m_AllowSwitchOff = allow;
 		}
 	}
 }

@@ -5,35 +5,35 @@ namespace UnityEngine
 {
 	public enum TextAnchor
 	{
-		UpperLeft = 0,
-		UpperCenter = 1,
-		UpperRight = 2,
-		MiddleLeft = 3,
-		MiddleCenter = 4,
-		MiddleRight = 5,
-		LowerLeft = 6,
-		LowerCenter = 7,
-		LowerRight = 8
+		UpperLeft,
+		UpperCenter,
+		UpperRight,
+		MiddleLeft,
+		MiddleCenter,
+		MiddleRight,
+		LowerLeft,
+		LowerCenter,
+		LowerRight
 	}
 
 	public enum FontStyle
 	{
-		Normal = 0,
-		Bold = 1,
-		Italic = 2,
-		BoldAndItalic = 3
+		Normal,
+		Bold,
+		Italic,
+		BoldAndItalic
 	}
 
 	public enum HorizontalWrapMode
 	{
-		Wrap = 0,
-		Overflow = 1
+		Wrap,
+		Overflow
 	}
 
 	public enum VerticalWrapMode
 	{
-		Truncate = 0,
-		Overflow = 1
+		Truncate,
+		Overflow
 	}
 
 	[Serializable]
@@ -97,19 +97,9 @@ namespace UnityEngine
 			get { return m_Top + m_Bottom; }
 		}
 
-		public Rect Add(Rect rect)
-		{
-			return new Rect(rect.x - m_Left, rect.y - m_Bottom, rect.width + horizontal, rect.height + vertical);
-		}
-
-		public Rect Remove(Rect rect)
-		{
-			return new Rect(rect.x + m_Left, rect.y + m_Bottom, rect.width - horizontal, rect.height - vertical);
-		}
-
 		public override string ToString()
 		{
-			return string.Format("RectOffset (l:{0} r:{1} t:{2} b:{3})", m_Left, m_Right, m_Top, m_Bottom);
+			return "RectOffset (left " + m_Left + ", right " + m_Right + ", top " + m_Top + ", bottom " + m_Bottom + ")";
 		}
 	}
 }
