@@ -172,7 +172,7 @@ public class CTestCampaignMode : MonoBehaviour
         try
         {
             stepName = "0";
-            Dictionary<string, object> dataConfig = (Dictionary<string, object>)MiniJSON.Json.Deserialize(asset.text);
+            Dictionary<string, object> dataConfig = (Dictionary<string, object>)JCore.MiniJSON.Json.Deserialize(asset.text);
             stepName = "1";
             timeScale = int.Parse(dataConfig["TimeScale"].ToString());
             stepName = "2";

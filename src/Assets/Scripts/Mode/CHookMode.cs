@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System;
 
 using MOBA;
+using JCore;
 
 using UnityEngine;
 using UnityEngine.UI;

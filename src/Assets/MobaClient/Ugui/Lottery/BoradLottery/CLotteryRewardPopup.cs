@@ -284,7 +284,7 @@ public class CLotteryRewardPopup : CUGUIBase
                 if (JUserProfile.Instance.Tutorial > 0) CTutorialManager.Instance.LoadTutorialMenu(this);
             };
             int qualityLevel = (int)JAutoQualitySetting.GetInstance().QualityShopLOD;
-            string s = CSkinManager.GetDefaultSkins(info._ID);
+            string[] s = CSkinManager.GetDefaultSkins(info._ID);
             CSkinnedMeshUtility.Instance.LoadAcsync(qualityLevel, info._ID, s, true, true, "Default", f, null);
         }
     }

@@ -1,0 +1,11 @@
+namespace JCore
+{
+	/// <summary>
+	/// Log levels of the DLC utilities. Written through JLog.Log.
+	/// </summary>
+	public enum ELoglevel
+	{
+		WARN,
+		ERROR,
+	}
+}

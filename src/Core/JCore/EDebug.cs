@@ -1,0 +1,10 @@
+namespace JCore
+{
+	/// <summary>
+	/// Debug channels by game feature. Written through JLog.Log.
+	/// </summary>
+	public enum EDebug
+	{
+		Guild,
+	}
+}
