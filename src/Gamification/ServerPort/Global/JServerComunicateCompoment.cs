@@ -1,5 +1,6 @@
 using JClientV2;
 using JCore;
+using JCore.Net.HTTP;
 using Lidgren.Network;
 using System;
 using System.Collections.Generic;

@@ -7,6 +7,7 @@ using System.IO;
 using JClientV2;
 using JNetworkLayer;
 using JCore;
+using JCore.Net.HTTP;
 
 class CMatchChecking : JSimpleHTTPServer
 {

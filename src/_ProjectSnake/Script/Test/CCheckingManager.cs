@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Net.Sockets;
 using JClientV2;
+using JCore.Net.HTTP;
 
 public class CCheckingManager : MonoBehaviour
 {

@@ -1,7 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using JHttpService;
+using JHttpService = JCore.Net.HTTP;
+using static JCore.Net.HTTP.JHttpService;
 using JCore.MiniJSON;
 using JCore;
 namespace JClientV2

@@ -4,7 +4,6 @@ using UnityEngine;
 using JCore;
 using JCore.MiniJSON;
 using JCore.Utilities;
-using JHttpService;
 namespace JClientV2
 {
     public class JShop : MonoBehaviour
