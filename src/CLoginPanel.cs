@@ -36,7 +36,7 @@ public class CLoginPanel : CUGUIBase
 
     public override void OnInit()
     {
-        CAudioManager.Instance.PlayMusic2D( CDataManager.BGM_MUSIC_BASE_PATH, CDataManager.BGM_DLC_LOADING );
+        CAudioManager.Instance.PlayMusic2D( CDataManager.BGM_MUSIC_BASE_PATH, CDataManager.BGM_DLC_LOADING, 1, 0, false, "", "" );
         ParentPanel             = CGameUtility.FindObject( GameObject.Find( "Canvas" ), PrefabName );
 
         GameObject popupRoot    = null;

@@ -6,5 +6,6 @@ namespace MOBA {
 		isEvasion        = 1 << 2,
 		isPierceResistance = 1 << 3,
 		isPierceShield   = 1 << 4,
+		Critical = isCritical, PierceResistance = isPierceResistance, IgnoreMissCheck = 1 << 5,
 	}
 }

@@ -415,6 +415,11 @@ public class CEntity
         return m_ActionList.CurrentValue;
     }
 
+    public virtual ETargetType GetTargetType()
+    {
+        return ETargetType.NULL;
+    }
+
     public virtual void SetTargetType(ETargetType entityType)
     {
 
@@ -450,14 +455,26 @@ public class CEntity
         return 1.0f;
     }
 
+    public virtual void SetHealth(float value)
+    {
+    }
+
     public virtual int GetFury()
     {
         return 0;
     }
 
+    public virtual void SetFury(float value)
+    {
+    }
+
     public virtual UInt16 GetShield(EElemental type)
     {
         return 0;
+    }
+
+    public virtual void SetShield(EElemental type, UInt16 value)
+    {
     }
 
     public virtual float GetShieldPercentage(EElemental type)
@@ -468,6 +485,10 @@ public class CEntity
     public virtual Boolean GetAutoPlaySkill()
     {
         return true;
+    }
+
+    public virtual void SetAutoPlaySkill(Boolean value)
+    {
     }
 
     public virtual UInt16 GetTargetUDID()
@@ -510,6 +531,11 @@ public class CEntity
 
     }
 
+    public virtual Vector3 GetTargetPoint()
+    {
+        return GetPosition();
+    }
+
     public virtual void SetTargetPoint(Vector3 position)
     {
 
@@ -523,6 +549,10 @@ public class CEntity
     public virtual Single GetIAS()
     {
         return 0;
+    }
+
+    public virtual void SetDefaultIAS()
+    {
     }
 
     public virtual Dictionary<String, object> GetObjectCurrentValue()
@@ -572,6 +602,15 @@ public class CEntity
     public virtual Boolean IsStun()
     {
         return false;
+    }
+
+    public virtual void SetStunPhysicalValue(Dictionary<String, object> values)
+    {
+    }
+
+    public virtual Dictionary<String, object> GetStunPhysicalValue()
+    {
+        return null;
     }
 
     public virtual int AddTieCount()

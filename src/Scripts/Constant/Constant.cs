@@ -8,6 +8,7 @@ namespace MOBA
         None,
         Combo,
         Skill,
+        Normal = None,
     }
 
     public enum EBuffEvent
@@ -39,6 +40,7 @@ namespace MOBA
         Creep,
         Barrack,
         Tower,
+        Dragon, Turret, NpcBuilding, NpcCreep, Object,
     }
 
     public enum EElemental
@@ -161,6 +163,7 @@ namespace MOBA
         SkillPower_Darkness                 = 89,
         SkillPower_Arcane                   = 90,
         SkillPower_Light                    = 91,
+        NONE = None,
     }
 
     public enum EEntityType : byte
@@ -170,6 +173,7 @@ namespace MOBA
         Rune,
         Projectile,
         Skill,
+        NONE,
     }
 
     public enum EFilterType
@@ -189,6 +193,7 @@ namespace MOBA
         SetDefenseTeam,
         SetCurrentTeam,
         ShowMOBAChapterInfo,
+        None,
     }
 
     public enum EGameCheckField
@@ -212,6 +217,8 @@ namespace MOBA
         ResultCorrect = 211,
         ResultIncorrect = 212,
         ResultResponded = 213,
+        Request_InvalidRequestMethod = IncorrectRequestMethod, Request_InvalidRequestURL = IncorrectTagName, Request_InvalidQueryStringCount = IncorrectNumberOfFields, Request_InvalidParameterType = IncorrectFieldName, Request_InvalidParameterValue = IncorrectFieldType,
+        Request_ServerBusy = ServerBusy, Request_Corret_TicketNumber = TicketNumber, Request_UnknownKeyValue = TicketDontExist, Remind_NoResult = ResultsNotYetComputed, NormalPass = ResultCorrect, FailToMatch = ResultIncorrect,
     }
 
     public enum EGameCheckTag
@@ -270,6 +277,7 @@ namespace MOBA
         AoeSkill,           //범위 원소
 
         None,               // 기타 판정이 필요없을때
+        Splash, BuffDuration, AoeBuff, Suicide, Critical, RangeSkill, Over, Miss,
     }
 
     public enum EInputCommand : byte
@@ -397,7 +405,8 @@ namespace MOBA
         Playing,
         Pause,
         Event,
-        Ending
+        Ending,
+        Intro
     }
 
     public enum EMineType : byte
@@ -413,6 +422,7 @@ namespace MOBA
         Unavailable,				// 방문 불가.
         Available,					// 방문 가능.
         Completed,					// 방문 완료.
+        Unknow = Unknown,
     }
 
     public enum ENodeType : byte
@@ -522,6 +532,7 @@ namespace MOBA
         AllEnemyAlive     = (0x01 << 0),
         AllAllianceAlive  = (0x01 << 1) ^ (0x01 << 0),
         AllAllianceAliveWithOutMC = (0x01 << 1) ^ (0x01 << 2) ^ (0x01 << 0),
+        AoeArea = All,
     }
 
     public enum ESkillBehaviorType : byte 								//순서는 점점 더 상위 유형이 되도록
@@ -591,13 +602,15 @@ namespace MOBA
         INSTANT,                // 방향만
         INSTANT_NOT_INTERRUPT,  // 방향만, 기절 무시
         POINT,					// 점/다이렉션에
+        NONE = NULL,
     }
 
     public enum EStunPhysicalType
     {
         Stand,
         KnockUp,
-        Force
+        Force,
+        Raize = KnockUp, Stop = Force
     }
 
     public enum ETargetType : byte
@@ -605,7 +618,8 @@ namespace MOBA
         NULL,
         ENEMY,
         ALLY,
-        RUNE
+        RUNE,
+        NONE = NULL
     }
 
     public enum ETeam : byte
@@ -614,12 +628,14 @@ namespace MOBA
         TeamB,
         Neutral,
         None,       // 팀 지정이 필요없을 때 Default
+        TEAM_NEUTRAL = Neutral, TEAM_1 = TeamA,
     }
 
     public enum ETimeCalculate
     {
         Pre,
         Pos,
+        PreTime = Pre,
     }
 
     public enum ETypeCharacterSelect : byte

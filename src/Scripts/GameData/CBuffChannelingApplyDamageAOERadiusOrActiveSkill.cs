@@ -119,7 +119,7 @@ public class CBuffChannelingApplyDamageAOERadiusOrActiveSkill : CBuffBase
 			string[] pField		= this.m_strSubSkill.Split( '|');
 			if ( pField.Length >= 2)
 			{
-				this.m_pCaster.ActiveSubSkill( int.Parse( pField[ 0]), int.Parse( pField[ 1]));
+				this.m_pCaster.ActiveSubSkill( int.Parse( pField[ 0]), int.Parse( pField[ 1]), Character.UDID);
 			}
 
 			this.m_pCaster.OnKilled				-= OnCharacterKilled;

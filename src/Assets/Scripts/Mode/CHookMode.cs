@@ -549,7 +549,7 @@ public class CHookMode
             string[] bgm = CDataManager.Instance.HookMatchInfo.BGM.Split('|');
             if (bgm.Length >= 1)
             {
-                CAudioManager.Instance.PlayMusic2D(CDataManager.BGM_MUSIC_BASE_PATH, bgm[0], 1f, 0f, false);
+                CAudioManager.Instance.PlayMusic2D(CDataManager.BGM_MUSIC_BASE_PATH, bgm[0], 1f, 0f, false, "", "");
             }
         }
         else
@@ -575,7 +575,7 @@ public class CHookMode
     {
         //
         // preload user input recorder
-        CInput input = (CInput)CEntityManager.Instance.CreateObject(EEntityType.UserInput, "input");
+        CInput input = (CInput)CEntityManager.Instance.CreateObject(EEntityType.UserInput, "input", "", true, true, false);
         if (input != null)
         {
             mInputController = input.UnityGameObject.GetComponent<CInputController>();

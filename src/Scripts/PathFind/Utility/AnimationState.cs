@@ -25,6 +25,7 @@ namespace MOBA
 		Lose = 23,
 		Relax = 25,
 		Special = 99,
+		_AirDrag, _AirDragStart, _AirDragWall, _AirDragEnd, Initial, PickedUp, SuperAttack, Throw,
 		Die = -1
 	}
 }

@@ -102,7 +102,7 @@ public class CPoolerManager : MonoBehaviour {
     }
 
     #region PARTICLE
-    public GameObject UseParticle(Transform trans, string id, int idProfile)
+    public GameObject UseParticle(Transform trans, string id, int idProfile = 0)
     {
         GameObject go = Use(id, PoolerType.PARTICLE);
         CPoolerObjectParticle particle = go.GetComponent<CPoolerObjectParticle>();
@@ -116,7 +116,7 @@ public class CPoolerManager : MonoBehaviour {
         return go;
     }
 
-    public GameObject UseParticle(CEntity entity, string id, int idProfile)
+    public GameObject UseParticle(CEntity entity, string id, int idProfile = 0)
     {
         GameObject go = Use(id, PoolerType.PARTICLE);
         CPoolerObjectParticle particle = go.GetComponent<CPoolerObjectParticle>();

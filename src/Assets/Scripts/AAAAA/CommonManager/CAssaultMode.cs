@@ -754,7 +754,7 @@ public class CAssaultMode
         string eventData = Json.Serialize(logData);
 
         CReplayManager.Instance.OnCreateEntity(character, 
-            CReplayManager.EEntityType.HERO, charData._ID, 
+            1, charData._ID, 
             string.Empty, index, logicData.GetModel(), false, eventData);
         return character;
     }
@@ -793,15 +793,15 @@ public class CAssaultMode
 
                 if (character.ScaleRatio < 1f)
                 {
-                    CPoolerManager.Instance.UseUGUI_FilledChase((CEntity)character, "FilledChaseSmall");
+                    CPoolerManager.Instance.UseUGUI_FilledChase(character, "FilledChaseSmall");
                 }
                 else if (character.ScaleRatio > 1f)
                 {
-                    CPoolerManager.Instance.UseUGUI_FilledChase((CEntity)character, "FilledChaseLarge");
+                    CPoolerManager.Instance.UseUGUI_FilledChase(character, "FilledChaseLarge");
                 }
                 else
                 {
-                    CPoolerManager.Instance.UseUGUI_FilledChase((CEntity)character, "FilledChase");
+                    CPoolerManager.Instance.UseUGUI_FilledChase(character, "FilledChase");
                 }
 
                 // Tính năng trả lại bóng cho nhân vật
@@ -869,15 +869,15 @@ public class CAssaultMode
 
                     if (character.ScaleRatio < 1f)
                     {
-                        CPoolerManager.Instance.UseUGUI_FilledChase((CEntity)character, "FilledChaseSmall");
+                        CPoolerManager.Instance.UseUGUI_FilledChase(character, "FilledChaseSmall");
                     }
                     else if (character.ScaleRatio > 1f)
                     {
-                        CPoolerManager.Instance.UseUGUI_FilledChase((CEntity)character, "FilledChaseLarge");
+                        CPoolerManager.Instance.UseUGUI_FilledChase(character, "FilledChaseLarge");
                     }
                     else
                     {
-                        CPoolerManager.Instance.UseUGUI_FilledChase((CEntity)character, "FilledChase");
+                        CPoolerManager.Instance.UseUGUI_FilledChase(character, "FilledChase");
                     }
 
                     JShadowManager.Instance.CreateShadow((CEntity)character);
@@ -961,15 +961,15 @@ public class CAssaultMode
 
                     if (character.ScaleRatio < 1f)
                     {
-                        CPoolerManager.Instance.UseUGUI_FilledChase((CEntity)character, "FilledChaseSmall");
+                        CPoolerManager.Instance.UseUGUI_FilledChase(character, "FilledChaseSmall");
                     }
                     else if (character.ScaleRatio > 1f)
                     {
-                        CPoolerManager.Instance.UseUGUI_FilledChase((CEntity)character, "FilledChaseLarge");
+                        CPoolerManager.Instance.UseUGUI_FilledChase(character, "FilledChaseLarge");
                     }
                     else
                     {
-                        CPoolerManager.Instance.UseUGUI_FilledChase((CEntity)character, "FilledChase");
+                        CPoolerManager.Instance.UseUGUI_FilledChase(character, "FilledChase");
                     }
 
                     JShadowManager.Instance.CreateShadow((CEntity)character);
@@ -1016,15 +1016,15 @@ public class CAssaultMode
 
                 if (character.ScaleRatio < 1f)
                 {
-                    CPoolerManager.Instance.UseUGUI_FilledChase((CEntity)character, "FilledChaseSmall");
+                    CPoolerManager.Instance.UseUGUI_FilledChase(character, "FilledChaseSmall");
                 }
                 else if (character.ScaleRatio > 1f)
                 {
-                    CPoolerManager.Instance.UseUGUI_FilledChase((CEntity)character, "FilledChaseLarge");
+                    CPoolerManager.Instance.UseUGUI_FilledChase(character, "FilledChaseLarge");
                 }
                 else
                 {
-                    CPoolerManager.Instance.UseUGUI_FilledChase((CEntity)character, "FilledChase");
+                    CPoolerManager.Instance.UseUGUI_FilledChase(character, "FilledChase");
                 }
 
                 JShadowManager.Instance.CreateShadow((CEntity)character);
@@ -1049,15 +1049,15 @@ public class CAssaultMode
 
                 if (character.ScaleRatio < 1f)
                 {
-                    CPoolerManager.Instance.UseUGUI_FilledChase((CEntity)character, "FilledChaseSmall");
+                    CPoolerManager.Instance.UseUGUI_FilledChase(character, "FilledChaseSmall");
                 }
                 else if (character.ScaleRatio > 1f)
                 {
-                    CPoolerManager.Instance.UseUGUI_FilledChase((CEntity)character, "FilledChaseLarge");
+                    CPoolerManager.Instance.UseUGUI_FilledChase(character, "FilledChaseLarge");
                 }
                 else
                 {
-                    CPoolerManager.Instance.UseUGUI_FilledChase((CEntity)character, "FilledChase");
+                    CPoolerManager.Instance.UseUGUI_FilledChase(character, "FilledChase");
                 }
 
                 JShadowManager.Instance.CreateShadow((CEntity)character);

@@ -17,6 +17,7 @@ public class JCharacter {
         CanEquip,
         NeedLevelUp,
         NotReady,
+        HasItem = Equiped,
     }
 
     public enum ESkillName : int {

@@ -8,6 +8,7 @@ public class CMailBoxLeftPanel
 	public enum EBoardType
 	{
 		Maill = 0,
+		Change, Chat,
 	}
 
 	public event System.Action<EBoardType> OnRequestChangeBoard;

@@ -30,6 +30,7 @@ namespace JNetworkLayer
 		GameStart = 8, // Server->All Player : All player complete loading = > Go
 		ChooseSide = 9, // Chose side request
 		ChatOutgoing = 10, //Chat to another
+		RoomInfo = SyncInfo, TeamInfo = SyncTeamInfo, StartLoading = Start, EndDownload = Ready, FinishedLoading = LoadingComplete, ChatIncoming = ChatInComing,
 		ChatInComing = 11, //Chat to another
 		Count // Must be the end!
 	}
@@ -38,8 +39,10 @@ namespace JNetworkLayer
 	{
 		Action = CommonMessageHeader.Count + 1, // Action of Lockstep => Client send some action to server with .x ms
 		TurnInfo, // Turn info
+		ActionConfirm = TurnInfo,
 		TurnConfim,
 		TurnExecute,
+		TurnExcute = TurnExecute,
 		Count //Must be the last
 	};
 	public enum JFPSMessageHeader : int
@@ -49,6 +52,7 @@ namespace JNetworkLayer
 		UnSpawnObject,
 		RestoreObject,
 		InputInfo,
+		ClientInput = InputInfo,
 		ObjectInfo,
 		ChatTeam,
 		ChatAll,

@@ -26,7 +26,7 @@ public class CBuffSetProperty : CBuffBase
 
     public override void InstanceBuff()
     {
-      this.PlayParticle((CEntity) null);
+      this.PlayParticle(null);
       this.buffTimer.SetCountDown(float.Parse(this.Values["bufftime"].ToString()));
 
         switch (this.dataField)
@@ -112,7 +112,7 @@ public class CBuffSetProperty : CBuffBase
 
     public override void StopBuff()
     {
-      this.StopParticle((CEntity) null);
+      this.StopParticle(null);
       if (this.apply == 1)
         return;
         switch (this.dataField)

@@ -20,7 +20,7 @@ public class CBuffSetScale : CBuffBase
 
     public override void InstanceBuff()
     {
-        this.PlayParticle((CEntity) null);
+        this.PlayParticle(null);
         this.buffTimer.SetCountDown(this.m_fBuffTime);
 
         this.Character.UnityGameObject.transform.localScale *= this.m_fScale;
@@ -41,7 +41,7 @@ public class CBuffSetScale : CBuffBase
 
     public override void StopBuff()
     {
-        this.StopParticle((CEntity) null);
+        this.StopParticle(null);
 
         this.Character.UnityGameObject.transform.localScale /= this.m_fScale;
     }

@@ -17,8 +17,8 @@ public class CBuffSetTarget : CBuffBase
 
     public override void InstanceBuff()
     {
-      this.PlayParticle((CEntity) null);
-      this.PlayParticle((CEntity) this.target);
+      this.PlayParticle(null);
+      this.PlayParticle(this.target);
       this.buffTimer.SetCountDown(float.Parse(this.Values["bufftime"].ToString()));
     }
 
@@ -39,8 +39,8 @@ public class CBuffSetTarget : CBuffBase
 
     public override void StopBuff()
     {
-      this.StopParticle((CEntity) null);
-      this.StopParticle((CEntity) this.target);
+      this.StopParticle(null);
+      this.StopParticle(this.target);
     }
 
     public override void DestroyBuff()

@@ -28,7 +28,7 @@ public class CBuffSetTargetRandom : CBuffBase
 
     public override void InstanceBuff()
     {
-      this.PlayParticle((CEntity) null);
+      this.PlayParticle(null);
       this.buffTimer.SetCountDown(float.Parse(this.Values["bufftime"].ToString()));
       this.Character.OnAttack += new System.Action<CEntity, EHitType>(this.OnCharacterAttack);
     }
@@ -58,7 +58,7 @@ public class CBuffSetTargetRandom : CBuffBase
 
     public override void StopBuff()
     {
-      this.StopParticle((CEntity) null);
+      this.StopParticle(null);
       this.Character.OnAttack -= new System.Action<CEntity, EHitType>(this.OnCharacterAttack);
     }
 

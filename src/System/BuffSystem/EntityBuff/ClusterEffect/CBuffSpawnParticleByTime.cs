@@ -41,7 +41,7 @@ public class CBuffSpawnParticleByTime : CBuffBase
 
     public override void InstanceBuff()
     {
-      this.PlayParticle((CEntity) null);
+      this.PlayParticle(null);
       this.intervalTimer_1.SetCountDown(this.intervalTime_1);
       this.intervalTimer_2.SetCountDown(this.intervalTime_2);
       this.intervalTimer_3.SetCountDown(this.intervalTime_3);
@@ -71,7 +71,7 @@ public class CBuffSpawnParticleByTime : CBuffBase
 
     public override void StopBuff()
     {
-      this.StopParticle((CEntity) null);
+      this.StopParticle(null);
     }
 
     public override void DestroyBuff()

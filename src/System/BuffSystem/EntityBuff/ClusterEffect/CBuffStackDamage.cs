@@ -28,7 +28,7 @@ public class CBuffStackDamage : CBuffBase
 
     public override void InstanceBuff()
     {
-        this.PlayParticle((CEntity)null);
+        this.PlayParticle(null);
         switch (this.damageType)
         {
             case EElemental.Physical:
@@ -78,7 +78,7 @@ public class CBuffStackDamage : CBuffBase
 
     public override void StopBuff()
     {
-      this.StopParticle((CEntity) null);
+      this.StopParticle(null);
 
       if (this.modifier == null)
         return;

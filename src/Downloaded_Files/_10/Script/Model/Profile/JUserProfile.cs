@@ -555,7 +555,7 @@ public class JUserProfile
             callback(true);
     }
 
-    public void AddReward(int rewardID, System.Action<bool> callback, Dictionary<string, object> json = null)
+    public void AddReward(int rewardID, System.Action<bool> callback = null, Dictionary<string, object> json = null)
     {
         if (json == null)
         {

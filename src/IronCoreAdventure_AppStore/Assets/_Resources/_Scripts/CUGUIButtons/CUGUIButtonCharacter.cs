@@ -368,7 +368,7 @@ public class CUGUIButtonCharacter : CUGUIButtonBasic
         }
     }
 
-	public void SetHeath(float value)
+	public void SetHeath(float value = -1)
 	{
 		if(mHealthBar != null)
 		{
@@ -377,7 +377,7 @@ public class CUGUIButtonCharacter : CUGUIButtonBasic
 		}
 	}
 
-	public void SetFury(float value)
+	public void SetFury(float value = -1)
 	{
 		if(mFuryBar != null)
 		{

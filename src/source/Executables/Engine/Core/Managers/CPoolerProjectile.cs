@@ -158,8 +158,8 @@ public class CPoolerProjectile
 	        newProjectile.AddAction(action);
 	        return newProjectile;
 		}else{
-			CEntity owner = CEntityManager.Instance.FindEntityByUDID((uint)ownerUDID);
-			CEntity target = CEntityManager.Instance.FindEntityByUDID((uint)targetUDID);
+			CEntity owner = CEntityManager.Instance.FindEntityByUDID(ownerUDID);
+			CEntity target = CEntityManager.Instance.FindEntityByUDID(targetUDID);
 		
 			Vector3 start = CGameUtility.GetDummyPosition(owner,(EDummyType)dummyType);
 			Vector3 end = target.GetPosition()+Vector3.up*5;
@@ -194,7 +194,7 @@ public class CPoolerProjectile
 		                                     ushort damageLight,
 		                                     MOBA.EHitType hitType = default(MOBA.EHitType))
 	{		
-		CEntity owner = CEntityManager.Instance.FindEntityByUDID((uint)ownerid);
+		CEntity owner = CEntityManager.Instance.FindEntityByUDID(ownerid);
 		Vector3 start = CGameUtility.GetDummyPosition(owner,EDummyType.ProjectileOutput);
 		Vector3 end = target;
 		

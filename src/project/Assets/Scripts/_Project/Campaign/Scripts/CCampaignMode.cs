@@ -916,7 +916,7 @@ public class CCampaignMode
 			}
 			else
 			{
-				CPoolerManager.Instance.UseUGUI_FilledChase(cCharacter);
+				CPoolerManager.Instance.UseUGUI_FilledChase(cCharacter, "FilledChase");
 			}
 			JShadowManager.Instance.CreateShadow(cCharacter);
 			if (cCharacter.IsHero() || cCharacter.IsPet())
@@ -969,7 +969,7 @@ public class CCampaignMode
 			}
 			else
 			{
-				CPoolerManager.Instance.UseUGUI_FilledChase(cCharacter);
+				CPoolerManager.Instance.UseUGUI_FilledChase(cCharacter, "FilledChase");
 			}
 			if (mLoadingFrame == mLoadingTarget && mCurPieceIndex < CDataManager.Instance.CampaignNodeConfig.Pieces.Length - 1)
 			{
@@ -1279,7 +1279,7 @@ public class CCampaignMode
 
 	private bool LoadUserInput()
 	{
-		CEntity cEntity = CEntityManager.Instance.CreateObject(EEntityType.UserInput, "input");
+		CEntity cEntity = CEntityManager.Instance.CreateObject(EEntityType.UserInput, "input", "", true, true, false);
 		if (cEntity != null)
 		{
 			mInputController = cEntity.UnityGameObject.GetComponent<CInputController>();
@@ -1445,7 +1445,7 @@ public class CCampaignMode
 		{
 			AdjustCamera();
 			mPlayPanel = (CPlayPanel)CUGUIManager.Instance.GetPanel("PlayPanel");
-			mPlayPanel.HideBackground();
+			mPlayPanel.HideBackground(1);
 			mPlayPanel.SetQuit(CMatchManager.Instance.Quit);
 			mCurPieceIndex = 1;
 			_LoadEnviromentForPiece();
@@ -2072,7 +2072,7 @@ public class CCampaignMode
 	{
 		Time.timeScale = 1f;
 		CAudioManager.Instance.OnActionpharseEnd();
-		CUGUIManager.Instance.ShowPanelOfScene(CUGUIManager.Instance.PopFlow("CampaignMapPanel"), sceneChange: false);
+		CUGUIManager.Instance.ShowPanelOfScene(CUGUIManager.Instance.PopFlow("CampaignMapPanel"), true);
 		SendEnergyOutUseQuitAnalyticReport();
 	}
 
@@ -2217,7 +2217,7 @@ public class CCampaignMode
 			CEntity enemy = enemies[i];
 			if (enemy.GetHealth() <= enemyInfo.Extra.RecallHP)
 			{
-				int[] recallIndexes = enemyInfo.Extra.RecallIndexes;
+				ushort[] recallIndexes = enemyInfo.Extra.RecallIndexes;
 				foreach (int num in recallIndexes)
 				{
 					CEntity cEntity = CEntityManager.Instance.FindEntityByIndex(num);
@@ -2464,7 +2464,7 @@ public class CCampaignMode
 			mTimerPlaying.SetCountDown(3f);
 			mMatchPlaying = EMatchPlaying.StopRecording;
 			SetResult(EMatchResult.Lose);
-			CAudioManager.Instance.StopMusic2D(immediate: true, 1f);
+			CAudioManager.Instance.StopMusic2D(false, 1f);
 			int num = CGameUtility.RandomInRange(0, 50) % CDataManager.BGM_MISSION_LOSE.Length;
 			CAudioManager.Instance.PlayMusic2D(CDataManager.BGM_COMMON_BASE_PATH, CDataManager.BGM_MISSION_LOSE[num], 1f, 1f, false, string.Empty, string.Empty);
 			mTotalNodeTime += curPieceTime;
@@ -2484,7 +2484,7 @@ public class CCampaignMode
 				mTimerPlaying.SetCountDown(3f);
 				mMatchPlaying = EMatchPlaying.StopRecording;
 				SetResult(EMatchResult.Win);
-				CAudioManager.Instance.StopMusic2D(immediate: true, 1f);
+				CAudioManager.Instance.StopMusic2D(false, 1f);
 				int num2 = CGameUtility.RandomInRange(0, 50) % CDataManager.BGM_MISSION_VICTORY.Length;
 				CAudioManager.Instance.PlayMusic2D(CDataManager.BGM_COMMON_BASE_PATH, CDataManager.BGM_MISSION_VICTORY[num2], 1f, 1f, false, string.Empty, string.Empty);
 			}
