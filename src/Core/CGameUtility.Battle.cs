@@ -81,14 +81,7 @@ public static partial class CGameUtility
 			return;
 		}
 
-		List<CCharacter> lsTarget = new List<CCharacter>();
-		foreach (CCharacter target in _ScanTargets(attacker, attacker.Team, lsHitList, eScanMode))
-		{
-			if (_IsInCircle(target.GetPosition(), vCenter, nRange, 0))
-			{
-				lsTarget.Add(target);
-			}
-		}
+		List<CCharacter> lsTarget = _ScanTargets(attacker, attacker.Team, lsHitList, eScanMode, position => _IsInCircle(position, vCenter, nRange, 0));
 
 		_ApplyDamageToTargets(attacker, lsTarget, lsHitList, 1.0f,
 							  nPhysicDamage, nFireDamage, nIceDamage, nLightningDamage, nPoisonDamage, nDarknessDamage, nArcaneDamage, nLightDamage,
@@ -149,14 +142,7 @@ public static partial class CGameUtility
 		}
 
 		Vector3 vForward = qRotation * Vector3.forward;
-		List<CCharacter> lsTarget = new List<CCharacter>();
-		foreach (CCharacter target in _ScanTargets(attacker, attacker.Team, lsHitList, eScanMode))
-		{
-			if (_IsInArc(target.GetPosition(), vCenter, nRange, nAngle, vForward))
-			{
-				lsTarget.Add(target);
-			}
-		}
+		List<CCharacter> lsTarget = _ScanTargets(attacker, attacker.Team, lsHitList, eScanMode, position => _IsInArc(position, vCenter, nRange, nAngle, vForward));
 
 		_ApplyDamageToTargets(attacker, lsTarget, lsHitList, 1.0f,
 							  nPhysicDamage, nFireDamage, nIceDamage, nLightningDamage, nPoisonDamage, nDarknessDamage, nArcaneDamage, nLightDamage,
@@ -178,14 +164,7 @@ public static partial class CGameUtility
 			return;
 		}
 
-		List<CCharacter> lsTarget = new List<CCharacter>();
-		foreach (CCharacter target in _ScanTargets(attacker, attacker.Team, lsHitList, eScanMode))
-		{
-			if (_IsInStraight(target.GetPosition(), vStart, nRange, vDirection, nWidth))
-			{
-				lsTarget.Add(target);
-			}
-		}
+		List<CCharacter> lsTarget = _ScanTargets(attacker, attacker.Team, lsHitList, eScanMode, position => _IsInStraight(position, vStart, nRange, vDirection, nWidth));
 
 		_ApplyDamageToTargets(attacker, lsTarget, lsHitList, 1.0f,
 							  nPhysicDamage, nFireDamage, nIceDamage, nLightningDamage, nPoisonDamage, nDarknessDamage, nArcaneDamage, nLightDamage,
@@ -207,14 +186,7 @@ public static partial class CGameUtility
 			return;
 		}
 
-		List<CCharacter> lsTarget = new List<CCharacter>();
-		foreach (CCharacter target in _ScanTargets(attacker, attacker.Team, lsHitList, eScanMode))
-		{
-			if (_IsInPlus(target.GetPosition(), vCenter, nRange, vDirection, nThick))
-			{
-				lsTarget.Add(target);
-			}
-		}
+		List<CCharacter> lsTarget = _ScanTargets(attacker, attacker.Team, lsHitList, eScanMode, position => _IsInPlus(position, vCenter, nRange, vDirection, nThick));
 
 		_ApplyDamageToTargets(attacker, lsTarget, lsHitList, 1.0f,
 							  nPhysicDamage, nFireDamage, nIceDamage, nLightningDamage, nPoisonDamage, nDarknessDamage, nArcaneDamage, nLightDamage,
@@ -346,14 +318,7 @@ public static partial class CGameUtility
 			return;
 		}
 
-		List<CCharacter> lsTarget = new List<CCharacter>();
-		foreach (CCharacter target in _ScanTargets(caster, caster.Team, lsHitList, eScanMode))
-		{
-			if (_IsInCircle(target.GetPosition(), vCenter, nRange, 0))
-			{
-				lsTarget.Add(target);
-			}
-		}
+		List<CCharacter> lsTarget = _ScanTargets(caster, caster.Team, lsHitList, eScanMode, position => _IsInCircle(position, vCenter, nRange, 0));
 		_ApplyBuffToTargets(caster, lsTarget, lsHitList, buffID, data);
 	}
 
@@ -368,14 +333,7 @@ public static partial class CGameUtility
 		}
 
 		Vector3 vForward = qRotation * Vector3.forward;
-		List<CCharacter> lsTarget = new List<CCharacter>();
-		foreach (CCharacter target in _ScanTargets(caster, caster.Team, lsHitList, eScanMode))
-		{
-			if (_IsInArc(target.GetPosition(), vCenter, nRange, nAngle, vForward))
-			{
-				lsTarget.Add(target);
-			}
-		}
+		List<CCharacter> lsTarget = _ScanTargets(caster, caster.Team, lsHitList, eScanMode, position => _IsInArc(position, vCenter, nRange, nAngle, vForward));
 		_ApplyBuffToTargets(caster, lsTarget, lsHitList, buffID, data);
 	}
 
@@ -389,14 +347,7 @@ public static partial class CGameUtility
 			return;
 		}
 
-		List<CCharacter> lsTarget = new List<CCharacter>();
-		foreach (CCharacter target in _ScanTargets(caster, caster.Team, lsHitList, eScanMode))
-		{
-			if (_IsInStraight(target.GetPosition(), vStart, nRange, vDirection, nWidth))
-			{
-				lsTarget.Add(target);
-			}
-		}
+		List<CCharacter> lsTarget = _ScanTargets(caster, caster.Team, lsHitList, eScanMode, position => _IsInStraight(position, vStart, nRange, vDirection, nWidth));
 		_ApplyBuffToTargets(caster, lsTarget, lsHitList, buffID, data);
 	}
 
@@ -410,14 +361,7 @@ public static partial class CGameUtility
 			return;
 		}
 
-		List<CCharacter> lsTarget = new List<CCharacter>();
-		foreach (CCharacter target in _ScanTargets(caster, caster.Team, lsHitList, eScanMode))
-		{
-			if (_IsInPlus(target.GetPosition(), vCenter, nRange, vDirection, nThick))
-			{
-				lsTarget.Add(target);
-			}
-		}
+		List<CCharacter> lsTarget = _ScanTargets(caster, caster.Team, lsHitList, eScanMode, position => _IsInPlus(position, vCenter, nRange, vDirection, nThick));
 		_ApplyBuffToTargets(caster, lsTarget, lsHitList, buffID, data);
 	}
 
@@ -533,7 +477,7 @@ public static partial class CGameUtility
 	/// bit 2: with bit 1, without the caster itself ("WithOutMC"); without bit 1, every team ("All").
 	/// Characters whose object is inactive (not in play yet) and the UDIDs of lsIgnore are left out.
 	/// </summary>
-	private static List<CCharacter> _ScanTargets(CEntity caster, ETeam team, List<ushort> lsIgnore, EScanMode eScanMode)
+	private static List<CCharacter> _ScanTargets(CEntity caster, ETeam team, List<ushort> lsIgnore, EScanMode eScanMode, Predicate<Vector3> isInShape = null)
 	{
 		List<CCharacter> result = new List<CCharacter>();
 		if (CEntityManager.Instance == null || CEntityManager.Instance.Characters == null)
@@ -574,6 +518,10 @@ public static partial class CGameUtility
 				continue;
 			}
 			if (lsIgnore != null && lsIgnore.Contains(target.UDID))
+			{
+				continue;
+			}
+			if (isInShape != null && !isInShape(target.GetPosition()))
 			{
 				continue;
 			}
