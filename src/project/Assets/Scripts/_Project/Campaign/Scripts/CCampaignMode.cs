@@ -2218,7 +2218,7 @@ public class CCampaignMode
 			if (enemy.GetHealth() <= enemyInfo.Extra.RecallHP)
 			{
 				ushort[] recallIndexes = enemyInfo.Extra.RecallIndexes;
-				foreach (int num in recallIndexes)
+				foreach (ushort num in recallIndexes)
 				{
 					CEntity cEntity = CEntityManager.Instance.FindEntityByIndex(num);
 					if (cEntity != null && !cEntity.UnityGameObject.activeSelf)
