@@ -81,9 +81,9 @@ public class CCampaignDefeatPopup : CUGUIBase {
         switch (gameMode)
         {
             case MOBA.EGameMode.Campaign:
-                if (CUGUIManager.Instance.CheckFlowExist("HeroInfoV2Panel"))
+                if (CUGUIManager.Instance.CheckFlowExist("HeroInfoPanel"))
                 {
-                    CUGUIManager.Instance.ShowPanelOfScene(CUGUIManager.Instance.PopFlow("HeroInfoV2Panel"), this._ReloadNodeInfoPanel, true);
+                    CUGUIManager.Instance.ShowPanelOfScene(CUGUIManager.Instance.PopFlow("HeroInfoPanel"), this._ReloadNodeInfoPanel, true);
                 }
                 else
                 {
@@ -91,7 +91,7 @@ public class CCampaignDefeatPopup : CUGUIBase {
                 }
                 break;
             case MOBA.EGameMode.Crusade:
-                CUGUIManager.Instance.ShowPanelOfScene(CUGUIManager.Instance.PopFlow("MOBAMapPanel"), true);
+                CUGUIManager.Instance.ShowPanelOfScene(CUGUIManager.Instance.PopFlow("CrusadeMapPanel"), true);
                 break;
         }
         CUGUIManager.Instance.ShowPopupOnTop("LoadingPopup");
@@ -117,7 +117,7 @@ public class CCampaignDefeatPopup : CUGUIBase {
                 }
                 break;
             case MOBA.EGameMode.Crusade:
-                CUGUIManager.Instance.ShowPanelOfScene(CUGUIManager.Instance.PopFlow("MOBAMapPanel"), true);
+                CUGUIManager.Instance.ShowPanelOfScene(CUGUIManager.Instance.PopFlow("CrusadeMapPanel"), true);
                 break;
         }
         CUGUIManager.Instance.ShowPopupOnTop("LoadingPopup");

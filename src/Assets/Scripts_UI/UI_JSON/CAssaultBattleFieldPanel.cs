@@ -373,7 +373,7 @@ public class CAssaultBattleFieldPanel
 	//
 	private void _LoadItems ( )
 	{
-		CAssaultInfo info = CDataManager.Instance.AssaultInfo;
+		JAssaultInfo info = CDataManager.Instance.AssaultInfo;
 		mPhoenixDownIcon.sprite = CUGUIAssetManager.LoadAvatar ( info.GetPhoenixDownInfo ( 1 ).Avatar );
 		mHealthPotionIcon.sprite = CUGUIAssetManager.LoadAvatar ( info.GetHealthPotionInfo ( JUserProfile.Instance.AssaultMatch.HealthPotionLevel ).Avatar );
 		mFuryPotionIcon.sprite = CUGUIAssetManager.LoadAvatar ( info.GetFuryPotionInfo ( JUserProfile.Instance.AssaultMatch.FuryPotionLevel ).Avatar );

@@ -303,7 +303,7 @@ public class CCampaignVictoryPopup : CUGUIBase
             {
                 mRetry.gameObject.SetActive(curNodeInfo.Type == MOBA.ENodeType.Campaign_Main);
 
-                if (CUGUIManager.Instance.CheckFlowExist("HeroInfoV2Panel"))
+                if (CUGUIManager.Instance.CheckFlowExist("HeroInfoPanel"))
                 {
                     mNext.gameObject.SetActive(false);
                     return;

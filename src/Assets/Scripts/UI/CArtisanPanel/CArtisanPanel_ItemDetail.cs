@@ -319,7 +319,7 @@ public class CArtisanPanel_ItemDetail
             
             JSkillInfo skill = CDataManager.Instance.GetSkillInfo(gemAbility[i].ToString());
 
-            bool isActive = gem.Level >= JGem.UNLOCK_ABILITY[i] ? true : false;
+            bool isActive = gem.Level >= (int)JGem.UNLOCK_ABILITY[i] ? true : false;
             UInt16 abilityLevel = (UInt16)Mathf.Max(0, (gem.Level + gemAbilityOffset[i] - 1));
 
             ability = new CAbility(CArtisan.Instance.Character, gemAbility[i], abilityLevel);

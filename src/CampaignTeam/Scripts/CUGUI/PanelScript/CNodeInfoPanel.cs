@@ -546,10 +546,10 @@ public class CNodeInfoPanel : CUGUIBase {
                     if (CUserCache.GetGameAction() == EGameAction.ShowMOBAChapterInfo) {
                         CUGUIManager.Instance.ShowPopup("LoadingPopup", string.Empty);
 
-                        CCrusadeMapPanel panel = (CCrusadeMapPanel)CUGUIManager.Instance.GetPanel("MOBAMapPanel");
+                        CCrusadeMapPanel panel = (CCrusadeMapPanel)CUGUIManager.Instance.GetPanel("CrusadeMapPanel");
                         panel.OnCrusadeStart(CUserCache.GetCrusadeCurrentLevelID());
 
-                        CUGUIManager.Instance.ShowPanelOfScene("MOBAMapPanel", true);
+                        CUGUIManager.Instance.ShowPanelOfScene("CrusadeMapPanel", true);
                     }
                     CUGUIManager.Instance.ShowPanelOfScene("TeamSelectionPanel", true);
                 } break;
