@@ -71,7 +71,7 @@ public class CAssaultVictoryPopup : CUGUIBase {
 
     public override void OnEnter()
     {
-        if (CLanguageManager.defaultLanguage == SystemLanguage.English)
+        if (CLanguageManager.defaultLanguage == ELanguageMode.ENGLISH)
         {
             mDecorTitle.sprite = CUGUIAssetManager.LoadAtlas_General2("Result_victory");
         }

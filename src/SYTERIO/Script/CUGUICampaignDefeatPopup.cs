@@ -48,7 +48,7 @@ public class CCampaignDefeatPopup : CUGUIBase {
 
     public override void OnEnter()
     {
-        if (CLanguageManager.defaultLanguage == SystemLanguage.English)
+        if (CLanguageManager.defaultLanguage == ELanguageMode.ENGLISH)
         {
             mDecorTitle.sprite = CUGUIAssetManager.LoadAtlas_General2("Result_defeated");
         }

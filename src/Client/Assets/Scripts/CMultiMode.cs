@@ -686,7 +686,7 @@ public class CMultiMode
 	}
 	void _Disconnect()
 	{
-		CDialog2ButtonsPopup pop = CUGUIManager.Instance.ShowPopup<CDialog2ButtonsPopup>("Dialog2ButtonsPopup", string.Empty);
+		CDialog2ButtonsPopup pop = (CDialog2ButtonsPopup)CUGUIManager.Instance.ShowPopup("Dialog2ButtonsPopup", string.Empty);
 		pop.SetContent("Disconnected", "...", CLanguageManager.LoadKey("_main_btnClose"), "retry");
 		pop.SetAction(OnClickClose, OnClickRetry);
 	}
@@ -974,7 +974,7 @@ public class CMultiMode
 
 	private bool CaseWin()
 	{
-		CDialog2ButtonsPopup pop = CUGUIManager.Instance.ShowPopup<CDialog2ButtonsPopup>("Dialog2ButtonsPopup", string.Empty);
+		CDialog2ButtonsPopup pop = (CDialog2ButtonsPopup)CUGUIManager.Instance.ShowPopup("Dialog2ButtonsPopup", string.Empty);
 		pop.SetContent("YOU WIN", "Strong, so strong!!!", "Retry", "Close");
 		pop.SetAction(_OnClickRetry, _OnClickClose);
 		return true;
@@ -982,7 +982,7 @@ public class CMultiMode
 	
 	private bool CaseLose()
 	{
-		CDialog2ButtonsPopup pop = CUGUIManager.Instance.ShowPopup<CDialog2ButtonsPopup>("Dialog2ButtonsPopup", string.Empty);
+		CDialog2ButtonsPopup pop = (CDialog2ButtonsPopup)CUGUIManager.Instance.ShowPopup("Dialog2ButtonsPopup", string.Empty);
 		pop.SetContent("YOU LOSE", "Your team has destroyed", "Retry", "Close");
 		pop.SetAction(_OnClickRetry, _OnClickClose);
 		return true;

@@ -109,7 +109,7 @@ public class CCampaignVictoryPopup : CUGUIBase
 
     public override void OnEnter()
     {
-        if (CLanguageManager.defaultLanguage == ELanguage.ENGLISH)
+        if (CLanguageManager.defaultLanguage == ELanguageMode.ENGLISH)
         {
             mDecorTitle.sprite = CUGUIAssetManager.LoadAtlas_General2("Result_victory");
         }

@@ -2,12 +2,9 @@ using UnityEngine;
 using Lidgren.Network;
 using System;
 using JNetworkLayer;
-using CCLib;
-using JSimulation;
 using JCore;
 using System.Collections.Generic;
 using System.Linq;
-using MOBA.Network;
 using MOBA;
 using JCore.MiniJSON;
 

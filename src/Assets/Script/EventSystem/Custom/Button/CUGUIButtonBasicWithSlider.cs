@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using DG.Tweening;
-using UnityEngine.UI.Extensions;
 
 public class CUGUIButtonBasicWithSlider : CUGUIButton
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using Lidgren.Network;
 using JNetworkLayer;
 using JCore;
-using JClientInterface;
 
 public class CMOBA : JTimeDelegate, JExternalFunction
 {
