@@ -420,7 +420,8 @@ public class CCharacterController : MonoBehaviour, IMobaFixupdate, JUnityControl
 
     public void ExitState(EAnimState animState)
     {
-        List<GameObject> animExitState = dicExitState[animState];
+        List<GameObject> animExitState;
+        if (!dicExitState.TryGetValue(animState, out animExitState)) return;
         for (int i = 0; i < animExitState.Count;i++ )
         {
             CPoolerManager.Instance.ReturnParticleImmediate( animExitState[i]);
