@@ -86,7 +86,7 @@ public class CDLCPanel : CUGUIBase
 #if UNITY_EDITOR || UNITY_IOS || UNITY_ANDROID
         CUGUIManager.Instance.ShowPanelOfScene( "LoginPanel", true );
 #else
-        CUGUIManager.Instance.ShowPanelOfScene( "LoginPanel", false );
+        CUGUIManager.Instance.ShowPanelOfScene( "LoginPanel", true );
 #endif
     }
 

@@ -1,0 +1,540 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Player
+{
+	/// <summary>
+	/// The host of the game on the Unity stand-in: what the engine's scenes hold and what the player's fingers and
+	/// eyes do. It builds the roots of each scene (cameras, the three canvases with the panels that the scene holds,
+	/// the EventSystem, the game's CUGUIConfig, and once the analytics' "GAInit"), builds them again after each
+	/// scene load, runs the frame loop and plays typed commands:
+	///   click &lt;object path&gt;         a finger down and up on the object, through the EventSystem
+	///   type &lt;object path&gt; &lt;text&gt;    the InputField's text, then the end of its edit
+	///   frames &lt;n&gt;                  n frames
+	///   screen                      the active UI: object paths with their text, sprite and button state
+	///   quit
+	/// A path is the object's full path from its root ("Canvas/LoginPanel/Login_01/Login") or the end of one
+	/// ("Login_01/Login"), when it names one active object only. After click and type the frames run until the
+	/// UI settles.
+	/// </summary>
+	public class PlayerHost
+	{
+		#region Constants
+		public const string FIRST_SCENE			= "StartingupScene";
+
+		public const float	FRAME_TIME			= 0.05f;
+
+		// The UI has settled when the screen stays the same this many frames and this long (the game's server answers in real time)...
+		private const int	SETTLE_FRAMES		= 20;
+		private const int	SETTLE_MS			= 400;
+		// ...or, at the latest, after this many frames
+		private const int	MAX_SETTLE_FRAMES	= 1200;
+		private const int	FRAME_SLEEP_MS		= 5;
+
+		private const string PANEL_PATH			= "Prefabs/UGUI/Panels/";
+
+		// The panels that each scene of the game holds (CUGUIManager shows them without loading them: IsLoadDefault),
+		// under Canvas; the HUD's view goes under CanvasOnTop as "HUD". The play scenes hold their play panel.
+		private static readonly Dictionary<string, string[]> s_ScenePanels = new Dictionary<string, string[]>
+		{
+			{ "StartingupScene",	new string[] { "DLCPanel", "LoginPanel" } },
+			{ "MainMenuScene",		new string[] { "MainMenuPanel", "MailBoxPanel" } },
+		};
+
+		private static readonly Dictionary<string, string> s_SceneHUD = new Dictionary<string, string>
+		{
+			{ "MainMenuScene",		"HUDPanel" },
+		};
+		#endregion
+
+		#region Member
+		private bool			m_IsStarted;
+		private bool			m_IsQuit;
+		private List<string>	m_Errors = new List<string>();
+		#endregion
+
+		#region Properties
+		public bool IsQuit
+		{
+			get { return m_IsQuit; }
+		}
+
+		/// <summary>The errors and exceptions the game has logged since the start.</summary>
+		public List<string> Errors
+		{
+			get { return m_Errors; }
+		}
+
+		public string SceneName
+		{
+			get { return SceneManager.GetActiveScene().name; }
+		}
+		#endregion
+
+		#region Start and stop
+		/// <summary>Loads the first scene and runs the frames until its UI settles.</summary>
+		public void Start()
+		{
+			if (m_IsStarted)
+			{
+				return;
+			}
+			m_IsStarted = true;
+			m_IsQuit = false;
+
+			SceneManager.sceneLoaded += OnSceneLoaded;
+			Application.logMessageReceived += OnLogMessage;
+			Application.quitting += OnQuitting;
+
+			SceneManager.LoadScene(FIRST_SCENE);
+			Settle();
+		}
+
+		/// <summary>Ends the game: every object of the scenes, the kept ones too, is destroyed.</summary>
+		public void Stop()
+		{
+			if (!m_IsStarted)
+			{
+				return;
+			}
+			m_IsStarted = false;
+
+			SceneManager.sceneLoaded -= OnSceneLoaded;
+			Application.logMessageReceived -= OnLogMessage;
+			Application.quitting -= OnQuitting;
+
+			foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+			{
+				UnityEngine.Object.DestroyImmediate(root);
+			}
+		}
+		#endregion
+
+		#region Commands
+		/// <summary>Plays one typed command and returns what it prints.</summary>
+		public string Execute(string line)
+		{
+			line = line == null ? string.Empty : line.Trim();
+			if (line.Length == 0)
+			{
+				return string.Empty;
+			}
+
+			int space = line.IndexOf(' ');
+			string command = (space < 0 ? line : line.Substring(0, space)).ToLowerInvariant();
+			string rest = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
+
+			switch (command)
+			{
+				case "click":
+					return Click(rest);
+				case "type":
+					return Type(rest);
+				case "frames":
+					return Frames(rest);
+				case "screen":
+					return Screen();
+				case "quit":
+					m_IsQuit = true;
+					return "bye";
+				default:
+					return "unknown command: " + command + " (click <path>, type <path> <text>, frames <n>, screen, quit)";
+			}
+		}
+
+		private string Click(string path)
+		{
+			string error;
+			GameObject target = FindActive(path, out error);
+			if (target == null)
+			{
+				return error;
+			}
+			StandaloneInputModule module = InputModule();
+			if (module == null)
+			{
+				return "no EventSystem with an input module";
+			}
+
+			string targetPath = PathOf(target);
+			bool clicked = module.Tap(target);
+			Settle();
+			return clicked ? "clicked " + targetPath : "nothing took the click on " + targetPath;
+		}
+
+		private string Type(string args)
+		{
+			string path;
+			string text;
+			if (args.StartsWith("\""))
+			{
+				int end = args.IndexOf('"', 1);
+				if (end < 0)
+				{
+					return "usage: type <path> <text>";
+				}
+				path = args.Substring(1, end - 1);
+				text = args.Substring(end + 1).TrimStart();
+			}
+			else
+			{
+				int space = args.IndexOf(' ');
+				path = space < 0 ? args : args.Substring(0, space);
+				text = space < 0 ? string.Empty : args.Substring(space + 1);
+			}
+
+			string error;
+			GameObject target = FindActive(path, out error);
+			if (target == null)
+			{
+				return error;
+			}
+			StandaloneInputModule module = InputModule();
+			if (module == null)
+			{
+				return "no EventSystem with an input module";
+			}
+
+			string targetPath = PathOf(target);
+			bool typed = module.Type(target, text);
+			Settle();
+			return typed ? "typed \"" + text + "\" into " + targetPath : targetPath + " takes no text";
+		}
+
+		private string Frames(string count)
+		{
+			int n;
+			if (!int.TryParse(count, NumberStyles.Integer, CultureInfo.InvariantCulture, out n) || n < 0)
+			{
+				return "usage: frames <n>";
+			}
+			for (int i = 0; i < n && !m_IsQuit; i++)
+			{
+				RunFrame();
+			}
+			return "ran " + n + " frames";
+		}
+
+		/// <summary>The active UI, as the renderer would draw it: each active object of the canvases that shows something.</summary>
+		public string Screen()
+		{
+			StringBuilder builder = new StringBuilder();
+			builder.Append("scene ").Append(SceneName).Append('\n');
+			foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+			{
+				if (root != null && root.activeInHierarchy && root.GetComponent<Canvas>() != null)
+				{
+					Describe(root.transform, root.name, builder);
+				}
+			}
+			return builder.ToString().TrimEnd('\n');
+		}
+		#endregion
+
+		#region Frames
+		private void RunFrame()
+		{
+			PlayerLoop.RunFrame(FRAME_TIME);
+			Thread.Sleep(FRAME_SLEEP_MS);
+		}
+
+		// Runs frames until the screen has stayed the same for a while and shows no loading.
+		private void Settle()
+		{
+			string last = null;
+			int stableFrames = 0;
+			Stopwatch stable = Stopwatch.StartNew();
+			for (int i = 0; i < MAX_SETTLE_FRAMES && !m_IsQuit; i++)
+			{
+				RunFrame();
+				string now = Screen();
+				if (now != last)
+				{
+					last = now;
+					stableFrames = 0;
+					stable.Restart();
+					continue;
+				}
+				stableFrames++;
+				if (stableFrames >= SETTLE_FRAMES && stable.ElapsedMilliseconds >= SETTLE_MS && !IsLoading())
+				{
+					return;
+				}
+			}
+		}
+
+		// The game's loading popup is up: an answer of the server is awaited.
+		private static bool IsLoading()
+		{
+			GameObject top = GameObject.Find("CanvasOnTop");
+			Transform popup = top == null ? null : top.transform.Find("Popup/Loading");
+			return popup != null && popup.gameObject.activeInHierarchy;
+		}
+		#endregion
+
+		#region Scenes
+		private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+		{
+			BuildScene(scene.name);
+		}
+
+		// What the scene holds: the cameras, the canvases with the scene's panels, the EventSystem and the game's
+		// CUGUIConfig; the analytics' GAInit is kept across scenes (CAnalyticReportHandler), so it is made once.
+		private static void BuildScene(string sceneName)
+		{
+			GameObject mainCamera = new GameObject("Main Camera");
+			mainCamera.tag = "MainCamera";
+			mainCamera.AddComponent<Camera>();
+
+			GameObject uiCameraObject = new GameObject("UICamera");
+			Camera uiCamera = uiCameraObject.AddComponent<Camera>();
+			uiCamera.orthographic = true;
+
+			GameObject canvasBG = NewCanvas("CanvasBG", uiCamera, 0);
+			NewChild(canvasBG, "Background");
+
+			GameObject canvas = NewCanvas("Canvas", uiCamera, 1);
+			string[] panels;
+			if (s_ScenePanels.TryGetValue(sceneName, out panels))
+			{
+				foreach (string panel in panels)
+				{
+					GameObject view = NewView(PANEL_PATH + panel, panel, canvas);
+					if (view != null)
+					{
+						view.SetActive(false);
+					}
+				}
+			}
+
+			GameObject canvasOnTop = NewCanvas("CanvasOnTop", uiCamera, 2);
+			string hudPanel;
+			GameObject hud = null;
+			if (s_SceneHUD.TryGetValue(sceneName, out hudPanel))
+			{
+				hud = NewView(PANEL_PATH + hudPanel, "HUD", canvasOnTop);
+			}
+			if (hud == null)
+			{
+				hud = NewChild(canvasOnTop, "HUD");
+			}
+			hud.SetActive(false);
+			NewChild(canvasOnTop, "Popup");
+
+			GameObject eventSystem = new GameObject("EventSystem");
+			eventSystem.AddComponent<EventSystem>();
+			eventSystem.AddComponent<StandaloneInputModule>();
+
+			GameObject config = new GameObject("UGUIConfig");
+			config.AddComponent<CUGUIConfig>().DefaultScene = sceneName;
+
+			if (GameObject.Find("GAInit") == null)
+			{
+				GameObject analytics = new GameObject("GAInit");
+				analytics.AddComponent<GoogleAnalyticsV3>();
+				analytics.AddComponent<CAnalyticReportHandler>();
+			}
+		}
+
+		private static GameObject NewCanvas(string name, Camera camera, int sortingOrder)
+		{
+			GameObject go = new GameObject(name, typeof(RectTransform));
+			Canvas canvas = go.AddComponent<Canvas>();
+			canvas.renderMode = RenderMode.ScreenSpaceCamera;
+			canvas.worldCamera = camera;
+			canvas.sortingOrder = sortingOrder;
+			go.AddComponent<CanvasScaler>();
+			go.AddComponent<GraphicRaycaster>();
+			return go;
+		}
+
+		private static GameObject NewChild(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name, typeof(RectTransform));
+			go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+
+		private static GameObject NewView(string path, string name, GameObject parent)
+		{
+			UnityEngine.Object view = Resources.Load(path);
+			if (view == null)
+			{
+				UnityEngine.Debug.LogError("[Player] The scene's view " + path + " is missing");
+				return null;
+			}
+			GameObject go = (GameObject)UnityEngine.Object.Instantiate(view);
+			go.name = name;
+			go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+		#endregion
+
+		#region Objects
+		private static StandaloneInputModule InputModule()
+		{
+			GameObject go = GameObject.Find("EventSystem");
+			return go == null ? null : go.GetComponent<StandaloneInputModule>();
+		}
+
+		// The active object at path: a full path from a root, or the end of exactly one active object's path.
+		private static GameObject FindActive(string path, out string error)
+		{
+			error = null;
+			path = path.Trim().Trim('/');
+			if (path.Length == 0)
+			{
+				error = "no object path given";
+				return null;
+			}
+
+			List<GameObject> matches = new List<GameObject>();
+			foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+			{
+				if (root != null && root.activeInHierarchy)
+				{
+					Collect(root.transform, root.name, path, matches);
+				}
+			}
+
+			foreach (GameObject go in matches)
+			{
+				if (PathOf(go) == path)
+				{
+					return go;
+				}
+			}
+			if (matches.Count == 1)
+			{
+				return matches[0];
+			}
+			if (matches.Count == 0)
+			{
+				error = "no active object at " + path;
+				return null;
+			}
+
+			StringBuilder builder = new StringBuilder("more than one active object at " + path + ":");
+			foreach (GameObject go in matches)
+			{
+				builder.Append("\n  ").Append(PathOf(go));
+			}
+			error = builder.ToString();
+			return null;
+		}
+
+		private static void Collect(Transform t, string fullPath, string path, List<GameObject> matches)
+		{
+			if (fullPath == path || fullPath.EndsWith("/" + path, StringComparison.Ordinal))
+			{
+				matches.Add(t.gameObject);
+			}
+			for (int i = 0; i < t.childCount; i++)
+			{
+				Transform child = t.GetChild(i);
+				if (child.gameObject.activeSelf)
+				{
+					Collect(child, fullPath + "/" + child.name, path, matches);
+				}
+			}
+		}
+
+		private static string PathOf(GameObject go)
+		{
+			string path = go.name;
+			for (Transform t = go.transform.parent; t != null; t = t.parent)
+			{
+				path = t.name + "/" + path;
+			}
+			return path;
+		}
+
+		// One line for each active object that shows something: its text, its sprite, its button or field.
+		private static void Describe(Transform t, string path, StringBuilder builder)
+		{
+			GameObject go = t.gameObject;
+			StringBuilder line = new StringBuilder();
+
+			Text text = go.GetComponent<Text>();
+			if (text != null && text.enabled)
+			{
+				line.Append("  text \"").Append(Escape(text.text)).Append('"');
+			}
+			Image image = go.GetComponent<Image>();
+			if (image != null && image.enabled)
+			{
+				line.Append("  image");
+				if (image.sprite != null)
+				{
+					line.Append(' ').Append(image.sprite.name);
+				}
+			}
+			InputField field = go.GetComponent<InputField>();
+			if (field != null)
+			{
+				line.Append("  input \"").Append(Escape(field.text)).Append('"');
+			}
+			Slider slider = go.GetComponent<Slider>();
+			if (slider != null)
+			{
+				line.Append("  slider ").Append(slider.value.ToString("0.##", CultureInfo.InvariantCulture));
+			}
+			Toggle toggle = go.GetComponent<Toggle>();
+			if (toggle != null)
+			{
+				line.Append(toggle.isOn ? "  toggle on" : "  toggle off");
+			}
+			Button button = go.GetComponent<Button>();
+			if (button != null)
+			{
+				line.Append(button.interactable ? "  button" : "  button disabled");
+			}
+
+			if (line.Length > 0)
+			{
+				builder.Append(path).Append(line).Append('\n');
+			}
+
+			for (int i = 0; i < t.childCount; i++)
+			{
+				Transform child = t.GetChild(i);
+				if (child.gameObject.activeSelf)
+				{
+					Describe(child, path + "/" + child.name, builder);
+				}
+			}
+		}
+
+		private static string Escape(string s)
+		{
+			return s == null ? string.Empty : s.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\"", "\\\"");
+		}
+		#endregion
+
+		#region Log
+		private void OnLogMessage(string condition, string stackTrace, LogType type)
+		{
+			if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert)
+			{
+				lock (m_Errors)
+				{
+					m_Errors.Add(condition);
+				}
+			}
+		}
+
+		private void OnQuitting()
+		{
+			m_IsQuit = true;
+		}
+		#endregion
+	}
+}

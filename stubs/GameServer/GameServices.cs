@@ -1,0 +1,371 @@
+// The plain stand-in of the game's HTTP server: the services the client calls, answered from the data files and the players kept in memory.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	/// <summary>
+	/// Answers each service request with the text of a JResponse {"e": error (0 ok), "m": message, "d": data,
+	/// "st": server time in ms}. A player is kept per user name; every service but /auth finds it by the
+	/// request's token. It decides no rules: an action changes only what Actions.json maps its arguments to,
+	/// and an answer's profile carries only those fields (and the name), so it never undoes a change the
+	/// client made on its own side (gold it spent, exp it won).
+	/// </summary>
+	public class GameServices
+	{
+		public const int ERROR_LOGIN = 401;				// failed login, or a request without a valid token
+		public const int ERROR_UNKNOWN = 404;			// a service, method or config it does not serve
+
+		public static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+		private static readonly JsonDocumentOptions s_FileOptions = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
+
+		private class Player
+		{
+			public string UserName;
+			public string CredentialType;
+			public string AccountID;
+			public string Token;
+			public JsonObject Profile;								// the m_Data that JUserProfile reads
+			public HashSet<string> Owned = new HashSet<string>();	// the fields the answers carry
+			public JsonArray Mail;
+		}
+
+		private readonly string m_DataFolder;
+		private readonly JsonObject m_NewProfile;
+		private readonly JsonObject m_Actions;
+		private readonly JsonArray m_Mail;
+		private readonly Dictionary<string, Player> m_PlayersByName = new Dictionary<string, Player>();
+		private readonly Dictionary<string, Player> m_PlayersByToken = new Dictionary<string, Player>();
+		private readonly List<Player> m_Players = new List<Player>();
+		private int m_NextMatch;
+
+		public GameServices(string dataFolder)
+		{
+			m_DataFolder = dataFolder;
+			m_NewProfile = (JsonObject)_ReadData("Profile");
+			m_Actions = (JsonObject)_ReadData("Actions");
+			m_Mail = (JsonArray)_ReadData("Messages");
+		}
+
+		/// <summary>
+		/// The answer (a JResponse's text) to a request on path with the posted form.
+		/// </summary>
+		public string Answer(string path, Dictionary<string, string> form)
+		{
+			lock (this)
+			{
+				string method = _Get(form, "method");
+				if (path == "/auth")
+				{
+					return _Login(form);
+				}
+
+				Player player;
+				if (!m_PlayersByToken.TryGetValue(_Get(form, "token"), out player))
+				{
+					return _Error(ERROR_LOGIN, "Not logged in");
+				}
+
+				switch (path + " " + method)
+				{
+					case "/data load":		return _Ok(_LoadData(player));
+					case "/profile action":	return _Ok(_DoActions(player, _Get(form, "data")));
+					case "/profile cl_save":return _Ok(_Save(player, _Get(form, "data")));
+					case "/config get":		return _GetConfig(_Get(form, "key"));
+					case "/message me":		return _Ok(player.Mail.DeepClone());
+					case "/vcard user":		return _Ok(_UserVCards(_Get(form, "ids")));
+					case "/vcard guild":	return _Ok(new JsonObject());
+				}
+
+				if (path == "/match" && method.EndsWith("_begin"))
+				{
+					// A match id and seed; the profile is read flat here (PreReward: none)
+					JsonObject match = new JsonObject();
+					match["_id"] = method.Substring(0, method.Length - "_begin".Length) + "_" + (++m_NextMatch);
+					match["seed"] = m_NextMatch;
+					match["profile"] = _OwnedProfile(player);
+					return _Ok(match);
+				}
+				if (path == "/match" && method.EndsWith("_end"))
+				{
+					return _Ok(_ProfileAnswer(_OwnedProfile(player)));
+				}
+
+				return _Error(ERROR_UNKNOWN, "Unknown service " + path + " " + method);
+			}
+		}
+
+		#region Services
+		// service jauth, method login: any user name with a non-empty password logs in
+		private string _Login(Dictionary<string, string> form)
+		{
+			string userName = _Get(form, "userName");
+			string type = _Get(form, "type");
+			if (userName == string.Empty || _Get(form, "pass") == string.Empty)
+			{
+				return _Error(ERROR_LOGIN, "Wrong user name or password");
+			}
+
+			string key = type + ":" + userName;
+			Player player;
+			if (!m_PlayersByName.TryGetValue(key, out player))
+			{
+				player = _NewPlayer(type, userName);
+				m_PlayersByName[key] = player;
+				m_Players.Add(player);
+			}
+
+			// A new token at each login (JAccount reads the account id as its third part)
+			m_PlayersByToken.Remove(player.Token ?? string.Empty);
+			string raw = "1|" + key + "|" + player.AccountID + "|" + _Now();
+			player.Token = Convert.ToBase64String(Encoding.UTF8.GetBytes(raw));
+			m_PlayersByToken[player.Token] = player;
+
+			return _Ok(JsonValue.Create(player.Token));
+		}
+
+		private Player _NewPlayer(string type, string userName)
+		{
+			Player player = new Player();
+			player.UserName = userName;
+			player.CredentialType = type;
+			player.AccountID = "acc" + (m_Players.Count + 1);
+			player.Profile = (JsonObject)m_NewProfile.DeepClone();
+			player.Profile["Name"] = userName;
+			player.Owned.Add("Name");
+			player.Mail = (JsonArray)m_Mail.DeepClone();
+
+			// Regenerating currencies count from the player's start
+			foreach (string currency in new string[] { "Energy", "SkillPoint" })
+			{
+				JsonObject value = player.Profile[currency] as JsonObject;
+				if (value != null && (value["BeginTime"] == null || value["BeginTime"].GetValue<long>() == 0))
+				{
+					value["BeginTime"] = _Now();
+				}
+			}
+			return player;
+		}
+
+		// /data load: the whole profile, with the account's credentials (JAccount.HasSns reads accStat)
+		private JsonObject _LoadData(Player player)
+		{
+			JsonObject data = _ProfileAnswer((JsonObject)player.Profile.DeepClone());
+			data["etc"] = new JsonObject();
+			JsonObject accStat = new JsonObject();
+			accStat[player.CredentialType] = player.UserName;
+			data["accStat"] = accStat;
+			return data;
+		}
+
+		// /profile action: data = [{"name", "args"}]; only the arguments Actions.json maps are stored
+		private JsonObject _DoActions(Player player, string text)
+		{
+			JsonArray actions = _Parse(text) as JsonArray ?? new JsonArray();
+			JsonObject extra = new JsonObject();
+			foreach (JsonNode node in actions)
+			{
+				JsonObject action = node as JsonObject;
+				string name = action?["name"]?.ToString() ?? string.Empty;
+				JsonObject args = action?["args"] as JsonObject ?? new JsonObject();
+
+				JsonObject mapping = m_Actions[name] as JsonObject;
+				if (mapping != null)
+				{
+					foreach (KeyValuePair<string, JsonNode> arg in mapping)
+					{
+						if (args[arg.Key] != null)
+						{
+							string field = arg.Value.ToString();
+							player.Profile[field] = args[arg.Key].DeepClone();
+							player.Owned.Add(field);
+						}
+					}
+				}
+
+				if (name == "get_leaderboard")
+				{
+					extra["Leaderboard"] = _Leaderboard(player, args["name"]?.ToString(), args["pageSize"]);
+				}
+			}
+
+			JsonObject profile = _OwnedProfile(player);
+			foreach (KeyValuePair<string, JsonNode> pair in extra)
+			{
+				profile[pair.Key] = pair.Value?.DeepClone();
+			}
+			return _ProfileAnswer(profile);
+		}
+
+		// /profile cl_save: keeps the saved numbers and texts for the next load
+		private JsonObject _Save(Player player, string text)
+		{
+			JsonObject saved = _Parse(text) as JsonObject ?? new JsonObject();
+			foreach (KeyValuePair<string, JsonNode> pair in saved)
+			{
+				if (pair.Value is JsonValue)
+				{
+					player.Profile[pair.Key] = pair.Value.DeepClone();
+				}
+			}
+			return _ProfileAnswer(_OwnedProfile(player));
+		}
+
+		// /config get: the file Data/Config/<key>.json, answered as {"d": its JSON text} (as JGameManager reads it)
+		private string _GetConfig(string key)
+		{
+			JsonNode config = (key.IndexOfAny(new char[] { '/', '\\', '.' }) < 0) ? _ReadData("Config/" + key, false) : null;
+			if (config == null)
+			{
+				return _Error(ERROR_UNKNOWN, "No config " + key);
+			}
+
+			JsonObject data = new JsonObject();
+			data["d"] = config.ToJsonString(JsonOptions);
+			return _Ok(data);
+		}
+
+		// The account level board holds every player kept, by level; no guild board (no guilds)
+		private JsonObject _Leaderboard(Player player, string name, JsonNode pageSize)
+		{
+			JsonObject board = new JsonObject();
+			JsonArray data = new JsonArray();
+			board["data"] = data;
+			if (name != "acclevel")
+			{
+				return board;
+			}
+
+			List<Player> players = new List<Player>(m_Players);
+			players.Sort((a, b) => _Level(b).CompareTo(_Level(a)));
+			int size = (pageSize != null && int.TryParse(pageSize.ToString(), out int n)) ? n : 10;
+			for (int i = 0; i < players.Count; i++)
+			{
+				JsonObject record = new JsonObject();
+				record["rank"] = i + 1;
+				record["score"] = _Level(players[i]);
+				record["member"] = players[i].AccountID;
+				if (players[i] == player)
+				{
+					board["me"] = record.DeepClone();
+				}
+				if (i < size)
+				{
+					data.Add(record);
+				}
+			}
+			return board;
+		}
+
+		// /vcard user: a card for each id of a player kept
+		private JsonObject _UserVCards(string ids)
+		{
+			JsonObject cards = new JsonObject();
+			foreach (string id in ids.Split(',', StringSplitOptions.RemoveEmptyEntries))
+			{
+				Player player = m_Players.Find(p => p.AccountID == id);
+				if (player == null)
+				{
+					continue;
+				}
+
+				JsonObject gameData = new JsonObject();
+				gameData["Name"] = player.Profile["Name"]?.DeepClone();
+				gameData["Level"] = _Level(player);
+				gameData["Avatar"] = player.Profile["Avatar"]?.DeepClone() ?? 0;
+				JsonObject card = new JsonObject();
+				card["m_LastLogin"] = _Now();
+				card["GameData"] = gameData;
+				cards[id] = card;
+			}
+			return cards;
+		}
+		#endregion
+
+		#region Helpers
+		private static JsonObject _ProfileAnswer(JsonObject mData)
+		{
+			JsonObject profile = new JsonObject();
+			profile["m_Data"] = mData;
+			JsonObject data = new JsonObject();
+			data["profile"] = profile;
+			return data;
+		}
+
+		private static JsonObject _OwnedProfile(Player player)
+		{
+			JsonObject profile = new JsonObject();
+			foreach (string field in player.Owned)
+			{
+				profile[field] = player.Profile[field]?.DeepClone();
+			}
+			return profile;
+		}
+
+		private static int _Level(Player player)
+		{
+			JsonNode level = player.Profile["Level"];
+			return (level != null && int.TryParse(level.ToString(), out int n)) ? n : 1;
+		}
+
+		private static string _Get(Dictionary<string, string> form, string key)
+		{
+			return form.TryGetValue(key, out string value) && value != null ? value : string.Empty;
+		}
+
+		private static long _Now()
+		{
+			return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+		}
+
+		private static string _Ok(JsonNode data)
+		{
+			JsonObject response = new JsonObject();
+			response["e"] = 0;
+			response["d"] = data;
+			response["st"] = _Now();
+			return response.ToJsonString(JsonOptions);
+		}
+
+		private static string _Error(int error, string message)
+		{
+			JsonObject response = new JsonObject();
+			response["e"] = error;
+			response["m"] = message;
+			response["st"] = _Now();
+			return response.ToJsonString(JsonOptions);
+		}
+
+		private static JsonNode _Parse(string text)
+		{
+			try
+			{
+				return JsonNode.Parse(text);
+			}
+			catch (JsonException)
+			{
+				return null;
+			}
+		}
+
+		private JsonNode _ReadData(string name, bool isRequired = true)
+		{
+			string path = Path.Combine(m_DataFolder, name + ".json");
+			if (!File.Exists(path))
+			{
+				if (isRequired)
+				{
+					throw new FileNotFoundException("GameServer data file missing", path);
+				}
+				return null;
+			}
+			return JsonNode.Parse(File.ReadAllText(path), null, s_FileOptions);
+		}
+		#endregion
+	}
+}
