@@ -26,53 +26,13 @@ public class JVCardManager
 	#region User VCard
 	public void QueryUserVCards(string[] ids, List<JUserVCard> existedVCards, out string[] newIDs, Action<JResponse> callback)
 	{
-		long now = JTimeManager.GetServerTimeNow();
-		List<string> listNewID = new List<string>();
-
-		if (ids != null)
-		{
-			for (int i = 0; i < ids.Length; i++)
-			{
-				string id = ids[i];
-				if (string.IsNullOrEmpty(id) || listNewID.Contains(id))
-				{
-					continue;
-				}
-
-				JUserVCard vcard;
-				if (mUserVCards.TryGetValue(id, out vcard) && vcard.ExpireTime > now)
-				{
-					if (existedVCards != null && !existedVCards.Contains(vcard))
-					{
-						existedVCards.Add(vcard);
-					}
-				}
-				else
-				{
-					listNewID.Add(id);
-				}
-			}
-		}
-
-		newIDs = listNewID.ToArray();
-
+		newIDs = _SplitCached(mUserVCards, ids, existedVCards, vcard => vcard.ExpireTime);
 		_Query("user", newIDs, callback);
 	}
 
 	public void CacheUserVCards(List<JUserVCard> vcards)
 	{
-		if (vcards == null)
-		{
-			return;
-		}
-
-		for (int i = 0; i < vcards.Count; i++)
-		{
-			if (vcards[i] != null)
-			{
-				mUserVCards[vcards[i]._ID] = vcards[i];
-			}
-		}
+		_Cache(mUserVCards, vcards, vcard => vcard._ID);
 	}
 
 	/// <summary>
@@ -94,12 +54,7 @@ public class JVCardManager
 	/// </summary>
 	public JUserVCard GetExistedUserVCard(string id)
 	{
-		JUserVCard vcard = null;
-		if (id != null)
-		{
-			mUserVCards.TryGetValue(id, out vcard);
-		}
-		return vcard;
+		return _GetExisted(mUserVCards, id);
 	}
 
 	/// <summary>
@@ -107,25 +62,36 @@ public class JVCardManager
 	/// </summary>
 	public void GetExistedUserVCards(string[] ids, List<JUserVCard> output)
 	{
-		output.Clear();
-		if (ids == null)
-		{
-			return;
-		}
-
-		for (int i = 0; i < ids.Length; i++)
-		{
-			JUserVCard vcard = GetExistedUserVCard(ids[i]);
-			if (vcard != null)
-			{
-				output.Add(vcard);
-			}
-		}
+		_GetExisted(mUserVCards, ids, output);
 	}
 	#endregion
 
 	#region Guild VCard
 	public void QueryGuildVCards(string[] ids, List<JGuildVCard> existedVCards, out string[] newIDs, Action<JResponse> callback)
+	{
+		newIDs = _SplitCached(mGuildVCards, ids, existedVCards, vcard => vcard.ExpireTime);
+		_Query("guild", newIDs, callback);
+	}
+
+	public void CacheGuildVCards(List<JGuildVCard> vcards)
+	{
+		_Cache(mGuildVCards, vcards, vcard => vcard._ID);
+	}
+
+	public JGuildVCard GetExistedGuildVCard(string id)
+	{
+		return _GetExisted(mGuildVCards, id);
+	}
+
+	public void GetExistedGuildVCards(string[] ids, List<JGuildVCard> output)
+	{
+		_GetExisted(mGuildVCards, ids, output);
+	}
+	#endregion
+
+	#region Cache
+	// Adds the cached, unexpired cards of ids to existedVCards and returns the ids to ask the server for.
+	private static string[] _SplitCached<T>(Dictionary<string, T> cache, string[] ids, List<T> existedVCards, Func<T, long> expireTime) where T : class
 	{
 		long now = JTimeManager.GetServerTimeNow();
 		List<string> listNewID = new List<string>();
@@ -140,8 +106,8 @@ public class JVCardManager
 					continue;
 				}
 
-				JGuildVCard vcard;
-				if (mGuildVCards.TryGetValue(id, out vcard) && vcard.ExpireTime > now)
+				T vcard;
+				if (cache.TryGetValue(id, out vcard) && expireTime(vcard) > now)
 				{
 					if (existedVCards != null && !existedVCards.Contains(vcard))
 					{
@@ -155,12 +121,10 @@ public class JVCardManager
 			}
 		}
 
-		newIDs = listNewID.ToArray();
-
-		_Query("guild", newIDs, callback);
+		return listNewID.ToArray();
 	}
 
-	public void CacheGuildVCards(List<JGuildVCard> vcards)
+	private static void _Cache<T>(Dictionary<string, T> cache, List<T> vcards, Func<T, string> id) where T : class
 	{
 		if (vcards == null)
 		{
@@ -171,22 +135,22 @@ public class JVCardManager
 		{
 			if (vcards[i] != null)
 			{
-				mGuildVCards[vcards[i]._ID] = vcards[i];
+				cache[id(vcards[i])] = vcards[i];
 			}
 		}
 	}
 
-	public JGuildVCard GetExistedGuildVCard(string id)
+	private static T _GetExisted<T>(Dictionary<string, T> cache, string id) where T : class
 	{
-		JGuildVCard vcard = null;
+		T vcard = null;
 		if (id != null)
 		{
-			mGuildVCards.TryGetValue(id, out vcard);
+			cache.TryGetValue(id, out vcard);
 		}
 		return vcard;
 	}
 
-	public void GetExistedGuildVCards(string[] ids, List<JGuildVCard> output)
+	private static void _GetExisted<T>(Dictionary<string, T> cache, string[] ids, List<T> output) where T : class
 	{
 		output.Clear();
 		if (ids == null)
@@ -196,7 +160,7 @@ public class JVCardManager
 
 		for (int i = 0; i < ids.Length; i++)
 		{
-			JGuildVCard vcard = GetExistedGuildVCard(ids[i]);
+			T vcard = _GetExisted(cache, ids[i]);
 			if (vcard != null)
 			{
 				output.Add(vcard);
