@@ -138,13 +138,7 @@ public class CArtisan
 			return;
 		}
 
-		JOnlineAction action = new JOnlineAction();
-		action.Action = EOnlineAction.GemEquip;
-		action.Data["heroID"] = m_pCharacter._ID;
-		action.Data["gemID"] = gem._ID;
-		action.Data["slot"] = slot;
-		JAccount.Instance.AddOnlineAction(action);
-		JAccount.Instance.FlushAction(OnEquipGemComplete);
+		SendAction(EOnlineAction.GemEquip, OnEquipGemComplete, "heroID", m_pCharacter._ID, "gemID", gem._ID, "slot", slot);
 	}
 
 	// Takes a gem off the selected hero's tablet back into the bag (the server takes the removing price)
@@ -156,12 +150,7 @@ public class CArtisan
 			return;
 		}
 
-		JOnlineAction action = new JOnlineAction();
-		action.Action = EOnlineAction.GemRemove;
-		action.Data["heroID"] = m_pCharacter._ID;
-		action.Data["gemID"] = gem._ID;
-		JAccount.Instance.AddOnlineAction(action);
-		JAccount.Instance.FlushAction(OnRemoveGemComplete);
+		SendAction(EOnlineAction.GemRemove, OnRemoveGemComplete, "heroID", m_pCharacter._ID, "gemID", gem._ID);
 	}
 
 	// Puts a recipe of the bag into the recipe slot of the selected hero's tablet
@@ -173,12 +162,7 @@ public class CArtisan
 			return;
 		}
 
-		JOnlineAction action = new JOnlineAction();
-		action.Action = EOnlineAction.RecipeEquip;
-		action.Data["heroID"] = m_pCharacter._ID;
-		action.Data["recipeID"] = recipe._ID;
-		JAccount.Instance.AddOnlineAction(action);
-		JAccount.Instance.FlushAction(OnEquipRecipeComplete);
+		SendAction(EOnlineAction.RecipeEquip, OnEquipRecipeComplete, "heroID", m_pCharacter._ID, "recipeID", recipe._ID);
 	}
 
 	// Takes the recipe off the selected hero's tablet back into the bag
@@ -190,12 +174,7 @@ public class CArtisan
 			return;
 		}
 
-		JOnlineAction action = new JOnlineAction();
-		action.Action = EOnlineAction.RecipeRemove;
-		action.Data["heroID"] = m_pCharacter._ID;
-		action.Data["recipeID"] = recipe._ID;
-		JAccount.Instance.AddOnlineAction(action);
-		JAccount.Instance.FlushAction(OnRemoveRecipeComplete);
+		SendAction(EOnlineAction.RecipeRemove, OnRemoveRecipeComplete, "heroID", m_pCharacter._ID, "recipeID", recipe._ID);
 	}
 
 	// Feeds one gem to another; the server rolls the success and answers profile.m_Data.GemUpgradeRes
@@ -207,22 +186,13 @@ public class CArtisan
 			return;
 		}
 
-		JOnlineAction action = new JOnlineAction();
-		action.Action = EOnlineAction.GemUpgrade;
-		action.Data["gemID"] = pickGem._ID;
-		action.Data["feedID"] = feedGem._ID;
-		JAccount.Instance.AddOnlineAction(action);
-		JAccount.Instance.FlushAction(OnUpgradeGemComplete);
+		SendAction(EOnlineAction.GemUpgrade, OnUpgradeGemComplete, "gemID", pickGem._ID, "feedID", feedGem._ID);
 	}
 
 	// The caller takes the gem out of JUserProfile and adds its price itself
 	public void SellGem(string gemID, Action<bool> callback)
 	{
-		JOnlineAction action = new JOnlineAction();
-		action.Action = EOnlineAction.GemSell;
-		action.Data["gemID"] = gemID;
-		JAccount.Instance.AddOnlineAction(action);
-		JAccount.Instance.FlushAction(callback);
+		SendAction(EOnlineAction.GemSell, callback, "gemID", gemID);
 
 		HasChangeGemCount++;
 	}
@@ -230,11 +200,7 @@ public class CArtisan
 	// The caller takes the recipe out of JUserProfile and adds its price itself
 	public void SellRecipe(string recipeID, Action<bool> callback)
 	{
-		JOnlineAction action = new JOnlineAction();
-		action.Action = EOnlineAction.RecipeSell;
-		action.Data["recipeID"] = recipeID;
-		JAccount.Instance.AddOnlineAction(action);
-		JAccount.Instance.FlushAction(callback);
+		SendAction(EOnlineAction.RecipeSell, callback, "recipeID", recipeID);
 
 		HasChangeRecipeCount++;
 	}
@@ -273,6 +239,19 @@ public class CArtisan
 	#endregion
 
 	#region Private methods
+	// Sends one action, its data given as name/value pairs, and flushes the batch to the server
+	private void SendAction(EOnlineAction eAction, Action<bool> callback, params object[] nameValues)
+	{
+		JOnlineAction action = new JOnlineAction();
+		action.Action = eAction;
+		for (int i = 0; i + 1 < nameValues.Length; i += 2)
+		{
+			action.Data[(string)nameValues[i]] = nameValues[i + 1];
+		}
+		JAccount.Instance.AddOnlineAction(action);
+		JAccount.Instance.FlushAction(callback);
+	}
+
 	private void Raise(Action<bool> handler, bool result)
 	{
 		if (handler != null)
