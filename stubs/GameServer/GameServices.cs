@@ -192,6 +192,12 @@ namespace GameServer
 				{
 					extra["Leaderboard"] = _Leaderboard(player, args["name"]?.ToString(), args["pageSize"]);
 				}
+				else if (name == "check_name")
+				{
+					// Free when no other player kept has that name
+					string wanted = args["name"]?.ToString() ?? string.Empty;
+					extra["result"] = wanted != string.Empty && !m_Players.Exists(p => p != player && p.Profile["Name"]?.ToString() == wanted);
+				}
 			}
 
 			JsonObject profile = _OwnedProfile(player);

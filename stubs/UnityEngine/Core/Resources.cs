@@ -113,6 +113,12 @@ namespace UnityEngine
 					}
 				}
 			}
+			if ((anyType || type == typeof(Audio.AudioMixer)) && File.Exists(file + ".mixer"))
+			{
+				Audio.AudioMixer mixer = new Audio.AudioMixer(File.ReadAllLines(file + ".mixer"));
+				mixer.name = Path.GetFileName(path);
+				return mixer;
+			}
 			if (anyType || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
 				if (File.Exists(file + ".prefab"))

@@ -12,43 +12,54 @@ namespace UnityEngine.Audio
 
 		private readonly Dictionary<string, float> m_Parameters = new Dictionary<string, float>();
 
-		/// <summary>A placeholder (Resources' blank art): a mixer with its Master group and its default snapshot.</summary>
+		private readonly List<string> m_GroupPaths = new List<string>();
+
+		/// <summary>A blank mixer: its Master group and its default snapshot.</summary>
 		public AudioMixer()
 		{
 			AddGroup("Master");
 			m_Snapshots.Add(new AudioMixerSnapshot(this, "Snapshot"));
 		}
 
-		private AudioMixerGroup AddGroup(string name)
+		/// <summary>The mixer asset's text form (a .mixer file of Resources): its groups, one a line, two spaces of
+		/// indent per level under the first line's Master group.</summary>
+		internal AudioMixer(string[] lines)
 		{
-			AudioMixerGroup group = new AudioMixerGroup();
-			group.name = name;
-			group.m_AudioMixer = this;
-			m_Groups.Add(group);
-			return group;
+			List<string> parents = new List<string>();
+			foreach (string line in lines)
+			{
+				string name = line.Trim();
+				if (name.Length == 0)
+				{
+					continue;
+				}
+				int depth = Math.Min((line.Length - line.TrimStart(' ').Length) / 2, parents.Count);
+				parents.RemoveRange(depth, parents.Count - depth);
+				parents.Add(name);
+				AddGroup(string.Join("/", parents));
+			}
+			m_Snapshots.Add(new AudioMixerSnapshot(this, "Snapshot"));
 		}
 
-		/// <summary>The groups whose path holds subPath ("Master/Music" or "Music"). The mixer's groups are not authored
-		/// (its asset is missing), so a group asked for by name that is not there yet is made under Master.</summary>
+		private void AddGroup(string path)
+		{
+			AudioMixerGroup group = new AudioMixerGroup();
+			group.name = path.Substring(path.LastIndexOf('/') + 1);
+			group.m_AudioMixer = this;
+			m_Groups.Add(group);
+			m_GroupPaths.Add(path);
+		}
+
+		/// <summary>The groups whose path ("Master/Music") holds subPath ("Music").</summary>
 		public AudioMixerGroup[] FindMatchingGroups(string subPath)
 		{
-			if (string.IsNullOrEmpty(subPath))
-			{
-				return m_Groups.ToArray();
-			}
 			List<AudioMixerGroup> result = new List<AudioMixerGroup>();
-			foreach (AudioMixerGroup group in m_Groups)
+			for (int i = 0; i < m_Groups.Count; i++)
 			{
-				string path = group.name == "Master" ? "Master" : "Master/" + group.name;
-				if (path.IndexOf(subPath, StringComparison.OrdinalIgnoreCase) >= 0)
+				if (string.IsNullOrEmpty(subPath) || m_GroupPaths[i].IndexOf(subPath, StringComparison.OrdinalIgnoreCase) >= 0)
 				{
-					result.Add(group);
+					result.Add(m_Groups[i]);
 				}
-			}
-			if (result.Count == 0)
-			{
-				string name = subPath.StartsWith("Master/") ? subPath.Substring(7) : subPath;
-				result.Add(AddGroup(name));
 			}
 			return result.ToArray();
 		}
