@@ -143,6 +143,7 @@ namespace Player
 				case "screen":
 					return Screen();
 				case "quit":
+					Application.Quit();
 					m_IsQuit = true;
 					return "bye";
 				default:

@@ -142,12 +142,14 @@ namespace UnityEngine
 			return SceneManager.LoadSceneAsync(index);
 		}
 
+		/// <summary>Raises quitting, then writes the PlayerPrefs, as Unity does when the application quits.</summary>
 		public static void Quit()
 		{
 			if (quitting != null)
 			{
 				quitting();
 			}
+			PlayerPrefs.Save();
 		}
 
 		public static void OpenURL(string url)
