@@ -1,13 +1,12 @@
 using System;
+using System.Collections.Generic;
 
 using Facebook.Unity;
 
 /// <summary>
-/// Sign-in with Facebook, over the Facebook SDK. The SDK is ready once its initialisation has
-/// completed (one update after Init, as the SDK's init callback comes). Sign-in itself is not part of
-/// this build: a login is never granted, so Login reports a cancelled result (false) through
-/// OnLoginResult on the next update, as the SDK's login callback would, and ID and Token stay those
-/// of the SDK's current access token (none).
+/// Sign-in with Facebook, over the Facebook SDK (FB). The SDK is ready once FB.Init has completed. A login
+/// asks the SDK for the read permissions of its scope; its result is handed to OnLoginResult in Update (the
+/// game's own tick, from JServerManager), and ID and Token are those of the SDK's current access token.
 /// </summary>
 public class JFacebookSdk
 {
@@ -17,10 +16,9 @@ public class JFacebookSdk
 	public event Action<bool, object> OnLoginResult;
 
 	#region Member
-	private bool	m_IsInitStarted		= false;
-	private bool	m_IsInitialized		= false;
-	private bool	m_IsLoginPending	= false;
-	private string	m_LoginScope		= string.Empty;
+	private bool		m_IsLoginEnded		= false;
+	private bool		m_IsLoginGranted	= false;
+	private AccessToken	m_LoginToken		= null;
 	#endregion
 
 	public JFacebookSdk()
@@ -30,7 +28,7 @@ public class JFacebookSdk
 	#region Properties
 	public bool IsReady
 	{
-		get { return m_IsInitialized; }
+		get { return FB.IsInitialized; }
 	}
 
 	public string ID
@@ -55,7 +53,10 @@ public class JFacebookSdk
 	#region Public funcs
 	public void Init()
 	{
-		m_IsInitStarted = true;
+		if (!FB.IsInitialized)
+		{
+			FB.Init(_OnInitComplete);
+		}
 	}
 
 	/// <summary>
@@ -63,34 +64,80 @@ public class JFacebookSdk
 	/// </summary>
 	public void Login(string scope)
 	{
-		m_LoginScope		= scope ?? string.Empty;
-		m_IsLoginPending	= true;
+		if (!FB.IsInitialized)
+		{
+			JCore.JLog.Log(0, "[JFacebookSdk] Login before the SDK is ready");
+			_EndLogin(false, null);
+			return;
+		}
+
+		List<string> permissions = new List<string>();
+		foreach (string permission in (scope ?? string.Empty).Split(','))
+		{
+			if (permission.Trim() != string.Empty)
+			{
+				permissions.Add(permission.Trim());
+			}
+		}
+
+		FB.LogInWithReadPermissions(permissions, _OnLoginComplete);
 	}
 
 	public void Logout()
 	{
-		m_IsLoginPending	= false;
-		m_LoginScope		= string.Empty;
+		m_IsLoginEnded	= false;
+		m_LoginToken	= null;
+
+		if (FB.IsLoggedIn)
+		{
+			FB.LogOut();
+		}
 	}
 
 	public void Update()
 	{
-		if (m_IsInitStarted && !m_IsInitialized)
+		if (!m_IsLoginEnded)
 		{
-			m_IsInitialized = true;
+			return;
 		}
 
-		if (m_IsLoginPending)
+		bool		isGranted	= m_IsLoginGranted;
+		AccessToken	token		= m_LoginToken;
+
+		m_IsLoginEnded	= false;
+		m_LoginToken	= null;
+
+		if (OnLoginResult != null)
 		{
-			m_IsLoginPending = false;
-
-			JCore.JLog.Log(1, "[JFacebookSdk] Login (" + m_LoginScope + ") cancelled: sign-in with Facebook is not available in this build");
-
-			if (OnLoginResult != null)
-			{
-				OnLoginResult(false, null);
-			}
+			OnLoginResult(isGranted, token);
 		}
+	}
+	#endregion
+
+	#region Private funcs
+	private void _OnInitComplete()
+	{
+		JCore.JLog.Log(1, "[JFacebookSdk] SDK ready" + (FB.IsLoggedIn ? ", logged in as " + ID : string.Empty));
+	}
+
+	private void _OnLoginComplete(ILoginResult result)
+	{
+		if (result == null || !string.IsNullOrEmpty(result.Error) || result.Cancelled || result.AccessToken == null || !FB.IsLoggedIn)
+		{
+			JCore.JLog.Log(1, "[JFacebookSdk] Login not granted: " + (result != null ? result.RawResult : "no result"));
+			_EndLogin(false, null);
+			return;
+		}
+
+		JCore.JLog.Log(1, "[JFacebookSdk] Logged in as " + result.AccessToken.UserId);
+		_EndLogin(true, result.AccessToken);
+	}
+
+	private void _EndLogin(bool isGranted, AccessToken token)
+	{
+		m_IsLoginEnded		= true;
+		m_IsLoginGranted	= isGranted;
+		m_LoginToken		= token;
 	}
 	#endregion
 }
