@@ -12,14 +12,18 @@ namespace GameServer
 	/// <summary>
 	/// Answers each service request with the text of a JResponse {"e": error (0 ok), "m": message, "d": data,
 	/// "st": server time in ms}. A player is kept per user name; every service but /auth finds it by the
-	/// request's token. It decides no rules: an action changes only what Actions.json maps its arguments to,
-	/// and an answer's profile carries only those fields (and the name), so it never undoes a change the
-	/// client made on its own side (gold it spent, exp it won).
+	/// request's token; a Facebook login finds the player linked to its Facebook id (link_facebook) too. It decides
+	/// no rules: an action changes only what Actions.json maps its arguments to, and an answer's profile carries
+	/// only those fields (and the name), so it never undoes a change the client made on its own side (gold it
+	/// spent, exp it won).
 	/// </summary>
 	public class GameServices
 	{
 		public const int ERROR_LOGIN = 401;				// failed login, or a request without a valid token
 		public const int ERROR_UNKNOWN = 404;			// a service, method or config it does not serve
+		public const int ERROR_SNS_LINKED = 409;		// a Facebook id linked to another player, or a second one
+
+		private const string FACEBOOK = "facebook";		// the credential type of a Facebook login (JServerConnector)
 
 		public static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 		private static readonly JsonDocumentOptions s_FileOptions = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
@@ -28,6 +32,7 @@ namespace GameServer
 		{
 			public string UserName;
 			public string CredentialType;
+			public string FacebookID;								// the Facebook id linked, or null
 			public string AccountID;
 			public string Token;
 			public JsonObject Profile;								// the m_Data that JUserProfile reads
@@ -74,7 +79,7 @@ namespace GameServer
 				switch (path + " " + method)
 				{
 					case "/data load":		return _Ok(_LoadData(player));
-					case "/profile action":	return _Ok(_DoActions(player, _Get(form, "data")));
+					case "/profile action":	return _DoActions(player, _Get(form, "data"));
 					case "/profile cl_save":return _Ok(_Save(player, _Get(form, "data")));
 					case "/config get":		return _GetConfig(_Get(form, "key"));
 					case "/message me":		return _Ok(player.Mail.DeepClone());
@@ -101,7 +106,8 @@ namespace GameServer
 		}
 
 		#region Services
-		// service jauth, method login: any user name with a non-empty password logs in
+		// service jauth, method login: any user name with a non-empty password logs in (type "facebook": the user
+		// name is the Facebook id, and a player linked to it is kept under that key too)
 		private string _Login(Dictionary<string, string> form)
 		{
 			string userName = _Get(form, "userName");
@@ -134,6 +140,7 @@ namespace GameServer
 			Player player = new Player();
 			player.UserName = userName;
 			player.CredentialType = type;
+			player.FacebookID = (type == FACEBOOK) ? userName : null;
 			player.AccountID = "acc" + (m_Players.Count + 1);
 			player.Profile = (JsonObject)m_NewProfile.DeepClone();
 			player.Profile["Name"] = userName;
@@ -157,14 +164,12 @@ namespace GameServer
 		{
 			JsonObject data = _ProfileAnswer((JsonObject)player.Profile.DeepClone());
 			data["etc"] = new JsonObject();
-			JsonObject accStat = new JsonObject();
-			accStat[player.CredentialType] = player.UserName;
-			data["accStat"] = accStat;
+			data["accStat"] = _AccStat(player);
 			return data;
 		}
 
 		// /profile action: data = [{"name", "args"}]; only the arguments Actions.json maps are stored
-		private JsonObject _DoActions(Player player, string text)
+		private string _DoActions(Player player, string text)
 		{
 			JsonArray actions = _Parse(text) as JsonArray ?? new JsonArray();
 			JsonObject extra = new JsonObject();
@@ -192,6 +197,14 @@ namespace GameServer
 				{
 					extra["Leaderboard"] = _Leaderboard(player, args["name"]?.ToString(), args["pageSize"]);
 				}
+				if (name == "link_facebook")
+				{
+					if (!_LinkFacebook(player, args["snsID"]?.ToString() ?? string.Empty))
+					{
+						return _Error(ERROR_SNS_LINKED, "Facebook account already used");
+					}
+					extra["accStat"] = _AccStat(player);		// the popup reads it from the answer's profile
+				}
 			}
 
 			JsonObject profile = _OwnedProfile(player);
@@ -199,7 +212,23 @@ namespace GameServer
 			{
 				profile[pair.Key] = pair.Value?.DeepClone();
 			}
-			return _ProfileAnswer(profile);
+			return _Ok(_ProfileAnswer(profile));
+		}
+
+		// link_facebook: a later Facebook login with this id logs in the player; an id already linked to another
+		// player, or a player linked to another id, is refused
+		private bool _LinkFacebook(Player player, string facebookID)
+		{
+			Player linked;
+			bool isFree = !m_PlayersByName.TryGetValue(FACEBOOK + ":" + facebookID, out linked) && player.FacebookID == null;
+			if (facebookID == string.Empty || (!isFree && linked != player))
+			{
+				return false;
+			}
+
+			player.FacebookID = facebookID;
+			m_PlayersByName[FACEBOOK + ":" + facebookID] = player;
+			return true;
 		}
 
 		// /profile cl_save: keeps the saved numbers and texts for the next load
@@ -295,6 +324,18 @@ namespace GameServer
 			JsonObject data = new JsonObject();
 			data["profile"] = profile;
 			return data;
+		}
+
+		// The account's credentials, type to user name (JAccount.HasSns reads "facebook"): its login and its Facebook link
+		private static JsonObject _AccStat(Player player)
+		{
+			JsonObject accStat = new JsonObject();
+			accStat[player.CredentialType] = player.UserName;
+			if (player.FacebookID != null)
+			{
+				accStat[FACEBOOK] = player.FacebookID;
+			}
+			return accStat;
 		}
 
 		private static JsonObject _OwnedProfile(Player player)
