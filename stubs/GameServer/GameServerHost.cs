@@ -46,6 +46,12 @@ namespace GameServer
 
 		public int Port { get; private set; }
 
+		/// <summary>The services and the players and world they keep.</summary>
+		public GameServices Services
+		{
+			get { return m_Services; }
+		}
+
 		public void Start()
 		{
 			if (m_Listener != null)

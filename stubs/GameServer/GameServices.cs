@@ -105,6 +105,16 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>A copy of the profile kept for the login "type:userName" ("anonymous:alice", "facebook:1001"), or null.</summary>
+		public JsonObject Profile(string login)
+		{
+			lock (this)
+			{
+				Player player;
+				return m_PlayersByName.TryGetValue(login, out player) ? (JsonObject)player.Profile.DeepClone() : null;
+			}
+		}
+
 		#region Services
 		// service jauth, method login: any user name with a non-empty password logs in (type "facebook": the user
 		// name is the Facebook id, and a player linked to it is kept under that key too)

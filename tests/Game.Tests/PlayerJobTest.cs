@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using GameServer;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// A job played as a player plays it: the Player's own commands against a game server stand-in of the test's own,
+	// with the game's log read as the player's terminal shows it.
+	public abstract class PlayerJobTest : IDisposable
+	{
+		private const string ENV_SERVER_ADDRESS = "GAME_SERVER_ADDRESS";
+
+		protected const string HUD = "CanvasOnTop/HUD/";
+		protected const string POPUP = "CanvasOnTop/Popup/";
+
+		private readonly string m_SavedAddress;
+		private readonly List<string> m_Problems = new List<string>();
+		protected readonly GameServerHost Server;
+		protected readonly PlayerHost Player;
+
+		protected PlayerJobTest()
+		{
+			m_SavedAddress = Environment.GetEnvironmentVariable(ENV_SERVER_ADDRESS);
+			Server = new GameServerHost(0);
+			Server.Start();
+			Environment.SetEnvironmentVariable(ENV_SERVER_ADDRESS, "127.0.0.1:" + Server.Port);
+			Application.logMessageReceived += OnLog;
+			Player = new PlayerHost();
+		}
+
+		public virtual void Dispose()
+		{
+			Player.Stop();
+			Application.logMessageReceived -= OnLog;
+			Server.Dispose();
+			Environment.SetEnvironmentVariable(ENV_SERVER_ADDRESS, m_SavedAddress);
+		}
+
+		// An exception, or a resource the game looked for and did not find
+		private void OnLog(string condition, string stackTrace, LogType type)
+		{
+			if (type == LogType.Exception || condition.Contains("is not found"))
+			{
+				lock (m_Problems)
+				{
+					m_Problems.Add(condition);
+				}
+			}
+		}
+
+		protected string Run(string command)
+		{
+			return Player.Execute(command);
+		}
+
+		protected string Screen()
+		{
+			return Player.Execute("screen");
+		}
+
+		protected static string TextLine(string path, string text)
+		{
+			return path + "  text \"" + text + "\"";
+		}
+
+		// The text the screen shows at path
+		protected static string TextAt(string screen, string path)
+		{
+			string start = path + "  text \"";
+			foreach (string line in screen.Split('\n'))
+			{
+				if (line.StartsWith(start, StringComparison.Ordinal))
+				{
+					int end = line.IndexOf('"', start.Length);
+					return line.Substring(start.Length, end - start.Length);
+				}
+			}
+			return null;
+		}
+
+		protected void Click(string path)
+		{
+			string output = Run("click " + path);
+			Assert.StartsWith("clicked ", output);
+		}
+
+		protected void Type(string path, string text)
+		{
+			string output = Run("type " + path + " " + text);
+			Assert.StartsWith("typed ", output);
+		}
+
+		// From the start to the main menu, as the user name with a password
+		protected string LoginAs(string userName)
+		{
+			Player.Start();
+			Type("Login_01/Username", userName);
+			Type("Login_01/Password", "secret");
+			Click("Login_01/Login");
+			string screen = Screen();
+			Assert.StartsWith("scene MainMenuScene", screen);
+			return screen;
+		}
+
+		protected void AssertClean()
+		{
+			lock (m_Problems)
+			{
+				Assert.Empty(m_Problems);
+			}
+		}
+	}
+}
