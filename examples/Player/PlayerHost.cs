@@ -17,7 +17,7 @@ namespace Player
 	/// the EventSystem, the game's CUGUIConfig, and once the analytics' "GAInit"), builds them again after each
 	/// scene load, runs the frame loop and plays typed commands:
 	///   click &lt;object path&gt;         a finger down and up on the object, through the EventSystem
-	///   type &lt;object path&gt; &lt;text&gt;    the InputField's text, then the end of its edit
+	///   type &lt;object path&gt; &lt;text&gt;    the InputField's text, then the end of its edit (a Slider: dragged to the number)
 	///   frames &lt;n&gt;                  n frames
 	///   screen                      the active UI: object paths with their text, sprite and button state
 	///   quit

@@ -1,5 +1,6 @@
 // Part of the plain stand-in of the Unity engine: the input module, through which the host's fingers reach the UI.
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
@@ -148,13 +149,21 @@ namespace UnityEngine.EventSystems
 		}
 
 		// Taps the InputField at target, types value into it and ends the edit (the keyboard's Done): the field gets
-		// onValueChanged and onEndEdit. False when the field could not be focused.
+		// onValueChanged and onEndEdit. False when the field could not be focused. On a Slider, the finger drags its
+		// handle to value (a number): the slider gets onValueChanged.
 		public bool Type(GameObject target, string value)
 		{
 			InputField field = target == null ? null : target.GetComponentInParent<InputField>();
 			if (field == null)
 			{
-				return false;
+				Slider slider = target == null ? null : target.GetComponentInParent<Slider>();
+				float number;
+				if (slider == null || !slider.IsInteractable() || !float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+				{
+					return false;
+				}
+				slider.value = number;
+				return true;
 			}
 			Tap(field.gameObject);
 			if (!field.isFocused)
