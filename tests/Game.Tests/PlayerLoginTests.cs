@@ -131,6 +131,14 @@ namespace Game.Tests
 			Assert.Contains(LOGIN_BUTTON + "  image  button", screen);
 			Assert.DoesNotContain("CanvasOnTop/HUD", screen);
 			Assert.DoesNotContain("PopupAccount", screen);
+
+			// A new login, as another player, reaches the main menu again with that player's profile
+			Run("type " + USERNAME + " other");
+			Run("type " + PASSWORD + " secret");
+			Assert.Equal("clicked " + LOGIN_BUTTON, Run("click Login_01/Login"));
+			screen = Run("screen");
+			Assert.StartsWith("scene MainMenuScene", screen);
+			Assert.Contains(TextLine(HUD_USER + "/Name", "other"), screen);
 		}
 	}
 }
