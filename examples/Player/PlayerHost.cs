@@ -22,7 +22,8 @@ namespace Player
 	///   screen                      the active UI: object paths with their text, sprite and button state
 	///   quit
 	/// A path is the object's full path from its root ("Canvas/LoginPanel/Login_01/Login") or the end of one
-	/// ("Login_01/Login"), when it names one active object only. After click and type the frames run until the
+	/// ("Login_01/Login"), when it names one active object only. Active siblings of the same name (a list's rows)
+	/// are told apart by their place: "Grid/AvatarItem#2" is the second. After click and type the frames run until the
 	/// UI settles.
 	/// </summary>
 	public class PlayerHost
@@ -443,17 +444,42 @@ namespace Player
 				Transform child = t.GetChild(i);
 				if (child.gameObject.activeSelf)
 				{
-					Collect(child, fullPath + "/" + child.name, path, matches);
+					Collect(child, fullPath + "/" + SegmentOf(child), path, matches);
 				}
 			}
 		}
 
+		// The child's name, with its place among its active siblings of that name when there are several ("Row#2")
+		private static string SegmentOf(Transform child)
+		{
+			Transform parent = child.parent;
+			if (parent == null)
+			{
+				return child.name;
+			}
+			int place = 0;
+			int count = 0;
+			for (int i = 0; i < parent.childCount; i++)
+			{
+				Transform sibling = parent.GetChild(i);
+				if (sibling.name == child.name && sibling.gameObject.activeSelf)
+				{
+					count++;
+					if (sibling == child)
+					{
+						place = count;
+					}
+				}
+			}
+			return count > 1 ? child.name + "#" + place : child.name;
+		}
+
 		private static string PathOf(GameObject go)
 		{
-			string path = go.name;
+			string path = SegmentOf(go.transform);
 			for (Transform t = go.transform.parent; t != null; t = t.parent)
 			{
-				path = t.name + "/" + path;
+				path = SegmentOf(t) + "/" + path;
 			}
 			return path;
 		}
@@ -509,7 +535,7 @@ namespace Player
 				Transform child = t.GetChild(i);
 				if (child.gameObject.activeSelf)
 				{
-					Describe(child, path + "/" + child.name, builder);
+					Describe(child, path + "/" + SegmentOf(child), builder);
 				}
 			}
 		}

@@ -135,10 +135,12 @@ namespace UnityEngine.EventSystems
 			m_Fingers.Remove(finger);
 		}
 
-		// A finger down and up on target; true when something took the click.
+		// A finger down and up on target; true when something took the click. A graphic that takes no rays lets the
+		// finger through to nothing.
 		public bool Tap(GameObject target)
 		{
-			if (target == null)
+			Graphic graphic = target == null ? null : target.GetComponent<Graphic>();
+			if (target == null || (graphic != null && !graphic.raycastTarget))
 			{
 				return false;
 			}
