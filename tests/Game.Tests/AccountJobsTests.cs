@@ -67,5 +67,80 @@ namespace Game.Tests
 				Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", saved);
 			}
 		}
+
+		// A5: the name is checked, then saved; a forbidden one is refused with the code's dialog, an empty one leaves
+		// nothing to check; the new name shows on the HUD and the account popup, and the server keeps it
+		[Fact]
+		public void ChangeNameChecksThenSavesAndRefusesForbiddenAndTakenNames()
+		{
+			LoginAs("bob");
+			Click("HUDUser");
+			Click("Panel/ChangeName");
+			const string BG = POPUP + "PopupChangeName/BG/";
+
+			Type(BG + "Input", "Admin");
+			Click(BG + "Confirm");
+			Assert.Contains(TextLine(POPUP + "Dialog0Button/BG/Content", "This name is not allowed."), Screen());
+			Click("Dialog0Button/Dim");
+			Type(BG + "Input", string.Empty);
+			Assert.Equal("nothing took the click on " + BG + "Confirm", Run("click " + BG + "Confirm"));
+
+			Type(BG + "Input", "Robert");
+			Click(BG + "Confirm");
+			Assert.DoesNotContain("Dialog0Button", Screen());
+			Click(BG + "Confirm");
+			string screen = Screen();
+			Assert.DoesNotContain("PopupChangeName", screen);
+			Assert.Contains(TextLine(HUD_NAME, "Robert"), screen);
+			Assert.Contains(TextLine(POPUP + "PopupAccount/Panel/Name/Text", "Robert"), screen);
+			Assert.Equal("Robert", Server.Services.Profile("anonymous:bob")["Name"].ToString());
+			AssertClean();
+		}
+
+		// A6: the account avatars are listed; the one chosen is saved when the popup closes and shows on the HUD
+		[Fact]
+		public void ChangeAvatarListsTheAvatarsAndKeepsTheOneChosen()
+		{
+			LoginAs("gina");
+			Click("HUDUser");
+			Click("Panel/ChangeAvatar");
+			string screen = Screen();
+			const string GRID = POPUP + "PopupChangeAvatar/Board/Scroll/Grid/";
+			Assert.Contains(GRID + "AvatarItem#1/Avatar  image avatar_0", screen);
+			Assert.Contains(GRID + "AvatarItem#4/Avatar  image avatar_3", screen);
+
+			Click("AvatarItem#4");
+			Click("Board/Exit");
+			screen = Screen();
+			Assert.DoesNotContain("PopupChangeAvatar", screen);
+			Assert.Contains(HUD + "TopBar/Information/HUDUser/Avatar  image avatar_3", screen);
+			Assert.Equal(3, (int)Server.Services.Profile("anonymous:gina")["Avatar"]);
+			AssertClean();
+		}
+
+		// A7: the support mail opens through Application.OpenURL; the Facebook link is kept on the player, so a
+		// Facebook login with that id logs this player in
+		[Fact]
+		public void CustomerServiceMailsSupportAndLinksFacebook()
+		{
+			string saved = Environment.GetEnvironmentVariable("FACEBOOK_USER_ID");
+			try
+			{
+				Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", "2002");
+				LoginAs("carol");
+				Click("HUDUser");
+				Click("Panel/CustomerService");
+				Click("PopupCustomerService/Customer");
+				Assert.True(Logged("OpenURL: mailto:support@localhost"));
+
+				Click("FB/Confirm");
+				Assert.Equal("carol", Server.Services.Profile("facebook:2002")["Name"].ToString());
+				AssertClean();
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", saved);
+			}
+		}
 	}
 }

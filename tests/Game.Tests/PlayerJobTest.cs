@@ -18,6 +18,7 @@ namespace Game.Tests
 
 		private readonly string m_SavedAddress;
 		private readonly List<string> m_Problems = new List<string>();
+		private readonly List<string> m_Log = new List<string>();
 		protected readonly GameServerHost Server;
 		protected readonly PlayerHost Player;
 
@@ -42,6 +43,10 @@ namespace Game.Tests
 		// An exception, or a resource the game looked for and did not find
 		private void OnLog(string condition, string stackTrace, LogType type)
 		{
+			lock (m_Log)
+			{
+				m_Log.Add(condition);
+			}
 			if (type == LogType.Exception || condition.Contains("is not found"))
 			{
 				lock (m_Problems)
@@ -103,6 +108,15 @@ namespace Game.Tests
 			string screen = Screen();
 			Assert.StartsWith("scene MainMenuScene", screen);
 			return screen;
+		}
+
+		// Whether the game has logged a line that holds text
+		protected bool Logged(string text)
+		{
+			lock (m_Log)
+			{
+				return m_Log.Exists(line => line.Contains(text));
+			}
 		}
 
 		protected void AssertClean()
