@@ -142,5 +142,43 @@ namespace Game.Tests
 				Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", saved);
 			}
 		}
+
+		// A8: language, quality, music and power saving are kept when the popup closes and after the game restarts
+		[Fact]
+		public void OptionsAreKeptAfterTheGameRestarts()
+		{
+			const string OPTION = POPUP + "PopupOption/";
+			LoginAs("dora");
+			Click("Option");
+			Assert.Contains(OPTION + "Music_Button/Enable  image", Screen());
+			Click("R");
+			Run("type QualityControl 1");
+			Click("Music_Button");
+			Click("PowerSaving_Button");
+			Assert.Contains(TextLine(OPTION + "QualityText", "Nhanh"), Screen());
+			Click(OPTION + "Exit");
+			Run("quit");
+			Player.Stop();
+
+			try
+			{
+				Player.Start();
+				Click("Login_01/Start");
+				Click("Option");
+				string screen = Screen();
+				Assert.Contains(TextLine(OPTION + "QualityText", "Nhanh"), screen);
+				Assert.Contains(OPTION + "QualityControl  slider 1", screen);
+				Assert.Contains(OPTION + "Music_Button/Disable  image", screen);
+				Assert.Contains(OPTION + "PowerSaving_Button/Enable  image", screen);
+				Click("L");
+				Assert.Contains(TextLine(OPTION + "QualityText", "Fast"), Screen());
+				AssertClean();
+			}
+			finally
+			{
+				UnityEngine.PlayerPrefs.DeleteAll();
+				CLanguageManager.LoadLanguage(MOBA.ELanguage.EN);
+			}
+		}
 	}
 }
