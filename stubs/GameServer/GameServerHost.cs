@@ -16,6 +16,7 @@ namespace GameServer
 	/// a service request (any path but /check_response) is answered at once and gets a ticket {"id","rt"};
 	/// POST /check_response with "ids" (tickets joined by ',') gets [{"t": ticket, "s": 200, "r": answer}]
 	/// (s = 404 for a ticket it does not know). Each answer r is the text of a JResponse, made by GameServices.
+	/// The chat's WebSocket (ChatService.PATH) is handed to ChatService.
 	/// </summary>
 	public class GameServerHost : IDisposable
 	{
@@ -24,6 +25,7 @@ namespace GameServer
 
 		private readonly int m_RequestedPort;
 		private readonly GameServices m_Services;
+		private ChatService m_Chat;
 		private readonly Dictionary<string, string> m_Answers = new Dictionary<string, string>();
 		private readonly Queue<string> m_AnswerOrder = new Queue<string>();
 		private HttpListener m_Listener;
@@ -77,6 +79,7 @@ namespace GameServer
 				break;
 			}
 
+			m_Chat = new ChatService(m_Services);
 			m_Thread = new Thread(_Serve);
 			m_Thread.IsBackground = true;
 			m_Thread.Name = "GameServer";
@@ -98,6 +101,7 @@ namespace GameServer
 				m_Thread.Join(2000);
 			}
 			m_Thread = null;
+			m_Chat.Dispose();
 		}
 
 		public void Dispose()
@@ -155,9 +159,14 @@ namespace GameServer
 			string body = null;
 			int status = 200;
 
+			if (path == ChatService.PATH && context.Request.IsWebSocketRequest)
+			{
+				m_Chat.Accept(context);
+				return;
+			}
 			if (context.Request.HttpMethod != "POST")
 			{
-				// Nothing is served but form posts: neither pages nor the chat's socket.io (left out)
+				// Nothing else is served but form posts
 				status = 404;
 				body = string.Empty;
 			}

@@ -100,6 +100,18 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>
+		/// The account id of the player whose last login gave token, or null (the chat's login).
+		/// </summary>
+		public string FindAccountID(string token)
+		{
+			lock (this)
+			{
+				Player player;
+				return m_PlayersByToken.TryGetValue(token ?? string.Empty, out player) ? player.AccountID : null;
+			}
+		}
+
 		#region Services
 		// service jauth, method login: any user name with a non-empty password logs in
 		private string _Login(Dictionary<string, string> form)
