@@ -17,7 +17,7 @@ namespace GameServer
 	/// only those fields (and the name), so it never undoes a change the client made on its own side (gold it
 	/// spent, exp it won).
 	/// </summary>
-	public class GameServices
+	public partial class GameServices
 	{
 		public const int ERROR_LOGIN = 401;				// failed login, or a request without a valid token
 		public const int ERROR_UNKNOWN = 404;			// a service, method or config it does not serve
