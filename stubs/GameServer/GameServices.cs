@@ -233,6 +233,10 @@ namespace GameServer
 					}
 					extra["accStat"] = _AccStat(player);		// the popup reads it from the answer's profile
 				}
+				else if (name == "mail_gift_receive" || name == "mail_gift_receive_global")
+				{
+					_ReceiveMailGift(player, name, args, extra);
+				}
 			}
 
 			JsonObject profile = _OwnedProfile(player);
