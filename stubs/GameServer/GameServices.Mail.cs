@@ -8,7 +8,8 @@ namespace GameServer
 	public partial class GameServices
 	{
 		private const string GLOBAL_GIFT = "GlobalGift";		// the profile's global gifts claimed, id to claim time (JGlobalGift)
-		private const string LIST_ITEM = "ListItem";			// the profile's items, id to quantity; in a reward, "itemID@quantity|itemID"
+		private const string LIST_ITEM = "ListItem";			// the profile's items, id to quantity
+		private const string REWARD_ITEMS = "ListItemID";		// in a reward, "itemID@quantity|itemID"
 
 		/// <summary>
 		/// A gift claimed from the mailbox: mail_gift_receive takes the player's mail msgID (a gift leaves the mailbox),
@@ -52,7 +53,7 @@ namespace GameServer
 			JsonObject reward = _Parse(gift["m_Body"]["extra"].ToString()) as JsonObject ?? new JsonObject();
 			foreach (KeyValuePair<string, JsonNode> pair in reward)
 			{
-				if (pair.Key == LIST_ITEM)
+				if (pair.Key == REWARD_ITEMS)
 				{
 					_AddItems(player, pair.Value.ToString(), answer);
 				}

@@ -234,7 +234,7 @@ public class CMailDetailPopup : CUGUIBase
 
 	void AddGift(string key, string value)
 	{
-		if (key != "ListItem") 
+		if (key != "ListItemID") 
 		{
 			GameObject itemTemp = CPoolerManager.Instance.UseUGUI ("RewardMailBox");
 			RectTransform rectTransforesItem = itemTemp.GetComponent<RectTransform> ();
