@@ -233,6 +233,13 @@ namespace GameServer
 					}
 					extra["accStat"] = _AccStat(player);		// the popup reads it from the answer's profile
 				}
+				else if (name == "task_complete" || name == "event_task_complete")
+				{
+					if (!_CompleteTask(player, name == "event_task_complete", args["taskID"]?.ToString() ?? string.Empty, extra))
+					{
+						return _Error(ERROR_TASK_NOT_DONE, "Task not done or already claimed");
+					}
+				}
 			}
 
 			JsonObject profile = _OwnedProfile(player);
