@@ -237,6 +237,13 @@ namespace GameServer
 				{
 					_ReceiveMailGift(player, name, args, extra);
 				}
+				else if (name == "task_complete" || name == "event_task_complete")
+				{
+					if (!_CompleteTask(player, name == "event_task_complete", args["taskID"]?.ToString() ?? string.Empty, extra))
+					{
+						return _Error(ERROR_TASK_NOT_DONE, "Task not done or already claimed");
+					}
+				}
 			}
 
 			JsonObject profile = _OwnedProfile(player);
