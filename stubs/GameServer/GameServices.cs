@@ -287,7 +287,7 @@ namespace GameServer
 			return _Ok(data);
 		}
 
-		// The account level board holds every player kept, by level; no guild board (no guilds)
+		// The account level board holds every player kept, by level (at a tie, the one kept first); no guild board (no guilds)
 		private JsonObject _Leaderboard(Player player, string name, JsonNode pageSize)
 		{
 			JsonObject board = new JsonObject();
@@ -299,7 +299,7 @@ namespace GameServer
 			}
 
 			List<Player> players = new List<Player>(m_Players);
-			players.Sort((a, b) => _Level(b).CompareTo(_Level(a)));
+			players.Sort((a, b) => _Level(a) != _Level(b) ? _Level(b).CompareTo(_Level(a)) : m_Players.IndexOf(a).CompareTo(m_Players.IndexOf(b)));
 			int size = (pageSize != null && int.TryParse(pageSize.ToString(), out int n)) ? n : 10;
 			for (int i = 0; i < players.Count; i++)
 			{
