@@ -181,11 +181,11 @@ namespace GameServer
 			return player;
 		}
 
-		// /data load: the whole profile, with the account's credentials (JAccount.HasSns reads accStat)
+		// /data load: the whole profile, with the account's credentials (JAccount.HasSns reads accStat) and the day's sign-in (etc)
 		private JsonObject _LoadData(Player player)
 		{
 			JsonObject data = _ProfileAnswer((JsonObject)player.Profile.DeepClone());
-			data["etc"] = new JsonObject();
+			data["etc"] = _DailySignIn(player, data);
 			data["accStat"] = _AccStat(player);
 			return data;
 		}
