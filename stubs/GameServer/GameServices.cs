@@ -181,11 +181,11 @@ namespace GameServer
 			return player;
 		}
 
-		// /data load: the whole profile, with the account's credentials (JAccount.HasSns reads accStat)
+		// /data load: the whole profile, with the account's credentials (JAccount.HasSns reads accStat) and the day's sign-in (etc)
 		private JsonObject _LoadData(Player player)
 		{
 			JsonObject data = _ProfileAnswer((JsonObject)player.Profile.DeepClone());
-			data["etc"] = new JsonObject();
+			data["etc"] = _DailySignIn(player, data);
 			data["accStat"] = _AccStat(player);
 			return data;
 		}
@@ -298,7 +298,7 @@ namespace GameServer
 			return _Ok(data);
 		}
 
-		// The account level board holds every player kept, by level; no guild board (no guilds)
+		// The account level board holds every player kept, by level (at a tie, the one kept first); no guild board (no guilds)
 		private JsonObject _Leaderboard(Player player, string name, JsonNode pageSize)
 		{
 			JsonObject board = new JsonObject();
@@ -310,7 +310,7 @@ namespace GameServer
 			}
 
 			List<Player> players = new List<Player>(m_Players);
-			players.Sort((a, b) => _Level(b).CompareTo(_Level(a)));
+			players.Sort((a, b) => _Level(a) != _Level(b) ? _Level(b).CompareTo(_Level(a)) : m_Players.IndexOf(a).CompareTo(m_Players.IndexOf(b)));
 			int size = (pageSize != null && int.TryParse(pageSize.ToString(), out int n)) ? n : 10;
 			for (int i = 0; i < players.Count; i++)
 			{

@@ -114,7 +114,7 @@ namespace Game.Tests
 			screen = Screen();
 			Assert.DoesNotContain("PopupChangeAvatar", screen);
 			Assert.Contains(HUD + "TopBar/Information/HUDUser/Avatar  image avatar_3", screen);
-			Assert.Equal(3, (int)Server.Services.Profile("anonymous:gina")["Avatar"]);
+			Assert.Equal(3, Number(Server.Services.Profile("anonymous:gina")["Avatar"]));
 			AssertClean();
 		}
 

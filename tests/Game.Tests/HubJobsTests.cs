@@ -30,7 +30,7 @@ namespace Game.Tests
 			Assert.Contains(TextLine(COIN, "1500"), screen);
 			Assert.DoesNotContain("\"Starter gift\"", screen);
 			JsonObject profile = Server.Services.Profile("anonymous:erin");
-			Assert.Equal(1500, (long)profile["Gold"]);
+			Assert.Equal(1500, Number(profile["Gold"]));
 			Click("Board/Confirm");
 
 			Click("ClaimAll");
@@ -39,8 +39,35 @@ namespace Game.Tests
 			Assert.DoesNotContain("gift\"", screen);
 			Assert.Contains(TextLine(MAIL_GRID + "0/Title", "Welcome"), screen);
 			profile = Server.Services.Profile("anonymous:erin");
-			Assert.Equal(1800, (long)profile["Gold"]);
+			Assert.Equal(1800, Number(profile["Gold"]));
 			Assert.Equal(2, ((JsonObject)profile["GlobalGift"]).Count);
+			AssertClean();
+		}
+
+		// B7: a finished task is claimed once, its reward shown and kept by the server; an unfinished one has nothing to
+		// claim; ClaimAll takes the other finished tasks of the tab
+		[Fact]
+		public void FinishedTasksAreClaimedAndUnfinishedOnesAreNot()
+		{
+			const string GRID = "Canvas/AchievementPanel/PanelAchievement/Scroll/Grid/";
+			LoginAs("carol");
+			Click("Journal");
+			string screen = Screen();
+			Assert.Contains(TextLine(GRID + "AchievementPanel#1/Mission'sname", "Daily login"), screen);
+			Assert.Contains(TextLine(GRID + "AchievementPanel#2/NotDirectory/propress", "1/3"), screen);
+			Assert.DoesNotContain(GRID + "AchievementPanel#2/Complete/Button", screen);
+
+			Click(GRID + "AchievementPanel#1/Complete/Button");
+			screen = Screen();
+			Assert.Contains(TextLine(POPUP + "PopupReward/Board/Reward/Rewards/Item", "x 50"), screen);
+			Assert.Contains(TextLine(COIN, "1050"), screen);
+			Assert.Equal(1050, Number(Server.Services.Profile("anonymous:carol")["Gold"]));
+			Click("Board/Confirm");
+
+			Click("ClaimAll");
+			screen = Screen();
+			Assert.Contains(TextLine(GRID + "AchievementPanel/Mission'sname", "Campaign fighter"), screen);
+			Assert.DoesNotContain("Arena challenger", screen);
 			AssertClean();
 		}
 	}

@@ -66,6 +66,12 @@ namespace Game.Tests
 			return Player.Execute("screen");
 		}
 
+		// A number the server keeps, whichever integer type its JSON holds
+		protected static long Number(System.Text.Json.Nodes.JsonNode node)
+		{
+			return long.Parse(node.ToString());
+		}
+
 		protected static string TextLine(string path, string text)
 		{
 			return path + "  text \"" + text + "\"";
