@@ -21,8 +21,7 @@ namespace Game.Tests
 			Click("Login_01/Start");
 			Assert.Contains(LOGIN_POPUP + "/LoginTypeMode/TypeGuest  image  button", Screen());
 			Click("TypeGuest");
-			string screen = Screen();
-			Assert.StartsWith("scene MainMenuScene", screen);
+			string screen = CloseDaily();
 			string guest = TextAt(screen, HUD_NAME);
 			Assert.NotNull(Server.Services.Profile("anonymous:" + guest));
 			Run("quit");
@@ -30,8 +29,7 @@ namespace Game.Tests
 
 			Player.Start();
 			Click("Login_01/Start");
-			screen = Screen();
-			Assert.StartsWith("scene MainMenuScene", screen);
+			screen = CloseDaily();
 			Assert.Equal(guest, TextAt(screen, HUD_NAME));
 			AssertClean();
 		}
@@ -56,8 +54,7 @@ namespace Game.Tests
 
 				Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", "1001");
 				Click("TypeFB");
-				screen = Screen();
-				Assert.StartsWith("scene MainMenuScene", screen);
+				screen = CloseDaily();
 				Assert.Contains(TextLine(HUD_NAME, "1001"), screen);
 				Assert.Equal("1001", Server.Services.Profile("facebook:1001")["Name"].ToString());
 				AssertClean();
@@ -164,6 +161,7 @@ namespace Game.Tests
 			{
 				Player.Start();
 				Click("Login_01/Start");
+				CloseDaily();
 				Click("Option");
 				string screen = Screen();
 				Assert.Contains(TextLine(OPTION + "QualityText", "Nhanh"), screen);

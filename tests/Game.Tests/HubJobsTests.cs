@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -68,6 +69,56 @@ namespace Game.Tests
 			screen = Screen();
 			Assert.Contains(TextLine(GRID + "AchievementPanel/Mission'sname", "Campaign fighter"), screen);
 			Assert.DoesNotContain("Arena challenger", screen);
+			AssertClean();
+		}
+
+		// B2: the account level board lists the players the server keeps, with their names and avatars, and the
+		// player's own rank; the main menu's top ranks show the same players
+		[Fact]
+		public void LeaderboardListsThePlayersTheServerKeepsWithTheOwnRank()
+		{
+			const string RIGHT = POPUP + "PopupLeaderboard/Panel/Mid/Right/";
+			Server.Services.Answer("/auth", new Dictionary<string, string> { { "type", "anonymous" }, { "userName", "alice" }, { "pass", "secret" } });
+			string screen = LoginAs("bob");
+			Assert.Contains("Canvas/MainMenuPanel/Leaderboard/Ranks/Rank2/Avatar", screen);
+
+			Click("Leaderboard/Button");
+			screen = Screen();
+			Assert.Contains(TextLine(RIGHT + "Scroll/Grid/LeaderboardItem#1/NameBox/Name", "alice"), screen);
+			Assert.Contains(TextLine(RIGHT + "Scroll/Grid/LeaderboardItem#2/NameBox/Name", "bob"), screen);
+			Assert.Contains(TextLine(RIGHT + "MyRank/Rank", "2"), screen);
+			Assert.Contains(TextLine(RIGHT + "MyRank/NameBox/Name", "bob"), screen);
+			Click("PopupLeaderboard/Panel/Exit");
+			Assert.DoesNotContain("PopupLeaderboard", Screen());
+			AssertClean();
+		}
+
+		// B4: the daily reward shows by itself at the day's first login with the day signed in marked, again from
+		// the HUD's Daily button, and not by itself at the day's second login
+		[Fact]
+		public void DailyRewardShowsAtTheFirstLoginOfTheDayOnly()
+		{
+			const string GRID = POPUP + "PopupDaily/Board/Scroll/Grid/";
+			Player.Start();
+			Type("Login_01/Username", "fred");
+			Type("Login_01/Password", "secret");
+			Click("Login_01/Login");
+			string screen = Screen();
+			Assert.Contains(GRID + "RewardItem#1/Dim", screen);
+			Assert.DoesNotContain(GRID + "RewardItem#2/Dim", screen);
+			Click("PopupDaily/Board/Exit");
+			Assert.DoesNotContain("PopupDaily/", Screen());
+
+			Click("BG_Bot/Daily");
+			Assert.Contains(GRID + "RewardItem#1/Dim", Screen());
+			Click("PopupDaily/Board/Exit");
+
+			Click("HUDUser");
+			Click("Logout");
+			Click("Login_01/Login");
+			screen = Screen();
+			Assert.StartsWith("scene MainMenuScene", screen);
+			Assert.DoesNotContain("PopupDaily/", screen);
 			AssertClean();
 		}
 	}

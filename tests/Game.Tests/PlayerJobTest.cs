@@ -111,8 +111,19 @@ namespace Game.Tests
 			Type("Login_01/Username", userName);
 			Type("Login_01/Password", "secret");
 			Click("Login_01/Login");
+			return CloseDaily();
+		}
+
+		// The main menu after a login: the daily reward, shown by itself at the day's first login, closed
+		protected string CloseDaily()
+		{
 			string screen = Screen();
 			Assert.StartsWith("scene MainMenuScene", screen);
+			if (screen.Contains(POPUP + "PopupDaily/"))
+			{
+				Click("PopupDaily/Board/Exit");
+				screen = Screen();
+			}
 			return screen;
 		}
 

@@ -107,6 +107,7 @@ namespace Game.Tests
 		{
 			StartAndType("secret");
 			Assert.Equal("clicked " + LOGIN_BUTTON, Run("click Login_01/Login"));
+			Assert.Equal("clicked CanvasOnTop/Popup/PopupDaily/Board/Exit", Run("click PopupDaily/Board/Exit"));
 			string screen = Run("screen");
 			JsonElement profile = StandInProfile();
 			Assert.StartsWith("scene MainMenuScene", screen);
