@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: Animator and the animation assets, plain holders of their values (nothing is animated).
 // Play sets the current state of a layer; a state lasts one second, so its normalizedTime is the seconds (times speed)
-// of Time.time since Play while the Animator is enabled.
+// of Time.time since Play while the Animator is enabled. The Base Layer starts in the default state that a view names
+// (".Animator.m_DefaultState = <State>"), as Unity's controller asset starts it; without one it starts in no state.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -149,6 +150,10 @@ namespace UnityEngine
 
 		private float m_Speed = 1f;
 
+		// The Base Layer's default state, which Unity's controller asset holds
+		[SerializeField]
+		private string m_DefaultState;
+
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
 		public AnimatorCullingMode cullingMode { get; set; }
@@ -216,6 +221,11 @@ namespace UnityEngine
 			if (!m_Layers.TryGetValue(layer, out state))
 			{
 				state = new LayerState();
+				if (layer == 0 && !string.IsNullOrEmpty(m_DefaultState))
+				{
+					state.FullPathHash = StringToHash(LayerName(0) + "." + m_DefaultState);
+					state.ShortNameHash = StringToHash(m_DefaultState);
+				}
 				m_Layers[layer] = state;
 			}
 			return state;
