@@ -121,5 +121,65 @@ namespace Game.Tests
 			Assert.DoesNotContain("PopupDaily/", screen);
 			AssertClean();
 		}
+
+		// A second player's chat connection, as JChatManager makes one, with the token of that player's login
+		private SocketIO.JSocketIO ChatAs(string userName, List<string> lines)
+		{
+			string answer = Server.Services.Answer("/auth", new Dictionary<string, string> { { "type", "anonymous" }, { "userName", userName }, { "pass", "secret" } });
+			string token = JsonNode.Parse(answer)["d"].ToString();
+			SocketIO.JSocketIO socket = new SocketIO.JSocketIO("ws://127.0.0.1:" + Server.Port + "/socket.io/?EIO=4&transport=websocket&token=" + token + "&displayName=" + userName);
+			socket.Init();
+			socket.On("public", e => lines.Add(e.data.str));
+			socket.Connect();
+			return socket;
+		}
+
+		// B5: a line sent from the chat popup reaches another player, and another player's line shows in the popup and
+		// on the HUD; an empty line is not sent; a second login of the account elsewhere ends this one with the code's dialog
+		[Fact]
+		public void ChatLinesReachTheOtherPlayerAndASecondLoginEndsTheFirst()
+		{
+			List<string> received = new List<string>();
+			SocketIO.JSocketIO other = ChatAs("zoe", received);
+			SocketIO.JSocketIO elsewhere = null;
+			try
+			{
+				LoginAs("yan");
+				Click("ChatBox");
+				Type("BG/Bot/ChatBox", "hello zoe");
+				Click("BG/Bot/Send");
+				Type("BG/Bot/ChatBox", string.Empty);
+				Click("BG/Bot/Send");
+				for (int i = 0; i < 100 && received.Count == 0; i++)
+				{
+					other.Update();
+					Run("frames 1");
+				}
+				Run("frames 20");
+				other.Update();
+				Assert.Single(received);
+				Assert.Contains("hello zoe", received[0]);
+
+				other.Emit("chat message", new SocketIO.JSONObject(new Dictionary<string, string> { { "n", "zoe" }, { "c", "hi yan" } }));
+				Run("frames 40");
+				string screen = Screen();
+				Assert.Contains("BG/Mid/Scroll/Grid/ChatLine#2/Chat  text \"<color=#7FD4FFFF>zoe</color>: hi yan\"", screen);
+				Assert.Contains(TextLine(HUD + "BotBar/BG_Bot/ChatBox/Chat_1", "<color=#7FD4FFFF>zoe</color>: hi yan"), screen);
+				Click("PopupChat/Dim");
+
+				elsewhere = ChatAs("yan", new List<string>());
+				Run("frames 100");
+				Assert.Contains(POPUP + "Dialog1Button/Title", Screen());
+				AssertClean();
+			}
+			finally
+			{
+				other.Close();
+				if (elsewhere != null)
+				{
+					elsewhere.Close();
+				}
+			}
+		}
 	}
 }
