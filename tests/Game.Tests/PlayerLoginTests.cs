@@ -1,17 +1,13 @@
 using System;
 using System.IO;
 using System.Text.Json;
-using GameServer;
-using Player;
 using Xunit;
 
 namespace Game.Tests
 {
 	// The start as a player sees it: the Player's own commands (type, click, screen) against the game's server stand-in.
-	public class PlayerLoginTests : IDisposable
+	public class PlayerLoginTests : PlayerJobTest
 	{
-		private const string ENV_SERVER_ADDRESS = "GAME_SERVER_ADDRESS";
-
 		private const string LOGIN_BUTTON = "Canvas/LoginPanel/Login_01/Login";
 		private const string USERNAME = "Canvas/LoginPanel/Login_01/Username";
 		private const string PASSWORD = "Canvas/LoginPanel/Login_01/Password";
@@ -19,26 +15,6 @@ namespace Game.Tests
 		private const string HUD_USER = "CanvasOnTop/HUD/TopBar/Information/HUDUser";
 		private const string CONSUMABLES = "CanvasOnTop/HUD/TopBar/Information/Consumables";
 		private const string ACCOUNT = "CanvasOnTop/Popup/PopupAccount/Panel";
-
-		private readonly string m_SavedAddress;
-		private readonly GameServerHost m_Server;
-		private readonly PlayerHost m_Player;
-
-		public PlayerLoginTests()
-		{
-			m_SavedAddress = Environment.GetEnvironmentVariable(ENV_SERVER_ADDRESS);
-			m_Server = new GameServerHost(0);
-			m_Server.Start();
-			Environment.SetEnvironmentVariable(ENV_SERVER_ADDRESS, "127.0.0.1:" + m_Server.Port);
-			m_Player = new PlayerHost();
-		}
-
-		public void Dispose()
-		{
-			m_Player.Stop();
-			m_Server.Dispose();
-			Environment.SetEnvironmentVariable(ENV_SERVER_ADDRESS, m_SavedAddress);
-		}
 
 		// The player's profile as the stand-in keeps it (its data file, whose comments JSON skips).
 		private static JsonElement StandInProfile()
@@ -48,20 +24,11 @@ namespace Game.Tests
 			return JsonDocument.Parse(text, options).RootElement.Clone();
 		}
 
-		private static string TextLine(string path, string text)
-		{
-			return path + "  text \"" + text + "\"";
-		}
-
-		private string Run(string command)
-		{
-			return m_Player.Execute(command);
-		}
 
 		// The login panel of the first scene, with the user name and the password typed in
 		private string StartAndType(string password)
 		{
-			m_Player.Start();
+			Player.Start();
 			string screen = Run("screen");
 			Assert.StartsWith("scene StartingupScene", screen);
 			Assert.Contains(USERNAME + "  image  input", screen);
@@ -96,7 +63,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("LoginPanel", screen);
 
 			Assert.Equal("bye", Run("quit"));
-			Assert.True(m_Player.IsQuit);
+			Assert.True(Player.IsQuit);
 		}
 
 		// CHUDPanel.SetActiveTopBar reads the VIP level below the player's (GetVIPInfo(_VIP - 1)): the game's VIP levels
