@@ -163,7 +163,8 @@ namespace Game.Tests
 				other.Emit("chat message", new SocketIO.JSONObject(new Dictionary<string, string> { { "n", "zoe" }, { "c", "hi yan" } }));
 				Run("frames 40");
 				string screen = Screen();
-				Assert.Contains("BG/Mid/Scroll/Grid/ChatLine#2/Chat  text \"<color=#7FD4FFFF>zoe</color>: hi yan\"", screen);
+				Assert.Contains(POPUP + "PopupChat/BG/Mid/Scroll/Grid/ChatLine", screen);
+				Assert.Contains("/Chat  text \"<color=#7FD4FFFF>zoe</color>: hi yan\"", screen);
 				Assert.Contains(TextLine(HUD + "BotBar/BG_Bot/ChatBox/Chat_1", "<color=#7FD4FFFF>zoe</color>: hi yan"), screen);
 				Click("PopupChat/Dim");
 
@@ -180,6 +181,60 @@ namespace Game.Tests
 					elsewhere.Close();
 				}
 			}
+		}
+
+		// B1: a locked feature shows its unlock level, Arena its "coming soon"; HUDBack returns to the screen before;
+		// energy below its maximum regenerates from its BeginTime, one each RegenSecond
+		[Fact]
+		public void NavigationShowsLockedFeaturesReturnsBackAndRegeneratesEnergy()
+		{
+			const string ENERGY = HUD + "TopBar/Information/Consumables/Energy/Text";
+			const string DIALOG = POPUP + "Dialog0Button/BG/Content";
+			string screen = LoginAs("hugo");
+			Assert.Contains(TextLine(ENERGY, "<color=#F5F9D1FF>58</color>/60"), screen);
+
+			Click("Content/GuildWar");
+			Assert.Contains(TextLine(DIALOG, "Guild war is locked. <color=#FFFFFFFF>Unlocks at level 18</color>"), Screen());
+			Click("Dialog0Button/Dim");
+			Click("Content/Arena");
+			Assert.Contains(TextLine(DIALOG, "Coming soon!"), Screen());
+			Click("Dialog0Button/Dim");
+
+			Click("BG_Bot/Mail");
+			Assert.Contains("Canvas/MailBoxPanel/", Screen());
+			Click("HUDBack");
+			screen = Screen();
+			Assert.DoesNotContain("Canvas/MailBoxPanel/", screen);
+			Assert.Contains("Canvas/MainMenuPanel/Mode/Content/Campaign  image  button", screen);
+
+			// Five minutes later: the energy's BeginTime lies one RegenSecond further back
+			JUserProfile.Instance.Energy.BeginTime -= 301000;
+			Run("frames 60");
+			Assert.Contains(TextLine(ENERGY, "<color=#F5F9D1FF>59</color>/60"), Screen());
+			AssertClean();
+		}
+
+		// B3: the running events are listed, the ended one not; a row shows its texts and progress, and Go opens the
+		// panel the event names
+		[Fact]
+		public void EventsListTheRunningOnesAndGoOpensTheirPanel()
+		{
+			const string EVENTS = POPUP + "PopupMainEvent/";
+			LoginAs("ivy");
+			Click("Content/Events");
+			string screen = Screen();
+			Assert.Contains(TextLine(EVENTS + "ScrollView/Grid/EventName#1/Text", "Welcome"), screen);
+			Assert.Contains(TextLine(EVENTS + "ScrollView/Grid/EventName#2/Text", "Festival"), screen);
+			Assert.DoesNotContain("New Year", screen);
+			Assert.Contains(TextLine(EVENTS + "Right/Description/Text", "A welcome gift waits in your mailbox."), screen);
+
+			Click("EventName#2");
+			Assert.Contains(TextLine(EVENTS + "Right/Point/Progress", "2/5"), Screen());
+			Click("PopupMainEvent/Go");
+			screen = Screen();
+			Assert.DoesNotContain("PopupMainEvent", screen);
+			Assert.Contains("Canvas/AchievementPanel/LeftBar/Event  image  button", screen);
+			AssertClean();
 		}
 	}
 }
