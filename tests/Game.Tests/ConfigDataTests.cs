@@ -18,7 +18,7 @@ namespace Game.Tests
 			manager.LoadListTextAP();
 
 			Assert.Equal(100, manager.GetUserProfileLevelInfo(2).RequiredExp);
-			Assert.Null(manager.GetUserProfileLevelInfo(4));
+			Assert.Null(manager.GetUserProfileLevelInfo(17));
 			Assert.Equal(EItemType.consumable_item, manager.GetItemInfo("i_potion").Type);
 			Assert.Equal(2, manager.GetItemInfo("i_sword").MaxStar);
 			Assert.Null(manager.GetItemInfo("i_axe"));
@@ -26,11 +26,11 @@ namespace Game.Tests
 			Assert.Null(manager.GetRewardInfo(3));
 			List<JCharacterInfo> pets = new List<JCharacterInfo>();
 			manager.FilterPetInfoByRole("All", pets);
-			Assert.Equal("p1", Assert.Single(pets)._ID);
+			Assert.Equal(new[] { "p1", "p2" }, pets.ConvertAll(pet => pet._ID));
 			Assert.Equal(2, manager.GetCharacterInfo("h2").DefaultStar);
 			Assert.Null(manager.GetCharacterInfo("h9"));
 			Assert.Equal(150, manager.GetCharacterLevelInfo(3).RequiredExp);
-			Assert.Null(manager.GetCharacterLevelInfo(9));
+			Assert.Null(manager.GetCharacterLevelInfo(21));
 			Assert.Contains("Increase", manager.GetTextAPByEnum(((byte)EEntityDataFields.Damage_Physical).ToString()).Icon);
 			Assert.Null(manager.GetTextAPByName("_ap_txtNone"));
 		}
