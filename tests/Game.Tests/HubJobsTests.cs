@@ -191,7 +191,7 @@ namespace Game.Tests
 			const string ENERGY = HUD + "TopBar/Information/Consumables/Energy/Text";
 			const string DIALOG = POPUP + "Dialog0Button/BG/Content";
 			string screen = LoginAs("hugo");
-			Assert.Contains(TextLine(ENERGY, "<color=#F5F9D1FF>58</color>/60"), screen);
+			Assert.Contains(TextLine(ENERGY, "<color=#F5F9D1FF>60</color>/90"), screen);
 
 			Click("Content/GuildWar");
 			Assert.Contains(TextLine(DIALOG, "Guild war is locked. <color=#FFFFFFFF>Unlocks at level 18</color>"), Screen());
@@ -210,7 +210,7 @@ namespace Game.Tests
 			// Five minutes later: the energy's BeginTime lies one RegenSecond further back
 			JUserProfile.Instance.Energy.BeginTime -= 301000;
 			Run("frames 60");
-			Assert.Contains(TextLine(ENERGY, "<color=#F5F9D1FF>59</color>/60"), Screen());
+			Assert.Contains(TextLine(ENERGY, "<color=#F5F9D1FF>61</color>/90"), Screen());
 			AssertClean();
 		}
 
