@@ -244,6 +244,10 @@ namespace GameServer
 						return _Error(ERROR_TASK_NOT_DONE, "Task not done or already claimed");
 					}
 				}
+				else if (!_DoArtisanAction(player, name, args, extra))
+				{
+					return _Error(ERROR_ARTISAN_REFUSED, "Refused: " + name);
+				}
 			}
 
 			JsonObject profile = _OwnedProfile(player);
