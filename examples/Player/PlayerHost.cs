@@ -33,8 +33,9 @@ namespace Player
 
 		public const float	FRAME_TIME			= 0.05f;
 
-		// The UI has settled when the screen stays the same this many frames and this long (the game's server answers in real time)...
-		private const int	SETTLE_FRAMES		= 20;
+		// The UI has settled when the screen stays the same this many frames and this long (the game's server answers in real time;
+		// the frames outlast an animator state, one second, so that what a panel does once its animation ends is seen)...
+		private const int	SETTLE_FRAMES		= 30;
 		private const int	SETTLE_MS			= 400;
 		// ...or, at the latest, after this many frames
 		private const int	MAX_SETTLE_FRAMES	= 1200;
@@ -258,7 +259,7 @@ namespace Player
 			{
 				RunFrame();
 				string now = Screen();
-				if (now != last)
+				if (now != last || IsWaitingForServer())
 				{
 					last = now;
 					stableFrames = 0;
@@ -271,6 +272,12 @@ namespace Player
 					return;
 				}
 			}
+		}
+
+		// A request of the game is on its way to the server or its answer not handed back yet.
+		private static bool IsWaitingForServer()
+		{
+			return JCore.Net.HTTP.JHttpService.GetInstance().PendingCount > 0;
 		}
 
 		// The game's loading popup is up: an answer of the server is awaited.

@@ -175,6 +175,7 @@ namespace Game.Tests
 			finally
 			{
 				UnityEngine.PlayerPrefs.DeleteAll();
+				UnityEngine.PlayerPrefs.Save();
 				CLanguageManager.LoadLanguage(MOBA.ELanguage.EN);
 			}
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using GameServer;
 using Player;
 using UnityEngine;
@@ -35,9 +36,26 @@ namespace Game.Tests
 		public virtual void Dispose()
 		{
 			Player.Stop();
+			ForgetSingletons();
 			Application.logMessageReceived -= OnLog;
 			Server.Dispose();
 			Environment.SetEnvironmentVariable(ENV_SERVER_ADDRESS, m_SavedAddress);
+		}
+
+		// The game's own singletons (a static field of a class that holds an instance of that class) die with its process;
+		// the next test's game starts without them, as a new process would, not with handlers of panels destroyed here.
+		private static void ForgetSingletons()
+		{
+			foreach (Type type in typeof(CUGUIManager).Assembly.GetTypes())
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (field.FieldType == type && !field.IsInitOnly && !field.IsLiteral && !type.ContainsGenericParameters)
+					{
+						field.SetValue(null, null);
+					}
+				}
+			}
 		}
 
 		// An exception, or a resource the game looked for and did not find

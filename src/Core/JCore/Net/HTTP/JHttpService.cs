@@ -69,6 +69,7 @@ namespace JCore.Net.HTTP
 		// For a server on this machine: never through the system's proxy
 		private HttpClient m_LocalClient;
 		private Queue<HTTPResponse> m_ResponseQueue = new Queue<HTTPResponse>();
+		private int m_PendingCount;
 
 		private JHttpService()
 		{
@@ -79,6 +80,14 @@ namespace JCore.Net.HTTP
 			localHandler.UseProxy = false;
 			m_LocalClient = new HttpClient(localHandler);
 			m_LocalClient.Timeout = TimeSpan.FromSeconds(REQUEST_TIMEOUT_SECONDS);
+		}
+
+		/// <summary>
+		/// The requests sent whose answers Update has not handed to their callbacks yet.
+		/// </summary>
+		public int PendingCount
+		{
+			get { return m_PendingCount; }
 		}
 
 		public static JHttpService GetInstance()
@@ -109,6 +118,7 @@ namespace JCore.Net.HTTP
 			}
 
 			HTTPResponse response = new HTTPResponse(request.Callback, request.CustomData);
+			System.Threading.Interlocked.Increment(ref m_PendingCount);
 			HttpRequestMessage message = null;
 			try
 			{
@@ -143,6 +153,7 @@ namespace JCore.Net.HTTP
 				{
 					response = m_ResponseQueue.Dequeue();
 				}
+				System.Threading.Interlocked.Decrement(ref m_PendingCount);
 
 				if (response.Callback != null)
 				{
