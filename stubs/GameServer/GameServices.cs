@@ -244,6 +244,7 @@ namespace GameServer
 						return _Error(ERROR_TASK_NOT_DONE, "Task not done or already claimed");
 					}
 				}
+				_DoCharacterAction(player, name, args, extra);
 			}
 
 			JsonObject profile = _OwnedProfile(player);
