@@ -248,6 +248,7 @@ namespace GameServer
 				{
 					return _Error(ERROR_ARTISAN_REFUSED, "Refused: " + name);
 				}
+				_DoCharacterAction(player, name, args, extra);
 			}
 
 			JsonObject profile = _OwnedProfile(player);
