@@ -178,6 +178,7 @@ namespace GameServer
 					value["BeginTime"] = _Now();
 				}
 			}
+			_StartMine(player);
 			return player;
 		}
 
@@ -242,6 +243,13 @@ namespace GameServer
 					if (!_CompleteTask(player, name == "event_task_complete", args["taskID"]?.ToString() ?? string.Empty, extra))
 					{
 						return _Error(ERROR_TASK_NOT_DONE, "Task not done or already claimed");
+					}
+				}
+				else if (name == "mine_collect" || name == "mine_upgrade")
+				{
+					if (!_DoMineAction(player, name, args, extra))
+					{
+						return _Error(ERROR_MINE_UPGRADE, "Not the next mine level, or too few stars or too little gold");
 					}
 				}
 			}
