@@ -300,6 +300,10 @@ namespace Player
 			Camera uiCamera = uiCameraObject.AddComponent<Camera>();
 			uiCamera.orthographic = true;
 
+			// The 3D scene's camera, that a panel showing models puts over the UI (CLotteryPanel)
+			GameObject camera3D = new GameObject("3DCamera");
+			camera3D.AddComponent<Camera>();
+
 			GameObject canvasBG = NewCanvas("CanvasBG", uiCamera, 0);
 			NewChild(canvasBG, "Background");
 
