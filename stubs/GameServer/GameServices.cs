@@ -244,6 +244,13 @@ namespace GameServer
 						return _Error(ERROR_TASK_NOT_DONE, "Task not done or already claimed");
 					}
 				}
+				else if (name == "lottery")
+				{
+					if (!_DrawLottery(player, args["shopID"]?.ToString() ?? string.Empty, extra))
+					{
+						return _Error(ERROR_LOTTERY_NOT_PAID, "Lottery pack unknown or not paid");
+					}
+				}
 			}
 
 			JsonObject profile = _OwnedProfile(player);

@@ -1,0 +1,150 @@
+// The plain stand-in of the game's HTTP server: the lottery (lottery), a pack's price or free ticket charged and its rewards drawn from the pack's weighted pool into the profile.
+using System;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	/// <summary>
+	/// A draw stays on the player kept: the currency or ticket it cost, the items and soul stones it gave (ListItem) and the
+	/// heroes it brought (ListHero) are in the profile that the next /data load hands back. The client charges and adds
+	/// nothing itself: it reads the new totals from the answer's profile (Gold, Diamond, LGTicket / LDTicket, _CurrencyBlock,
+	/// ListItem, ListHero) and the rewards it shows from its ListRewardInfo, one {"GraduatedItem"} a draw ("itemID@quantity",
+	/// or a hero's id; "HeroConvert": "heroID@souls" when the hero was owned already and turned into its soul stones).
+	/// </summary>
+	public partial class GameServices
+	{
+		public const int ERROR_LOTTERY_NOT_PAID = 402;		// an unknown pack, or a price the player cannot pay
+
+		private const string CURRENCY_BLOCK = "_CurrencyBlock";	// the profile's block times, currency to ms (JCurrencyBlock)
+
+		private JsonObject m_Lottery;						// Data/Lottery.json
+		private readonly Random m_LotteryRandom = new Random();
+
+		// lottery {"shopID"}: false when the pack is unknown or not paid (nothing changes then)
+		private bool _DrawLottery(Player player, string shopID, JsonObject answer)
+		{
+			if (m_Lottery == null)
+			{
+				m_Lottery = (JsonObject)_ReadData("Lottery");
+			}
+			JsonObject pack = m_Lottery["Packs"]?[shopID] as JsonObject;
+			JsonArray pool = (pack == null) ? null : m_Lottery["Pools"]?[pack["Pool"]?.ToString() ?? string.Empty] as JsonArray;
+			if (pool == null || !_PayLottery(player, pack, answer))
+			{
+				return false;
+			}
+
+			JsonArray rewards = _AnswerList(answer, "ListRewardInfo");
+			for (int i = 0, draws = _Number(pack["Draws"]); i < draws; i++)
+			{
+				rewards.Add(_GiveLotteryReward(player, _DrawLotteryReward(pool), answer));
+			}
+			return true;
+		}
+
+		// The pack's free ticket when the player has one and its block time is over (the next one is blocked then), else its price
+		private bool _PayLottery(Player player, JsonObject pack, JsonObject answer)
+		{
+			string ticket = pack["Ticket"]?.ToString();
+			JsonObject blocks = player.Profile[CURRENCY_BLOCK] as JsonObject;
+			long blockTime = 0;
+			if (ticket != null && blocks?[ticket] != null)
+			{
+				long.TryParse(blocks[ticket].ToString(), out blockTime);
+			}
+
+			if (ticket != null && _Number(player.Profile[ticket]) > 0 && blockTime <= _Now())
+			{
+				if (blocks == null)
+				{
+					blocks = new JsonObject();
+					player.Profile[CURRENCY_BLOCK] = blocks;
+				}
+				blocks[ticket] = _Now() + _Number(pack["TicketBlockSeconds"]) * 1000L;
+				player.Profile[ticket] = _Number(player.Profile[ticket]) - 1;
+				answer[ticket] = player.Profile[ticket].DeepClone();
+				answer[CURRENCY_BLOCK] = blocks.DeepClone();
+				return true;
+			}
+
+			string currency = pack["Currency"]?.ToString() ?? string.Empty;
+			int price = _Number(pack["Price"]);
+			int owned = _Number(player.Profile[currency]);
+			if (currency == string.Empty || owned < price)
+			{
+				return false;
+			}
+			player.Profile[currency] = owned - price;
+			answer[currency] = owned - price;
+			return true;
+		}
+
+		// One reward of the pool, each as likely as its weight
+		private string _DrawLotteryReward(JsonArray pool)
+		{
+			int total = 0;
+			foreach (JsonNode entry in pool)
+			{
+				total += _Number(entry?["Weight"]);
+			}
+
+			int roll = m_LotteryRandom.Next(total);
+			foreach (JsonNode entry in pool)
+			{
+				roll -= _Number(entry?["Weight"]);
+				if (roll < 0)
+				{
+					return entry["Reward"].ToString();
+				}
+			}
+			return string.Empty;
+		}
+
+		// An item ("itemID@quantity") goes to ListItem; a hero not owned joins ListHero at its defaults, an owned one gives its soul stones
+		private JsonObject _GiveLotteryReward(Player player, string reward, JsonObject answer)
+		{
+			JsonObject rewardInfo = new JsonObject();
+			rewardInfo["GraduatedItem"] = reward;
+
+			JsonObject hero = m_Lottery["Heroes"]?[reward] as JsonObject;
+			if (hero == null)
+			{
+				_AddItems(player, reward, answer);
+				return rewardInfo;
+			}
+
+			JsonArray heroes = player.Profile["ListHero"] as JsonArray;
+			if (heroes == null)
+			{
+				heroes = new JsonArray();
+				player.Profile["ListHero"] = heroes;
+			}
+			foreach (JsonNode owned in heroes)
+			{
+				if (owned?["_ID"]?.ToString() == reward)
+				{
+					int souls = _Number(hero["Souls"]);
+					rewardInfo["HeroConvert"] = reward + "@" + souls;
+					_AddItems(player, hero["SoulStoneID"] + "@" + souls, answer);
+					return rewardInfo;
+				}
+			}
+
+			JsonObject character = new JsonObject();
+			character["_ID"] = reward;
+			character["Level"] = 1;
+			character["Exp"] = 0;
+			character["Star"] = _Number(hero["Star"]);
+			character["Grade"] = _Number(hero["Grade"]);
+			character["Quality"] = _Number(hero["Quality"]);
+			// ItemStar1..ItemStar6: -1 for an empty slot
+			for (int i = 1; i <= 6; i++)
+			{
+				character["ItemStar" + i] = -1;
+			}
+			heroes.Add(character);
+			_AnswerList(answer, "ListHero").Add(character.DeepClone());
+			return rewardInfo;
+		}
+	}
+}
