@@ -252,6 +252,13 @@ namespace GameServer
 						return _Error(ERROR_MINE_UPGRADE, "Not the next mine level, or too few stars or too little gold");
 					}
 				}
+				else if (name == "lottery")
+				{
+					if (!_DrawLottery(player, args["shopID"]?.ToString() ?? string.Empty, extra))
+					{
+						return _Error(ERROR_LOTTERY_NOT_PAID, "Lottery pack unknown or not paid");
+					}
+				}
 				else if (!_DoArtisanAction(player, name, args, extra))
 				{
 					return _Error(ERROR_ARTISAN_REFUSED, "Refused: " + name);
