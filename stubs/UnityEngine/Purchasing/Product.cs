@@ -18,13 +18,14 @@ namespace UnityEngine.Purchasing
 	}
 
 	/// <summary>
-	/// What the store tells about a product. The stand-in has no price list, so the price it shows is empty.
+	/// What the store tells about a product. The stand-in has no price list: as Unity IAP's fake store does, it
+	/// lists every product at "$0.01".
 	/// </summary>
 	public class ProductMetadata
 	{
 		internal ProductMetadata()
 		{
-			localizedPriceString = string.Empty;
+			localizedPriceString = "$0.01";
 		}
 
 		public string localizedPriceString { get; private set; }
