@@ -244,6 +244,13 @@ namespace GameServer
 						return _Error(ERROR_TASK_NOT_DONE, "Task not done or already claimed");
 					}
 				}
+				else if (name == "iap_purchase")
+				{
+					if (!_PurchaseIAP(player, args, extra))
+					{
+						return _Error(ERROR_IAP_UNPAID, "Purchase not paid");
+					}
+				}
 			}
 
 			JsonObject profile = _OwnedProfile(player);
