@@ -259,6 +259,13 @@ namespace GameServer
 						return _Error(ERROR_LOTTERY_NOT_PAID, "Lottery pack unknown or not paid");
 					}
 				}
+				else if (name == "iap_purchase")
+				{
+					if (!_PurchaseIAP(player, args, extra))
+					{
+						return _Error(ERROR_IAP_UNPAID, "Purchase not paid");
+					}
+				}
 				else if (!_DoArtisanAction(player, name, args, extra))
 				{
 					return _Error(ERROR_ARTISAN_REFUSED, "Refused: " + name);
