@@ -244,6 +244,13 @@ namespace GameServer
 						return _Error(ERROR_TASK_NOT_DONE, "Task not done or already claimed");
 					}
 				}
+				else if (name == "user_buy_item_in_shop_pack" || name == "refresh_shop_pack")
+				{
+					if (!_DoShopAction(player, name, args, extra))
+					{
+						return _Error(ERROR_SHOP, "Not on sale or not paid");
+					}
+				}
 			}
 
 			JsonObject profile = _OwnedProfile(player);
