@@ -266,6 +266,13 @@ namespace GameServer
 						return _Error(ERROR_IAP_UNPAID, "Purchase not paid");
 					}
 				}
+				else if (name == "user_buy_item_in_shop_pack" || name == "refresh_shop_pack")
+				{
+					if (!_DoShopAction(player, name, args, extra))
+					{
+						return _Error(ERROR_SHOP, "Not on sale or not paid");
+					}
+				}
 				else if (!_DoArtisanAction(player, name, args, extra))
 				{
 					return _Error(ERROR_ARTISAN_REFUSED, "Refused: " + name);
