@@ -162,19 +162,6 @@ namespace GameServer
 			return -1;
 		}
 
-		// A currency of the profile (Gold, Diamond, AGold, MGold, GuildCoin...) lowered by price, when it holds that much
-		private static bool _Pay(Player player, string field, int price, JsonObject extra)
-		{
-			if (!(player.Profile[field] is JsonValue) || _Number(player.Profile[field]) < price)
-			{
-				return false;
-			}
-
-			player.Profile[field] = _Number(player.Profile[field]) - price;
-			extra[field] = _Number(player.Profile[field]);
-			return true;
-		}
-
 		// The items taken from the profile's ListItem, when it holds them all and they are worth greenPrice of green material
 		// (0: any worth); the answer's ListItem gets their new quantities
 		private bool _TakeItems(Player player, Dictionary<string, int> items, int greenPrice, JsonObject extra)
