@@ -248,6 +248,10 @@ namespace GameServer
 				{
 					return _Error(ERROR_ARTISAN_REFUSED, "Refused: " + name);
 				}
+				else if (!_DoItemAction(player, name, args, extra))
+				{
+					return _Error(ERROR_ITEM_MISSING, "Not enough parts to craft");
+				}
 				_DoCharacterAction(player, name, args, extra);
 			}
 
