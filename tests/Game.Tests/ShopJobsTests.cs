@@ -1,0 +1,152 @@
+using System;
+using System.Text.Json.Nodes;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The shop, IAP, lottery and mine jobs (F1 to F7 of the inventory) as a player plays them from the Player, on the
+	// profile of a player past the tutorial.
+	public class ShopJobsTests : PlayerJobTest
+	{
+		private const string COIN = HUD + "TopBar/Information/Consumables/Coin/Text";
+		private const string DIAMOND = HUD + "TopBar/Information/Consumables/Diamond/Text";
+		private const string NO_MONEY = "You do not have enough money.";
+
+		private JsonObject Kept(string userName)
+		{
+			return Server.Services.Profile("anonymous:" + userName);
+		}
+
+		// F1: an offer bought lowers the currency, adds the item and sells the row out; one too dear gives the code's message
+		[Fact]
+		public void ShopBuysAnOfferAndRefusesOneTooDear()
+		{
+			LoginAs("paula");
+			long rings = Number(Kept("paula")["ListItem"]["i_ring"]);
+			Click("Menu/Shop");
+			Click("S1#1/BtnBuy");
+			Click("PopupShopItemInfo/Board/Confirm");
+			string screen = Screen();
+			Assert.Contains(TextLine(COIN, "500"), screen);
+			Assert.Contains("/S1#1/SoldOut", screen);
+			Assert.Equal(rings + 1, Number(Kept("paula")["ListItem"]["i_ring"]));
+
+			Click("S1#3/BtnBuy");
+			Click("PopupShopItemInfo/Board/Confirm");
+			Assert.Contains(NO_MONEY, Screen());
+			Assert.Equal(500, Number(Kept("paula")["Gold"]));
+			AssertClean();
+		}
+
+		// F2: a refresh pays its price and the board shows the next offers
+		[Fact]
+		public void ShopRefreshPaysAndShowsNewOffers()
+		{
+			LoginAs("quinn");
+			Click("Menu/Shop");
+			string before = Screen();
+			Click("PanelShop/BtnNewTrade");
+			Click("PopupShopRefresh/Board/Yes");
+			const string FIRST = "Canvas/ShopPanel/PanelShop/Scroll/Slotitem/S1#1/Itemname";
+			Assert.Equal("Ring", TextAt(before, FIRST));
+			Assert.Equal("Boots", TextAt(Screen(), FIRST));
+			Assert.Equal(40, Number(Kept("quinn")["Diamond"]));
+			AssertClean();
+		}
+
+		// F3: the HUD's gold button exchanges diamonds for gold
+		[Fact]
+		public void GoldButtonExchangesDiamondsForGold()
+		{
+			LoginAs("sam");
+			Click("Consumables/Coin");
+			Click("PopupChangeCurrency/Board/Buy");
+			string screen = Screen();
+			Assert.Contains(TextLine(COIN, "2000"), screen);
+			Assert.Contains(TextLine(DIAMOND, "40"), screen);
+			Assert.Equal(2000, Number(Kept("sam")["Gold"]));
+			AssertClean();
+		}
+
+		// F4: the billing stand-in declines the game's purchase and the code's failure shows; a purchase the test completes
+		// raises the VIP level, kept by the server
+		[Fact]
+		public void PurchaseIsDeclinedUnlessCompletedAndThenRaisesTheVIPLevel()
+		{
+			LoginAs("vera");
+			Click("Consumables/Diamond");
+			Click("IAPPack_BigOne/Buy");
+			Assert.Contains("Purchase failed: PaymentDeclined", Screen());
+			Click("Dialog1Button/Button_1");
+			Assert.Equal(1, Number(Kept("vera")["VIP"]["_VIP"]));
+
+			Assert.Equal(PurchaseProcessingResult.Complete, StoreController.CompletePurchaseForTest("diamond_500", "receipt-vera"));
+			Run("frames 100");
+			Assert.Contains("VIP Level Up", Screen());
+			Assert.Equal(2, Number(Kept("vera")["VIP"]["_VIP"]));
+			AssertClean();
+		}
+
+		// A drawn hero is shown alone until confirmed: as many as the draw gave
+		private string ConfirmHeroes()
+		{
+			string screen = Screen();
+			for (int i = 0; i < 10 && screen.Contains("/Character/ConfirmHero"); i++)
+			{
+				Click("Character/ConfirmHero");
+				screen = Screen();
+			}
+			return screen;
+		}
+
+		// F5: the free ticket draws once, then a diamond BUY10 is charged and its ten rewards are added; without enough
+		// diamonds for another the code's message shows
+		[Fact]
+		public void LotteryDrawsWithTheFreeTicketAndWithDiamondsUntilTooFewAreLeft()
+		{
+			LoginAs("lola");
+			Click("Menu/Lottery");
+			Click("TicketLottery (0)/1/BUY1");
+			Assert.Contains(POPUP + "PopupLotteryItem/", ConfirmHeroes());
+			JsonObject kept = Kept("lola");
+			Assert.Equal(0, Number(kept["LGTicket"]));
+			Assert.Equal(1000, Number(kept["Gold"]));
+			Click("PopupLotteryItem/Confirm");
+
+			Click("TicketLottery (1)/10/BUY10");
+			Assert.Contains(POPUP + "PopupLotteryItem/", ConfirmHeroes());
+			Assert.Equal(10, Number(Kept("lola")["Diamond"]));
+			Click("PopupLotteryItem/Buy");
+			Assert.Contains(NO_MONEY, Screen());
+			AssertClean();
+		}
+
+		// F6 and F7: the gold mine's yield since its begin time is collected once, then there is nothing to collect; the
+		// mine's upgrade pays its gold and raises the level, and the next one, short of gold, can't be confirmed
+		[Fact]
+		public void MineCollectsItsYieldOnceAndUpgradesWhileTheGoldLasts()
+		{
+			LoginAs("mina");
+			Click("Menu/Mine");
+			Click("GoldPanel/BG_Gold");
+			Run("frames 40");
+			string screen = Screen();
+			string collected = TextAt(screen, POPUP + "PopupCollectMine/CollectionPanel/CollectGold/Quantity");
+			Assert.True(int.Parse(collected) >= 150);
+			Assert.Equal(1000 + int.Parse(collected), Number(Kept("mina")["Gold"]));
+			Click("CollectionPanel/ConfirmBtn");
+			Click("GoldPanel/BG_Gold");
+			Assert.Contains(POPUP + "Dialog1Button/Title", Screen());
+			Click("Dialog1Button/Button_1");
+
+			Click("MinePanel/Upgrade");
+			Click("UpgradePanel/ConfirmBtn");
+			Assert.Contains("Mine level 2", Screen());
+			Assert.Equal(2, Number(Kept("mina")["Mine"]["MineLevel"]));
+			Click("MinePanel/Upgrade");
+			Assert.StartsWith("nothing took the click", Run("click UpgradePanel/ConfirmBtn"));
+			AssertClean();
+		}
+	}
+}
