@@ -207,9 +207,10 @@ namespace Game.Tests
 			Assert.DoesNotContain("Canvas/MailBoxPanel/", screen);
 			Assert.Contains("Canvas/MainMenuPanel/Mode/Content/Campaign  image  button", screen);
 
-			// Five minutes later: the energy's BeginTime lies one RegenSecond further back
+			// Five minutes later: the energy's BeginTime lies one RegenSecond further back; the HUD counts it at its next
+			// two-second tick and shows it at the one after
 			JUserProfile.Instance.Energy.BeginTime -= 301000;
-			Run("frames 60");
+			Run("frames 100");
 			Assert.Contains(TextLine(ENERGY, "<color=#F5F9D1FF>61</color>/90"), Screen());
 			AssertClean();
 		}
