@@ -288,8 +288,9 @@ namespace Player
 			BuildScene(scene.name);
 		}
 
-		// What the scene holds: the cameras, the canvases with the scene's panels, the EventSystem and the game's
-		// CUGUIConfig; the analytics' GAInit is kept across scenes (CAnalyticReportHandler), so it is made once.
+		// What the scene holds: the cameras, the canvases with the scene's panels and the Pooler that pooled UI goes
+		// under (floating texts, bars), the EventSystem and the game's CUGUIConfig; the analytics' GAInit is kept
+		// across scenes (CAnalyticReportHandler), so it is made once.
 		private static void BuildScene(string sceneName)
 		{
 			GameObject mainCamera = new GameObject("Main Camera");
@@ -316,6 +317,7 @@ namespace Player
 					}
 				}
 			}
+			NewChild(canvas, "Pooler");
 
 			GameObject canvasOnTop = NewCanvas("CanvasOnTop", uiCamera, 2);
 			string hudPanel;
@@ -329,6 +331,7 @@ namespace Player
 				hud = NewChild(canvasOnTop, "HUD");
 			}
 			hud.SetActive(false);
+			NewChild(canvasOnTop, "Pooler");
 			NewChild(canvasOnTop, "Popup");
 
 			GameObject eventSystem = new GameObject("EventSystem");
