@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -42,8 +43,13 @@ namespace Player
 
 		private const string PANEL_PATH			= "Prefabs/UGUI/Panels/";
 
+		// A play scene (a node's SceneID, CUGUIManager.SwitchPlayScene) holds the play panel's view and the map's
+		// pieces and the links between them, which CCampaignMode finds by name ("piece1".., "link1"..)
+		private const string PLAY_PANEL			= "Play";
+		private const int	MAP_PIECES			= 3;
+
 		// The panels that each scene of the game holds (CUGUIManager shows them without loading them: IsLoadDefault),
-		// under Canvas; the HUD's view goes under CanvasOnTop as "HUD". The play scenes hold their play panel.
+		// under Canvas; the HUD's view goes under CanvasOnTop as "HUD". Any other scene is a play scene.
 		private static readonly Dictionary<string, string[]> s_ScenePanels = new Dictionary<string, string[]>
 		{
 			{ "StartingupScene",	new string[] { "DLCPanel", "LoginPanel" } },
@@ -90,6 +96,13 @@ namespace Player
 			}
 			m_IsStarted = true;
 			m_IsQuit = false;
+
+			// The game's assemblies are loaded at the start, as the engine loads them, so that a view finds the
+			// components of every one of them (AmplifyColorEffect on the play scene's camera)
+			foreach (AssemblyName name in typeof(CUGUIConfig).Assembly.GetReferencedAssemblies())
+			{
+				Assembly.Load(name);
+			}
 
 			SceneManager.sceneLoaded += OnSceneLoaded;
 			Application.logMessageReceived += OnLogMessage;
@@ -291,11 +304,16 @@ namespace Player
 		// What the scene holds: the cameras, the canvases with the scene's panels and the Pooler that pooled UI goes
 		// under (floating texts, bars), the EventSystem and the game's CUGUIConfig; the analytics' GAInit is kept
 		// across scenes (CAnalyticReportHandler), so it is made once.
+		// A play scene has no Main Camera of its own: the match's camera is the view that CMatchManager loads.
 		private static void BuildScene(string sceneName)
 		{
-			GameObject mainCamera = new GameObject("Main Camera");
-			mainCamera.tag = "MainCamera";
-			mainCamera.AddComponent<Camera>();
+			bool isPlayScene = !s_ScenePanels.ContainsKey(sceneName);
+			if (!isPlayScene)
+			{
+				GameObject mainCamera = new GameObject("Main Camera");
+				mainCamera.tag = "MainCamera";
+				mainCamera.AddComponent<Camera>();
+			}
 
 			GameObject uiCameraObject = new GameObject("UICamera");
 			Camera uiCamera = uiCameraObject.AddComponent<Camera>();
@@ -347,6 +365,38 @@ namespace Player
 				analytics.AddComponent<GoogleAnalyticsV3>();
 				analytics.AddComponent<CAnalyticReportHandler>();
 			}
+
+			if (isPlayScene)
+			{
+				BuildPlayScene(canvas);
+			}
+		}
+
+		// What a play scene holds besides the canvases' roots: the play panel, the map's pieces and their links (a
+		// link's Animator plays when the party crosses it), the light and the manager of the characters' shadows
+		// (JShadowManager), and the match's GameManager (CMatchManager: it loads the camera and starts the mode of
+		// the match that the game loaded).
+		private static void BuildPlayScene(GameObject canvas)
+		{
+			GameObject view = NewView(PANEL_PATH + PLAY_PANEL, PLAY_PANEL, canvas);
+			if (view != null)
+			{
+				view.SetActive(false);
+			}
+
+			for (int i = 1; i <= MAP_PIECES; i++)
+			{
+				new GameObject("piece" + i);
+				if (i < MAP_PIECES)
+				{
+					new GameObject("link" + i).AddComponent<Animator>();
+				}
+			}
+
+			new GameObject("Shadow Light").AddComponent<Light>().type = LightType.Directional;
+			new GameObject("JShadowManager").AddComponent<JShadowManager>();
+
+			new GameObject("GameManager").AddComponent<CMatchManager>();
 		}
 
 		private static GameObject NewCanvas(string name, Camera camera, int sortingOrder)
