@@ -261,15 +261,22 @@ namespace Player
 			Thread.Sleep(FRAME_SLEEP_MS);
 		}
 
-		// Runs frames until the screen has stayed the same for a while and shows no loading.
+		// Runs frames until the screen has stayed the same for a while and shows no loading. The screen of a battle does not
+		// settle (its bars and timer move on with the frames): once it shows, the frames stop after a while too.
 		private void Settle()
 		{
 			string last = null;
 			int stableFrames = 0;
+			int battleFrames = 0;
 			Stopwatch stable = Stopwatch.StartNew();
 			for (int i = 0; i < MAX_SETTLE_FRAMES && !m_IsQuit; i++)
 			{
 				RunFrame();
+				battleFrames = IsBattle() ? battleFrames + 1 : 0;
+				if (battleFrames >= SETTLE_FRAMES)
+				{
+					return;
+				}
 				string now = Screen();
 				if (now != last)
 				{
@@ -284,6 +291,27 @@ namespace Player
 					return;
 				}
 			}
+		}
+
+		// A play scene shows its play panel and no popup: the battle plays on.
+		private bool IsBattle()
+		{
+			GameObject canvas = GameObject.Find("Canvas");
+			GameObject top = GameObject.Find("CanvasOnTop");
+			Transform play = canvas == null ? null : canvas.transform.Find(PLAY_PANEL);
+			Transform popups = top == null ? null : top.transform.Find("Popup");
+			if (s_ScenePanels.ContainsKey(SceneName) || play == null || !play.gameObject.activeInHierarchy || popups == null)
+			{
+				return false;
+			}
+			for (int i = 0; i < popups.childCount; i++)
+			{
+				if (popups.GetChild(i).gameObject.activeSelf)
+				{
+					return false;
+				}
+			}
+			return true;
 		}
 
 		// The game's loading popup is up: an answer of the server is awaited.
