@@ -108,6 +108,9 @@ public class CTestCampaignMode : MonoBehaviour
 
     public void Prepare()
     {
+        LoadConfig();
+        fileOuput = new StreamWriter(Path.Combine(Application.persistentDataPath, "TestCampaign.txt"));
+        m_eState = eState.LoadMainMenu;
     }
 
     public void NextTest()
