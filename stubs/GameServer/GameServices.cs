@@ -85,6 +85,8 @@ namespace GameServer
 					case "/message me":		return _Ok(player.Mail.DeepClone());
 					case "/vcard user":		return _Ok(_UserVCards(_Get(form, "ids")));
 					case "/vcard guild":	return _Ok(new JsonObject());
+					case "/match campaign_begin":
+					case "/match campaign_end":	return _CampaignMatch(player, method, form);
 				}
 
 				if (path == "/match" && method.EndsWith("_begin"))
