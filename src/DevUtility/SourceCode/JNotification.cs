@@ -4,7 +4,9 @@ using System.Collections.Generic;
 /// What the server tells the player besides the profile. ParseJSON reads the "etc" of the
 /// profile load and the m_Data of each later answer: "dailyLogin": true marks the first login
 /// of the day (reported once by the main menu through DoDailyLogin, and the daily sign-in popup
-/// shown once through ShouldShowPopup). ShowPopup shows a short notice on screen.
+/// shown once through ShouldShowPopup); a reward that raised the account's level (its RewardInfo's
+/// AccountExp "preLevel_newLevel_exp") marks the level-up that the reward's popup shows (CUserCache's
+/// UserLevelUp, cleared by the UpAccPopup). ShowPopup shows a short notice on screen.
 /// </summary>
 public class JNotification
 {
@@ -33,6 +35,18 @@ public class JNotification
         {
             DoDailyLogin = true;
             mIsDailyPopupPending = true;
+        }
+
+        Dictionary<string, object> reward = data.ContainsKey("RewardInfo") ? data["RewardInfo"] as Dictionary<string, object> : null;
+        if (reward != null && reward.ContainsKey("AccountExp"))
+        {
+            string[] levels = reward["AccountExp"].ToString().Split('_');
+            int preLevel;
+            int newLevel;
+            if (levels.Length == 3 && int.TryParse(levels[0], out preLevel) && int.TryParse(levels[1], out newLevel) && newLevel > preLevel)
+            {
+                CUserCache.SetUserLevelUp(1);
+            }
         }
     }
 
