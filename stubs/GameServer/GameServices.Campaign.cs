@@ -145,7 +145,8 @@ namespace GameServer
 			return _Ok(_ProfileAnswer(answer));
 		}
 
-		// The energy falls by amount (the regeneration's BeginTime is kept: the client counts what came back since); false when short
+		// The energy falls by amount, or grows by a negative one (the regeneration's BeginTime is kept: the client counts what came
+		// back since); false when short
 		private static bool _SpendEnergy(Player player, int amount, JsonObject answer)
 		{
 			JsonObject energy = player.Profile["Energy"] as JsonObject;
@@ -159,18 +160,20 @@ namespace GameServer
 			return true;
 		}
 
-		// The account's exp grows, raising its level at each level's exp (Data/Campaign.json AccountLevelExp); "preLevel_newLevel_exp"
+		// The account's exp grows, raising its level at each level's exp and giving the level's bonus energy (Data/Campaign.json
+		// AccountLevels); "preLevel_newLevel_exp"
 		private string _AddAccountExp(Player player, int exp, JsonObject answer)
 		{
 			int level = _Level(player);
 			int oldLevel = level;
 			int total = _Int(player.Profile["Exp"]) + exp;
-			JsonNode needed = m_CampaignData["AccountLevelExp"]?[level.ToString()];
-			while (needed != null && total >= _Int(needed))
+			JsonObject levelInfo = m_CampaignData["AccountLevels"]?[level.ToString()] as JsonObject;
+			while (levelInfo != null && total >= _Int(levelInfo["Exp"]))
 			{
-				total -= _Int(needed);
+				total -= _Int(levelInfo["Exp"]);
 				level++;
-				needed = m_CampaignData["AccountLevelExp"]?[level.ToString()];
+				_SpendEnergy(player, -_Int(levelInfo["BonusEnergy"]), answer);
+				levelInfo = m_CampaignData["AccountLevels"]?[level.ToString()] as JsonObject;
 			}
 			player.Profile["Exp"] = total;
 			player.Profile["Level"] = level;
