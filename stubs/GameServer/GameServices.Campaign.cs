@@ -130,7 +130,7 @@ namespace GameServer
 
 			// The rewards, as JUserProfile.AddReward gives a RewardInfo row
 			rewardInfo["Gold"] = match.Gold;
-			_AddCurrency(player, "Gold", match.Gold, answer);
+			_AddCurrency(player, "Gold", JsonValue.Create((long)match.Gold), answer);
 			if (match.Items.Length > 0)
 			{
 				rewardInfo["ListItemID"] = match.Items;
