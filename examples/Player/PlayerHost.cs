@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -43,8 +44,13 @@ namespace Player
 
 		private const string PANEL_PATH			= "Prefabs/UGUI/Panels/";
 
+		// A play scene (a node's SceneID, CUGUIManager.SwitchPlayScene) holds the play panel's view and the map's
+		// pieces and the links between them, which CCampaignMode finds by name ("piece1".., "link1"..)
+		private const string PLAY_PANEL			= "Play";
+		private const int	MAP_PIECES			= 3;
+
 		// The panels that each scene of the game holds (CUGUIManager shows them without loading them: IsLoadDefault),
-		// under Canvas; the HUD's view goes under CanvasOnTop as "HUD". The play scenes hold their play panel.
+		// under Canvas; the HUD's view goes under CanvasOnTop as "HUD". Any other scene is a play scene.
 		private static readonly Dictionary<string, string[]> s_ScenePanels = new Dictionary<string, string[]>
 		{
 			{ "StartingupScene",	new string[] { "DLCPanel", "LoginPanel" } },
@@ -91,6 +97,13 @@ namespace Player
 			}
 			m_IsStarted = true;
 			m_IsQuit = false;
+
+			// The game's assemblies are loaded at the start, as the engine loads them, so that a view finds the
+			// components of every one of them (AmplifyColorEffect on the play scene's camera)
+			foreach (AssemblyName name in typeof(CUGUIConfig).Assembly.GetReferencedAssemblies())
+			{
+				Assembly.Load(name);
+			}
 
 			SceneManager.sceneLoaded += OnSceneLoaded;
 			Application.logMessageReceived += OnLogMessage;
@@ -249,15 +262,22 @@ namespace Player
 			Thread.Sleep(FRAME_SLEEP_MS);
 		}
 
-		// Runs frames until the screen has stayed the same for a while and shows no loading.
+		// Runs frames until the screen has stayed the same for a while and shows no loading. The screen of a battle does not
+		// settle (its bars and timer move on with the frames): once it shows, the frames stop after a while too.
 		private void Settle()
 		{
 			string last = null;
 			int stableFrames = 0;
+			int battleFrames = 0;
 			Stopwatch stable = Stopwatch.StartNew();
 			for (int i = 0; i < MAX_SETTLE_FRAMES && !m_IsQuit; i++)
 			{
 				RunFrame();
+				battleFrames = IsBattle() ? battleFrames + 1 : 0;
+				if (battleFrames >= SETTLE_FRAMES)
+				{
+					return;
+				}
 				string now = Screen();
 				if (now != last || IsWaitingForServer())
 				{
@@ -280,6 +300,27 @@ namespace Player
 			return JCore.Net.HTTP.JHttpService.GetInstance().PendingCount > 0;
 		}
 
+		// A play scene shows its play panel and no popup: the battle plays on.
+		private bool IsBattle()
+		{
+			GameObject canvas = GameObject.Find("Canvas");
+			GameObject top = GameObject.Find("CanvasOnTop");
+			Transform play = canvas == null ? null : canvas.transform.Find(PLAY_PANEL);
+			Transform popups = top == null ? null : top.transform.Find("Popup");
+			if (s_ScenePanels.ContainsKey(SceneName) || play == null || !play.gameObject.activeInHierarchy || popups == null)
+			{
+				return false;
+			}
+			for (int i = 0; i < popups.childCount; i++)
+			{
+				if (popups.GetChild(i).gameObject.activeSelf)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
 		// The game's loading popup is up: an answer of the server is awaited.
 		private static bool IsLoading()
 		{
@@ -298,11 +339,16 @@ namespace Player
 		// What the scene holds: the cameras, the canvases with the scene's panels and the Pooler that pooled UI goes
 		// under (floating texts, bars), the EventSystem and the game's CUGUIConfig; the analytics' GAInit is kept
 		// across scenes (CAnalyticReportHandler), so it is made once.
+		// A play scene has no Main Camera of its own: the match's camera is the view that CMatchManager loads.
 		private static void BuildScene(string sceneName)
 		{
-			GameObject mainCamera = new GameObject("Main Camera");
-			mainCamera.tag = "MainCamera";
-			mainCamera.AddComponent<Camera>();
+			bool isPlayScene = !s_ScenePanels.ContainsKey(sceneName);
+			if (!isPlayScene)
+			{
+				GameObject mainCamera = new GameObject("Main Camera");
+				mainCamera.tag = "MainCamera";
+				mainCamera.AddComponent<Camera>();
+			}
 
 			GameObject uiCameraObject = new GameObject("UICamera");
 			Camera uiCamera = uiCameraObject.AddComponent<Camera>();
@@ -358,6 +404,38 @@ namespace Player
 				analytics.AddComponent<GoogleAnalyticsV3>();
 				analytics.AddComponent<CAnalyticReportHandler>();
 			}
+
+			if (isPlayScene)
+			{
+				BuildPlayScene(canvas);
+			}
+		}
+
+		// What a play scene holds besides the canvases' roots: the play panel, the map's pieces and their links (a
+		// link's Animator plays when the party crosses it), the light and the manager of the characters' shadows
+		// (JShadowManager), and the match's GameManager (CMatchManager: it loads the camera and starts the mode of
+		// the match that the game loaded).
+		private static void BuildPlayScene(GameObject canvas)
+		{
+			GameObject view = NewView(PANEL_PATH + PLAY_PANEL, PLAY_PANEL, canvas);
+			if (view != null)
+			{
+				view.SetActive(false);
+			}
+
+			for (int i = 1; i <= MAP_PIECES; i++)
+			{
+				new GameObject("piece" + i);
+				if (i < MAP_PIECES)
+				{
+					new GameObject("link" + i).AddComponent<Animator>();
+				}
+			}
+
+			new GameObject("Shadow Light").AddComponent<Light>().type = LightType.Directional;
+			new GameObject("JShadowManager").AddComponent<JShadowManager>();
+
+			new GameObject("GameManager").AddComponent<CMatchManager>();
 		}
 
 		private static GameObject NewCanvas(string name, Camera camera, int sortingOrder)
