@@ -15,9 +15,13 @@ namespace Game.Tests
 		public const float STEP = 0.02f;
 
 		private readonly CMatchManager m_Match;
+		private readonly GameObject m_Canvas;
 
 		public BattleScene()
 		{
+			// the play scene's canvas, whose Pooler holds the damage labels
+			m_Canvas = new GameObject("Canvas", typeof(RectTransform));
+			new GameObject("Pooler", typeof(RectTransform)).transform.SetParent(m_Canvas.transform, false);
 			new JUserProfile().CreateInstance();
 			CDataManager.Instance.LoadHookMatchInfo();
 			CDataManager.Instance.LoadSkillConfig();
@@ -73,6 +77,7 @@ namespace Game.Tests
 		{
 			// the scene goes, with the singletons that the battle made in it
 			UnityEngine.Object.DestroyImmediate(m_Match.gameObject);
+			UnityEngine.Object.DestroyImmediate(m_Canvas);
 			UnityEngine.Object.DestroyImmediate(GameObject.Find("PoolerManager"));
 			UnityEngine.Object.DestroyImmediate(GameObject.Find("JAutoQualitySetting"));
 			// a data manager without the hook match, so that the next match manager starts no mode
