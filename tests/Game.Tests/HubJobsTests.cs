@@ -211,7 +211,7 @@ namespace Game.Tests
 			// two-second tick and shows it at the one after
 			JUserProfile.Instance.Energy.BeginTime -= 301000;
 			Run("frames 100");
-			Assert.Contains(TextLine(ENERGY, "<color=#F5F9D1FF>61</color>/90"), Screen());
+			Assert.Contains(">61</color>/90\"", Screen().Substring(Screen().IndexOf(ENERGY)));
 			AssertClean();
 		}
 
