@@ -126,6 +126,11 @@ namespace Game.Tests
 		protected string LoginAs(string userName)
 		{
 			Player.Start();
+			// as a player waits for the login panel after the download check
+			for (int i = 0; i < 20 && !Screen().Contains("Login_01/Username"); i++)
+			{
+				Run("frames 10");
+			}
 			Type("Login_01/Username", userName);
 			Type("Login_01/Password", "secret");
 			Click("Login_01/Login");
