@@ -1,4 +1,4 @@
-// The plain stand-in of the game's HTTP server: the campaign's matches (/match campaign_begin and campaign_end), their energy, drops and rewards, and the campaign's progress kept in the player's profile.
+// The plain stand-in of the game's HTTP server: the campaign's matches (/match campaign_begin and campaign_end), their energy, drops and rewards, the raids of a cleared node (campaign_raid), an elite node's reset (campaign_elite_reset), and the campaign's progress kept in the player's profile.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -14,6 +14,11 @@ namespace GameServer
 	/// profile's PreReward that the battle shares out among the enemies; campaign_end of a won match takes the rest of the node's
 	/// energy and an elite turn, gives the drops, the gold and the exp (split among the party, as JUserProfile.AddReward does) and
 	/// keeps the stars, opening the next node (and its chapter) and the elite nodes of the node. The client sends no end of a lost match.
+	/// campaign_raid fights a node won with 3 stars again at once, quantity times: each raid takes the node's energy, a raid ticket (and
+	/// an elite turn) and gives a RewardInfo of its own (the account's exp, the gold and drops drawn as a match's), answered in the
+	/// profile's ListRewardInfo that the raid popup lists. campaign_elite_reset gives an elite node its turns back for the diamonds of
+	/// the VIP level's next reset (VIPInfo's Elite_ResetTimes less the resets left picks the cost, as the node panel's dialog shows it).
+	/// The client changes nothing itself on either: it reads the energy, tickets, gold, items, exp and campaign from the answer.
 	/// </summary>
 	public partial class GameServices
 	{
@@ -34,17 +39,38 @@ namespace GameServer
 
 		private JsonObject m_CampaignData;				// Data/Campaign.json
 		private readonly Dictionary<string, CampaignMatch> m_CampaignMatches = new Dictionary<string, CampaignMatch>();
+		private readonly Random m_RaidRandom = new Random();
 
 		/// <summary>
 		/// campaign_begin (nodeId, selectedHero, selectedPet) and campaign_end (matchID, result, star) of /match.
 		/// </summary>
 		private string _CampaignMatch(Player player, string method, Dictionary<string, string> form)
 		{
+			_LoadCampaignData();
+			return method == "campaign_begin" ? _BeginCampaign(player, form) : _EndCampaign(player, form);
+		}
+
+		/// <summary>
+		/// The campaign's actions of /profile action: campaign_raid {"nodeID", "quantity"} and campaign_elite_reset {"nodeID"}; false
+		/// when refused (nothing changes then).
+		/// </summary>
+		private bool _DoCampaignAction(Player player, string name, JsonObject args, JsonObject answer)
+		{
+			_LoadCampaignData();
+			string nodeID = args["nodeID"]?.ToString() ?? string.Empty;
+			if (name == "campaign_raid")
+			{
+				return _RaidCampaign(player, nodeID, _Int(args["quantity"]), answer);
+			}
+			return _ResetEliteCampaign(player, nodeID, answer);
+		}
+
+		private void _LoadCampaignData()
+		{
 			if (m_CampaignData == null)
 			{
 				m_CampaignData = (JsonObject)_ReadData("Campaign");
 			}
-			return method == "campaign_begin" ? _BeginCampaign(player, form) : _EndCampaign(player, form);
 		}
 
 		private string _BeginCampaign(Player player, Dictionary<string, string> form)
@@ -77,20 +103,9 @@ namespace GameServer
 
 			// The drops, drawn now: the battle shows them falling from the enemies (PreReward)
 			int seed = ++m_NextMatch;
-			Random random = new Random(seed);
 			JsonObject reward = node["Reward"] as JsonObject ?? new JsonObject();
 			match.Gold = _Int(reward["Gold"]);
-			int maxItem = _Int(reward["MaxItem"]);
-			foreach (string drop in (reward["ListItem"]?.ToString() ?? string.Empty).Split('|', StringSplitOptions.RemoveEmptyEntries))
-			{
-				string[] parts = drop.Split('%');
-				if (maxItem <= 0 || parts.Length != 2 || random.Next(100) >= int.Parse(parts[0]))
-				{
-					continue;
-				}
-				match.Items += (match.Items.Length > 0 ? "|" : string.Empty) + parts[1];
-				maxItem--;
-			}
+			match.Items = _DrawCampaignDrops(reward, new Random(seed));
 			JsonObject preReward = new JsonObject();
 			preReward["Gold"] = match.Gold;
 			if (match.Items.Length > 0)
@@ -143,6 +158,91 @@ namespace GameServer
 
 			_KeepCampaignProgress(player, match.NodeID, node, int.TryParse(_Get(form, "star"), out int star) ? star : 0, answer);
 			return _Ok(_ProfileAnswer(answer));
+		}
+
+		// campaign_raid: quantity raids of a node won with 3 stars, each paid with the node's energy, a raid ticket and, for an elite
+		// node, a turn; each raid's RewardInfo (AccountExp, Exp, Gold, ListItemID) goes to the answer's ListRewardInfo
+		private bool _RaidCampaign(Player player, string nodeID, int quantity, JsonObject answer)
+		{
+			JsonObject node = m_CampaignData["Nodes"]?[nodeID] as JsonObject;
+			JsonObject campaign = player.Profile[CAMPAIGN] as JsonObject;
+			JsonObject status = campaign?["Status"]?[nodeID] as JsonObject;
+			int tickets = _Int(player.Profile["RaidTicket"]);
+			JsonObject energy = player.Profile["Energy"] as JsonObject;
+			if (node == null || quantity <= 0 || _Int(campaign?["ListNode"]?[nodeID]) < 3 || tickets < quantity
+				|| energy == null || _Int(energy["Quantity"]) < _Int(node["Energy"]) * quantity
+				|| (node["Elite"] != null && (status == null || _Int(status["Turn"]) < quantity)))
+			{
+				return false;
+			}
+
+			_SpendEnergy(player, _Int(node["Energy"]) * quantity, answer);
+			player.Profile["RaidTicket"] = tickets - quantity;
+			answer["RaidTicket"] = tickets - quantity;
+			if (node["Elite"] != null)
+			{
+				status["Turn"] = _Int(status["Turn"]) - quantity;
+				answer[CAMPAIGN] = campaign.DeepClone();
+			}
+
+			JsonObject reward = node["Reward"] as JsonObject ?? new JsonObject();
+			JsonArray rewards = _AnswerList(answer, "ListRewardInfo");
+			for (int i = 0; i < quantity; i++)
+			{
+				JsonObject rewardInfo = new JsonObject();
+				int accountExp = _Int(reward["AccountExp"]);
+				rewardInfo["Exp"] = accountExp;
+				rewardInfo["AccountExp"] = _AddAccountExp(player, accountExp, answer);
+				rewardInfo["Gold"] = _Int(reward["Gold"]);
+				_AddCurrency(player, "Gold", JsonValue.Create((long)_Int(reward["Gold"])), answer);
+				string items = _DrawCampaignDrops(reward, m_RaidRandom);
+				if (items.Length > 0)
+				{
+					rewardInfo["ListItemID"] = items;
+					_AddItems(player, items, answer);
+				}
+				rewards.Add(rewardInfo);
+			}
+			return true;
+		}
+
+		// campaign_elite_reset: an open elite node with a reset left gets its turns back for the diamonds of the VIP level's next reset
+		private bool _ResetEliteCampaign(Player player, string nodeID, JsonObject answer)
+		{
+			JsonObject node = m_CampaignData["Nodes"]?[nodeID] as JsonObject;
+			JsonObject campaign = player.Profile[CAMPAIGN] as JsonObject;
+			JsonObject status = campaign?["Status"]?[nodeID] as JsonObject;
+			JsonArray costs = m_CampaignData["EliteResetCost"]?[_Int(player.Profile["VIP"]?["_VIP"]).ToString()] as JsonArray;
+			int resetsLeft = (status == null) ? 0 : _Int(status["ResetTimes"]);
+			int index = (costs == null) ? -1 : costs.Count - resetsLeft;
+			if (node?["Elite"] == null || resetsLeft <= 0 || index < 0 || index >= costs.Count
+				|| !_Pay(player, "Diamond", _Int(costs[index]), answer))
+			{
+				return false;
+			}
+
+			status["Turn"] = ELITE_TURNS;
+			status["ResetTimes"] = resetsLeft - 1;
+			answer[CAMPAIGN] = campaign.DeepClone();
+			return true;
+		}
+
+		// The drops of a match or a raid: each "percent%itemID" of the reward's ListItem by its chance, MaxItem at most; "itemID|itemID"
+		private static string _DrawCampaignDrops(JsonObject reward, Random random)
+		{
+			string items = string.Empty;
+			int maxItem = _Int(reward["MaxItem"]);
+			foreach (string drop in (reward["ListItem"]?.ToString() ?? string.Empty).Split('|', StringSplitOptions.RemoveEmptyEntries))
+			{
+				string[] parts = drop.Split('%');
+				if (maxItem <= 0 || parts.Length != 2 || random.Next(100) >= int.Parse(parts[0]))
+				{
+					continue;
+				}
+				items += (items.Length > 0 ? "|" : string.Empty) + parts[1];
+				maxItem--;
+			}
+			return items;
 		}
 
 		// The energy falls by amount, or grows by a negative one (the regeneration's BeginTime is kept: the client counts what came

@@ -275,6 +275,13 @@ namespace GameServer
 						return _Error(ERROR_SHOP, "Not on sale or not paid");
 					}
 				}
+				else if (name == "campaign_raid" || name == "campaign_elite_reset")
+				{
+					if (!_DoCampaignAction(player, name, args, extra))
+					{
+						return _Error(ERROR_CAMPAIGN_REFUSED, "Refused: " + name);
+					}
+				}
 				else if (!_DoArtisanAction(player, name, args, extra))
 				{
 					return _Error(ERROR_ARTISAN_REFUSED, "Refused: " + name);
