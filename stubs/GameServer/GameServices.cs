@@ -84,7 +84,7 @@ namespace GameServer
 					case "/config get":		return _GetConfig(_Get(form, "key"));
 					case "/message me":		return _Ok(player.Mail.DeepClone());
 					case "/vcard user":		return _Ok(_UserVCards(_Get(form, "ids")));
-					case "/vcard guild":	return _Ok(new JsonObject());
+					case "/vcard guild":	return _Ok(_GuildVCards(_Get(form, "ids")));
 				}
 
 				if (path == "/match" && method.EndsWith("_begin"))
@@ -188,6 +188,7 @@ namespace GameServer
 			JsonObject data = _ProfileAnswer((JsonObject)player.Profile.DeepClone());
 			data["etc"] = _DailySignIn(player, data);
 			data["accStat"] = _AccStat(player);
+			_LoadGuild(player, data);
 			return data;
 		}
 
@@ -273,6 +274,14 @@ namespace GameServer
 						return _Error(ERROR_SHOP, "Not on sale or not paid");
 					}
 				}
+				else if (s_GuildActions.Contains(name))
+				{
+					int error = _DoGuildAction(player, name, args, extra);
+					if (error != 0)
+					{
+						return _Error(error, "Guild action refused: " + name);
+					}
+				}
 				else if (!_DoArtisanAction(player, name, args, extra))
 				{
 					return _Error(ERROR_ARTISAN_REFUSED, "Refused: " + name);
@@ -336,9 +345,14 @@ namespace GameServer
 			return _Ok(data);
 		}
 
-		// The account level board holds every player kept, by level (at a tie, the one kept first); no guild board (no guilds)
+		// The account level board holds every player kept, by level (at a tie, the one kept first); the guild board the guilds kept
 		private JsonObject _Leaderboard(Player player, string name, JsonNode pageSize)
 		{
+			if (name == GUILD_BOARD)
+			{
+				return _GuildLeaderboard(player, pageSize);
+			}
+
 			JsonObject board = new JsonObject();
 			JsonArray data = new JsonArray();
 			board["data"] = data;
@@ -384,6 +398,7 @@ namespace GameServer
 				gameData["Name"] = player.Profile["Name"]?.DeepClone();
 				gameData["Level"] = _Level(player);
 				gameData["Avatar"] = player.Profile["Avatar"]?.DeepClone() ?? 0;
+				_CardGuild(player, gameData);
 				JsonObject card = new JsonObject();
 				card["m_LastLogin"] = _Now();
 				card["GameData"] = gameData;
