@@ -75,7 +75,8 @@ namespace GameServer
 		private int m_NextGuild;
 
 		#region Actions
-		// The guild actions: 0, or the error the action is refused with (nothing changes then)
+		// The guild actions: 0, or the error the action is refused with (nothing changes then, but that an approved request of a
+		// player who joined another guild goes)
 		private int _DoGuildAction(Player player, string name, JsonObject args, JsonObject extra)
 		{
 			Guild guild = _GuildOf(player);
@@ -88,8 +89,8 @@ namespace GameServer
 			{
 				case "guild_create":		return _CreateGuild(player, guild, _Text(args["guildName"]), extra);
 				case "guild_join":			return _JoinGuild(player, guild, _Text(args["guildName"]), extra);
-				case "guild_set_search":	extra["guild"] = _GuildList(player, _Text(args["regex"])); return 0;
-				case "guild_suggest":		extra["guild"] = _GuildList(player, null); return 0;
+				case "guild_set_search":	extra["guild"] = _GuildList(_Text(args["regex"])); return 0;
+				case "guild_suggest":		extra["guild"] = _GuildList(null); return 0;
 				case "guild_check_name":	extra["result"] = _IsGuildNameFree(_Text(args["name"])); return 0;
 			}
 
@@ -592,7 +593,7 @@ namespace GameServer
 
 		// The guilds a player in no guild may look at, not full: those whose name holds text (guild_set_search), or the first ones
 		// by guild points (guild_suggest, text null); the client greys those above the player's level
-		private JsonArray _GuildList(Player player, string text)
+		private JsonArray _GuildList(string text)
 		{
 			List<Guild> guilds = m_Guilds.FindAll(g => g.Members.Count < _Number(_GuildData()["MaxMember"])
 				&& (text == null || g.Name.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0));
