@@ -127,7 +127,8 @@ namespace GameServer
 			return error;
 		}
 
-		// guild_create {"guildName", "extra"}: the creator pays CreateDiamond and becomes the admin
+		// guild_create {"guildName", "extra"}: a free name (none: the creator's name, as CGuildCreatePopup sends none); the creator
+		// pays CreateDiamond and becomes the admin
 		private int _CreateGuild(Player player, Guild current, string name, JsonObject extra)
 		{
 			if (current != null)
