@@ -67,16 +67,7 @@ namespace GameServer
 				return true;
 			}
 
-			string currency = pack["Currency"]?.ToString() ?? string.Empty;
-			int price = _Number(pack["Price"]);
-			int owned = _Number(player.Profile[currency]);
-			if (currency == string.Empty || owned < price)
-			{
-				return false;
-			}
-			player.Profile[currency] = owned - price;
-			answer[currency] = owned - price;
-			return true;
+			return _Pay(player, pack["Currency"]?.ToString() ?? string.Empty, _Number(pack["Price"]), answer);
 		}
 
 		// One reward of the pool, each as likely as its weight
