@@ -22,6 +22,7 @@ public class CHUDPanel : CUGUIBase
 	private CUGUIButton			mShop;
 	private CUGUIButton			mLottery;
 	private CUGUIButton			mTestCampaign;
+	private CUGUIButton			mMP;
 	private GameObject			mBackGround;
 	
 	private CUGUIButton			mMaibox;
@@ -99,6 +100,7 @@ public class CHUDPanel : CUGUIBase
 		mShop = CGameUtility.FindObjectChild(menu, "Shop").GetComponent<CUGUIButton>();
 		mLottery = CGameUtility.FindObjectChild(menu, "Lottery").GetComponent<CUGUIButton>();
 		mTestCampaign = CGameUtility.FindObjectChild (menu, "TestCampaign").GetComponent<CUGUIButton>();
+		mMP = CGameUtility.FindObjectChild(menu, "MP").GetComponent<CUGUIButton>();
 		mImgBG = CGameUtility.FindObjectChild(menu, "ImgBG");
 		GameObject info = CGameUtility.FindObjectChild(mTopBar, "Information");
 		mBackGround = CGameUtility.FindObjectChild(info, "BackGround");
@@ -211,6 +213,7 @@ public class CHUDPanel : CUGUIBase
 		mShop.OnButtonClick.AddListener(OnClickShop);
 		mLottery.OnButtonClick.AddListener(OnClickLottery);
 		mTestCampaign.OnButtonClick.AddListener(OnClickTestCampaign);
+		mMP.OnButtonClick.AddListener(OnClickMP);
 		mMaibox.OnButtonClick.AddListener(OnClickMailBox);
 		mChatbox.OnButtonClick.AddListener(OnClickChatBox);
 		mDaily.OnButtonClick.AddListener(OnClickDaily);
@@ -286,6 +289,7 @@ public class CHUDPanel : CUGUIBase
 		mShop.OnButtonClick.RemoveAllListeners();
 		mLottery.OnButtonClick.RemoveAllListeners();
 		mTestCampaign.OnButtonClick.RemoveAllListeners();
+		mMP.OnButtonClick.RemoveAllListeners();
 		mMaibox.OnButtonClick.RemoveAllListeners();
 		mChatbox.OnButtonClick.RemoveAllListeners();
 		mDaily.OnButtonClick.RemoveAllListeners();
