@@ -99,7 +99,7 @@ public class CTestMP : CUGUIBase {
         }
         else
         {
-            CUGUIManager.Instance.ShowPopup("ErrorPopup", "Room Not Found");
+            ((CDialog0ButtonPopup)CUGUIManager.Instance.ShowPopup("Dialog0ButtonPopup")).SetContent("Room Not Found");
         }
     }
 
@@ -121,7 +121,7 @@ public class CTestMP : CUGUIBase {
         int port;
         if (ip == string.Empty || portString == string.Empty || !int.TryParse(portString, out port))
         {
-            CUGUIManager.Instance.ShowPopup("ErrorPopup", "OoO");
+            ((CDialog0ButtonPopup)CUGUIManager.Instance.ShowPopup("Dialog0ButtonPopup")).SetContent("OoO");
             return;
         }
         if (CClientController.Instance.GetStatus() != CClientController.ClientStatus.Connected)
