@@ -22,9 +22,29 @@ namespace UnityEngine.UI
 			set { m_Color = value; }
 		}
 
+		private static Material s_DefaultGraphicMaterial;
+
+		// The material a Graphic has when none is set (the UI's default shader), as Unity hands it out
+		public static Material defaultGraphicMaterial
+		{
+			get
+			{
+				if (s_DefaultGraphicMaterial == null)
+				{
+					s_DefaultGraphicMaterial = new Material(Shader.Find("UI/Default"));
+				}
+				return s_DefaultGraphicMaterial;
+			}
+		}
+
+		public virtual Material defaultMaterial
+		{
+			get { return defaultGraphicMaterial; }
+		}
+
 		public virtual Material material
 		{
-			get { return m_Material; }
+			get { return m_Material != null ? m_Material : defaultMaterial; }
 			set { m_Material = value; }
 		}
 
