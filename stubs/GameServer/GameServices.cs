@@ -87,6 +87,7 @@ namespace GameServer
 					case "/vcard guild":	return _Ok(new JsonObject());
 					case "/match campaign_begin":
 					case "/match campaign_end":	return _CampaignMatch(player, method, form);
+					case "/match crusade_begin":	return _BeginCrusadeMatch(player, form);
 				}
 
 				if (path == "/match" && method.EndsWith("_begin"))
@@ -273,6 +274,14 @@ namespace GameServer
 					if (!_DoShopAction(player, name, args, extra))
 					{
 						return _Error(ERROR_SHOP, "Not on sale or not paid");
+					}
+				}
+				else if (name.StartsWith("crusade_") || name == "moba_request_result")
+				{
+					int error = _DoCrusadeAction(player, name, args, extra);
+					if (error != 0)
+					{
+						return _Error(error, "Crusade refused: " + name);
 					}
 				}
 				else if (!_DoArtisanAction(player, name, args, extra))
