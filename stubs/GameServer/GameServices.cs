@@ -87,6 +87,7 @@ namespace GameServer
 					case "/vcard guild":	return _Ok(_GuildVCards(_Get(form, "ids")));
 					case "/match campaign_begin":
 					case "/match campaign_end":	return _CampaignMatch(player, method, form);
+					case "/match crusade_begin":	return _BeginCrusadeMatch(player, form);
 				}
 
 				if (path == "/match" && method.EndsWith("_begin"))
@@ -289,6 +290,14 @@ namespace GameServer
 					if (error != 0)
 					{
 						return _Error(error, "Guild action refused: " + name);
+					}
+				}
+				else if (name.StartsWith("crusade_") || name == "moba_request_result")
+				{
+					int error = _DoCrusadeAction(player, name, args, extra);
+					if (error != 0)
+					{
+						return _Error(error, "Crusade refused: " + name);
 					}
 				}
 				else if (!_DoArtisanAction(player, name, args, extra))
