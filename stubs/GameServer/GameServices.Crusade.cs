@@ -416,11 +416,6 @@ namespace GameServer
 			return false;
 		}
 
-		private static bool _IsTrue(JsonNode value)
-		{
-			return value is JsonValue flag && flag.TryGetValue<bool>(out bool isTrue) && isTrue;
-		}
-
 		private static double _Double(JsonNode value)
 		{
 			return (value != null && double.TryParse(value.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double d)) ? d : 0;
