@@ -141,6 +141,11 @@ namespace Game.Tests
 		protected string CloseDaily()
 		{
 			string screen = Screen();
+			for (int i = 0; i < 20 && !screen.StartsWith("scene MainMenuScene", StringComparison.Ordinal); i++)
+			{
+				Run("frames 10");
+				screen = Screen();
+			}
 			Assert.StartsWith("scene MainMenuScene", screen);
 			if (screen.Contains(POPUP + "PopupDaily/"))
 			{
