@@ -87,6 +87,12 @@ namespace GameServer
 					case "/vcard guild":	return _Ok(new JsonObject());
 					case "/match campaign_begin":
 					case "/match campaign_end":	return _CampaignMatch(player, method, form);
+					case "/match arena2_get":
+					case "/match arena2_end":
+					case "/replay upload":
+					case "/replay download":
+					case "/replay history":
+					case "/leaderboard arena2":	return _AssaultService(player, path + " " + method, form);
 				}
 
 				if (path == "/match" && method.EndsWith("_begin"))
@@ -273,6 +279,13 @@ namespace GameServer
 					if (!_DoShopAction(player, name, args, extra))
 					{
 						return _Error(ERROR_SHOP, "Not on sale or not paid");
+					}
+				}
+				else if (name.StartsWith("new_arena_") || name == "reset_currency_block")
+				{
+					if (!_DoAssaultAction(player, name, args, extra))
+					{
+						return _Error(ERROR_ASSAULT_REFUSED, "Refused: " + name);
 					}
 				}
 				else if (!_DoArtisanAction(player, name, args, extra))
