@@ -49,7 +49,7 @@ public class CPooler
 
     public virtual void Return(GameObject objectOfPool)
     {
-        if (objectOfPool == null)
+        if (objectOfPool == null || PoolerFree.Contains(objectOfPool))
         {
             return;
         }
