@@ -88,6 +88,12 @@ namespace GameServer
 					case "/match campaign_begin":
 					case "/match campaign_end":	return _CampaignMatch(player, method, form);
 					case "/match crusade_begin":	return _BeginCrusadeMatch(player, form);
+					case "/match arena2_get":
+					case "/match arena2_end":
+					case "/replay upload":
+					case "/replay download":
+					case "/replay history":
+					case "/leaderboard arena2":	return _AssaultService(player, path + " " + method, form);
 				}
 
 				if (path == "/match" && method.EndsWith("_begin"))
@@ -298,6 +304,13 @@ namespace GameServer
 					if (error != 0)
 					{
 						return _Error(error, "Crusade refused: " + name);
+					}
+				}
+				else if (name.StartsWith("new_arena_") || name == "reset_currency_block")
+				{
+					if (!_DoAssaultAction(player, name, args, extra))
+					{
+						return _Error(ERROR_ASSAULT_REFUSED, "Refused: " + name);
 					}
 				}
 				else if (!_DoArtisanAction(player, name, args, extra))
