@@ -262,7 +262,8 @@ namespace Player
 			Thread.Sleep(FRAME_SLEEP_MS);
 		}
 
-		// Runs frames until the screen has stayed the same for a while and shows no loading. The screen of a battle does not
+		// Runs frames until the screen has stayed the same for a while and shows no loading (a blank screen is a scene still
+		// loading). The screen of a battle does not
 		// settle (its bars and timer move on with the frames): once it shows, the frames stop after a while too.
 		private void Settle()
 		{
@@ -279,7 +280,7 @@ namespace Player
 					return;
 				}
 				string now = Screen();
-				if (now != last || IsWaitingForServer())
+				if (now != last || IsWaitingForServer() || now.IndexOf('\n') < 0)
 				{
 					last = now;
 					stableFrames = 0;
