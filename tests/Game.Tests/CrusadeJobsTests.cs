@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -50,21 +51,29 @@ namespace Game.Tests
 			Assert.Contains(TextLine(PACKAGES + "Scroll/Grid/CrusadePack#2/Date", "Every week"), screen);
 
 			Click("Tabs/Weekly");
-			Assert.Contains(TextLine(PACKAGES + "Scroll/Grid/CrusadePack/Name", "Weekly Crusade"), Screen());
+			Assert.Contains("/Name  text \"Weekly Crusade\"", Screen());
 			Click("Tabs/Event");
 			screen = Screen();
 			Assert.Contains(PACKAGES + "LeftBar/Tabs/Event/Active", screen);
-			Assert.Contains(PACKAGES + "Scroll/Grid/CrusadePack/Dim", screen);
-			Click("CrusadePack/Hint");
+			// the event package's row, wherever the grid lists it
+			string dates = "/Date  text \"01/01/2024 - 31/01/2024\"";
+			string line = Array.Find(screen.Split('\n'), l => l.EndsWith(dates, StringComparison.Ordinal));
+			Assert.NotNull(line);
+			string row = line.Substring(0, line.Length - dates.Length);
+			Assert.Contains(row + "/Dim", screen);
+			Click(row + "/Hint");
 			Assert.Contains(TextLine(POPUP + "PopupCrusadeHint/Panel/Pack", "New Year Crusade"), Screen());
 			Click("PopupCrusadeHint/Panel/Exit");
-			Click("CrusadePack/Levels/CrusadeLevelButton/Enable");
+			Click(row + "/Levels/CrusadeLevelButton/Enable");
 			screen = Screen();
 			Assert.DoesNotContain(MAP, screen);
 			Assert.DoesNotContain(POPUP + "PopupCrusadeHint/", screen);
 
 			Click("Tabs/Today");
-			Click(TODAY_LEVEL);
+			screen = Screen();
+			string name = "/Name  text \"Daily Crusade\"";
+			line = Array.Find(screen.Split('\n'), l => l.EndsWith(name, StringComparison.Ordinal));
+			Click(line.Substring(0, line.Length - name.Length) + "/Levels/CrusadeLevelButton#1/Enable");
 			screen = Screen();
 			Assert.Contains(TextLine(MAP + "Title", "Daily Crusade"), screen);
 			Assert.Contains(MAP + "Start/Start", screen);
