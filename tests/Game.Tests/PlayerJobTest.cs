@@ -30,7 +30,6 @@ namespace Game.Tests
 			Server.Start();
 			Environment.SetEnvironmentVariable(ENV_SERVER_ADDRESS, "127.0.0.1:" + Server.Port);
 			Application.logMessageReceived += OnLog;
-			ForgetSingletons();
 			Player = new PlayerHost();
 		}
 
