@@ -298,9 +298,9 @@ namespace GameServer
 				return false;
 			}
 
-			double offsetRate = _Rate(_TableRow("GemOffsetRate", "Offset", (level - feedLevel).ToString())?["Rate"]);
-			double rareRate = _Rate(_TableRow("GemRare", "ID", _GemRare(feed).ToString())?["BonusRate"]);
-			double rate = Math.Max(0, offsetRate - _Rate(price["ReducedRate"])) + rareRate + _Rate(gem["data"]?["bonus"]);
+			double offsetRate = _Double(_TableRow("GemOffsetRate", "Offset", (level - feedLevel).ToString())?["Rate"]);
+			double rareRate = _Double(_TableRow("GemRare", "ID", _GemRare(feed).ToString())?["BonusRate"]);
+			double rate = Math.Max(0, offsetRate - _Double(price["ReducedRate"])) + rareRate + _Double(gem["data"]?["bonus"]);
 			bool isUpgraded = m_ArtisanRandom.NextDouble() < rate;
 
 			gems.Remove(feed);
@@ -339,10 +339,6 @@ namespace GameServer
 			return rare;
 		}
 
-		private static double _Rate(JsonNode value)
-		{
-			return (value != null && double.TryParse(value.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double rate)) ? rate : 0;
-		}
 		#endregion
 
 		#region Sell

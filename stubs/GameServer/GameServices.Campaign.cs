@@ -60,7 +60,7 @@ namespace GameServer
 			string nodeID = args["nodeID"]?.ToString() ?? string.Empty;
 			if (name == "campaign_raid")
 			{
-				return _RaidCampaign(player, nodeID, _Int(args["quantity"]), answer);
+				return _RaidCampaign(player, nodeID, _Number(args["quantity"]), answer);
 			}
 			return _ResetEliteCampaign(player, nodeID, answer);
 		}
@@ -83,12 +83,12 @@ namespace GameServer
 				return _Error(ERROR_CAMPAIGN_REFUSED, "Node not open: " + nodeID);
 			}
 			JsonObject status = campaign["Status"]?[nodeID] as JsonObject;
-			if (node["Elite"] != null && (status == null || _Int(status["Turn"]) <= 0))
+			if (node["Elite"] != null && (status == null || _Number(status["Turn"]) <= 0))
 			{
 				return _Error(ERROR_CAMPAIGN_REFUSED, "No elite turn left: " + nodeID);
 			}
 			JsonObject answer = new JsonObject();
-			if (!_SpendEnergy(player, _Int(node["EnergyFee"]), answer))
+			if (!_SpendEnergy(player, _Number(node["EnergyFee"]), answer))
 			{
 				return _Error(ERROR_CAMPAIGN_REFUSED, "Not enough energy");
 			}
@@ -104,7 +104,7 @@ namespace GameServer
 			// The drops, drawn now: the battle shows them falling from the enemies (PreReward)
 			int seed = ++m_NextMatch;
 			JsonObject reward = node["Reward"] as JsonObject ?? new JsonObject();
-			match.Gold = _Int(reward["Gold"]);
+			match.Gold = _Number(reward["Gold"]);
 			match.Items = _DrawCampaignDrops(reward, new Random(seed));
 			JsonObject preReward = new JsonObject();
 			preReward["Gold"] = match.Gold;
@@ -141,7 +141,7 @@ namespace GameServer
 
 			JsonObject node = (JsonObject)m_CampaignData["Nodes"][match.NodeID];
 			JsonObject reward = node["Reward"] as JsonObject ?? new JsonObject();
-			_SpendEnergy(player, _Int(node["Energy"]) - _Int(node["EnergyFee"]), answer);
+			_SpendEnergy(player, _Number(node["Energy"]) - _Number(node["EnergyFee"]), answer);
 
 			// The rewards, as JUserProfile.AddReward gives a RewardInfo row
 			rewardInfo["Gold"] = match.Gold;
@@ -151,10 +151,10 @@ namespace GameServer
 				rewardInfo["ListItemID"] = match.Items;
 				_AddItems(player, match.Items, answer);
 			}
-			int accountExp = _Int(reward["AccountExp"]);
+			int accountExp = _Number(reward["AccountExp"]);
 			rewardInfo["Exp"] = accountExp;
 			rewardInfo["AccountExp"] = _AddAccountExp(player, accountExp, answer);
-			rewardInfo["ListCharacterExp"] = _AddCharacterExp(player, match.Party, _Int(reward["HeroExp"]), answer);
+			rewardInfo["ListCharacterExp"] = _AddCharacterExp(player, match.Party, _Number(reward["HeroExp"]), answer);
 
 			_KeepCampaignProgress(player, match.NodeID, node, int.TryParse(_Get(form, "star"), out int star) ? star : 0, answer);
 			return _Ok(_ProfileAnswer(answer));
@@ -167,21 +167,21 @@ namespace GameServer
 			JsonObject node = m_CampaignData["Nodes"]?[nodeID] as JsonObject;
 			JsonObject campaign = player.Profile[CAMPAIGN] as JsonObject;
 			JsonObject status = campaign?["Status"]?[nodeID] as JsonObject;
-			int tickets = _Int(player.Profile["RaidTicket"]);
+			int tickets = _Number(player.Profile["RaidTicket"]);
 			JsonObject energy = player.Profile["Energy"] as JsonObject;
-			if (node == null || quantity <= 0 || _Int(campaign?["ListNode"]?[nodeID]) < 3 || tickets < quantity
-				|| energy == null || _Int(energy["Quantity"]) < _Int(node["Energy"]) * quantity
-				|| (node["Elite"] != null && (status == null || _Int(status["Turn"]) < quantity)))
+			if (node == null || quantity <= 0 || _Number(campaign?["ListNode"]?[nodeID]) < 3 || tickets < quantity
+				|| energy == null || _Number(energy["Quantity"]) < _Number(node["Energy"]) * quantity
+				|| (node["Elite"] != null && (status == null || _Number(status["Turn"]) < quantity)))
 			{
 				return false;
 			}
 
-			_SpendEnergy(player, _Int(node["Energy"]) * quantity, answer);
+			_SpendEnergy(player, _Number(node["Energy"]) * quantity, answer);
 			player.Profile["RaidTicket"] = tickets - quantity;
 			answer["RaidTicket"] = tickets - quantity;
 			if (node["Elite"] != null)
 			{
-				status["Turn"] = _Int(status["Turn"]) - quantity;
+				status["Turn"] = _Number(status["Turn"]) - quantity;
 				answer[CAMPAIGN] = campaign.DeepClone();
 			}
 
@@ -190,11 +190,11 @@ namespace GameServer
 			for (int i = 0; i < quantity; i++)
 			{
 				JsonObject rewardInfo = new JsonObject();
-				int accountExp = _Int(reward["AccountExp"]);
+				int accountExp = _Number(reward["AccountExp"]);
 				rewardInfo["Exp"] = accountExp;
 				rewardInfo["AccountExp"] = _AddAccountExp(player, accountExp, answer);
-				rewardInfo["Gold"] = _Int(reward["Gold"]);
-				_AddCurrency(player, "Gold", JsonValue.Create((long)_Int(reward["Gold"])), answer);
+				rewardInfo["Gold"] = _Number(reward["Gold"]);
+				_AddCurrency(player, "Gold", JsonValue.Create((long)_Number(reward["Gold"])), answer);
 				string items = _DrawCampaignDrops(reward, m_RaidRandom);
 				if (items.Length > 0)
 				{
@@ -212,11 +212,11 @@ namespace GameServer
 			JsonObject node = m_CampaignData["Nodes"]?[nodeID] as JsonObject;
 			JsonObject campaign = player.Profile[CAMPAIGN] as JsonObject;
 			JsonObject status = campaign?["Status"]?[nodeID] as JsonObject;
-			JsonArray costs = m_CampaignData["EliteResetCost"]?[_Int(player.Profile["VIP"]?["_VIP"]).ToString()] as JsonArray;
-			int resetsLeft = (status == null) ? 0 : _Int(status["ResetTimes"]);
+			JsonArray costs = m_CampaignData["EliteResetCost"]?[_Number(player.Profile["VIP"]?["_VIP"]).ToString()] as JsonArray;
+			int resetsLeft = (status == null) ? 0 : _Number(status["ResetTimes"]);
 			int index = (costs == null) ? -1 : costs.Count - resetsLeft;
 			if (node?["Elite"] == null || resetsLeft <= 0 || index < 0 || index >= costs.Count
-				|| !_Pay(player, "Diamond", _Int(costs[index]), answer))
+				|| !_Pay(player, "Diamond", _Number(costs[index]), answer))
 			{
 				return false;
 			}
@@ -231,7 +231,7 @@ namespace GameServer
 		private static string _DrawCampaignDrops(JsonObject reward, Random random)
 		{
 			string items = string.Empty;
-			int maxItem = _Int(reward["MaxItem"]);
+			int maxItem = _Number(reward["MaxItem"]);
 			foreach (string drop in (reward["ListItem"]?.ToString() ?? string.Empty).Split('|', StringSplitOptions.RemoveEmptyEntries))
 			{
 				string[] parts = drop.Split('%');
@@ -250,7 +250,7 @@ namespace GameServer
 		private static bool _SpendEnergy(Player player, int amount, JsonObject answer)
 		{
 			JsonObject energy = player.Profile["Energy"] as JsonObject;
-			int quantity = energy == null ? 0 : _Int(energy["Quantity"]);
+			int quantity = energy == null ? 0 : _Number(energy["Quantity"]);
 			if (energy == null || quantity < amount)
 			{
 				return false;
@@ -266,13 +266,13 @@ namespace GameServer
 		{
 			int level = _Level(player);
 			int oldLevel = level;
-			int total = _Int(player.Profile["Exp"]) + exp;
+			int total = _Number(player.Profile["Exp"]) + exp;
 			JsonObject levelInfo = m_CampaignData["AccountLevels"]?[level.ToString()] as JsonObject;
-			while (levelInfo != null && total >= _Int(levelInfo["Exp"]))
+			while (levelInfo != null && total >= _Number(levelInfo["Exp"]))
 			{
-				total -= _Int(levelInfo["Exp"]);
+				total -= _Number(levelInfo["Exp"]);
 				level++;
-				_SpendEnergy(player, -_Int(levelInfo["BonusEnergy"]), answer);
+				_SpendEnergy(player, -_Number(levelInfo["BonusEnergy"]), answer);
 				levelInfo = m_CampaignData["AccountLevels"]?[level.ToString()] as JsonObject;
 			}
 			player.Profile["Exp"] = total;
@@ -309,12 +309,12 @@ namespace GameServer
 					continue;
 				}
 
-				int level = _Int(character["Level"]);
+				int level = _Number(character["Level"]);
 				int oldLevel = level;
-				int total = _Int(character["Exp"]) + each;
-				while (level <= levelExp.Count && total >= _Int(levelExp[level - 1]))
+				int total = _Number(character["Exp"]) + each;
+				while (level <= levelExp.Count && total >= _Number(levelExp[level - 1]))
 				{
-					total -= _Int(levelExp[level - 1]);
+					total -= _Number(levelExp[level - 1]);
 					level++;
 				}
 				character["Level"] = level;
@@ -353,12 +353,12 @@ namespace GameServer
 				status = new JsonObject();
 				campaign["Status"] = status;
 			}
-			stars[nodeID] = Math.Max(_Int(stars[nodeID]), star);
+			stars[nodeID] = Math.Max(_Number(stars[nodeID]), star);
 
 			JsonObject eliteStatus = status[nodeID] as JsonObject;
 			if (node["Elite"] != null && eliteStatus != null)
 			{
-				eliteStatus["Turn"] = Math.Max(0, _Int(eliteStatus["Turn"]) - 1);
+				eliteStatus["Turn"] = Math.Max(0, _Number(eliteStatus["Turn"]) - 1);
 			}
 			foreach (JsonNode elite in node["EliteNodes"] as JsonArray ?? new JsonArray())
 			{
@@ -384,15 +384,11 @@ namespace GameServer
 					}
 					stars[nextID] = 0;
 					campaign["HighestNodeID"] = int.Parse(nextID);
-					campaign["HighestChapter"] = Math.Max(_Int(campaign["HighestChapter"]), _Int(nextNode["Chapter"]));
+					campaign["HighestChapter"] = Math.Max(_Number(campaign["HighestChapter"]), _Number(nextNode["Chapter"]));
 				}
 			}
 			answer[CAMPAIGN] = campaign.DeepClone();
 		}
 
-		private static int _Int(JsonNode value)
-		{
-			return (value != null && int.TryParse(value.ToString(), out int n)) ? n : 0;
-		}
 	}
 }

@@ -51,10 +51,10 @@ namespace GameServer
 			int error;
 			switch (name)
 			{
-				case "crusade_start":			error = _StartCrusade(player, _Int(args["pack"]), answer); break;
+				case "crusade_start":			error = _StartCrusade(player, _Number(args["pack"]), answer); break;
 				case "crusade_abandon":			error = _EndCrusade(player); break;
 				case "crusade_restore":			error = _RestoreCrusade(player, answer); break;
-				case "crusade_pick_treasure":	error = _PickCrusadeTreasure(player, _Int(args["nodeID"]), answer); break;
+				case "crusade_pick_treasure":	error = _PickCrusadeTreasure(player, _Number(args["nodeID"]), answer); break;
 				case "moba_request_result":		error = _EndCrusadeMatch(player, args["res"]?.ToString() ?? string.Empty, answer); break;
 				default:						error = ERROR_UNKNOWN; break;
 			}
@@ -78,8 +78,8 @@ namespace GameServer
 			}
 
 			JsonObject run = player.Profile[CRUSADE] as JsonObject;
-			int levelID = _Int(run?["CurrentLevelID"]);
-			int nodeID = _Int(_Get(form, "nodeId"));
+			int levelID = _Number(run?["CurrentLevelID"]);
+			int nodeID = _Number(_Get(form, "nodeId"));
 			JsonObject node = _CrusadeRunNode(run, nodeID);
 			if (levelID <= 0 || node == null || !_IsTrue(node["Available"]) || _IsTrue(node["Passed"]) || _IsTrue(_CrusadeLevelNode(levelID, nodeID)?["Treasure"]))
 			{
@@ -156,7 +156,7 @@ namespace GameServer
 			foreach (JsonNode levelNode in levelNodes)
 			{
 				JsonObject node = new JsonObject();
-				node["_ID"] = _Int(levelNode?["NodeID"]);
+				node["_ID"] = _Number(levelNode?["NodeID"]);
 				node["Available"] = nodes.Count == 0;
 				node["Passed"] = false;
 				node["Characters"] = new JsonArray();
@@ -202,11 +202,11 @@ namespace GameServer
 					fallen.Add(status);
 				}
 			}
-			if (_Int(run?["CurrentLevelID"]) <= 0 || fallen.Count == 0)
+			if (_Number(run?["CurrentLevelID"]) <= 0 || fallen.Count == 0)
 			{
 				return ERROR_CRUSADE_REFUSED;
 			}
-			if (!_Pay(player, "Diamond", _Int(m_CrusadeData["RevivalDiamond"]), answer))
+			if (!_Pay(player, "Diamond", _Number(m_CrusadeData["RevivalDiamond"]), answer))
 			{
 				return ERROR_CRUSADE_NO_TICKET;
 			}
@@ -223,7 +223,7 @@ namespace GameServer
 		private int _PickCrusadeTreasure(Player player, int nodeID, JsonObject answer)
 		{
 			JsonObject run = player.Profile[CRUSADE] as JsonObject;
-			int levelID = _Int(run?["CurrentLevelID"]);
+			int levelID = _Number(run?["CurrentLevelID"]);
 			JsonObject node = _CrusadeRunNode(run, nodeID);
 			if (levelID <= 0 || node == null || !_IsTrue(node["Available"]) || _IsTrue(node["Passed"]) || !_IsTrue(_CrusadeLevelNode(levelID, nodeID)?["Treasure"]))
 			{
@@ -249,7 +249,7 @@ namespace GameServer
 			CrusadeMatch match;
 			string matchID = result?["mid"]?.ToString() ?? string.Empty;
 			JsonObject run = player.Profile[CRUSADE] as JsonObject;
-			if (!m_CrusadeMatches.TryGetValue(matchID, out match) || match.Player != player || _Int(run?["CurrentLevelID"]) != match.LevelID)
+			if (!m_CrusadeMatches.TryGetValue(matchID, out match) || match.Player != player || _Number(run?["CurrentLevelID"]) != match.LevelID)
 			{
 				return ERROR_CRUSADE_REFUSED;
 			}
@@ -280,7 +280,7 @@ namespace GameServer
 				foreach (JsonNode enemy in result["npc"] as JsonArray ?? new JsonArray())
 				{
 					JsonObject status = new JsonObject();
-					status["Index"] = _Int(enemy?["Index"]);
+					status["Index"] = _Number(enemy?["Index"]);
 					status["HP"] = Math.Clamp(_Double(enemy?["HP"]), 0, 1);
 					status["Fury"] = Math.Clamp(_Double(enemy?["Fury"]), 0, 1);
 					enemies.Add(status);
@@ -295,13 +295,13 @@ namespace GameServer
 		{
 			JsonObject reward = _CrusadeLevelNode(levelID, nodeID)?["Reward"] as JsonObject ?? new JsonObject();
 			JsonObject given = new JsonObject();
-			given["Gold"] = _Int(reward["Gold"]);
-			given["MGold"] = _Int(reward["MGold"]);
+			given["Gold"] = _Number(reward["Gold"]);
+			given["MGold"] = _Number(reward["MGold"]);
 			foreach (string currency in new string[] { "Gold", "MGold" })
 			{
-				if (_Int(reward[currency]) > 0)
+				if (_Number(reward[currency]) > 0)
 				{
-					_AddCurrency(player, currency, JsonValue.Create((long)_Int(reward[currency])), answer);
+					_AddCurrency(player, currency, JsonValue.Create((long)_Number(reward[currency])), answer);
 				}
 			}
 			// JCrusadeReward reads an empty ListItemID as one item of no id: a reward without items leaves it out
@@ -317,7 +317,7 @@ namespace GameServer
 			JsonObject next = null;
 			for (int i = 0; i < nodes.Count; i++)
 			{
-				if (_Int(nodes[i]["_ID"]) == nodeID)
+				if (_Number(nodes[i]["_ID"]) == nodeID)
 				{
 					nodes[i]["Available"] = false;
 					nodes[i]["Passed"] = true;
@@ -338,7 +338,7 @@ namespace GameServer
 		{
 			foreach (JsonNode node in run?["ListNode"] as JsonArray ?? new JsonArray())
 			{
-				if (_Int(node?["_ID"]) == nodeID)
+				if (_Number(node?["_ID"]) == nodeID)
 				{
 					return node as JsonObject;
 				}
@@ -364,7 +364,7 @@ namespace GameServer
 		{
 			foreach (JsonNode node in m_CrusadeData["Levels"]?[levelID.ToString()] as JsonArray ?? new JsonArray())
 			{
-				if (_Int(node?["NodeID"]) == nodeID)
+				if (_Number(node?["NodeID"]) == nodeID)
 				{
 					return node as JsonObject;
 				}

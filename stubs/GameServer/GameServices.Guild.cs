@@ -719,7 +719,7 @@ namespace GameServer
 		private static JsonObject _TodayRecord(GuildMember member, bool isBegun = true)
 		{
 			JsonObject record = (member.History.Count > 0) ? member.History[0] as JsonObject : null;
-			if (record != null && _Number64(record["_at"]) >= _Today())
+			if (record != null && _Long(record["_at"]) >= _Today())
 			{
 				return record;
 			}
@@ -843,10 +843,6 @@ namespace GameServer
 			return value is JsonValue json && json.TryGetValue<bool>(out bool isTrue) && isTrue;
 		}
 
-		private static long _Number64(JsonNode value)
-		{
-			return (value != null && long.TryParse(value.ToString(), out long n)) ? n : 0;
-		}
 
 		// The begin of today (UTC), in ms
 		private static long _Today()

@@ -37,7 +37,7 @@ namespace GameServer
 			long now = _Now();
 			foreach (string name in MINE_NAMES)
 			{
-				mine["Begin" + name + "Time"] = now + (long)_MineTime(mine["Begin" + name + "Time"]);
+				mine["Begin" + name + "Time"] = now + (long)_Double(mine["Begin" + name + "Time"]);
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace GameServer
 
 			long now = _Now();
 			int capacity = _Number(data["Capacity"]);
-			double filled = now - (long)_MineTime(mine["Begin" + name + "Time"]) + _MineTime(mine["Pass" + name + "Time"]);
+			double filled = now - (long)_Double(mine["Begin" + name + "Time"]) + _Double(mine["Pass" + name + "Time"]);
 			int turns = (int)Math.Floor(filled / countdown);
 			int earned = (type == 0) ? turns * _Number(data["Amount"]) : turns;
 			if (earned <= 0)
@@ -243,9 +243,5 @@ namespace GameServer
 		}
 
 		// A time of the mine in ms (a whole number, or a part of a turn kept as a double), 0 when there is none
-		private static double _MineTime(JsonNode value)
-		{
-			return (value != null && double.TryParse(value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out double ms)) ? ms : 0;
-		}
 	}
 }
