@@ -23,6 +23,9 @@ namespace GameServer
 		private const int RESPONSE_TIME = 10;		// ms the client waits before it checks a ticket
 		private const int MAX_KEPT_ANSWERS = 1000;	// answers kept for a check that is asked again
 
+		public const string NEW_ACCOUNT_PROFILE = "Profile";					// a new account, in the tutorial
+		public const string PAST_TUTORIAL_PROFILE = "ProfilePastTutorial";	// a player past the tutorial
+
 		private readonly int m_RequestedPort;
 		private readonly GameServices m_Services;
 		private ChatService m_Chat;
@@ -33,17 +36,23 @@ namespace GameServer
 		private int m_NextTicket;
 
 		public GameServerHost(int port)
-			: this(port, Path.Combine(AppContext.BaseDirectory, "Data"))
+			: this(port, NEW_ACCOUNT_PROFILE)
+		{
+		}
+
+		public GameServerHost(int port, string newProfile)
+			: this(port, Path.Combine(AppContext.BaseDirectory, "Data"), newProfile)
 		{
 		}
 
 		/// <summary>
-		/// dataFolder holds the data files (Profile.json, Actions.json, Messages.json and Config/KEY.json for each online config KEY).
+		/// dataFolder holds the data files (Profile.json, Actions.json, Messages.json and Config/KEY.json for each online config KEY);
+		/// newProfile names the one whose profile a new player gets.
 		/// </summary>
-		public GameServerHost(int port, string dataFolder)
+		public GameServerHost(int port, string dataFolder, string newProfile)
 		{
 			m_RequestedPort = port;
-			m_Services = new GameServices(dataFolder);
+			m_Services = new GameServices(dataFolder, newProfile);
 		}
 
 		public int Port { get; private set; }

@@ -49,10 +49,13 @@ namespace GameServer
 		private readonly List<Player> m_Players = new List<Player>();
 		private int m_NextMatch;
 
-		public GameServices(string dataFolder)
+		/// <summary>
+		/// newProfile names the data file whose profile a new player gets (Profile: a new account, in the tutorial).
+		/// </summary>
+		public GameServices(string dataFolder, string newProfile)
 		{
 			m_DataFolder = dataFolder;
-			m_NewProfile = (JsonObject)_ReadData("Profile");
+			m_NewProfile = (JsonObject)_ReadData(newProfile);
 			m_Actions = (JsonObject)_ReadData("Actions");
 			m_Mail = (JsonArray)_ReadData("Messages");
 		}

@@ -26,7 +26,7 @@ namespace Game.Tests
 		protected PlayerJobTest()
 		{
 			m_SavedAddress = Environment.GetEnvironmentVariable(ENV_SERVER_ADDRESS);
-			Server = new GameServerHost(0);
+			Server = new GameServerHost(0, GameServerHost.PAST_TUTORIAL_PROFILE);
 			Server.Start();
 			Environment.SetEnvironmentVariable(ENV_SERVER_ADDRESS, "127.0.0.1:" + Server.Port);
 			Application.logMessageReceived += OnLog;

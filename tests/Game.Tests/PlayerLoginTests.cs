@@ -19,7 +19,7 @@ namespace Game.Tests
 		// The player's profile as the stand-in keeps it (its data file, whose comments JSON skips).
 		private static JsonElement StandInProfile()
 		{
-			string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Profile.json"));
+			string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", GameServer.GameServerHost.PAST_TUTORIAL_PROFILE + ".json"));
 			JsonDocumentOptions options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip };
 			return JsonDocument.Parse(text, options).RootElement.Clone();
 		}
@@ -67,7 +67,7 @@ namespace Game.Tests
 		}
 
 		// CHUDPanel.SetActiveTopBar reads the VIP level below the player's (GetVIPInfo(_VIP - 1)): the game's VIP levels
-		// start at 1, and the stand-in's Data/Profile.json gives "_VIP": 0, so the HUD's OnEnter stops on a null VIP
+		// start at 1, and the stand-in's Data/ProfilePastTutorial.json gives "_VIP": 0, so the HUD's OnEnter stops on a null VIP
 		// info. With "_VIP": 1 there this test passes.
 		[Fact]
 		public void MainMenuHUDShowsTheProfileAndLogoutReturnsToTheLoginPanel()
