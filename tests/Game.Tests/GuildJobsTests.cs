@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The guild jobs (J1 to J5 of the inventory) as a player plays them from the Player, on the profile of a player past the
+	// The guild jobs (J1 to J9 of the inventory) as a player plays them from the Player, on the profile of a player past the
 	// tutorial; the guild's other players play through the server stand-in's own requests.
 	public class GuildJobsTests : PlayerJobTest
 	{
@@ -13,6 +13,12 @@ namespace Game.Tests
 		private const string LOBBY = "Canvas/GuildPanel/TabLobby/";
 		private const string APPROVAL = "Canvas/GuildPanel/TabApproval/Scroll/Grid/";
 		private const string DETAIL = POPUP + "PopupGuildMemberDetail/BG/";
+		private const string SETTING = "Canvas/GuildPanel/TabSetting/Info/";
+		private const string MISSION = "Canvas/GuildPanel/TabMission/Current/Bot/";
+		private const string DONATE = POPUP + "PopupGuildDonate/Board/";
+		private const string PACKS = POPUP + "PopupGuildWishAndReply/Panel/";
+		private const string REWARD = POPUP + "PopupReward/Board/";
+		private const string HISTORY = "Canvas/GuildPanel/TabHistory/Scroll/Grid/";
 
 		private JsonObject Kept(string userName)
 		{
@@ -20,14 +26,15 @@ namespace Game.Tests
 		}
 
 		// Another player's guild action, sent as JGuildManager sends it after that player's login: the answer's "guild" (the
-		// player's guild, or the guilds searched), or null when the answer carries none or refuses the action
-		private JsonNode Act(string userName, string action, string args)
+		// player's guild, or the guilds searched) or another field of the answer's profile, or null when the answer carries
+		// none or refuses the action
+		private JsonNode Act(string userName, string action, string args, string field = "guild")
 		{
 			string login = Server.Services.Answer("/auth", new Dictionary<string, string> { { "type", "anonymous" }, { "userName", userName }, { "pass", "secret" } });
 			JsonArray data = new JsonArray(new JsonObject { { "name", action }, { "args", JsonNode.Parse(args) } });
 			Dictionary<string, string> form = new Dictionary<string, string> { { "method", "action" }, { "token", JsonNode.Parse(login)["d"].ToString() }, { "data", data.ToJsonString() } };
 			JsonNode answer = JsonNode.Parse(Server.Services.Answer("/profile", form));
-			return Number(answer["e"]) == 0 ? answer["d"]["profile"]["m_Data"]["guild"] : null;
+			return Number(answer["e"]) == 0 ? answer["d"]["profile"]["m_Data"][field] : null;
 		}
 
 		// The path of the member row of the lobby that shows the name
@@ -220,6 +227,160 @@ namespace Game.Tests
 			Assert.Equal(2, Number(kept["m_MemberCount"]));
 			Assert.Empty((JsonArray)kept["m_PendingList"]);
 			Assert.Null(Act("mia", "guild_get", "{}"));
+			AssertClean();
+		}
+
+		// J6: the leader's notice, avatar, join settings and name; a name another guild has is refused at its check, a free
+		// one is checked and then bought
+		[Fact]
+		public void LeaderChangesNoticeAvatarSettingsAndName()
+		{
+			Act("pia", "guild_create", "{\"guildName\":\"Dragons\"}");
+			string guild = Act("olga", "guild_create", "{\"guildName\":\"Owls\"}")["_id"].ToString();
+			Act("rex", "guild_join", "{\"guildName\":\"" + guild + "\"}");
+			LoginAs("olga");
+			Click("Guild");
+			Click("Info/Notice");
+			Type("BG/Input", "Welcome to the guild");
+			Click("BG/Confirm");
+			Click("Info/Avatar");
+			Click("AvatarItem#3");
+			Click("Board/Exit");
+			string screen = Screen();
+			Assert.Contains(TextLine(LOBBY + "Info/NoticeBox/Text", "Welcome to the guild"), screen);
+			Assert.Contains(LOBBY + "Info/Avatar  image guild_avatar_2", screen);
+
+			Click("BG_Left/Setting");
+			Click("MinimumLevel/Right");
+			Click("MinimumLevel/Save");
+			Click("Approval/Right");
+			Click("Approval/Save");
+			Click("Name/Change");
+			Type("BG/Input", "Dragons");
+			Click("BG/Confirm");
+			Assert.Contains(TextLine(POPUP + "Dialog0Button/BG/Content", "This guild name is already taken."), Screen());
+			Click("Dialog0Button/Dim");
+			Type("BG/Input", "Knights");
+			Click("BG/Confirm");
+			Assert.Contains(TextLine(POPUP + "PopupGuildName/BG/Confirm/Text", "Save"), Screen());
+			Click("BG/Confirm");
+			screen = Screen();
+			Assert.DoesNotContain("PopupGuildName", screen);
+			Assert.Contains(TextLine(SETTING + "Name/Text", "Knights"), screen);
+			Assert.Contains(TextLine(SETTING + "MinimumLevel/Text", "2"), screen);
+			Assert.Contains(TextLine(SETTING + "Approval/Text", "On"), screen);
+
+			JsonNode kept = Act("rex", "guild_get", "{}")["m_Data"];
+			Assert.Equal("Knights", kept["Name"].ToString());
+			Assert.Equal("Welcome to the guild", kept["@Notice"].ToString());
+			Assert.Equal(2, Number(kept["Avatar"]));
+			Assert.Equal(2, Number(kept["_RequiredLevel"]));
+			Assert.Equal("true", kept["_IsApproval"].ToString());
+			Assert.Equal(10, Number(Kept("olga")["Diamond"]));
+			AssertClean();
+		}
+
+		// J7: an item donated in the Mission tab counts toward the mission, and the donor's guild coins show in RewardPopup
+		[Fact]
+		public void DonationAddsToTheMissionAndPaysGuildCoins()
+		{
+			string guild = Act("quin", "guild_create", "{\"guildName\":\"Lynxes\"}")["_id"].ToString();
+			Act("ruby", "guild_join", "{\"guildName\":\"" + guild + "\"}");
+			LoginAs("quin");
+			Click("Guild");
+			Click("BG_Left/Mission");
+			Assert.Contains(TextLine(MISSION + "Point", "0/10"), Screen());
+			Click("Current/Bot/Add");
+			Click("InventoryItem#1");
+			string screen = Screen();
+			Assert.Contains(DONATE + "Scroll/Grid/InventoryItem#1/Img  image i_potion", screen);
+			Assert.Contains(TextLine(DONATE + "Scroll/Grid/InventoryItem#1/Amount", "4"), screen);
+			Assert.Contains(TextLine(DONATE + "Bot/Quantity", "1/10"), screen);
+			Click("Bot/Confirm");
+			screen = Screen();
+			Assert.Contains(TextLine(REWARD + "Reward/Rewards/Item", "x 5"), screen);
+			Assert.Contains(REWARD + "Reward/Rewards/Item/Icon  image GuildCoin", screen);
+			Assert.Contains(TextLine(MISSION + "Point", "1/10"), screen);
+			Click("PopupReward/Board/Confirm");
+			Assert.DoesNotContain("PopupReward", Screen());
+
+			Assert.Equal(1, Number(Act("ruby", "guild_get", "{}")["m_Data"]["ListTask"][1]["Count"]));
+			Assert.Equal(4, Number(Kept("quin")["ListItem"]["i_potion"]));
+			Assert.Equal(305, Number(Kept("quin")["GuildCoin"]));
+			AssertClean();
+		}
+
+		// J8: the player, wished by one member, asks a wish of another (GuildWishPopup, its reward shown), receives the wish
+		// made to it (RewardPopup) and replies (GuildReplyPopup); the wisher is rewarded for the reply
+		[Fact]
+		public void WishIsAskedReceivedAndReplied()
+		{
+			string guild = Act("uma", "guild_create", "{\"guildName\":\"Ravens\"}")["_id"].ToString();
+			string vic = Act("vic", "guild_join", "{\"guildName\":\"" + guild + "\"}")["m_MemberList"][1]["jid"].ToString();
+			string wes = Act("wes", "guild_join", "{\"guildName\":\"" + guild + "\"}")["m_MemberList"][2]["jid"].ToString();
+			Act("uma", "guild_send_wish", "{\"targetID\":\"" + vic + "\",\"levelID\":1}");
+			long energy = Number(Kept("uma")["Energy"]["Quantity"]);
+			LoginAs("vic");
+			Click("Guild");
+			string screen = Screen();
+			Assert.Contains(TextLine(Row(screen, "uma") + "/ButtonRight/Text", "Receive"), screen);
+			Assert.Contains(TextLine(Row(screen, "wes") + "/ButtonRight/Text", "Wish"), screen);
+
+			Click(Row(screen, "wes") + "/ButtonRight");
+			Assert.Contains(TextLine(PACKS + "Title/Text", "Make a Wish"), Screen());
+			Click("GuildPackWishReply#1/BG");
+			Assert.Contains(TextLine(POPUP + "PopupGuildWish/Panel/Reward/PartnerReward/Value", "x 200"), Screen());
+			Click("PopupGuildWish/Panel/Confirm");
+			Assert.Contains(REWARD + "Reward/Rewards/Item#2/Icon  image GuildPoint", Screen());
+			Click("PopupReward/Board/Confirm");
+
+			Click(Row(screen, "uma") + "/ButtonRight");
+			Assert.Contains(TextLine(REWARD + "Reward/Rewards/Item", "x 200"), Screen());
+			Click("PopupReward/Board/Confirm");
+			Assert.Contains(TextLine(PACKS + "Title/Text", "Reply to a Wish"), Screen());
+			Click("GuildPackWishReply#1/BG");
+			Click("PopupGuildReply/Panel/Confirm");
+			screen = Screen();
+			Assert.Contains(REWARD + "Reward/Rewards/Item#3/Icon  image RaidTicket", screen);
+			Assert.DoesNotContain("PopupGuildReply", screen);
+			Click("PopupReward/Board/Confirm");
+
+			JsonNode record = Act("wes", "guild_get", "{}")["m_MemberList"][1]["data"]["History"][0];
+			Assert.Equal(wes, record["w"].ToString());
+			Assert.Equal("true", record["receive"].ToString());
+			Assert.Equal("true", record["reply"].ToString());
+			Assert.Equal(0, Number(Kept("vic")["GuildReply"]));
+			Assert.Equal(13, Number(Kept("vic")["RaidTicket"]));
+			Assert.Equal(energy + 5, Number(Kept("uma")["Energy"]["Quantity"]));
+			AssertClean();
+		}
+
+		// J9: the History tab lists the guild's events, the latest first, with their members' names and roles, as the server
+		// keeps them
+		[Fact]
+		public void HistoryTabListsTheGuildsEvents()
+		{
+			string guild = Act("xena", "guild_create", "{\"guildName\":\"Herons\"}")["_id"].ToString();
+			Act("yuri", "guild_join", "{\"guildName\":\"" + guild + "\"}");
+			string zack = Act("zack", "guild_join", "{\"guildName\":\"" + guild + "\"}")["m_MemberList"][2]["jid"].ToString();
+			Act("xena", "guild_change_notice", "{\"notice\":\"Meet at noon\"}");
+			Act("xena", "guild_kick", "{\"memberjid\":\"" + zack + "\"}");
+			LoginAs("yuri");
+			Click("Guild");
+			Click("BG_Left/History");
+			string screen = Screen();
+			Assert.Contains(HISTORY + "GuildHistory#1/Time/Text", screen);
+			Assert.EndsWith(" xena (Leader) kicked zack out of the guild.", TextAt(screen, HISTORY + "GuildHistory#2/Event/Text"));
+			Assert.EndsWith(" xena (Leader) changed the guild's notice.", TextAt(screen, HISTORY + "GuildHistory#3/Event/Text"));
+			Assert.EndsWith(" zack joined the guild.", TextAt(screen, HISTORY + "GuildHistory#4/Event/Text"));
+			Assert.EndsWith(" yuri joined the guild.", TextAt(screen, HISTORY + "GuildHistory#5/Event/Text"));
+			Assert.EndsWith(" xena joined the guild.", TextAt(screen, HISTORY + "GuildHistory#6/Event/Text"));
+			Assert.DoesNotContain(HISTORY + "GuildHistory#7", screen);
+
+			JsonArray kept = (JsonArray)Act("xena", "guild_history", "{\"page\":0}", "ghistory");
+			Assert.Equal(5, kept.Count);
+			Assert.Equal("KICK", kept[0]["message"].ToString());
+			Assert.Equal(zack, kept[0]["meta"]["targetid"].ToString());
 			AssertClean();
 		}
 	}
