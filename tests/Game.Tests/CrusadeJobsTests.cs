@@ -84,7 +84,7 @@ namespace Game.Tests
 		}
 
 		// H2 (and H1's Crusade button with a run going): Start without a ticket opens the exchange popup, whose Buy starts the run; the
-		// Crusade button then opens the run's map; Retreat, once confirmed, ends it
+		// Crusade button then opens the run's map; Retreat, once confirmed, ends it and the reward popup shows its total: nothing won
 		[Fact]
 		public void StartBuysATicketAndRetreatEndsTheRun()
 		{
@@ -111,9 +111,14 @@ namespace Game.Tests
 			screen = Screen();
 			Assert.Contains(MAP + "Start/Start", screen);
 			Assert.DoesNotContain(MAP + "Retreat/Retreat", screen);
+			Assert.Contains(POPUP + "PopupCrusadeReward/Exit", screen);
+			Assert.DoesNotContain("PopupCrusadeReward/Scroll/Grid/RewardItem", screen);
 			run = CrusadeOf("iris");
 			Assert.Equal(0, Number(run["CurrentLevelID"]));
 			Assert.Empty((JsonArray)run["ListNode"]);
+			Assert.Empty((JsonArray)run["TotalReward"]);
+			Click("PopupCrusadeReward/Exit");
+			Assert.DoesNotContain(POPUP + "PopupCrusadeReward/", Screen());
 			AssertClean();
 		}
 

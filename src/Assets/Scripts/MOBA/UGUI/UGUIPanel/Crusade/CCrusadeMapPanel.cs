@@ -303,6 +303,7 @@ public class CCrusadeMapPanel : CUGUIBase
 
 		CUGUIManager.Instance.HideLoading();
 		SendCrusadeWSRAnalyticReport( "Retreat" );
+		ShowTotalReward();
 	}
 
 	private void _OnCrusadePickTreasureComplete( bool isSuccessful )
