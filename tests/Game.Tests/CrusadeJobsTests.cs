@@ -122,8 +122,9 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// H3, H5 and H4: the first node's party set up plays its battle to a victory, the weakest hero fallen for the run and the map
-		// opening the next node; the treasure node picked shows its reward; the fallen hero revived for the revival's diamonds
+		// H3, H5, H4 and H2: the first node's party set up plays its battle to a victory, the weakest hero fallen for the run and the map
+		// opening the next node; the treasure node picked shows its reward; the fallen hero revived for the revival's diamonds; Retreat
+		// shows the run's total
 		[Fact]
 		public void RunWinsANodePicksTheTreasureAndRevivesTheFallenHero()
 		{
@@ -184,6 +185,15 @@ namespace Game.Tests
 			Assert.DoesNotContain("/SignRevival", screen);
 			Assert.Equal(20, Number(Kept("jude")["Diamond"]));
 			Assert.DoesNotContain((JsonArray)CrusadeOf("jude")["ListCharacter"], Fallen);
+
+			// H2 with a run that won: Retreat shows the run's total
+			Click("Dialog1Button/Button_1");
+			Click("PopupCrusadeNode/Exit");
+			Click("Retreat/Retreat");
+			Click("Dialog2Buttons/Button_2");
+			screen = Screen();
+			Assert.Contains(TextLine(POPUP + "PopupCrusadeReward/Scroll/Grid/RewardItem#1/Value", "70"), screen);
+			Assert.Contains(POPUP + "PopupCrusadeReward/Scroll/Grid/RewardItem#3  image i_iron", screen);
 			AssertClean();
 		}
 	}
