@@ -192,22 +192,12 @@ namespace GameServer
 				return false;
 			}
 
-			// A team for each attack node the defense level opens
-			List<List<string>> teams = new List<List<string>>();
-			List<string> all = new List<string>();
-			string[] given = { teamA, teamB };
-			JsonArray levelAttackNodes = levelInfo["AttackNodes"] as JsonArray ?? new JsonArray();
-			for (int i = 0; i < levelAttackNodes.Count; i++)
+			List<List<string>> teams = _CampaignTeams(player, attackNodes, levelInfo, teamA, teamB);
+			if (teams == null)
 			{
-				JsonObject node = _FindByKey(attackNodes, "_Node", _Text(levelAttackNodes[i]));
-				List<string> team = new List<string>((i < given.Length ? given[i] : string.Empty).Split('|', StringSplitOptions.RemoveEmptyEntries));
-				if (node == null || team.Count == 0 || _HasAny(string.Join("|", all), team) || !_IsAssaultTeam(player, team, _Number(node["NumHero"]), _Number(node["NumPet"])))
-				{
-					return false;
-				}
-				teams.Add(team);
-				all.AddRange(team);
+				return false;
 			}
+			JsonArray levelAttackNodes = (JsonArray)levelInfo["AttackNodes"];
 			JsonObject league = _AssaultLeagueInfo(_AssaultLeague(player));
 			if (!_Pay(player, ASSAULT_TICKET, _Number(league?["TicketUse"]), extra))
 			{
@@ -232,20 +222,55 @@ namespace GameServer
 			return true;
 		}
 
+		// A team for each attack node the defender's level opens (the assault's and the guild war's campaigns): the player's characters,
+		// none in two teams, no more heroes and pets than the player's attack node holds; null when a team does not fit
+		private static List<List<string>> _CampaignTeams(Player player, JsonArray attackNodes, JsonObject levelInfo, string teamA, string teamB)
+		{
+			List<List<string>> teams = new List<List<string>>();
+			List<string> all = new List<string>();
+			string[] given = { teamA, teamB };
+			JsonArray levelAttackNodes = levelInfo["AttackNodes"] as JsonArray ?? new JsonArray();
+			for (int i = 0; i < levelAttackNodes.Count; i++)
+			{
+				JsonObject node = _FindByKey(attackNodes, "_Node", _Text(levelAttackNodes[i]));
+				List<string> team = new List<string>((i < given.Length ? given[i] : string.Empty).Split('|', StringSplitOptions.RemoveEmptyEntries));
+				if (node == null || team.Count == 0 || _HasAny(string.Join("|", all), team) || !_IsAssaultTeam(player, team, _Number(node["NumHero"]), _Number(node["NumPet"])))
+				{
+					return null;
+				}
+				teams.Add(team);
+				all.AddRange(team);
+			}
+			return teams;
+		}
+
 		// new_arena_start_match {"targetNode", "selectedHeros": "index|index"}: the attackers, alive and on the attack nodes that reach the
 		// node, fight it: A2MissionData {"ID", "Info": {"Seed", "Node", "Attacker": [index...]}}
 		private bool _StartAssaultMatch(Player player, string nodeID, string selected, JsonObject extra)
 		{
 			AssaultCampaign campaign;
-			if (!m_AssaultCampaigns.TryGetValue(player, out campaign) || campaign.Status != string.Empty)
+			JsonObject mission = m_AssaultCampaigns.TryGetValue(player, out campaign) ? _StartCampaignMission(campaign, nodeID, selected) : null;
+			if (mission == null)
 			{
 				return false;
+			}
+			extra["A2MissionData"] = mission;
+			return true;
+		}
+
+		// A campaign's match on one of the defender's nodes (the assault's and the guild war's): {"ID", "Info": {"Seed", "Node",
+		// "Attacker": [index...]}}, or null when the campaign is decided, the node not reached or the attackers not allowed
+		private JsonObject _StartCampaignMission(AssaultCampaign campaign, string nodeID, string selected)
+		{
+			if (campaign.Status != string.Empty)
+			{
+				return null;
 			}
 			JsonObject attacker = (JsonObject)campaign.Match["Attacker"];
 			JsonObject node = _FindByKey(campaign.Match["Defender"]["ListNode"] as JsonArray, "_Node", nodeID);
 			if (node == null || _IsDestroyed(node) || _Text(node["BeAttackedByNodes"]) == string.Empty)
 			{
-				return false;
+				return null;
 			}
 
 			List<int> reaching = new List<int>();
@@ -259,13 +284,13 @@ namespace GameServer
 				int index = int.TryParse(text, out int n) ? n : -1;
 				if (!reaching.Contains(index) || _StatusHP(attacker, index) <= 0 || attackers.Contains(index))
 				{
-					return false;
+					return null;
 				}
 				attackers.Add(index);
 			}
 			if (attackers.Count == 0)
 			{
-				return false;
+				return null;
 			}
 
 			campaign.MissionID = campaign.ID + "_" + (++campaign.Missions);
@@ -281,8 +306,7 @@ namespace GameServer
 			JsonObject mission = new JsonObject();
 			mission["ID"] = campaign.MissionID;
 			mission["Info"] = info;
-			extra["A2MissionData"] = mission;
-			return true;
+			return mission;
 		}
 
 		// new_arena_end_match {"result": {"mid", "mc": [status...], "npc": [status...], "num_def", "replay"}}: the statuses are kept, the
@@ -290,8 +314,23 @@ namespace GameServer
 		private bool _EndAssaultMatch(Player player, JsonObject result, JsonObject extra)
 		{
 			AssaultCampaign campaign;
-			if (result == null || !m_AssaultCampaigns.TryGetValue(player, out campaign) || campaign.MissionID == string.Empty
-				|| _Text(result["mid"]) != campaign.MissionID)
+			if (!m_AssaultCampaigns.TryGetValue(player, out campaign) || !_EndCampaignMission(campaign, result))
+			{
+				return false;
+			}
+
+			extra["A2MatchData"] = campaign.Match.DeepClone();
+			if (campaign.Status != string.Empty)
+			{
+				extra["A2MatchStatus"] = campaign.Status;
+			}
+			return true;
+		}
+
+		// The end of a campaign's match (the assault's and the guild war's): false when it is not the match being fought
+		private bool _EndCampaignMission(AssaultCampaign campaign, JsonObject result)
+		{
+			if (result == null || campaign.MissionID == string.Empty || _Text(result["mid"]) != campaign.MissionID)
 			{
 				return false;
 			}
@@ -315,12 +354,6 @@ namespace GameServer
 			battle["Result"] = battleResult;
 			campaign.BattleLog.Add(battle);
 			campaign.MissionID = string.Empty;
-
-			extra["A2MatchData"] = campaign.Match.DeepClone();
-			if (campaign.Status != string.Empty)
-			{
-				extra["A2MatchStatus"] = campaign.Status;
-			}
 			return true;
 		}
 
@@ -329,7 +362,20 @@ namespace GameServer
 		private bool _UseAssaultItem(Player player, string name, string charID, JsonObject extra)
 		{
 			AssaultCampaign campaign;
-			if (!m_AssaultCampaigns.TryGetValue(player, out campaign) || campaign.Status != string.Empty || campaign.MissionID != string.Empty)
+			string item = name == "new_arena_use_phoenix_down" ? "PhoenixDown" : name == "new_arena_use_health_potion" ? "HealthPotion" : "FuryPotion";
+			if (!m_AssaultCampaigns.TryGetValue(player, out campaign) || !_UseCampaignItem(player, campaign, item, charID, extra))
+			{
+				return false;
+			}
+			extra["A2MatchData"] = campaign.Match.DeepClone();
+			return true;
+		}
+
+		// One of a campaign's items (PhoenixDown, HealthPotion or FuryPotion: the assault's and the guild war's) on an attacker, for its
+		// diamonds; false when the campaign is decided, a match is being fought or the item does not fit the attacker
+		private bool _UseCampaignItem(Player player, AssaultCampaign campaign, string item, string charID, JsonObject extra)
+		{
+			if (campaign.Status != string.Empty || campaign.MissionID != string.Empty)
 			{
 				return false;
 			}
@@ -341,7 +387,6 @@ namespace GameServer
 				return false;
 			}
 
-			string item = name == "new_arena_use_phoenix_down" ? "PhoenixDown" : name == "new_arena_use_health_potion" ? "HealthPotion" : "FuryPotion";
 			JsonObject itemInfo = _AssaultData()["Items"]?[item] as JsonObject;
 			JsonArray values = itemInfo?["Values"] as JsonArray ?? new JsonArray();
 			int level = item == "HealthPotion" ? _Number(match["HealthPotionLevel"]) : item == "FuryPotion" ? _Number(match["FuryPotionLevel"]) : 1;
@@ -364,7 +409,6 @@ namespace GameServer
 				status["HP"] = Math.Min(1f, Math.Max(hp, 0f) + value);
 			}
 			_RefreshAssaultNodes(campaign);
-			extra["A2MatchData"] = match.DeepClone();
 			return true;
 		}
 

@@ -632,6 +632,11 @@ namespace GameServer
 			stat["_daily"] = daily;
 			info["_Stat"] = stat;
 			info["ListTask"] = guild.ListTask.DeepClone();
+			JsonObject war = _GuildWarState(guild);
+			if (war != null)
+			{
+				info["GW"] = war;
+			}
 
 			JsonArray members = new JsonArray();
 			foreach (GuildMember member in guild.Members)

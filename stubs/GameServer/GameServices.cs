@@ -313,6 +313,14 @@ namespace GameServer
 						return _Error(ERROR_ASSAULT_REFUSED, "Refused: " + name);
 					}
 				}
+				else if (name.StartsWith("guild_war_"))
+				{
+					int error = _DoGuildWarAction(player, name, args, extra);
+					if (error != 0)
+					{
+						return _Error(error, "Guild war refused: " + name);
+					}
+				}
 				else if (!_DoArtisanAction(player, name, args, extra))
 				{
 					return _Error(ERROR_ARTISAN_REFUSED, "Refused: " + name);
@@ -382,6 +390,10 @@ namespace GameServer
 			if (name == GUILD_BOARD)
 			{
 				return _GuildLeaderboard(player, pageSize);
+			}
+			if (name == GUILD_WAR_BOARD || (name ?? string.Empty).EndsWith(GUILD_WAR_STARS))
+			{
+				return _GuildWarLeaderboard(player, name, pageSize);
 			}
 
 			JsonObject board = new JsonObject();
