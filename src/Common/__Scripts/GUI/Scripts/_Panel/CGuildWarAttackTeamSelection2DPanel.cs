@@ -180,7 +180,7 @@ public class CGuildWarAttackTeamSelection2DPanel : CTeamSelection2DPanel
     /// CALLBACK
     public override void OnClickBack(PointerEventData arg0)
     {
-        CUGUIManager.Instance.ShowPanelOfScene("AssaultPanel");
+        CUGUIManager.Instance.ShowPanelOfScene("GuildWarPanel");
     }
 
     public override void OnClickGo(PointerEventData arg0)
