@@ -54,6 +54,7 @@ namespace MatchServer
 				Console.Error.WriteLine( "MatchServer: cannot read the command line: " + commandline );
 				return 1;
 			}
+			MultiMatch match = new MultiMatch( gameRoom, communicate.RoomID );
 
 			if ( isRecordReplay && !isLockStep && communicate.RoomID != string.Empty )
 			{
@@ -82,6 +83,7 @@ namespace MatchServer
 				lastTime = now;
 
 				server.Update( dt );
+				match.Update( dt );
 				communicate.Update( dt );
 				JHttpService.GetInstance().Update();
 			}
