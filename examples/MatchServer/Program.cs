@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using JCore.Net.HTTP;
 using JNetworkLayer;
@@ -31,6 +32,12 @@ namespace MatchServer
 
 		public static int Main( string[] args )
 		{
+			// the game's assemblies, loaded as the engine loads them, so that a view finds the components of each (the camera's AmplifyColorEffect)
+			foreach ( AssemblyName name in typeof( CMatchManager ).Assembly.GetReferencedAssemblies() )
+			{
+				Assembly.Load( name );
+			}
+
 			string commandline		= string.Join( " ", args );
 			int port				= _ReadInt( args, "-port", 0 );
 			int maximumIdleTime		= _ReadInt( args, "-maxidle", DEFAULT_MAXIMUM_IDLE_TIME );
@@ -54,7 +61,7 @@ namespace MatchServer
 				Console.Error.WriteLine( "MatchServer: cannot read the command line: " + commandline );
 				return 1;
 			}
-			MultiMatch match = new MultiMatch( gameRoom, communicate.RoomID );
+			MultiMatch match = isLockStep ? null : new MultiMatch( gameRoom, (JFPSServer)server, communicate.RoomID );
 
 			if ( isRecordReplay && !isLockStep && communicate.RoomID != string.Empty )
 			{
@@ -83,7 +90,10 @@ namespace MatchServer
 				lastTime = now;
 
 				server.Update( dt );
-				match.Update( dt );
+				if ( match != null )
+				{
+					match.Update( dt );
+				}
 				communicate.Update( dt );
 				JHttpService.GetInstance().Update();
 			}

@@ -857,6 +857,7 @@ public class CMultiMode
 			// Setup UITime by myself 
 			UpdateUITime(0);
 			m_pCheckTimer = new JTimer();
+			m_pCheckTimer.SetCountDown(1);
 			m_ePlayingStep = MOBA.EMatchPlaying.Playing;
 			break;
 			
@@ -926,6 +927,16 @@ public class CMultiMode
 	public void FixedUpdate(float dt)
 	{
 		m_MatchTime += dt;
+		if ( CDataManager.Instance.MultiMatchInfo.OpponentInfo.IsServer )
+		{
+			// the match server plays the match and records it for the clients
+			if ( m_eGameState == EMatchState.Loading )
+				_UpdateLoading();
+			else if ( m_eGameState == EMatchState.Playing )
+				_UpdatePlaying( dt );
+			CReplayManager.Instance.UpdateReplayRecorder( dt );
+			return;
+		}
 		switch ( m_eGameState )
 		{
 		case EMatchState.Playing:
