@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the frame loop. The host calls PlayerLoop.RunFrame(deltaTime) once per frame;
-// it advances Time and calls Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate and the end-of-frame
-// work, then destroys what Destroy marked.
+// it advances Time and calls Start, FixedUpdate, Update, coroutines, Invoke, the Animators' animation events,
+// LateUpdate and the end-of-frame work, then destroys what Destroy marked.
 using System;
 using System.Collections.Generic;
 
@@ -37,6 +37,8 @@ namespace UnityEngine
 		private static readonly List<PendingDestroy> s_Destroys = new List<PendingDestroy>();
 
 		private static readonly List<Action> s_FrameStartActions = new List<Action>();
+
+		private static readonly List<Animator> s_Animators = new List<Animator>();
 
 		private static float s_FixedAccumulator;
 
@@ -107,6 +109,15 @@ namespace UnityEngine
 			s_Destroys.Add(new PendingDestroy { Target = target, Time = Time.time + delay });
 		}
 
+		// An Animator that plays a state of its controller: its clip's events are sent each frame
+		internal static void AddAnimator(Animator animator)
+		{
+			if (!s_Animators.Contains(animator))
+			{
+				s_Animators.Add(animator);
+			}
+		}
+
 		internal static void AtFrameStart(Action action)
 		{
 			s_FrameStartActions.Add(action);
@@ -154,6 +165,13 @@ namespace UnityEngine
 				if (c.IsReady && c.m_Owner != null)
 				{
 					c.Advance();
+				}
+			}
+			foreach (Animator animator in s_Animators.ToArray())
+			{
+				if (!animator.UpdateEvents())
+				{
+					s_Animators.Remove(animator);
 				}
 			}
 			CallAll("LateUpdate");

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: Resources, read from the Resources folder beside the program (src/Resources,
-// copied to the output). Text files load as TextAsset, a ".prefab" view as a GameObject (PrefabView), and
-// missing art (Sprite, Texture2D, AudioClip, Material, ...) as a blank placeholder of the asked type.
+// copied to the output). Text files load as TextAsset, a ".prefab" view as a GameObject (PrefabView), a
+// ".controller" as an Animator's controller (Animator.cs), and missing art (Sprite, Texture2D, AudioClip,
+// Material, ...) as a blank placeholder of the asked type.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -118,6 +119,12 @@ namespace UnityEngine
 				Audio.AudioMixer mixer = new Audio.AudioMixer(File.ReadAllLines(file + ".mixer"));
 				mixer.name = Path.GetFileName(path);
 				return mixer;
+			}
+			if (type == typeof(RuntimeAnimatorController) && File.Exists(file + ".controller"))
+			{
+				RuntimeAnimatorController controller = new RuntimeAnimatorController(File.ReadAllLines(file + ".controller"));
+				controller.name = Path.GetFileName(path);
+				return controller;
 			}
 			if (anyType || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{

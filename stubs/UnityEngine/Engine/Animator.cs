@@ -2,6 +2,12 @@
 // Play sets the current state of a layer; a state lasts one second, so its normalizedTime is the seconds (times speed)
 // of Time.time since Play while the Animator is enabled. The Base Layer starts in the default state that a view names
 // (".Animator.m_DefaultState = <State>"), as Unity's controller asset starts it; without one it starts in no state.
+// A controller asset (a ".controller" text under Resources, that a view's ".Animator.runtimeAnimatorController = <path>"
+// points at) holds states that an int parameter's value enters, each playing a clip whose animation events are sent to
+// the Animator's GameObject (SendMessage) as its time passes them, once per frame after Update. Its text, one state a line
+// and its events indented below it:
+//   <State> <clip length in seconds> <int parameter> <value>
+//     <time in seconds> <function name>
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -74,11 +80,63 @@ namespace UnityEngine
 
 	public class RuntimeAnimatorController : Object
 	{
+		/// <summary>A state of the controller: the Animator enters it when the int parameter takes the value.</summary>
+		internal sealed class State
+		{
+			public string Name;
+
+			public int ParameterHash;
+
+			public int Value;
+
+			public AnimationClip Clip;
+		}
+
 		private AnimationClip[] m_AnimationClips = new AnimationClip[0];
+
+		private readonly List<State> m_States = new List<State>();
 
 		/// <summary>A placeholder (Resources' blank art): a controller of no clips.</summary>
 		public RuntimeAnimatorController()
 		{
+		}
+
+		/// <summary>A controller asset's text (see the top of this file).</summary>
+		internal RuntimeAnimatorController(string[] lines)
+		{
+			List<AnimationClip> clips = new List<AnimationClip>();
+			foreach (string raw in lines)
+			{
+				string line = raw.Trim();
+				if (line.Length == 0 || line.StartsWith("//"))
+				{
+					continue;
+				}
+				string[] parts = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				if (raw.StartsWith(" ") || raw.StartsWith("\t"))
+				{
+					AnimationEvent evt = new AnimationEvent();
+					evt.time = float.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture);
+					evt.functionName = parts[1];
+					m_States[m_States.Count - 1].Clip.AddEvent(evt);
+					continue;
+				}
+				State state = new State();
+				state.Name = parts[0];
+				state.Clip = new AnimationClip();
+				state.Clip.name = parts[0];
+				state.Clip.length = float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture);
+				state.ParameterHash = Animator.StringToHash(parts[2]);
+				state.Value = int.Parse(parts[3]);
+				m_States.Add(state);
+				clips.Add(state.Clip);
+			}
+			m_AnimationClips = clips.ToArray();
+		}
+
+		internal List<State> States
+		{
+			get { return m_States; }
 		}
 
 		public AnimationClip[] animationClips
@@ -153,6 +211,13 @@ namespace UnityEngine
 		// The Base Layer's default state, which Unity's controller asset holds
 		[SerializeField]
 		private string m_DefaultState;
+
+		// The controller's state that the Base Layer plays, and its time up to which the clip's events were sent
+		[NonSerialized]
+		private RuntimeAnimatorController.State m_ControllerState;
+
+		[NonSerialized]
+		private float m_EventTime;
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
@@ -321,6 +386,60 @@ namespace UnityEngine
 			}
 			state.FullPathHash = fullPathHash;
 			state.ShortNameHash = shortNameHash;
+			if (layer <= 0)
+			{
+				m_ControllerState = null;
+			}
+		}
+
+		// Enters the controller's state whose condition the parameters meet, when it is not the one playing
+		private void Transit()
+		{
+			if (runtimeAnimatorController == null)
+			{
+				return;
+			}
+			foreach (RuntimeAnimatorController.State state in runtimeAnimatorController.States)
+			{
+				if (state != m_ControllerState && GetInteger(state.ParameterHash) == state.Value)
+				{
+					Play(state.Name, 0, 0f);
+					m_ControllerState = state;
+					m_EventTime = -1f;
+					PlayerLoop.AddAnimator(this);
+					return;
+				}
+			}
+		}
+
+		/// <summary>Sends the events of the clip playing that its time has passed since the last frame; false once
+		/// the Animator is destroyed or plays no state of its controller.</summary>
+		internal bool UpdateEvents()
+		{
+			if (this == null || m_ControllerState == null)
+			{
+				return false;
+			}
+			if (!isActiveAndEnabled)
+			{
+				return true;
+			}
+			Advance();
+			RuntimeAnimatorController.State playing = m_ControllerState;
+			float time = Layer(0).Time;
+			foreach (AnimationEvent evt in playing.Clip.events)
+			{
+				if (evt.time > m_EventTime && evt.time <= time)
+				{
+					gameObject.SendMessage(evt.functionName, null, evt.messageOptions);
+					if (m_ControllerState != playing)
+					{
+						return true;
+					}
+				}
+			}
+			m_EventTime = time;
+			return true;
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -330,8 +449,8 @@ namespace UnityEngine
 			AnimatorStateInfo info = new AnimatorStateInfo();
 			info.m_FullPathHash = state.FullPathHash;
 			info.m_ShortNameHash = state.ShortNameHash;
-			info.m_NormalizedTime = state.Time;
-			info.m_Length = 1f;
+			info.m_Length = (layerIndex <= 0 && m_ControllerState != null) ? m_ControllerState.Clip.length : 1f;
+			info.m_NormalizedTime = state.Time / info.m_Length;
 			return info;
 		}
 
@@ -410,6 +529,7 @@ namespace UnityEngine
 		public void SetInteger(int id, int value)
 		{
 			m_Integers[id] = value;
+			Transit();
 		}
 
 		public int GetInteger(string name)
