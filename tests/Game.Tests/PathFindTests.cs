@@ -6,7 +6,7 @@ namespace Game.Tests
 {
 	public class PathFindTests
 	{
-		// Configs/PathFind/NodeGraph_ArenaScene01: nodes of 1 from (-4, -3) to (4, 3), a wall on x = 0 from z = -3 to 1,
+		// Configs/PathFind/NodeGraph_ArenaScene01: nodes of 1 from (-20, -8) to (20, 8), a wall on x = 0 from z = -3 to 1,
 		// and a walled-in node at (4, -3); each node's rank is its distance to the closest wall or the edge
 		[Fact]
 		public void WayGoesRoundTheWallAndNoneReachesAWalledInNode()
