@@ -316,6 +316,13 @@ namespace GameServer
 						return _Error(ERROR_ASSAULT_REFUSED, "Refused: " + name);
 					}
 				}
+				else if (name == "choose_started_hero")
+				{
+					if (!_ChooseStartedHero(player, args["choice"]?.ToString() ?? string.Empty, extra))
+					{
+						return _Error(ERROR_STARTED_HERO, "No hero " + args["choice"]);
+					}
+				}
 				else if (!_DoArtisanAction(player, name, args, extra))
 				{
 					return _Error(ERROR_ARTISAN_REFUSED, "Refused: " + name);
