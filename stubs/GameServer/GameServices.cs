@@ -324,6 +324,13 @@ namespace GameServer
 						return _Error(error, "Guild war refused: " + name);
 					}
 				}
+				else if (name == "choose_started_hero")
+				{
+					if (!_ChooseStartedHero(player, args["choice"]?.ToString() ?? string.Empty, extra))
+					{
+						return _Error(ERROR_STARTED_HERO, "No hero " + args["choice"]);
+					}
+				}
 				else if (!_DoArtisanAction(player, name, args, extra))
 				{
 					return _Error(ERROR_ARTISAN_REFUSED, "Refused: " + name);
