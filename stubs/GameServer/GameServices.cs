@@ -316,6 +316,10 @@ namespace GameServer
 						return _Error(ERROR_ASSAULT_REFUSED, "Refused: " + name);
 					}
 				}
+				else if (name == "tutorial")
+				{
+					_SaveTutorialStep(player, args["step"], extra);
+				}
 				else if (!_DoArtisanAction(player, name, args, extra))
 				{
 					return _Error(ERROR_ARTISAN_REFUSED, "Refused: " + name);
