@@ -408,21 +408,29 @@ namespace Player
 
 			if (isPlayScene)
 			{
-				BuildPlayScene(canvas);
+				BuildPlayScene(canvas, canvasOnTop);
 			}
 		}
 
-		// What a play scene holds besides the canvases' roots: the play panel, the map's pieces and their links (a
+		// What a play scene holds besides the canvases' roots: the play panel, the tutorial's pointer (CUGUIManager.FollowUI:
+		// CTutorialManager puts it over a skill button, its first child's Animator points), the map's pieces and their links (a
 		// link's Animator plays when the party crosses it), the light and the manager of the characters' shadows
 		// (JShadowManager), and the match's GameManager (CMatchManager: it loads the camera and starts the mode of
 		// the match that the game loaded).
-		private static void BuildPlayScene(GameObject canvas)
+		private static void BuildPlayScene(GameObject canvas, GameObject canvasOnTop)
 		{
 			GameObject view = NewView(PANEL_PATH + PLAY_PANEL, PLAY_PANEL, canvas);
 			if (view != null)
 			{
 				view.SetActive(false);
 			}
+
+			GameObject followUI = NewChild(canvasOnTop, "FollowUI");
+			followUI.AddComponent<CUGUIFollow>();
+			GameObject hand = NewChild(followUI, "Hand");
+			hand.AddComponent<Image>();
+			hand.AddComponent<Animator>();
+			followUI.SetActive(false);
 
 			for (int i = 1; i <= MAP_PIECES; i++)
 			{
