@@ -23,10 +23,15 @@ namespace Game.Tests
 		protected readonly GameServerHost Server;
 		protected readonly PlayerHost Player;
 
-		protected PlayerJobTest()
+		protected PlayerJobTest() : this(GameServerHost.PAST_TUTORIAL_PROFILE)
+		{
+		}
+
+		// A new player starts with the profile of that data file of the server (GameServerHost.NEW_ACCOUNT_PROFILE: in the tutorial)
+		protected PlayerJobTest(string newProfile)
 		{
 			m_SavedAddress = Environment.GetEnvironmentVariable(ENV_SERVER_ADDRESS);
-			Server = new GameServerHost(0, GameServerHost.PAST_TUTORIAL_PROFILE);
+			Server = new GameServerHost(0, newProfile);
 			Server.Start();
 			Environment.SetEnvironmentVariable(ENV_SERVER_ADDRESS, "127.0.0.1:" + Server.Port);
 			Application.logMessageReceived += OnLog;

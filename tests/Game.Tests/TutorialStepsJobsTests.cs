@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+using GameServer;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The tutorial's guided steps (A3 of the inventory: CTutorialManager's overlays and checkpoints) as a new account plays them
+	// from the Player: the server gives a new player the profile of a new account, whose progress the stand-in's own requests
+	// take to a saved checkpoint before the login, as the game's requests would have.
+	public class TutorialStepsJobsTests : PlayerJobTest
+	{
+		private const string USER = "pupil";
+		private const string CRUSADE_STEP = "CanvasOnTop/Step_TutCrusade  image";
+
+		public TutorialStepsJobsTests() : base(GameServerHost.NEW_ACCOUNT_PROFILE)
+		{
+		}
+
+		private long KeptTutorial()
+		{
+			return Number(Server.Services.Profile("anonymous:" + USER)["Tutorial"]);
+		}
+
+		// A request of the player's game after its login (the form's method, and the token of the login): the answer's data
+		private JsonNode Send(string path, Dictionary<string, string> form)
+		{
+			string login = Server.Services.Answer("/auth", new Dictionary<string, string> { { "type", "anonymous" }, { "userName", USER }, { "pass", "secret" } });
+			form["token"] = JsonNode.Parse(login)["d"].ToString();
+			JsonNode answer = JsonNode.Parse(Server.Services.Answer(path, form));
+			Assert.Equal(0, Number(answer["e"]));
+			return answer["d"];
+		}
+
+		// A3: a player who won the first node (past the battle steps) and reached the crusade's level at checkpoint 120000 logs in:
+		// the main menu points at the crusade and saves checkpoint 130000, which the server keeps; the game quits there, and
+		// once the player is past the artisan's level a new login resumes from it: the main menu saves the last checkpoint
+		// by itself, the server ends the tutorial (Tutorial 0, IsTutorial false), and no step shows any more
+		[Fact]
+		public void TutorialResumesFromItsCheckpointToItsEnd()
+		{
+			JsonNode match = Send("/match", new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", "20001" } });
+			Send("/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
+			Send("/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":13}" } });
+			Send("/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":120000}}]" } });
+
+			UnityEngine.PlayerPrefs.DeleteAll();
+			string screen = LoginAs(USER);
+			Assert.Contains(CRUSADE_STEP, screen);
+			Assert.Equal(130000, KeptTutorial());
+			Run("quit");
+			Player.Stop();
+
+			Send("/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":16}" } });
+			screen = LoginAs(USER);
+			Assert.DoesNotContain("CanvasOnTop/Step_", screen);
+			Assert.Equal(0, KeptTutorial());
+			Assert.False(JUserProfile.Instance.IsTutorial());
+
+			Click("Content/Campaign");
+			Assert.DoesNotContain("CanvasOnTop/Step_", Screen());
+			AssertClean();
+		}
+	}
+}
