@@ -331,6 +331,10 @@ namespace GameServer
 						return _Error(ERROR_STARTED_HERO, "No hero " + args["choice"]);
 					}
 				}
+				else if (name == "tutorial")
+				{
+					_SaveTutorialStep(player, args["step"], extra);
+				}
 				else if (!_DoArtisanAction(player, name, args, extra))
 				{
 					return _Error(ERROR_ARTISAN_REFUSED, "Refused: " + name);
