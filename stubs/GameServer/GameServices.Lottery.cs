@@ -10,12 +10,16 @@ namespace GameServer
 	/// nothing itself: it reads the new totals from the answer's profile (Gold, Diamond, LGTicket / LDTicket, _CurrencyBlock,
 	/// ListItem, ListHero) and the rewards it shows from its ListRewardInfo, one {"GraduatedItem"} a draw ("itemID@quantity",
 	/// or a hero's id; "HeroConvert": "heroID@souls" when the hero was owned already and turned into its soul stones).
+	/// The tutorial's draw (CLotteryPanel saves checkpoint 20000 in the same request, ahead of the draw) gives the hero of the
+	/// tutorial's party (Data/Lottery.json's TutorialHero) in place of its first reward while the player does not own it: the
+	/// tutorial's reward popup then shows that hero, and its first battles are fought by two heroes.
 	/// </summary>
 	public partial class GameServices
 	{
 		public const int ERROR_LOTTERY_NOT_PAID = 402;		// an unknown pack, or a price the player cannot pay
 
 		private const string CURRENCY_BLOCK = "_CurrencyBlock";	// the profile's block times, currency to ms (JCurrencyBlock)
+		private const int TUTORIAL_LOTTERY_STEP = 20000;		// the checkpoint that the tutorial's draw saves
 
 		private JsonObject m_Lottery;						// Data/Lottery.json
 		private readonly Random m_LotteryRandom = new Random();
@@ -35,9 +39,11 @@ namespace GameServer
 			}
 
 			JsonArray rewards = _AnswerList(answer, "ListRewardInfo");
+			string tutorialHero = m_Lottery["TutorialHero"]?.ToString();
+			bool isTutorialDraw = _Number(player.Profile[TUTORIAL]) == TUTORIAL_LOTTERY_STEP && tutorialHero != null && _FindCharacter(player, tutorialHero) == null;
 			for (int i = 0, draws = _Number(pack["Draws"]); i < draws; i++)
 			{
-				rewards.Add(_GiveLotteryReward(player, _DrawLotteryReward(pool), answer));
+				rewards.Add(_GiveLotteryReward(player, (isTutorialDraw && i == 0) ? tutorialHero : _DrawLotteryReward(pool), answer));
 			}
 			return true;
 		}
