@@ -335,6 +335,10 @@ namespace GameServer
 				{
 					_SaveTutorialStep(player, args["step"], extra);
 				}
+				else if (name == "set_name")
+				{
+					_CountRename(player, extra);
+				}
 				else if (!_DoArtisanAction(player, name, args, extra))
 				{
 					return _Error(ERROR_ARTISAN_REFUSED, "Refused: " + name);
