@@ -61,5 +61,27 @@ namespace Game.Tests
 			Assert.DoesNotContain("CanvasOnTop/Step_", Screen());
 			AssertClean();
 		}
+
+		// A3's lottery step: a new account past its starting hero follows the main menu's pointer to the lottery, whose tutorial
+		// draw saves checkpoint 20000 and gives the tutorial's second hero, the party of the first nodes
+		[Fact]
+		public void TutorialDrawGivesTheSecondHero()
+		{
+			Send("/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}}]" } });
+
+			UnityEngine.PlayerPrefs.DeleteAll();
+			Assert.Contains("CanvasOnTop/Step_Tut01", LoginAs(USER));
+			Click("Menu/Lottery");
+			Assert.Contains("CanvasOnTop/Step_Tut02", Screen());
+			Click("TicketLottery (0)/1/BUY1");
+			Run("frames 60");
+			string screen = Screen();
+			Assert.Contains("CanvasOnTop/Step_Tut03", screen);
+			Assert.Contains("\"Stone Warden\"", screen);
+			Assert.Equal(20000, KeptTutorial());
+			JsonArray heroes = (JsonArray)Server.Services.Profile("anonymous:" + USER)["ListHero"];
+			Assert.Contains(heroes, hero => hero["_ID"].ToString() == "h1");
+			AssertClean();
+		}
 	}
 }
