@@ -326,6 +326,7 @@ namespace Game.Tests
 			string screen = RunUntilShown(VICTORY, 50);
 			Assert.Contains(VICTORY + "DecorTitle  image Result_victory", screen);
 			Click("PopupCampaignVictory/Quit");
+			RunUntilShown("/HUDBack  image  button", 10);
 			Click("HUDBack");
 			screen = Screen();
 			Assert.StartsWith("scene MainMenuScene", screen);
