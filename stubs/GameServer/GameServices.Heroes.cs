@@ -54,22 +54,29 @@ namespace GameServer
 				return;
 			}
 
-			JsonObject character = new JsonObject();
-			character["_ID"] = charID;
-			character["Level"] = 1;
-			character["Exp"] = 0;
-			character["Star"] = star;
-			character["Grade"] = _Number(info["DefaultGrade"]);
-			character["Quality"] = _Number(info["DefaultQuality"]);
-			for (int i = 1; i <= ITEM_SLOTS; i++)
-			{
-				character["ItemStar" + i] = -1;
-			}
+			JsonObject character = _NewCharacter(charID, star, _Number(info["DefaultGrade"]), _Number(info["DefaultQuality"]));
 			string listName = _ListOf(charID);
 			_ProfileList(player, listName).Add(character);
 			_AnswerList(answer, listName).Add(character.DeepClone());
 
 			_AddItems(player, soulStoneID + "@" + (-cost), answer);
+		}
+
+		// A new character at level 1 of the star, grade and quality given, with its item slots empty
+		private static JsonObject _NewCharacter(string charID, int star, int grade, int quality)
+		{
+			JsonObject character = new JsonObject();
+			character["_ID"] = charID;
+			character["Level"] = 1;
+			character["Exp"] = 0;
+			character["Star"] = star;
+			character["Grade"] = grade;
+			character["Quality"] = quality;
+			for (int i = 1; i <= ITEM_SLOTS; i++)
+			{
+				character["ItemStar" + i] = -1;
+			}
+			return character;
 		}
 
 		// character_unsummon {charID}: the character leaves its list, its star's soul stones come back

@@ -127,18 +127,7 @@ namespace GameServer
 				}
 			}
 
-			JsonObject character = new JsonObject();
-			character["_ID"] = reward;
-			character["Level"] = 1;
-			character["Exp"] = 0;
-			character["Star"] = _Number(hero["Star"]);
-			character["Grade"] = _Number(hero["Grade"]);
-			character["Quality"] = _Number(hero["Quality"]);
-			// ItemStar1..ItemStar6: -1 for an empty slot
-			for (int i = 1; i <= 6; i++)
-			{
-				character["ItemStar" + i] = -1;
-			}
+			JsonObject character = _NewCharacter(reward, _Number(hero["Star"]), _Number(hero["Grade"]), _Number(hero["Quality"]));
 			heroes.Add(character);
 			_AnswerList(answer, "ListHero").Add(character.DeepClone());
 			return rewardInfo;

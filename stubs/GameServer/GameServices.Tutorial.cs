@@ -26,17 +26,7 @@ namespace GameServer
 				return true;
 			}
 
-			JsonObject hero = new JsonObject();
-			hero["_ID"] = heroID;
-			hero["Level"] = 1;
-			hero["Exp"] = 0;
-			hero["Star"] = _Number(info["DefaultStar"]);
-			hero["Grade"] = _Number(info["DefaultGrade"]);
-			hero["Quality"] = _Number(info["DefaultQuality"]);
-			for (int i = 1; i <= ITEM_SLOTS; i++)
-			{
-				hero["ItemStar" + i] = -1;
-			}
+			JsonObject hero = _NewCharacter(heroID, _Number(info["DefaultStar"]), _Number(info["DefaultGrade"]), _Number(info["DefaultQuality"]));
 			_ProfileList(player, LIST_HERO).Add(hero);
 			_AnswerList(answer, LIST_HERO).Add(hero.DeepClone());
 			return true;
