@@ -539,30 +539,14 @@ namespace GameServer
 		// get_leaderboard "guild_gp": every guild kept by its guild points (at a tie, the one made first); "me" the player's guild
 		private JsonObject _GuildLeaderboard(Player player, JsonNode pageSize)
 		{
-			List<Guild> guilds = new List<Guild>(m_Guilds);
-			guilds.Sort((a, b) => a.GuildPoint != b.GuildPoint ? b.GuildPoint.CompareTo(a.GuildPoint) : m_Guilds.IndexOf(a).CompareTo(m_Guilds.IndexOf(b)));
-			int size = (pageSize != null && int.TryParse(pageSize.ToString(), out int n)) ? n : 10;
-			Guild mine = _GuildOf(player);
-
-			JsonObject board = new JsonObject();
-			JsonArray data = new JsonArray();
-			board["data"] = data;
-			for (int i = 0; i < guilds.Count; i++)
+			List<string> ids = new List<string>();
+			Dictionary<string, int> scores = new Dictionary<string, int>();
+			foreach (Guild guild in m_Guilds)
 			{
-				JsonObject record = new JsonObject();
-				record["rank"] = i + 1;
-				record["score"] = guilds[i].GuildPoint;
-				record["member"] = guilds[i].ID;
-				if (guilds[i] == mine)
-				{
-					board["me"] = record.DeepClone();
-				}
-				if (i < size)
-				{
-					data.Add(record);
-				}
+				ids.Add(guild.ID);
+				scores[guild.ID] = guild.GuildPoint;
 			}
-			return board;
+			return _RankedBoard(ids, scores, _GuildOf(player)?.ID, pageSize);
 		}
 		#endregion
 

@@ -314,28 +314,7 @@ namespace GameServer
 				}
 				me = player.AccountID;
 			}
-			ids.Sort((a, b) => scores[a] != scores[b] ? scores[b].CompareTo(scores[a]) : 0);
-
-			JsonObject board = new JsonObject();
-			JsonArray data = new JsonArray();
-			board["data"] = data;
-			int size = (pageSize != null && int.TryParse(pageSize.ToString(), out int n)) ? n : 10;
-			for (int i = 0; i < ids.Count; i++)
-			{
-				JsonObject record = new JsonObject();
-				record["rank"] = i + 1;
-				record["score"] = scores[ids[i]];
-				record["member"] = ids[i];
-				if (ids[i] == me)
-				{
-					board["me"] = record.DeepClone();
-				}
-				if (i < size)
-				{
-					data.Add(record);
-				}
-			}
-			return board;
+			return _RankedBoard(ids, scores, me, pageSize);
 		}
 
 		// guild_war_battle_history: the records of the wars the guild fought (its attacks and the other guild's), the latest first

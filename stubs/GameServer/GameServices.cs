@@ -414,24 +414,41 @@ namespace GameServer
 				return _GuildWarLeaderboard(player, name, pageSize);
 			}
 
-			JsonObject board = new JsonObject();
-			JsonArray data = new JsonArray();
-			board["data"] = data;
 			if (name != "acclevel")
 			{
+				JsonObject board = new JsonObject();
+				board["data"] = new JsonArray();
 				return board;
 			}
 
-			List<Player> players = new List<Player>(m_Players);
-			players.Sort((a, b) => _Level(a) != _Level(b) ? _Level(b).CompareTo(_Level(a)) : m_Players.IndexOf(a).CompareTo(m_Players.IndexOf(b)));
+			List<string> ids = new List<string>();
+			Dictionary<string, int> scores = new Dictionary<string, int>();
+			foreach (Player kept in m_Players)
+			{
+				ids.Add(kept.AccountID);
+				scores[kept.AccountID] = _Level(kept);
+			}
+			return _RankedBoard(ids, scores, player.AccountID, pageSize);
+		}
+
+		// A board of the ids by their scores (at a tie, the one first in ids): the first page's records (pageSize, 10 by
+		// default) in "data", and "me" the record of that id
+		private static JsonObject _RankedBoard(List<string> ids, Dictionary<string, int> scores, string me, JsonNode pageSize)
+		{
+			List<string> ranked = new List<string>(ids);
+			ranked.Sort((a, b) => scores[a] != scores[b] ? scores[b].CompareTo(scores[a]) : ids.IndexOf(a).CompareTo(ids.IndexOf(b)));
 			int size = (pageSize != null && int.TryParse(pageSize.ToString(), out int n)) ? n : 10;
-			for (int i = 0; i < players.Count; i++)
+
+			JsonObject board = new JsonObject();
+			JsonArray data = new JsonArray();
+			board["data"] = data;
+			for (int i = 0; i < ranked.Count; i++)
 			{
 				JsonObject record = new JsonObject();
 				record["rank"] = i + 1;
-				record["score"] = _Level(players[i]);
-				record["member"] = players[i].AccountID;
-				if (players[i] == player)
+				record["score"] = scores[ranked[i]];
+				record["member"] = ranked[i];
+				if (ranked[i] == me)
 				{
 					board["me"] = record.DeepClone();
 				}

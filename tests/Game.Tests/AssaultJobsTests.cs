@@ -11,26 +11,12 @@ namespace Game.Tests
 	{
 		private const string BATTLEFIELD = "Canvas/AssaultPanel/BattleField/";
 
-		private JsonObject Kept(string userName)
-		{
-			return Server.Services.Profile("anonymous:" + userName);
-		}
-
-		// A player's login through the stand-in's own request (it ends the login before): the token
-		private string LoginToken(string userName)
-		{
-			string answer = Server.Services.Answer("/auth", new Dictionary<string, string> { { "type", "anonymous" }, { "userName", userName }, { "pass", "secret" } });
-			return JsonNode.Parse(answer)["d"].ToString();
-		}
-
 		// A second player's defense through the stand-in's own requests, as the game sends them: the login, the first opening of
 		// the assault (the first league's last place) and a team set on one defense node
 		private void DefendAs(string userName, string nodeID, string team)
 		{
-			string token = LoginToken(userName);
 			string actions = "[{\"name\":\"new_arena_init\",\"args\":{}},{\"name\":\"new_arena_set_defend_team\",\"args\":{\"nodeID\":\"" + nodeID + "\",\"hero\":\"" + team + "\"}}]";
-			string answer = Server.Services.Answer("/profile", new Dictionary<string, string> { { "token", token }, { "method", "action" }, { "data", actions } });
-			Assert.Equal(0, Number(JsonNode.Parse(answer)["e"]));
+			Ask(userName, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", actions } });
 		}
 
 		// The team kept on a defense node of the player's Arena2
@@ -46,19 +32,10 @@ namespace Game.Tests
 			return null;
 		}
 
-		// The data of the stand-in's answer to a request of the player logged in with token
-		private JsonNode Ask(string token, string path, Dictionary<string, string> form)
-		{
-			form["token"] = token;
-			JsonNode answer = JsonNode.Parse(Server.Services.Answer(path, form));
-			Assert.Equal(0, Number(answer["e"]));
-			return answer["d"];
-		}
-
 		// The histories of the campaigns a player fought or defended, as the stand-in answers them to the player
 		private JsonArray Histories(string userName)
 		{
-			return (JsonArray)Ask(LoginToken(userName), "/replay", new Dictionary<string, string> { { "method", "history" } });
+			return (JsonArray)Ask(userName, "/replay", new Dictionary<string, string> { { "method", "history" } });
 		}
 
 		// From the main menu to the battlefield of a campaign against bob: the first Fight buys five tickets (ten diamonds), and the
@@ -271,7 +248,7 @@ namespace Game.Tests
 
 			// The campaign as the stand-in answers it (a new login: the Player's ends here)
 			string arenaID = Kept("alice")["Arena2"]["CurrentArenaID"].ToString();
-			JsonNode match = Ask(LoginToken("alice"), "/match", new Dictionary<string, string> { { "method", "arena2_get" }, { "arenaID", arenaID } });
+			JsonNode match = Ask("alice", "/match", new Dictionary<string, string> { { "method", "arena2_get" }, { "arenaID", arenaID } });
 			Assert.Equal(1, Number(match["FuryPotion"]));
 			Assert.Equal(1, Number(match["PhoenixDown"]));
 			foreach (JsonNode status in (JsonArray)match["Attacker"]["ListCharacterStatus"])
@@ -363,7 +340,7 @@ namespace Game.Tests
 			Assert.Contains(BATTLE + "Defenders/1/SampleHeroV2/SignDead  image", screen);
 			JsonNode history = Histories("bob")[0];
 			string replay = history["extraData"]["BattleLog"][0]["Result"]["Info"]["replay"].ToString();
-			JsonNode uploaded = Ask(LoginToken("bob"), "/replay", new Dictionary<string, string> { { "method", "download" }, { "key", replay } });
+			JsonNode uploaded = Ask("bob", "/replay", new Dictionary<string, string> { { "method", "download" }, { "key", replay } });
 			Assert.NotEmpty(uploaded.ToString());
 
 			Click("AssaultHistoryAttack/Replay");

@@ -19,11 +19,6 @@ namespace Game.Tests
 		private const string ENERGY = HUD + "TopBar/Information/Consumables/Energy/Text";
 		private const string DIAMOND = HUD + "TopBar/Information/Consumables/Diamond/Text";
 
-		private JsonObject Kept(string userName)
-		{
-			return Server.Services.Profile("anonymous:" + userName);
-		}
-
 		// Runs frames, a few at a time and at most some thousands, until the screen shows path (a battle's end popup, a hero's full fury)
 		private string RunUntilShown(string path, int frames)
 		{

@@ -13,11 +13,6 @@ namespace Game.Tests
 		private const string MAP = "Canvas/CrusadeMapPanel/";
 		private const string TODAY_LEVEL = "CrusadePack#1/Levels/CrusadeLevelButton#1/Enable";
 
-		private JsonObject Kept(string userName)
-		{
-			return Server.Services.Profile("anonymous:" + userName);
-		}
-
 		private JsonObject CrusadeOf(string userName)
 		{
 			return Kept(userName)["CRUSADE"] as JsonObject;

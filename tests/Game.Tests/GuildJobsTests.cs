@@ -20,21 +20,12 @@ namespace Game.Tests
 		private const string REWARD = POPUP + "PopupReward/Board/";
 		private const string HISTORY = "Canvas/GuildPanel/TabHistory/Scroll/Grid/";
 
-		private JsonObject Kept(string userName)
-		{
-			return Server.Services.Profile("anonymous:" + userName);
-		}
-
 		// Another player's guild action, sent as JGuildManager sends it after that player's login: the answer's "guild" (the
 		// player's guild, or the guilds searched) or another field of the answer's profile, or null when the answer carries
 		// none or refuses the action
 		private JsonNode Act(string userName, string action, string args, string field = "guild")
 		{
-			string login = Server.Services.Answer("/auth", new Dictionary<string, string> { { "type", "anonymous" }, { "userName", userName }, { "pass", "secret" } });
-			JsonArray data = new JsonArray(new JsonObject { { "name", action }, { "args", JsonNode.Parse(args) } });
-			Dictionary<string, string> form = new Dictionary<string, string> { { "method", "action" }, { "token", JsonNode.Parse(login)["d"].ToString() }, { "data", data.ToJsonString() } };
-			JsonNode answer = JsonNode.Parse(Server.Services.Answer("/profile", form));
-			return Number(answer["e"]) == 0 ? answer["d"]["profile"]["m_Data"][field] : null;
+			return base.Act(userName, action, args)?[field];
 		}
 
 		// The path of the member row of the lobby that shows the name

@@ -12,27 +12,10 @@ namespace Game.Tests
 		private const string REPORT = "Canvas/GuildWarPanel/TabWarReport/WarReport/";
 		private const string BATTLEFIELD = "Canvas/GuildWarPanel/BattleField/";
 
-		// A player's login through the stand-in's own request: its token
-		private string TokenOf(string userName)
-		{
-			string answer = Server.Services.Answer("/auth", new Dictionary<string, string> { { "type", "anonymous" }, { "userName", userName }, { "pass", "secret" } });
-			return JsonNode.Parse(answer)["d"].ToString();
-		}
-
 		// The player at level 18, where the guild war opens, as the game's SaveProfile (cl_save) sends the level
 		private void LevelUp(string userName)
 		{
-			Dictionary<string, string> form = new Dictionary<string, string> { { "token", TokenOf(userName) }, { "method", "cl_save" }, { "data", "{\"Level\":18}" } };
-			Assert.Equal(0, Number(JsonNode.Parse(Server.Services.Answer("/profile", form))["e"]));
-		}
-
-		// Another player's action after its login, as the game sends it: the answer's profile fields, or null when refused
-		private JsonNode Act(string userName, string action, string args)
-		{
-			JsonArray data = new JsonArray(new JsonObject { { "name", action }, { "args", JsonNode.Parse(args) } });
-			Dictionary<string, string> form = new Dictionary<string, string> { { "method", "action" }, { "token", TokenOf(userName) }, { "data", data.ToJsonString() } };
-			JsonNode answer = JsonNode.Parse(Server.Services.Answer("/profile", form));
-			return Number(answer["e"]) == 0 ? answer["d"]["profile"]["m_Data"] : null;
+			Ask(userName, "/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":18}" } });
 		}
 
 		// Two guilds at war: the defender's guild (its leader with a hero on the assault's main node) registered first, then the

@@ -16,11 +16,6 @@ namespace Game.Tests
 		private const string SKILL = HERO + "Board_Skill/SkillSlot/Skill_1/";
 		private const string ITEM_POPUP = POPUP + "ItemEquipPopup/";
 
-		private JsonObject Kept(string userName)
-		{
-			return Server.Services.Profile("anonymous:" + userName);
-		}
-
 		private static JsonObject Find(JsonNode list, string key, string id)
 		{
 			foreach (JsonNode node in (JsonArray)list)

@@ -78,7 +78,7 @@ namespace Game.Tests
 		public void LeaderboardListsThePlayersTheServerKeepsWithTheOwnRank()
 		{
 			const string RIGHT = POPUP + "PopupLeaderboard/Panel/Mid/Right/";
-			Server.Services.Answer("/auth", new Dictionary<string, string> { { "type", "anonymous" }, { "userName", "alice" }, { "pass", "secret" } });
+			TokenOf("alice");
 			string screen = LoginAs("bob");
 			Assert.Contains("Canvas/MainMenuPanel/Leaderboard/Ranks/Rank2/Avatar", screen);
 
@@ -125,9 +125,7 @@ namespace Game.Tests
 		// A second player's chat connection, as JChatManager makes one, with the token of that player's login
 		private SocketIO.JSocketIO ChatAs(string userName, List<string> lines)
 		{
-			string answer = Server.Services.Answer("/auth", new Dictionary<string, string> { { "type", "anonymous" }, { "userName", userName }, { "pass", "secret" } });
-			string token = JsonNode.Parse(answer)["d"].ToString();
-			SocketIO.JSocketIO socket = new SocketIO.JSocketIO("ws://127.0.0.1:" + Server.Port + "/socket.io/?EIO=4&transport=websocket&token=" + token + "&displayName=" + userName);
+			SocketIO.JSocketIO socket = new SocketIO.JSocketIO("ws://127.0.0.1:" + Server.Port + "/socket.io/?EIO=4&transport=websocket&token=" + TokenOf(userName) + "&displayName=" + userName);
 			socket.Init();
 			socket.On("public", e => lines.Add(e.data.str));
 			socket.Connect();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using GameServer;
 using Player;
 using UnityEngine;
@@ -158,6 +159,37 @@ namespace Game.Tests
 				screen = Screen();
 			}
 			return screen;
+		}
+
+		// What the server keeps of a player's profile
+		protected JsonObject Kept(string userName)
+		{
+			return Server.Services.Profile("anonymous:" + userName);
+		}
+
+		// A player's login through the stand-in's own request (it ends the login before): the token
+		protected string TokenOf(string userName)
+		{
+			string answer = Server.Services.Answer("/auth", new Dictionary<string, string> { { "type", "anonymous" }, { "userName", userName }, { "pass", "secret" } });
+			return JsonNode.Parse(answer)["d"].ToString();
+		}
+
+		// Another player's request after its login, as that player's game sends it (the form's method): the answer's data
+		protected JsonNode Ask(string userName, string path, Dictionary<string, string> form)
+		{
+			form["token"] = TokenOf(userName);
+			JsonNode answer = JsonNode.Parse(Server.Services.Answer(path, form));
+			Assert.Equal(0, Number(answer["e"]));
+			return answer["d"];
+		}
+
+		// Another player's action after its login, as the game sends it: the answer's profile fields, or null when refused
+		protected JsonNode Act(string userName, string action, string args)
+		{
+			JsonArray data = new JsonArray(new JsonObject { { "name", action }, { "args", JsonNode.Parse(args) } });
+			Dictionary<string, string> form = new Dictionary<string, string> { { "method", "action" }, { "token", TokenOf(userName) }, { "data", data.ToJsonString() } };
+			JsonNode answer = JsonNode.Parse(Server.Services.Answer("/profile", form));
+			return Number(answer["e"]) == 0 ? answer["d"]["profile"]["m_Data"] : null;
 		}
 
 		// Whether the game has logged a line that holds text

@@ -13,11 +13,6 @@ namespace Game.Tests
 		private const string DIAMOND = HUD + "TopBar/Information/Consumables/Diamond/Text";
 		private const string NO_MONEY = "You do not have enough money.";
 
-		private JsonObject Kept(string userName)
-		{
-			return Server.Services.Profile("anonymous:" + userName);
-		}
-
 		// F1: an offer bought lowers the currency, adds the item and sells the row out; one too dear gives the code's message
 		[Fact]
 		public void ShopBuysAnOfferAndRefusesOneTooDear()
