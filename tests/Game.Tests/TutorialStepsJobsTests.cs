@@ -83,5 +83,36 @@ namespace Game.Tests
 			Assert.Contains(heroes, hero => hero["_ID"].ToString() == "h1");
 			AssertClean();
 		}
+
+		// A3's assault steps: past the first node, at the assault's level (checkpoint 90000, the name already changed), the main menu
+		// points at the assault, whose panel finds a second player who set a defense team; the opponent's info, then the attack team
+		// sent against him, which saves checkpoint 100000 on the server
+		[Fact]
+		public void TutorialAssaultAttacksASecondPlayersDefense()
+		{
+			string login = Server.Services.Answer("/auth", new Dictionary<string, string> { { "type", "anonymous" }, { "userName", "bob" }, { "pass", "secret" } });
+			string defense = "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}},{\"name\":\"new_arena_init\",\"args\":{}},{\"name\":\"new_arena_set_defend_team\",\"args\":{\"nodeID\":\"M\",\"hero\":\"h18\"}}]";
+			Server.Services.Answer("/profile", new Dictionary<string, string> { { "token", JsonNode.Parse(login)["d"].ToString() }, { "method", "action" }, { "data", defense } });
+			JsonNode match = Send("/match", new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", "20001" } });
+			Send("/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
+			Send("/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}},{\"name\":\"set_name\",\"args\":{\"name\":\"Rookie\"}},{\"name\":\"tutorial\",\"args\":{\"step\":90000}}]" } });
+			Send("/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":7}" } });
+
+			UnityEngine.PlayerPrefs.DeleteAll();
+			Assert.Contains("CanvasOnTop/Step_TutAssault  image", LoginAs(USER));
+			Click("Content/Assault");
+			string screen = Screen();
+			Assert.Contains("CanvasOnTop/Step_TutAssault0", screen);
+			Assert.Contains(TextLine("Canvas/AssaultPanel/TabMain/Enemy/Enemies/0/Name", "bob"), screen);
+			Click("Enemies/0");
+			Assert.Contains("CanvasOnTop/Step_TutAssault1", Screen());
+			Click("Info/Fight");
+			Click("PopupChangeCurrency/Board/Buy");
+			Click("Grid/SampleHeroV2");
+			Click("Selection/Go");
+			Assert.Contains("Canvas/AssaultPanel/BattleField/Levels/1/M", Screen());
+			Assert.Equal(100000, KeptTutorial());
+			AssertClean();
+		}
 	}
 }
