@@ -19,17 +19,7 @@ namespace Game.Tests
 
 		private long KeptTutorial()
 		{
-			return Number(Server.Services.Profile("anonymous:" + USER)["Tutorial"]);
-		}
-
-		// A request of the player's game after its login (the form's method, and the token of the login): the answer's data
-		private JsonNode Send(string path, Dictionary<string, string> form)
-		{
-			string login = Server.Services.Answer("/auth", new Dictionary<string, string> { { "type", "anonymous" }, { "userName", USER }, { "pass", "secret" } });
-			form["token"] = JsonNode.Parse(login)["d"].ToString();
-			JsonNode answer = JsonNode.Parse(Server.Services.Answer(path, form));
-			Assert.Equal(0, Number(answer["e"]));
-			return answer["d"];
+			return Number(Kept(USER)["Tutorial"]);
 		}
 
 		// A3: a player who won the first node (past the battle steps) and reached the crusade's level at checkpoint 120000 logs in:
@@ -39,10 +29,10 @@ namespace Game.Tests
 		[Fact]
 		public void TutorialResumesFromItsCheckpointToItsEnd()
 		{
-			JsonNode match = Send("/match", new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", "20001" } });
-			Send("/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
-			Send("/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":13}" } });
-			Send("/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":120000}}]" } });
+			JsonNode match = Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", "20001" } });
+			Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":13}" } });
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":120000}}]" } });
 
 			UnityEngine.PlayerPrefs.DeleteAll();
 			string screen = LoginAs(USER);
@@ -51,7 +41,7 @@ namespace Game.Tests
 			Run("quit");
 			Player.Stop();
 
-			Send("/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":16}" } });
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":16}" } });
 			screen = LoginAs(USER);
 			Assert.DoesNotContain("CanvasOnTop/Step_", screen);
 			Assert.Equal(0, KeptTutorial());
@@ -67,7 +57,7 @@ namespace Game.Tests
 		[Fact]
 		public void TutorialDrawGivesTheSecondHero()
 		{
-			Send("/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}}]" } });
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}}]" } });
 
 			UnityEngine.PlayerPrefs.DeleteAll();
 			Assert.Contains("CanvasOnTop/Step_Tut01", LoginAs(USER));
@@ -79,7 +69,7 @@ namespace Game.Tests
 			Assert.Contains("CanvasOnTop/Step_Tut03", screen);
 			Assert.Contains("\"Stone Warden\"", screen);
 			Assert.Equal(20000, KeptTutorial());
-			JsonArray heroes = (JsonArray)Server.Services.Profile("anonymous:" + USER)["ListHero"];
+			JsonArray heroes = (JsonArray)Kept(USER)["ListHero"];
 			Assert.Contains(heroes, hero => hero["_ID"].ToString() == "h1");
 			AssertClean();
 		}
@@ -90,13 +80,12 @@ namespace Game.Tests
 		[Fact]
 		public void TutorialAssaultAttacksASecondPlayersDefense()
 		{
-			string login = Server.Services.Answer("/auth", new Dictionary<string, string> { { "type", "anonymous" }, { "userName", "bob" }, { "pass", "secret" } });
 			string defense = "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}},{\"name\":\"new_arena_init\",\"args\":{}},{\"name\":\"new_arena_set_defend_team\",\"args\":{\"nodeID\":\"M\",\"hero\":\"h18\"}}]";
-			Server.Services.Answer("/profile", new Dictionary<string, string> { { "token", JsonNode.Parse(login)["d"].ToString() }, { "method", "action" }, { "data", defense } });
-			JsonNode match = Send("/match", new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", "20001" } });
-			Send("/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
-			Send("/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}},{\"name\":\"set_name\",\"args\":{\"name\":\"Rookie\"}},{\"name\":\"tutorial\",\"args\":{\"step\":90000}}]" } });
-			Send("/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":7}" } });
+			Ask("bob", "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", defense } });
+			JsonNode match = Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", "20001" } });
+			Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}},{\"name\":\"set_name\",\"args\":{\"name\":\"Rookie\"}},{\"name\":\"tutorial\",\"args\":{\"step\":90000}}]" } });
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":7}" } });
 
 			UnityEngine.PlayerPrefs.DeleteAll();
 			Assert.Contains("CanvasOnTop/Step_TutAssault  image", LoginAs(USER));
