@@ -103,5 +103,40 @@ namespace Game.Tests
 			Assert.Equal(100000, KeptTutorial());
 			AssertClean();
 		}
+
+		// A3's skill-up steps: past the third node (chapter 1, node 20004 open), the guild made (checkpoint 80000) and at the
+		// skill-up's level, the main menu points at the heroes, the campaign's pointer back to it, then the heroes, the hero's
+		// skill tab and its skill; the skill raised saves checkpoint 90000 and the hero's skill level on the server
+		[Fact]
+		public void TutorialSkillUpRaisesASkill()
+		{
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}}]" } });
+			foreach (string node in new string[] { "20001", "20002", "20003" })
+			{
+				JsonNode match = Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", node } });
+				Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
+			}
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"guild_create\",\"args\":{\"guildName\":\"\",\"extra\":\"{}\"}},{\"name\":\"tutorial\",\"args\":{\"step\":80000}}]" } });
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":3}" } });
+
+			UnityEngine.PlayerPrefs.DeleteAll();
+			Assert.Contains("CanvasOnTop/Step_TutSkillUp2", LoginAs(USER));
+			Click("Content/Campaign");
+			Assert.Contains("CanvasOnTop/Step_TutSkillUp1", Screen());
+			Click("HUDBack");
+			Assert.Contains("CanvasOnTop/Step_TutSkillUp2", Screen());
+			Click("Heroes");
+			Assert.Contains("CanvasOnTop/Step_TutSkillUp3", Screen());
+			Click("Scroll/Grid/0");
+			Assert.Contains("CanvasOnTop/Step_TutSkillUp4", Screen());
+			Click("TabBar/SKILL");
+			Assert.Contains("CanvasOnTop/Step_TutSkillUp5", Screen());
+			Click("Skill_1/UpSkill_img");
+			Assert.Contains(TextLine("Canvas/HeroInfoPanel/Board_Skill/SkillSlot/Skill_1/SkillLevel", "Level: 1"), Screen());
+			Click("HUDBack");
+			Assert.Equal(90000, KeptTutorial());
+			Assert.Equal(1, Number(Kept(USER)["ListHero"][0]["SkillUltimate"]));
+			AssertClean();
+		}
 	}
 }
