@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine: colliders, Rigidbody and Physics as plain holders of their values. There is no
-// physics scene: a raycast hits nothing and an overlap finds nothing.
+// physics simulation: a raycast meets the shapes (a sphere, a capsule, or the world box of the others) of the active
+// colliders of the scene on the layers of its mask, which is how a finger on the screen finds a character or the ground;
+// an overlap finds nothing.
 using System;
 using System.Collections.Generic;
 
@@ -71,6 +73,59 @@ namespace UnityEngine
 				return Renderer.WorldBounds(transform, LocalBounds);
 			}
 		}
+
+		/// <summary>Where the ray enters the shape (its world box for a box or a mesh), 0 when it starts inside.</summary>
+		internal virtual bool IntersectRay(Ray ray, out float distance)
+		{
+			if (!bounds.IntersectRay(ray, out distance))
+			{
+				return false;
+			}
+			distance = Mathf.Max(distance, 0f);
+			return true;
+		}
+
+		/// <summary>Where the ray enters the round shape of the given radius around the segment from a to b (a sphere when
+		/// they are one point): at the segment's point nearest to the ray.</summary>
+		internal static bool IntersectRound(Ray ray, Vector3 a, Vector3 b, float radius, out float distance)
+		{
+			distance = 0f;
+			Vector3 d = ray.direction;
+			Vector3 v = b - a;
+			Vector3 w = ray.origin - a;
+			float vv = Vector3.Dot(v, v);
+			float dv = Vector3.Dot(d, v);
+			float denom = vv - dv * dv;
+			float s = 0f;
+			if (vv > 1e-9f)
+			{
+				s = denom > 1e-9f ? Mathf.Clamp01((Vector3.Dot(v, w) - dv * Vector3.Dot(d, w)) / denom) : Mathf.Clamp01(Vector3.Dot(v, w) / vv);
+			}
+			Vector3 center = a + v * s;
+			float along = Vector3.Dot(center - ray.origin, d);
+			float across = (ray.origin + d * along - center).sqrMagnitude;
+			if (across > radius * radius)
+			{
+				return false;
+			}
+			float half = Mathf.Sqrt(radius * radius - across);
+			if (along + half < 0f)
+			{
+				return false;
+			}
+			distance = Mathf.Max(along - half, 0f);
+			return true;
+		}
+
+		// The largest scale of the object's axes, that a round shape's radius grows by
+		internal float RadiusScale
+		{
+			get
+			{
+				Vector3 scale = transform.lossyScale;
+				return Mathf.Max(Mathf.Abs(scale.x), Mathf.Max(Mathf.Abs(scale.y), Mathf.Abs(scale.z)));
+			}
+		}
 	}
 
 	public class BoxCollider : Collider
@@ -95,6 +150,12 @@ namespace UnityEngine
 		{
 			get { return new Bounds(center, Vector3.one * (radius * 2f)); }
 		}
+
+		internal override bool IntersectRay(Ray ray, out float distance)
+		{
+			Vector3 world = transform.TransformPoint(center);
+			return IntersectRound(ray, world, world, radius * RadiusScale, out distance);
+		}
 	}
 
 	public class CapsuleCollider : Collider
@@ -116,6 +177,15 @@ namespace UnityEngine
 				float length = Mathf.Max(height, width);
 				return new Bounds(center, new Vector3(direction == 0 ? length : width, direction == 1 ? length : width, direction == 2 ? length : width));
 			}
+		}
+
+		internal override bool IntersectRay(Ray ray, out float distance)
+		{
+			Vector3 axis = direction == 0 ? Vector3.right : (direction == 2 ? Vector3.forward : Vector3.up);
+			float half = Mathf.Max(height * 0.5f - radius, 0f);
+			Vector3 a = transform.TransformPoint(center - axis * half);
+			Vector3 b = transform.TransformPoint(center + axis * half);
+			return IntersectRound(ray, a, b, radius * RadiusScale, out distance);
 		}
 	}
 
@@ -204,6 +274,24 @@ namespace UnityEngine
 			return mask;
 		}
 
+		/// <summary>The host names a user layer (8 and up) as the project's layer settings do, for the layers that the
+		/// game's code knows by number (in the masks of its raycasts) as well as by name.</summary>
+		public static void SetLayerName(int layer, string layerName)
+		{
+			if (layer < 8 || layer >= s_Layers.Length)
+			{
+				throw new ArgumentException("Layer " + layer + " is not a user layer.");
+			}
+			for (int i = 8; i < s_Layers.Length; i++)
+			{
+				if (s_Layers[i] == layerName)
+				{
+					s_Layers[i] = null;
+				}
+			}
+			s_Layers[layer] = layerName;
+		}
+
 		/// <summary>The layer's index; a name not yet known takes the first free user layer (8 and up), as the
 		/// project's layer settings are not part of the scripts; -1 when all are taken.</summary>
 		public static int NameToLayer(string layerName)
@@ -266,56 +354,100 @@ namespace UnityEngine
 
 		public static bool Raycast(Vector3 origin, Vector3 direction)
 		{
-			return false;
+			RaycastHit hitInfo;
+			return Raycast(new Ray(origin, direction), out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
 		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{
-			return false;
+			RaycastHit hitInfo;
+			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
 		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
 		{
-			hitInfo = new RaycastHit();
-			return false;
+			return Raycast(new Ray(origin, direction), out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
 		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{
-			hitInfo = new RaycastHit();
-			return false;
+			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
 		}
 
 		public static bool Raycast(Ray ray)
 		{
-			return false;
+			RaycastHit hitInfo;
+			return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
 		}
 
 		public static bool Raycast(Ray ray, float maxDistance, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{
-			return false;
+			RaycastHit hitInfo;
+			return Raycast(ray, out hitInfo, maxDistance, layerMask);
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
-			hitInfo = new RaycastHit();
-			return false;
+			return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
 		}
 
+		/// <summary>The nearest collider the ray meets within maxDistance.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{
 			hitInfo = new RaycastHit();
-			return false;
+			RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
+			if (hits.Length == 0)
+			{
+				return false;
+			}
+			hitInfo = hits[0];
+			for (int i = 1; i < hits.Length; i++)
+			{
+				if (hits[i].distance < hitInfo.distance)
+				{
+					hitInfo = hits[i];
+				}
+			}
+			return true;
 		}
 
+		/// <summary>Every collider the ray meets within maxDistance: the enabled colliders of active objects whose layer
+		/// is in the mask, each hit where the ray enters its shape.</summary>
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{
-			return new RaycastHit[0];
+			List<RaycastHit> hits = new List<RaycastHit>();
+			foreach (GameObject root in GameObject.SceneRoots())
+			{
+				if (root == null || !root.activeInHierarchy)
+				{
+					continue;
+				}
+				foreach (Collider collider in root.GetComponentsInChildren<Collider>())
+				{
+					float distance;
+					if (!collider.enabled || (layerMask & (1 << collider.gameObject.layer)) == 0
+						|| !collider.IntersectRay(ray, out distance))
+					{
+						continue;
+					}
+					if (distance > maxDistance)
+					{
+						continue;
+					}
+					RaycastHit hit = new RaycastHit();
+					hit.m_Collider = collider;
+					hit.distance = distance;
+					hit.point = ray.GetPoint(distance);
+					hit.normal = -ray.direction;
+					hits.Add(hit);
+				}
+			}
+			return hits.ToArray();
 		}
 
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 		{
-			return new RaycastHit[0];
+			return RaycastAll(new Ray(origin, direction), maxDistance, layerMask);
 		}
 
 		public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)

@@ -53,6 +53,35 @@ namespace UnityEngine
             return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
         }
 
+        /// <summary>Whether the ray meets the box, and at what distance along it (negative when the ray starts inside).</summary>
+        public bool IntersectRay(Ray ray, out float distance)
+        {
+            float near = float.NegativeInfinity;
+            float far = float.PositiveInfinity;
+            Vector3 lo = min;
+            Vector3 hi = max;
+            bool meets = Slab(ray.origin.x, ray.direction.x, lo.x, hi.x, ref near, ref far)
+                && Slab(ray.origin.y, ray.direction.y, lo.y, hi.y, ref near, ref far)
+                && Slab(ray.origin.z, ray.direction.z, lo.z, hi.z, ref near, ref far);
+            distance = meets ? near : 0f;
+            return meets && near <= far && far >= 0f;
+        }
+
+        // Narrows [near, far], the part of the ray between the box's two planes across one axis; false when the ray runs
+        // beside them.
+        private static bool Slab(float origin, float direction, float lo, float hi, ref float near, ref float far)
+        {
+            if (Math.Abs(direction) < 1e-9f)
+            {
+                return origin >= lo && origin <= hi;
+            }
+            float t1 = (lo - origin) / direction;
+            float t2 = (hi - origin) / direction;
+            near = Math.Max(near, Math.Min(t1, t2));
+            far = Math.Min(far, Math.Max(t1, t2));
+            return true;
+        }
+
         public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
         public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
 
