@@ -19,6 +19,8 @@ namespace Player
 	/// scene load, runs the frame loop and plays typed commands:
 	///   click &lt;object path&gt;         a finger down and up on the object, through the EventSystem
 	///   type &lt;object path&gt; &lt;text&gt;    the InputField's text, then the end of its edit (a Slider: dragged to the number)
+	///   swipe &lt;path&gt; &lt;path or x,z&gt;  a finger (the mouse's button) down on the screen over the first object (a battle's
+	///                               character), dragged over the second object or the ground's point x,z, and up
 	///   frames &lt;n&gt;                  n frames
 	///   screen                      the active UI: object paths with their text, sprite and button state
 	///   quit
@@ -48,6 +50,18 @@ namespace Player
 		// pieces and the links between them, which CCampaignMode finds by name ("piece1".., "link1"..)
 		private const string PLAY_PANEL			= "Play";
 		private const int	MAP_PIECES			= 3;
+		// A piece's ground, where a finger on the screen meets the map: a box whose top is the plane y = 0 that the characters
+		// walk on, wider than the piece and the way to it
+		private const float	PIECE_GROUND_SIZE	= 200f;
+
+		// The project's layers that the game's code knows by number: the characters' (CCharacterController puts them on
+		// "character"), which the touch input's rays look for with the mask 512, and the map's ground, mask 1024 (CTouchInput)
+		private const int	CHARACTER_LAYER		= 9;
+		private const int	GROUND_LAYER		= 10;
+
+		// A play scene's canvases are under its "UI" object (CMatchManager makes one for a scene that has none; the tutorial's
+		// pointer on CanvasOnTop finds the play panel's Canvas through it: CTutorialManager.ShowSwipeDirection)
+		private const string PLAY_SCENE_UI		= "UI";
 
 		// The panels that each scene of the game holds (CUGUIManager shows them without loading them: IsLoadDefault),
 		// under Canvas; the HUD's view goes under CanvasOnTop as "HUD". Any other scene is a play scene.
@@ -105,6 +119,8 @@ namespace Player
 				Assembly.Load(name);
 			}
 
+			LayerMask.SetLayerName(CHARACTER_LAYER, "character");
+
 			SceneManager.sceneLoaded += OnSceneLoaded;
 			Application.logMessageReceived += OnLogMessage;
 			Application.quitting += OnQuitting;
@@ -153,6 +169,8 @@ namespace Player
 					return Click(rest);
 				case "type":
 					return Type(rest);
+				case "swipe":
+					return Swipe(rest);
 				case "frames":
 					return Frames(rest);
 				case "screen":
@@ -162,7 +180,7 @@ namespace Player
 					m_IsQuit = true;
 					return "bye";
 				default:
-					return "unknown command: " + command + " (click <path>, type <path> <text>, frames <n>, screen, quit)";
+					return "unknown command: " + command + " (click <path>, type <path> <text>, swipe <path> <path or x,z>, frames <n>, screen, quit)";
 			}
 		}
 
@@ -225,6 +243,115 @@ namespace Player
 			return typed ? "typed \"" + text + "\" into " + targetPath : targetPath + " takes no text";
 		}
 
+		// The finger goes down over the first object, moves over the end in the next frame and is lifted in the one after,
+		// as the game reads a drag: the mouse's button down, held while it moves, and up
+		private string Swipe(string args)
+		{
+			string fromPath;
+			string toPath;
+			if (!SplitTwo(args, out fromPath, out toPath))
+			{
+				return "usage: swipe <path> <path or x,z>";
+			}
+
+			string error;
+			GameObject from = FindActive(fromPath, out error);
+			if (from == null)
+			{
+				return error;
+			}
+			GameObject toObject = null;
+			Vector3 to;
+			if (!TryGroundPoint(toPath, out to))
+			{
+				toObject = FindActive(toPath, out error);
+				if (toObject == null)
+				{
+					return error;
+				}
+				to = toObject.transform.position;
+			}
+
+			Camera camera = Camera.main;
+			if (camera == null)
+			{
+				return "no camera shows the world";
+			}
+			Vector3 start = OnScreen(camera, from.transform.position);
+			Vector3 end = OnScreen(camera, to);
+			string toName = toObject == null ? toPath : PathOf(toObject);
+			if (start.z < 0f || end.z < 0f)
+			{
+				return (start.z < 0f ? PathOf(from) : toName) + " is out of the screen";
+			}
+
+			Input.SetMouse(start, true);
+			RunFrame();
+			Input.SetMouse(end, true);
+			RunFrame();
+			Input.SetMouse(end, false);
+			RunFrame();
+			Settle();
+			return "swiped " + PathOf(from) + " to " + toName;
+		}
+
+		// The screen's pixel over the world's point (z 0), or z -1 when the screen does not show it
+		private static Vector3 OnScreen(Camera camera, Vector3 position)
+		{
+			Vector3 point = camera.WorldToScreenPoint(position);
+			if (point.z <= 0f || point.x < 0f || point.x > UnityEngine.Screen.width || point.y < 0f || point.y > UnityEngine.Screen.height)
+			{
+				return new Vector3(point.x, point.y, -1f);
+			}
+			return new Vector3(point.x, point.y, 0f);
+		}
+
+		// Two words, either of which may be quoted ("TicketLottery (0)/1")
+		private static bool SplitTwo(string args, out string first, out string second)
+		{
+			first = null;
+			second = null;
+			int end;
+			if (args.StartsWith("\""))
+			{
+				end = args.IndexOf('"', 1);
+				if (end < 0)
+				{
+					return false;
+				}
+				first = args.Substring(1, end - 1);
+				end++;
+			}
+			else
+			{
+				end = args.IndexOf(' ');
+				if (end < 0)
+				{
+					return false;
+				}
+				first = args.Substring(0, end);
+			}
+			second = args.Substring(end).Trim().Trim('"');
+			return first.Length > 0 && second.Length > 0;
+		}
+
+		// "x,z": a point of the ground, in world units
+		private static bool TryGroundPoint(string text, out Vector3 point)
+		{
+			point = Vector3.zero;
+			string[] parts = text.Split(',');
+			float x;
+			float z;
+			if (parts.Length != 2
+				|| !float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+				|| !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out z))
+			{
+				return false;
+			}
+			point = new Vector3(x, 0f, z);
+			return true;
+		}
+
 		private string Frames(string count)
 		{
 			int n;
@@ -246,9 +373,25 @@ namespace Player
 			builder.Append("scene ").Append(SceneName).Append('\n');
 			foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
 			{
-				if (root != null && root.activeInHierarchy && root.GetComponent<Canvas>() != null)
+				if (root == null || !root.activeInHierarchy)
+				{
+					continue;
+				}
+				if (root.GetComponent<Canvas>() != null)
 				{
 					Describe(root.transform, root.name, builder);
+				}
+				else if (root.name == PLAY_SCENE_UI)
+				{
+					// A play scene's canvases show under the ends of their paths, as the others' do ("Canvas/Play/...")
+					for (int i = 0; i < root.transform.childCount; i++)
+					{
+						Transform canvas = root.transform.GetChild(i);
+						if (canvas.gameObject.activeSelf && canvas.GetComponent<Canvas>() != null)
+						{
+							Describe(canvas, canvas.name, builder);
+						}
+					}
 				}
 			}
 			return builder.ToString().TrimEnd('\n');
@@ -359,10 +502,11 @@ namespace Player
 			GameObject camera3D = new GameObject("3DCamera");
 			camera3D.AddComponent<Camera>();
 
-			GameObject canvasBG = NewCanvas("CanvasBG", uiCamera, 0);
+			GameObject ui = isPlayScene ? new GameObject(PLAY_SCENE_UI) : null;
+			GameObject canvasBG = NewCanvas("CanvasBG", uiCamera, 0, ui);
 			NewChild(canvasBG, "Background");
 
-			GameObject canvas = NewCanvas("Canvas", uiCamera, 1);
+			GameObject canvas = NewCanvas("Canvas", uiCamera, 1, ui);
 			string[] panels;
 			if (s_ScenePanels.TryGetValue(sceneName, out panels))
 			{
@@ -377,7 +521,7 @@ namespace Player
 			}
 			NewChild(canvas, "Pooler");
 
-			GameObject canvasOnTop = NewCanvas("CanvasOnTop", uiCamera, 2);
+			GameObject canvasOnTop = NewCanvas("CanvasOnTop", uiCamera, 2, ui);
 			string hudPanel;
 			GameObject hud = null;
 			if (s_SceneHUD.TryGetValue(sceneName, out hudPanel))
@@ -412,9 +556,9 @@ namespace Player
 			}
 		}
 
-		// What a play scene holds besides the canvases' roots: the play panel, the tutorial's pointer (CUGUIManager.FollowUI:
-		// CTutorialManager puts it over a skill button, its first child's Animator points), the map's pieces and their links (a
-		// link's Animator plays when the party crosses it), the light and the manager of the characters' shadows
+		// What a play scene holds besides its canvases: the play panel, the tutorial's pointer (CUGUIManager.FollowUI:
+		// CTutorialManager puts it over a skill button, its first child's Animator points), the map's pieces, each with its ground,
+		// and their links (a link's Animator plays when the party crosses it), the light and the manager of the characters' shadows
 		// (JShadowManager), and the match's GameManager (CMatchManager: it loads the camera and starts the mode of
 		// the match that the game loaded).
 		private static void BuildPlayScene(GameObject canvas, GameObject canvasOnTop)
@@ -434,7 +578,11 @@ namespace Player
 
 			for (int i = 1; i <= MAP_PIECES; i++)
 			{
-				new GameObject("piece" + i);
+				GameObject piece = new GameObject("piece" + i);
+				piece.layer = GROUND_LAYER;
+				BoxCollider ground = piece.AddComponent<BoxCollider>();
+				ground.center = new Vector3(0f, -0.5f, 0f);
+				ground.size = new Vector3(PIECE_GROUND_SIZE, 1f, PIECE_GROUND_SIZE);
 				if (i < MAP_PIECES)
 				{
 					new GameObject("link" + i).AddComponent<Animator>();
@@ -447,9 +595,13 @@ namespace Player
 			new GameObject("GameManager").AddComponent<CMatchManager>();
 		}
 
-		private static GameObject NewCanvas(string name, Camera camera, int sortingOrder)
+		private static GameObject NewCanvas(string name, Camera camera, int sortingOrder, GameObject parent)
 		{
 			GameObject go = new GameObject(name, typeof(RectTransform));
+			if (parent != null)
+			{
+				go.transform.SetParent(parent.transform, false);
+			}
 			Canvas canvas = go.AddComponent<Canvas>();
 			canvas.renderMode = RenderMode.ScreenSpaceCamera;
 			canvas.worldCamera = camera;
