@@ -12,6 +12,7 @@ namespace Game.Tests
 	{
 		private const string USER = "pupil";
 		private const string CRUSADE_STEP = "CanvasOnTop/Step_TutCrusade  image";
+		private const string MOVE_STEP = "CanvasOnTop/Tut_Move  image";
 
 		public TutorialStepsJobsTests() : base(GameServerHost.NEW_ACCOUNT_PROFILE)
 		{
@@ -81,6 +82,41 @@ namespace Game.Tests
 			Assert.Equal(20000, KeptTutorial());
 			JsonArray heroes = (JsonArray)Server.Services.Profile("anonymous:" + USER)["ListHero"];
 			Assert.Contains(heroes, hero => hero["_ID"].ToString() == "h1");
+			AssertClean();
+		}
+
+		// A3's move step: a new account with the tutorial's two heroes (the lottery's tutorial draw), past the first node and the
+		// sword, puts both in its party and plays the second node; in its second piece the creep c6 goes for the starting hero
+		// and the battle waits on Tut_Move until the player swipes that hero away (the other hero's swipe is refused), then goes
+		// on to its victory, checkpoint 50000
+		[Fact]
+		public void TutorialMoveStepWaitsForTheSwipe()
+		{
+			Send("/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}}]" } });
+			Send("/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":20000}},{\"name\":\"lottery\",\"args\":{\"shopID\":\"401\"}}]" } });
+			JsonNode match = Send("/match", new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", "20001" }, { "selectedHero", "h18,h1" } });
+			Send("/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
+			Send("/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":40000}}]" } });
+
+			UnityEngine.PlayerPrefs.DeleteAll();
+			LoginAs(USER);
+			Click("Content/Campaign");
+			Click("Chap_1/Node_1");
+			Click("CharacterParty/Btn_SetupParty");
+			Click("Characters/Grid/1");
+			Click("Characters/Grid/0");
+			Click("TeamSelectionPanel/Go");
+			Click("NodeInfoPanel/Go");
+			Run("frames 300");
+			Assert.Contains(MOVE_STEP, Screen());
+
+			Run("swipe Character/h1 -12,-3");
+			Assert.Contains(MOVE_STEP, Screen());
+			Run("swipe Character/h18 -12,-3");
+			Assert.DoesNotContain(MOVE_STEP, Screen());
+			Run("frames 500");
+			Assert.Contains("PopupCampaignVictory/Quit", Screen());
+			Assert.Equal(50000, KeptTutorial());
 			AssertClean();
 		}
 	}
