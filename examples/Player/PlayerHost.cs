@@ -208,21 +208,9 @@ namespace Player
 		{
 			string path;
 			string text;
-			if (args.StartsWith("\""))
+			if (!SplitPath(args, out path, out text))
 			{
-				int end = args.IndexOf('"', 1);
-				if (end < 0)
-				{
-					return "usage: type <path> <text>";
-				}
-				path = args.Substring(1, end - 1);
-				text = args.Substring(end + 1).TrimStart();
-			}
-			else
-			{
-				int space = args.IndexOf(' ');
-				path = space < 0 ? args : args.Substring(0, space);
-				text = space < 0 ? string.Empty : args.Substring(space + 1);
+				return "usage: type <path> <text>";
 			}
 
 			string error;
@@ -249,7 +237,9 @@ namespace Player
 		{
 			string fromPath;
 			string toPath;
-			if (!SplitTwo(args, out fromPath, out toPath))
+			bool split = SplitPath(args, out fromPath, out toPath);
+			toPath = split ? toPath.Trim().Trim('"') : null;
+			if (!split || fromPath.Length == 0 || toPath.Length == 0)
 			{
 				return "usage: swipe <path> <path or x,z>";
 			}
@@ -306,33 +296,27 @@ namespace Player
 			return new Vector3(point.x, point.y, 0f);
 		}
 
-		// Two words, either of which may be quoted ("TicketLottery (0)/1")
-		private static bool SplitTwo(string args, out string first, out string second)
+		// The first word, an object's path, which may be quoted ("TicketLottery (0)/1"), and the rest after it; false when
+		// its quote is not closed
+		private static bool SplitPath(string args, out string path, out string rest)
 		{
-			first = null;
-			second = null;
-			int end;
+			path = null;
+			rest = null;
 			if (args.StartsWith("\""))
 			{
-				end = args.IndexOf('"', 1);
+				int end = args.IndexOf('"', 1);
 				if (end < 0)
 				{
 					return false;
 				}
-				first = args.Substring(1, end - 1);
-				end++;
+				path = args.Substring(1, end - 1);
+				rest = args.Substring(end + 1).TrimStart();
+				return true;
 			}
-			else
-			{
-				end = args.IndexOf(' ');
-				if (end < 0)
-				{
-					return false;
-				}
-				first = args.Substring(0, end);
-			}
-			second = args.Substring(end).Trim().Trim('"');
-			return first.Length > 0 && second.Length > 0;
+			int space = args.IndexOf(' ');
+			path = space < 0 ? args : args.Substring(0, space);
+			rest = space < 0 ? string.Empty : args.Substring(space + 1);
+			return true;
 		}
 
 		// "x,z": a point of the ground, in world units
