@@ -20,7 +20,8 @@ namespace Player
 	///   click &lt;object path&gt;         a finger down and up on the object, through the EventSystem
 	///   type &lt;object path&gt; &lt;text&gt;    the InputField's text, then the end of its edit (a Slider: dragged to the number)
 	///   swipe &lt;path&gt; &lt;path or x,z&gt;  a finger (the mouse's button) down on the screen over the first object (a battle's
-	///                               character), dragged over the second object or the ground's point x,z, and up
+	///                               character), dragged over the second object or the ground's point x,z, held there
+	///                               a frame, and up
 	///   frames &lt;n&gt;                  n frames
 	///   screen                      the active UI: object paths with their text, sprite and button state
 	///   quit
@@ -52,7 +53,7 @@ namespace Player
 		private const int	MAP_PIECES			= 3;
 		// A piece's ground, where a finger on the screen meets the map: a box whose top is the plane y = 0 that the characters
 		// walk on, wider than the piece and the way to it
-		private const float	PIECE_GROUND_SIZE	= 200f;
+		private const float	PIECE_GROUND_SIZE	= 2000f;
 
 		// The project's layers that the game's code knows by number: the characters' (CCharacterController puts them on
 		// "character"), which the touch input's rays look for with the mask 512, and the map's ground, mask 1024 (CTouchInput)
@@ -277,7 +278,10 @@ namespace Player
 
 			Input.SetMouse(start, true);
 			RunFrame();
+			// the finger rests a frame over the end before it is lifted: the touch input takes the enemy under it only by
+			// snapping, when the touch comes nearer to it than the frame before (CTouchInput.AutoSnapEnemy)
 			Input.SetMouse(end, true);
+			RunFrame();
 			RunFrame();
 			Input.SetMouse(end, false);
 			RunFrame();
