@@ -320,6 +320,8 @@ namespace Game.Tests
 			Assert.StartsWith("scene PlayScene01", Screen());
 			string screen = RunUntilShown(VICTORY, 50);
 			Assert.Contains(VICTORY + "DecorTitle  image Result_victory", screen);
+			// the popup takes Quit once its stars are shown (CCampaignVictoryPopup.OnVisible)
+			Run("frames 100");
 			Click("PopupCampaignVictory/Quit");
 			RunUntilShown("/HUDBack  image  button", 10);
 			Click("HUDBack");

@@ -141,7 +141,7 @@ namespace Game.Tests
 		}
 
 		// A3's move step: a new account with the tutorial's two heroes (the lottery's tutorial draw), past the first node and the
-		// sword, puts both in its party and plays the second node; in its second piece the creep c6 goes for the starting hero
+		// sword, puts both in its party and plays the second node; in its second piece the creep c6 goes for the second hero, h1,
 		// and the battle waits on Tut_Move until the player swipes that hero away (the other hero's swipe is refused), then goes
 		// on to its victory, checkpoint 50000
 		[Fact]
@@ -162,12 +162,12 @@ namespace Game.Tests
 			Click("Characters/Grid/0");
 			Click("TeamSelectionPanel/Go");
 			Click("NodeInfoPanel/Go");
-			Run("frames 300");
+			Run("frames 400");
 			Assert.Contains(MOVE_STEP, Screen());
 
-			Run("swipe Character/h1 -12,-3");
+			Run("swipe Character/h18 -120,-30");
 			Assert.Contains(MOVE_STEP, Screen());
-			Run("swipe Character/h18 -12,-3");
+			Run("swipe Character/h1 -120,-30");
 			Assert.DoesNotContain(MOVE_STEP, Screen());
 			Run("frames 500");
 			Assert.Contains("PopupCampaignVictory/Quit", Screen());
