@@ -13,6 +13,7 @@ namespace Game.Tests
 		private const string USER = "pupil";
 		private const string CRUSADE_STEP = "CanvasOnTop/Step_TutCrusade  image";
 		private const string MOVE_STEP = "CanvasOnTop/Tut_Move  image";
+		private const string TARGET_STEP = "CanvasOnTop/Tut_Target  image";
 
 		public TutorialStepsJobsTests() : base(GameServerHost.NEW_ACCOUNT_PROFILE)
 		{
@@ -172,6 +173,44 @@ namespace Game.Tests
 			Run("frames 500");
 			Assert.Contains("PopupCampaignVictory/Quit", Screen());
 			Assert.Equal(50000, KeptTutorial());
+			AssertClean();
+		}
+
+		// A3's target step: past the second node (50000), the third node's second piece holds the creep c5 behind c6, and the
+		// battle waits on Tut_Target until the hero ahead, h1, is swiped onto c5 (the other hero's swipe and a swipe onto the
+		// ground are refused); the node is then won, checkpoint 60000
+		[Fact]
+		public void TutorialTargetStepWaitsForTheSwipe()
+		{
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}}]" } });
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":20000}},{\"name\":\"lottery\",\"args\":{\"shopID\":\"401\"}}]" } });
+			foreach (string node in new string[] { "20001", "20002" })
+			{
+				JsonNode match = Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", node }, { "selectedHero", "h18,h1" } });
+				Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
+			}
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":50000}}]" } });
+
+			UnityEngine.PlayerPrefs.DeleteAll();
+			LoginAs(USER);
+			Click("Content/Campaign");
+			Click("Chap_1/Node_2");
+			Click("CharacterParty/Btn_SetupParty");
+			Click("Characters/Grid/1");
+			Click("Characters/Grid/0");
+			Click("TeamSelectionPanel/Go");
+			Click("NodeInfoPanel/Go");
+			Run("frames 500");
+			Assert.Contains(TARGET_STEP, Screen());
+
+			Run("swipe Character/h18 Character/c5");
+			Run("swipe Character/h1 40,-40");
+			Assert.Contains(TARGET_STEP, Screen());
+			Run("swipe Character/h1 Character/c5");
+			Assert.DoesNotContain(TARGET_STEP, Screen());
+			Run("frames 900");
+			Assert.Contains("PopupCampaignVictory/Quit", Screen());
+			Assert.Equal(60000, KeptTutorial());
 			AssertClean();
 		}
 	}
