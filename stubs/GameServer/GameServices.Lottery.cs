@@ -12,7 +12,8 @@ namespace GameServer
 	/// or a hero's id; "HeroConvert": "heroID@souls" when the hero was owned already and turned into its soul stones).
 	/// The tutorial's draw (CLotteryPanel saves checkpoint 20000 in the same request, ahead of the draw) gives the hero of the
 	/// tutorial's party (Data/Lottery.json's TutorialHero) in place of its first reward while the player does not own it: the
-	/// tutorial's reward popup then shows that hero, and its first battles are fought by two heroes.
+	/// tutorial's reward popup then shows that hero, and its first battles are fought by two heroes. Its hero unlock step's diamond
+	/// draw (checkpoint 80000 once node 20009 is open, fewer than three heroes owned) gives a third one likewise (UnlockHero).
 	/// </summary>
 	public partial class GameServices
 	{
@@ -20,6 +21,8 @@ namespace GameServer
 
 		private const string CURRENCY_BLOCK = "_CurrencyBlock";	// the profile's block times, currency to ms (JCurrencyBlock)
 		private const int TUTORIAL_LOTTERY_STEP = 20000;		// the checkpoint that the tutorial's draw saves
+		private const int TUTORIAL_UNLOCK_HERO_STEP = 80000;	// the checkpoint of the hero unlock step (CTutorialManager._CheckDiamondLottery)
+		private const int TUTORIAL_UNLOCK_HERO_NODE = 20009;	// the highest node open at that step
 
 		private JsonObject m_Lottery;						// Data/Lottery.json
 		private readonly Random m_LotteryRandom = new Random();
@@ -39,13 +42,30 @@ namespace GameServer
 			}
 
 			JsonArray rewards = _AnswerList(answer, "ListRewardInfo");
-			string tutorialHero = m_Lottery["TutorialHero"]?.ToString();
-			bool isTutorialDraw = _Number(player.Profile[TUTORIAL]) == TUTORIAL_LOTTERY_STEP && tutorialHero != null && _FindCharacter(player, tutorialHero) == null;
+			string tutorialHero = _TutorialDrawHero(player, pack);
+			bool isTutorialDraw = tutorialHero != null && _FindCharacter(player, tutorialHero) == null;
 			for (int i = 0, draws = _Number(pack["Draws"]); i < draws; i++)
 			{
 				rewards.Add(_GiveLotteryReward(player, (isTutorialDraw && i == 0) ? tutorialHero : _DrawLotteryReward(pool), answer));
 			}
 			return true;
+		}
+
+		// The hero a tutorial's draw gives, or null: its lottery step's (TutorialHero), or the diamond draw's of its hero unlock step
+		// (UnlockHero) while the game points at it
+		private string _TutorialDrawHero(Player player, JsonObject pack)
+		{
+			int step = _Number(player.Profile[TUTORIAL]);
+			if (step == TUTORIAL_LOTTERY_STEP)
+			{
+				return m_Lottery["TutorialHero"]?.ToString();
+			}
+			if (step == TUTORIAL_UNLOCK_HERO_STEP && pack["Currency"]?.ToString() == "Diamond"
+				&& _Number(player.Profile[CAMPAIGN]?["HighestNodeID"]) == TUTORIAL_UNLOCK_HERO_NODE && (player.Profile["ListHero"] as JsonArray)?.Count < 3)
+			{
+				return m_Lottery["UnlockHero"]?.ToString();
+			}
+			return null;
 		}
 
 		// The pack's free ticket when the player has one and its block time is over (the next one is blocked then), else its price
