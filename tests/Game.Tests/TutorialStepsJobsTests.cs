@@ -174,5 +174,57 @@ namespace Game.Tests
 			Assert.Equal(50000, KeptTutorial());
 			AssertClean();
 		}
+
+		// A3's hero unlock steps: at checkpoint 80000 (the guild made, the tutorial's two heroes) past node 20007, node 20008 won
+		// opens 20009; the victory popup, the campaign, the main menu and the lottery point on to the diamond draw (its ten draws
+		// are refused, too few diamonds), which gives a third hero that the server keeps, and the pointers stop
+		[Fact]
+		public void TutorialUnlockHeroDrawGivesAThirdHero()
+		{
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}}]" } });
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":20000}},{\"name\":\"lottery\",\"args\":{\"shopID\":\"401\"}}]" } });
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":2}" } });
+			foreach (string node in new string[] { "20001", "20002", "20003", "20004", "20005", "20006", "20007" })
+			{
+				JsonNode match = Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", node }, { "selectedHero", "h18,h1" } });
+				Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
+			}
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"guild_create\",\"args\":{\"guildName\":\"\",\"extra\":\"{}\"}},{\"name\":\"tutorial\",\"args\":{\"step\":80000}}]" } });
+
+			UnityEngine.PlayerPrefs.DeleteAll();
+			Assert.DoesNotContain("CanvasOnTop/Step_", LoginAs(USER));
+			Click("Content/Campaign");
+			Click("Chap_2/Node_3");
+			Click("CharacterParty/Btn_SetupParty");
+			Click("Characters/Grid/0");
+			Click("Characters/Grid/1");
+			Click("TeamSelectionPanel/Go");
+			Click("NodeInfoPanel/Go");
+			Run("frames 1500");
+			Assert.Contains("CanvasOnTop/Step_TutUnlockHero0", Screen());
+			Click("PopupCampaignVictory/Quit");
+			Assert.Contains("CanvasOnTop/Step_TutUnlockHero1", Screen());
+			Click("HUDBack");
+			Assert.Contains("CanvasOnTop/Step_TutUnlockHero2", Screen());
+			Click("Menu/Lottery");
+			Assert.Contains("CanvasOnTop/Step_TutUnlockHero3", Screen());
+			Click("TicketLottery (1)/10/BUY10");
+			Assert.Contains(TextLine(POPUP + "Dialog0Button/BG/Content", "You do not have enough money."), Screen());
+			Click("Dialog0Button/Dim");
+			Click("TicketLottery (1)/1/BUY1");
+			Run("frames 60");
+			string screen = Screen();
+			Assert.Contains("\"Frost Oracle\"", screen);
+			Assert.DoesNotContain("CanvasOnTop/Step_", screen);
+			JsonArray heroes = (JsonArray)Kept(USER)["ListHero"];
+			Assert.Equal(3, heroes.Count);
+			Assert.Contains(heroes, hero => hero["_ID"].ToString() == "h4");
+			Assert.Equal(10, Number(Kept(USER)["Diamond"]));
+			Click("PopupLotteryItem/Character/ConfirmHero");
+			Click("PopupLotteryItem/Confirm");
+			Click("HUDBack");
+			Assert.DoesNotContain("CanvasOnTop/Step_", Screen());
+			AssertClean();
+		}
 	}
 }
