@@ -6,8 +6,8 @@ namespace Game.Tests
 {
 	public class PathFindTests
 	{
-		// Configs/PathFind/NodeGraph_ArenaScene01: nodes of 1 from (-20, -8) to (20, 8), a wall on x = 0 from z = -3 to 1,
-		// and a walled-in node at (4, -3); each node's rank is its distance to the closest wall or the edge
+		// Configs/PathFind/NodeGraph_ArenaScene01: nodes of 10 from (-200, -80) to (200, 80), a wall on x = 0 from z = -30 to 10,
+		// and a walled-in node at (40, -30); each node's rank is its distance to the closest wall or the edge
 		[Fact]
 		public void WayGoesRoundTheWallAndNoneReachesAWalledInNode()
 		{
@@ -23,21 +23,21 @@ namespace Game.Tests
 			PathFindSystem pathFind = PathFindSystem.GetInstance("NodeGraph_ArenaScene01");
 			try
 			{
-				Vector3 start = new Vector3(-3f, 0f, -2f);
+				Vector3 start = new Vector3(-30f, 0f, -20f);
 				List<Vector3> way = new List<Vector3>();
-				pathFind.FindWay(start, new Vector3(2f, 0f, -2f), way, 1);
+				pathFind.FindWay(start, new Vector3(20f, 0f, -20f), way, 1);
 				PlayerLoop.RunFrame(Time.fixedDeltaTime);
-				Assert.Equal(new Vector3(2f, 0f, -2f), way[way.Count - 1]);
+				Assert.Equal(new Vector3(20f, 0f, -20f), way[way.Count - 1]);
 				foreach (Vector3 point in way)
 				{
-					Assert.True(Vector3.Distance(start, point) < 1.5f, start + " to " + point + " skips a node");
+					Assert.True(Vector3.Distance(start, point) < 15f, start + " to " + point + " skips a node");
 					Assert.NotEqual(0, pathFind.GetClosestNode(point, false).Rank);
 					start = point;
 				}
 				Assert.Empty(exceptions);
 
 				List<Vector3> none = new List<Vector3>();
-				pathFind.FindWay(new Vector3(-3f, 0f, -2f), new Vector3(4f, 0f, -3f), none, 2);
+				pathFind.FindWay(new Vector3(-30f, 0f, -20f), new Vector3(40f, 0f, -30f), none, 2);
 				PlayerLoop.RunFrame(Time.fixedDeltaTime);
 				Assert.Empty(none);
 				Assert.Contains(exceptions, e => e.Contains("Can't get path result"));
