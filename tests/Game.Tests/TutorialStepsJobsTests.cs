@@ -12,6 +12,7 @@ namespace Game.Tests
 	{
 		private const string USER = "pupil";
 		private const string CRUSADE_STEP = "CanvasOnTop/Step_TutCrusade  image";
+		private const string PARTY = "h18,h1";	// the tutorial's party: the starting hero and the lottery step's
 		private const string MOVE_STEP = "CanvasOnTop/Tut_Move  image";
 		private const string TARGET_STEP = "CanvasOnTop/Tut_Target  image";
 
@@ -24,6 +25,21 @@ namespace Game.Tests
 			return Number(Kept(USER)["Tutorial"]);
 		}
 
+		// The nodes won (3 stars) through the stand-in's own campaign requests, by the party (its heroes' ids) when one is given
+		private void WinNodes(string party, params string[] nodes)
+		{
+			foreach (string node in nodes)
+			{
+				Dictionary<string, string> begin = new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", node } };
+				if (party != null)
+				{
+					begin["selectedHero"] = party;
+				}
+				JsonNode match = Ask(USER, "/match", begin);
+				Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
+			}
+		}
+
 		// A3: a player who won the first node (past the battle steps) and reached the crusade's level at checkpoint 120000 logs in:
 		// the main menu points at the crusade and saves checkpoint 130000, which the server keeps; the game quits there, and
 		// once the player is past the artisan's level a new login resumes from it: the main menu saves the last checkpoint
@@ -31,8 +47,7 @@ namespace Game.Tests
 		[Fact]
 		public void TutorialResumesFromItsCheckpointToItsEnd()
 		{
-			JsonNode match = Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", "20001" } });
-			Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
+			WinNodes(null, "20001");
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":13}" } });
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":120000}}]" } });
 
@@ -84,8 +99,7 @@ namespace Game.Tests
 		{
 			string defense = "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}},{\"name\":\"new_arena_init\",\"args\":{}},{\"name\":\"new_arena_set_defend_team\",\"args\":{\"nodeID\":\"M\",\"hero\":\"h18\"}}]";
 			Ask("bob", "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", defense } });
-			JsonNode match = Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", "20001" } });
-			Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
+			WinNodes(null, "20001");
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}},{\"name\":\"set_name\",\"args\":{\"name\":\"Rookie\"}},{\"name\":\"tutorial\",\"args\":{\"step\":90000}}]" } });
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":7}" } });
 
@@ -113,11 +127,7 @@ namespace Game.Tests
 		public void TutorialSkillUpRaisesASkill()
 		{
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}}]" } });
-			foreach (string node in new string[] { "20001", "20002", "20003" })
-			{
-				JsonNode match = Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", node } });
-				Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
-			}
+			WinNodes(null, "20001", "20002", "20003");
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"guild_create\",\"args\":{\"guildName\":\"\",\"extra\":\"{}\"}},{\"name\":\"tutorial\",\"args\":{\"step\":80000}}]" } });
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":3}" } });
 
@@ -150,8 +160,7 @@ namespace Game.Tests
 		{
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}}]" } });
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":20000}},{\"name\":\"lottery\",\"args\":{\"shopID\":\"401\"}}]" } });
-			JsonNode match = Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", "20001" }, { "selectedHero", "h18,h1" } });
-			Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
+			WinNodes(PARTY, "20001");
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":40000}}]" } });
 
 			UnityEngine.PlayerPrefs.DeleteAll();
@@ -185,11 +194,7 @@ namespace Game.Tests
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}}]" } });
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":20000}},{\"name\":\"lottery\",\"args\":{\"shopID\":\"401\"}}]" } });
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":2}" } });
-			foreach (string node in new string[] { "20001", "20002", "20003", "20004", "20005", "20006", "20007" })
-			{
-				JsonNode match = Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", node }, { "selectedHero", "h18,h1" } });
-				Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
-			}
+			WinNodes(PARTY, "20001", "20002", "20003", "20004", "20005", "20006", "20007");
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"guild_create\",\"args\":{\"guildName\":\"\",\"extra\":\"{}\"}},{\"name\":\"tutorial\",\"args\":{\"step\":80000}}]" } });
 
 			UnityEngine.PlayerPrefs.DeleteAll();
@@ -236,11 +241,7 @@ namespace Game.Tests
 		{
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}}]" } });
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":20000}},{\"name\":\"lottery\",\"args\":{\"shopID\":\"401\"}}]" } });
-			foreach (string node in new string[] { "20001", "20002" })
-			{
-				JsonNode match = Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_begin" }, { "nodeId", node }, { "selectedHero", "h18,h1" } });
-				Ask(USER, "/match", new Dictionary<string, string> { { "method", "campaign_end" }, { "matchID", match["_id"].ToString() }, { "result", "1" }, { "star", "3" } });
-			}
+			WinNodes(PARTY, "20001", "20002");
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":50000}}]" } });
 
 			UnityEngine.PlayerPrefs.DeleteAll();
