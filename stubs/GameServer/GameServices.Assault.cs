@@ -532,13 +532,24 @@ namespace GameServer
 				}
 				case "/replay history":
 				{
-					// The histories of the campaigns the player fought or defended, the oldest first
+					// The histories of the campaigns the player fought or defended, the oldest first; each status is the player's own result
+					// (the game reads it so), the campaign's and each match's: the defender's is the opposite of the attacker's
 					JsonArray histories = new JsonArray();
 					foreach (JsonObject history in m_AssaultHistories)
 					{
-						if (_Text(history["extraData"]["Attacker"]["_ID"]) == player.AccountID || _Text(history["extraData"]["Defender"]["_ID"]) == player.AccountID)
+						if (_Text(history["extraData"]["Attacker"]["_ID"]) == player.AccountID)
 						{
 							histories.Add(history.DeepClone());
+						}
+						else if (_Text(history["extraData"]["Defender"]["_ID"]) == player.AccountID)
+						{
+							JsonObject defended = (JsonObject)history.DeepClone();
+							defended["status"] = _OppositeResult(defended["status"]);
+							foreach (JsonNode battle in (JsonArray)defended["extraData"]["BattleLog"])
+							{
+								battle["Result"]["status"] = _OppositeResult(battle["Result"]["status"]);
+							}
+							histories.Add(defended);
 						}
 					}
 					return _Ok(histories);
@@ -780,6 +791,11 @@ namespace GameServer
 			info["DefenseLevel"] = _Number(_AssaultProfile(player)["DefenseLevel"]);
 			info["ListCharacterData"] = team["ListCharacterData"].DeepClone();
 			return info;
+		}
+
+		private static string _OppositeResult(JsonNode status)
+		{
+			return _Text(status) == CAMPAIGN_WIN ? CAMPAIGN_LOSE : CAMPAIGN_WIN;
 		}
 
 		// A campaign whose time is over ends as lost, by itself

@@ -158,7 +158,7 @@ namespace Game.Tests
 		// I4: a node that the attack node reaches (bob left D1 empty: destroyed from the start, M open) shows the fight against
 		// its team; Change picks another team (an empty one refused first: the heroes without the pets, a team not full asks
 		// first), which fights M in the play scene; the campaign's last node won shows the victory, and the server keeps the
-		// campaign won, alice in bob's place and the team that fought
+		// campaign won (lost in bob's history, as he sees it), alice in bob's place and the team that fought
 		[Fact]
 		public void BattlefieldNodeFoughtWithAnotherTeamWinsTheCampaign()
 		{
@@ -207,7 +207,8 @@ namespace Game.Tests
 			Assert.Equal(1, Number(kept["Rank"]));
 			Assert.Equal(2, Number(Kept("bob")["Arena2"]["Rank"]));
 			JsonNode history = Histories("bob")[0];
-			Assert.Equal("win", history["status"].ToString());
+			Assert.Equal("lose", history["status"].ToString());
+			Assert.Equal("lose", history["extraData"]["BattleLog"][0]["Result"]["status"].ToString());
 			List<string> fought = new List<string>();
 			foreach (JsonNode status in (JsonArray)history["extraData"]["BattleLog"][0]["Result"]["Info"]["mc"])
 			{
@@ -259,7 +260,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// I6: Retreat asks first; confirmed, the campaign is lost: bob keeps his place, both players keep its history and alice
+		// I6: Retreat asks first; confirmed, the campaign is lost: bob keeps his place, both players keep its history (won in bob's) and alice
 		// rests (ClearCooldown ends the rest for five diamonds); a campaign whose time runs out on the battlefield retreats by itself
 		[Fact]
 		public void RetreatAndTheTimerEndTheCampaign()
@@ -283,7 +284,7 @@ namespace Game.Tests
 			Assert.Equal(1, Number(Kept("bob")["Arena2"]["Rank"]));
 			JsonArray histories = Histories("bob");
 			Assert.Single(histories);
-			Assert.Equal("lose", histories[0]["status"].ToString());
+			Assert.Equal("win", histories[0]["status"].ToString());
 
 			Click("Info/ClearCooldown");
 			Assert.Equal(35, Number(Kept("alice")["Diamond"]));
@@ -306,7 +307,7 @@ namespace Game.Tests
 			histories = Histories("bob");
 			Assert.Equal(2, histories.Count);
 			Assert.Equal("arena2_2", histories[1]["key"].ToString());
-			Assert.Equal("lose", histories[1]["status"].ToString());
+			Assert.Equal("win", histories[1]["status"].ToString());
 			AssertClean();
 		}
 
