@@ -442,7 +442,7 @@ public class CAssaultMainPanel
 		    if(oldRank < JUserProfile.Instance.Assault.Rank)
 		    {
                 CAssaultBeatenPopup p = CUGUIManager.Instance.ShowPopupOnTop("AssaultBeatenPopup") as CAssaultBeatenPopup;
-                p.SetInfo(JUserProfile.Instance.Assault.LeagueID, oldRank, JUserProfile.Instance.Assault.Rank);
+                p.SetInfo(JUserProfile.Instance.Assault.LeagueID, JUserProfile.Instance.Assault.Rank, oldRank);
 		    }
         }
 
