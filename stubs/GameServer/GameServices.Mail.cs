@@ -87,16 +87,14 @@ namespace GameServer
 		// A currency of the profile (a number field: Gold, Diamond...) grows by amount
 		private static void _AddCurrency(Player player, string field, JsonNode amount, JsonObject answer)
 		{
-			JsonValue value = player.Profile[field] as JsonValue;
-			long current;
-			long added;
-			if (value == null || !value.TryGetValue<long>(out current) || !(amount is JsonValue) || !((JsonValue)amount).TryGetValue<long>(out added))
+			if (player.Profile[field] is JsonObject || !(amount is JsonValue))
 			{
 				return;
 			}
 
-			player.Profile[field] = current + added;
-			answer[field] = current + added;
+			int total = _Number(player.Profile[field]) + _Number(amount);
+			player.Profile[field] = total;
+			answer[field] = total;
 		}
 
 		// Each "itemID@quantity" (quantity 1 when left out) of items adds to the profile's ListItem; answer's ListItem
@@ -125,14 +123,9 @@ namespace GameServer
 					continue;
 				}
 
-				long current = 0;
-				JsonValue value = owned[parts[0]] as JsonValue;
-				if (value != null)
-				{
-					value.TryGetValue<long>(out current);
-				}
-				owned[parts[0]] = current + quantity;
-				changed[parts[0]] = current + quantity;
+				int total = _Number(owned[parts[0]]) + quantity;
+				owned[parts[0]] = total;
+				changed[parts[0]] = total;
 			}
 		}
 	}

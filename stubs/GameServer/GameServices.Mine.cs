@@ -11,8 +11,8 @@ namespace GameServer
 	/// in Mine.json), the time it began to fill (BeginGoldTime...: ms since the epoch) and the part of a turn it had filled before
 	/// (PassGoldTime...). The client counts what is there by the same rule to show it (CMinePanel), and sends only the mine to collect
 	/// or the mine level wanted: the server counts again from what it keeps, changes the profile, and answers the fields changed,
-	/// which JUserProfile.UpdateProfile reads (the client adds nothing itself). Gold and quantities are kept as long numbers, as the
-	/// mailbox's _AddCurrency and _AddItems read them.
+	/// which JUserProfile.UpdateProfile reads (the client adds nothing itself). Gold and quantities are read back with _Number,
+	/// as the mailbox's _AddCurrency and _AddItems read them.
 	/// </summary>
 	public partial class GameServices
 	{

@@ -39,34 +39,12 @@ namespace GameServer
 			{
 				if (pair.Key == "ListItem")
 				{
-					JsonObject items = player.Profile["ListItem"] as JsonObject;
-					if (items == null)
-					{
-						items = new JsonObject();
-						player.Profile["ListItem"] = items;
-					}
-					JsonObject changed = extra["ListItem"] as JsonObject;
-					if (changed == null)
-					{
-						changed = new JsonObject();
-						extra["ListItem"] = changed;
-					}
-
-					foreach (string entry in pair.Value.ToString().Split('|', StringSplitOptions.RemoveEmptyEntries))
-					{
-						string[] parts = entry.Split('@');
-						int added = (parts.Length > 1 && int.TryParse(parts[1], out int n)) ? n : 1;
-						int quantity = _Number(items[parts[0]]) + added;
-						items[parts[0]] = quantity;
-						changed[parts[0]] = quantity;
-					}
+					_AddItems(player, pair.Value.ToString(), extra);
 					rewardInfo["ListItemID"] = pair.Value.ToString();
 				}
 				else
 				{
-					int total = _Number(player.Profile[pair.Key]) + _Number(pair.Value);
-					player.Profile[pair.Key] = total;
-					extra[pair.Key] = total;
+					_AddCurrency(player, pair.Key, pair.Value, extra);
 					rewardInfo[pair.Key] = pair.Value.DeepClone();
 				}
 			}

@@ -204,9 +204,11 @@ namespace GameServer
 			return data;
 		}
 
-		// /profile action: data = [{"name", "args"}]; only the arguments Actions.json maps are stored
+		// /profile action: data = [{"name", "args"}]; only the arguments Actions.json maps are stored. A refused action
+		// refuses the whole request: the profile is kept as it was before it
 		private string _DoActions(Player player, string text)
 		{
+			Player kept = new Player { Profile = (JsonObject)player.Profile.DeepClone(), Owned = new HashSet<string>(player.Owned) };
 			JsonArray actions = _Parse(text) as JsonArray ?? new JsonArray();
 			JsonObject extra = new JsonObject();
 			foreach (JsonNode node in actions)
@@ -243,7 +245,7 @@ namespace GameServer
 				{
 					if (!_LinkFacebook(player, args["snsID"]?.ToString() ?? string.Empty))
 					{
-						return _Error(ERROR_SNS_LINKED, "Facebook account already used");
+						return _Refuse(player, kept, ERROR_SNS_LINKED, "Facebook account already used");
 					}
 					extra["accStat"] = _AccStat(player);		// the popup reads it from the answer's profile
 				}
@@ -255,42 +257,42 @@ namespace GameServer
 				{
 					if (!_CompleteTask(player, name == "event_task_complete", args["taskID"]?.ToString() ?? string.Empty, extra))
 					{
-						return _Error(ERROR_TASK_NOT_DONE, "Task not done or already claimed");
+						return _Refuse(player, kept, ERROR_TASK_NOT_DONE, "Task not done or already claimed");
 					}
 				}
 				else if (name == "mine_collect" || name == "mine_upgrade")
 				{
 					if (!_DoMineAction(player, name, args, extra))
 					{
-						return _Error(ERROR_MINE_UPGRADE, "Not the next mine level, or too few stars or too little gold");
+						return _Refuse(player, kept, ERROR_MINE_UPGRADE, "Not the next mine level, or too few stars or too little gold");
 					}
 				}
 				else if (name == "lottery")
 				{
 					if (!_DrawLottery(player, args["shopID"]?.ToString() ?? string.Empty, extra))
 					{
-						return _Error(ERROR_LOTTERY_NOT_PAID, "Lottery pack unknown or not paid");
+						return _Refuse(player, kept, ERROR_LOTTERY_NOT_PAID, "Lottery pack unknown or not paid");
 					}
 				}
 				else if (name == "iap_purchase")
 				{
 					if (!_PurchaseIAP(player, args, extra))
 					{
-						return _Error(ERROR_IAP_UNPAID, "Purchase not paid");
+						return _Refuse(player, kept, ERROR_IAP_UNPAID, "Purchase not paid");
 					}
 				}
 				else if (name == "user_buy_item_in_shop_pack" || name == "refresh_shop_pack")
 				{
 					if (!_DoShopAction(player, name, args, extra))
 					{
-						return _Error(ERROR_SHOP, "Not on sale or not paid");
+						return _Refuse(player, kept, ERROR_SHOP, "Not on sale or not paid");
 					}
 				}
 				else if (name == "campaign_raid" || name == "campaign_elite_reset")
 				{
 					if (!_DoCampaignAction(player, name, args, extra))
 					{
-						return _Error(ERROR_CAMPAIGN_REFUSED, "Refused: " + name);
+						return _Refuse(player, kept, ERROR_CAMPAIGN_REFUSED, "Refused: " + name);
 					}
 				}
 				else if (s_GuildActions.Contains(name))
@@ -298,7 +300,7 @@ namespace GameServer
 					int error = _DoGuildAction(player, name, args, extra);
 					if (error != 0)
 					{
-						return _Error(error, "Guild action refused: " + name);
+						return _Refuse(player, kept, error, "Guild action refused: " + name);
 					}
 				}
 				else if (name.StartsWith("crusade_") || name == "moba_request_result")
@@ -306,14 +308,14 @@ namespace GameServer
 					int error = _DoCrusadeAction(player, name, args, extra);
 					if (error != 0)
 					{
-						return _Error(error, "Crusade refused: " + name);
+						return _Refuse(player, kept, error, "Crusade refused: " + name);
 					}
 				}
 				else if (name.StartsWith("new_arena_") || name == "reset_currency_block")
 				{
 					if (!_DoAssaultAction(player, name, args, extra))
 					{
-						return _Error(ERROR_ASSAULT_REFUSED, "Refused: " + name);
+						return _Refuse(player, kept, ERROR_ASSAULT_REFUSED, "Refused: " + name);
 					}
 				}
 				else if (name.StartsWith("guild_war_"))
@@ -321,14 +323,14 @@ namespace GameServer
 					int error = _DoGuildWarAction(player, name, args, extra);
 					if (error != 0)
 					{
-						return _Error(error, "Guild war refused: " + name);
+						return _Refuse(player, kept, error, "Guild war refused: " + name);
 					}
 				}
 				else if (name == "choose_started_hero")
 				{
 					if (!_ChooseStartedHero(player, args["choice"]?.ToString() ?? string.Empty, extra))
 					{
-						return _Error(ERROR_STARTED_HERO, "No hero " + args["choice"]);
+						return _Refuse(player, kept, ERROR_STARTED_HERO, "No hero " + args["choice"]);
 					}
 				}
 				else if (name == "tutorial")
@@ -337,15 +339,18 @@ namespace GameServer
 				}
 				else if (name == "set_name")
 				{
-					_CountRename(player, extra);
+					if (!_CountRename(player, extra))
+					{
+						return _Refuse(player, kept, ERROR_RENAME_UNPAID, "Rename not paid");
+					}
 				}
 				else if (!_DoArtisanAction(player, name, args, extra))
 				{
-					return _Error(ERROR_ARTISAN_REFUSED, "Refused: " + name);
+					return _Refuse(player, kept, ERROR_ARTISAN_REFUSED, "Refused: " + name);
 				}
 				else if (!_DoItemAction(player, name, args, extra))
 				{
-					return _Error(ERROR_ITEM_MISSING, "Not enough parts to craft");
+					return _Refuse(player, kept, ERROR_ITEM_MISSING, "Not enough parts to craft");
 				}
 				_DoCharacterAction(player, name, args, extra);
 			}
@@ -356,6 +361,14 @@ namespace GameServer
 				profile[pair.Key] = pair.Value?.DeepClone();
 			}
 			return _Ok(_ProfileAnswer(profile));
+		}
+
+		// The error answered for a refused request, with the player's profile and the fields its answers carry put back as kept
+		private static string _Refuse(Player player, Player kept, int error, string message)
+		{
+			player.Profile = kept.Profile;
+			player.Owned = kept.Owned;
+			return _Error(error, message);
 		}
 
 		// link_facebook: a later Facebook login with this id logs in the player; an id already linked to another

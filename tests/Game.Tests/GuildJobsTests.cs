@@ -285,7 +285,7 @@ namespace Game.Tests
 			Click("InventoryItem#1");
 			string screen = Screen();
 			Assert.Contains(DONATE + "Scroll/Grid/InventoryItem#1/Img  image i_potion", screen);
-			Assert.Contains(TextLine(DONATE + "Scroll/Grid/InventoryItem#1/Amount", "4"), screen);
+			Assert.Contains(TextLine(DONATE + "Scroll/Grid/InventoryItem#1/Amount", "6"), screen);
 			Assert.Contains(TextLine(DONATE + "Bot/Quantity", "1/10"), screen);
 			Click("Bot/Confirm");
 			screen = Screen();
@@ -296,7 +296,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("PopupReward", Screen());
 
 			Assert.Equal(1, Number(Act("ruby", "guild_get", "{}")["m_Data"]["ListTask"][1]["Count"]));
-			Assert.Equal(4, Number(Kept("quin")["ListItem"]["i_potion"]));
+			Assert.Equal(6, Number(Kept("quin")["ListItem"]["i_potion"]));
 			Assert.Equal(305, Number(Kept("quin")["GuildCoin"]));
 			AssertClean();
 		}

@@ -409,15 +409,15 @@ namespace Game.Tests
 			Assert.Contains(AMOUNT, Screen());
 			Click("PopupSellInfoAmount/Confirm");
 			Run("frames 30");
-			Assert.Contains(TextLine(COIN, "1040"), Screen());
+			Assert.Contains(TextLine(COIN, "1060"), Screen());
 
 			Click("LeftBar/Gem");
 			Click("SellOnly/btnSell");
 			Click("SellInfo/Confirm");
 			Run("frames 30");
-			Assert.Contains(TextLine(COIN, "1090"), Screen());
+			Assert.Contains(TextLine(COIN, "1110"), Screen());
 			JsonObject kept = Kept("cora");
-			Assert.Equal(1090, Number(kept["Gold"]));
+			Assert.Equal(1110, Number(kept["Gold"]));
 			Assert.Equal(1, Number(kept["ListItem"]["i_potion"]));
 			AssertClean();
 		}

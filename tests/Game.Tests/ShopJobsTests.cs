@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Text.Json.Nodes;
+using GameServer;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -10,7 +12,6 @@ namespace Game.Tests
 	public class ShopJobsTests : PlayerJobTest
 	{
 		private const string COIN = HUD + "TopBar/Information/Consumables/Coin/Text";
-		private const string DIAMOND = HUD + "TopBar/Information/Consumables/Diamond/Text";
 		private const string NO_MONEY = "You do not have enough money.";
 
 		// F1: an offer bought lowers the currency, adds the item and sells the row out; one too dear gives the code's message
@@ -50,18 +51,35 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// F3: the HUD's gold button exchanges diamonds for gold
+		// F3: the HUD's gold button exchanges diamonds for gold, which the server adds to the gold kept after a price paid
 		[Fact]
 		public void GoldButtonExchangesDiamondsForGold()
 		{
 			LoginAs("sam");
+			Click("Menu/Shop");
+			Click("S1#1/BtnBuy");
+			Click("PopupShopItemInfo/Board/Confirm");
 			Click("Consumables/Coin");
 			Click("PopupChangeCurrency/Board/Buy");
 			string screen = Screen();
-			Assert.Contains(TextLine(COIN, "2000"), screen);
-			Assert.Contains(TextLine(DIAMOND, "40"), screen);
-			Assert.Equal(2000, Number(Kept("sam")["Gold"]));
+			Assert.Contains(TextLine(COIN, "1500"), screen);
+			Assert.Equal(1500, Number(Kept("sam")["Gold"]));
+			Assert.Equal(40, Number(Kept("sam")["Diamond"]));
 			AssertClean();
+		}
+
+		// Two diamond ten-draws in one request, the second too dear: the request is refused whole, and the profile is kept
+		// as it was before it
+		[Fact]
+		public void RefusedRequestKeepsNoneOfItsActions()
+		{
+			JsonObject draw = new JsonObject { { "name", "lottery" }, { "args", new JsonObject { { "shopID", "412" } } } };
+			JsonArray data = new JsonArray(draw, draw.DeepClone());
+			Dictionary<string, string> form = new Dictionary<string, string> { { "method", "action" }, { "token", TokenOf("nell") }, { "data", data.ToJsonString() } };
+			string before = Kept("nell").ToJsonString();
+			JsonNode answer = JsonNode.Parse(Server.Services.Answer("/profile", form));
+			Assert.Equal(GameServices.ERROR_LOTTERY_NOT_PAID, Number(answer["e"]));
+			Assert.Equal(before, Kept("nell").ToJsonString());
 		}
 
 		// F4: the billing stand-in declines the game's purchase and the code's failure shows; a purchase the test completes
