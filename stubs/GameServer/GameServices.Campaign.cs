@@ -141,7 +141,11 @@ namespace GameServer
 
 			JsonObject node = (JsonObject)m_CampaignData["Nodes"][match.NodeID];
 			JsonObject reward = node["Reward"] as JsonObject ?? new JsonObject();
-			_SpendEnergy(player, _Number(node["Energy"]) - _Number(node["EnergyFee"]), answer);
+			if (!_SpendEnergy(player, _Number(node["Energy"]) - _Number(node["EnergyFee"]), answer))
+			{
+				// A match whose energy is not there: nothing is given
+				return _Ok(_ProfileAnswer(answer));
+			}
 
 			// The rewards, as JUserProfile.AddReward gives a RewardInfo row
 			rewardInfo["Gold"] = match.Gold;
@@ -168,6 +172,7 @@ namespace GameServer
 			JsonObject campaign = player.Profile[CAMPAIGN] as JsonObject;
 			JsonObject status = campaign?["Status"]?[nodeID] as JsonObject;
 			int tickets = _Number(player.Profile["RaidTicket"]);
+			_Regrow(player, "Energy");
 			JsonObject energy = player.Profile["Energy"] as JsonObject;
 			if (node == null || quantity <= 0 || _Number(campaign?["ListNode"]?[nodeID]) < 3 || tickets < quantity
 				|| energy == null || _Number(energy["Quantity"]) < _Number(node["Energy"]) * quantity
@@ -245,10 +250,10 @@ namespace GameServer
 			return items;
 		}
 
-		// The energy falls by amount, or grows by a negative one (the regeneration's BeginTime is kept: the client counts what came
-		// back since); false when short
-		private static bool _SpendEnergy(Player player, int amount, JsonObject answer)
+		// The energy, grown back as the client counts it, falls by amount, or grows by a negative one; false when short
+		private bool _SpendEnergy(Player player, int amount, JsonObject answer)
 		{
+			_Regrow(player, "Energy");
 			JsonObject energy = player.Profile["Energy"] as JsonObject;
 			int quantity = energy == null ? 0 : _Number(energy["Quantity"]);
 			if (energy == null || quantity < amount)

@@ -816,6 +816,7 @@ namespace GameServer
 				}
 				else if (regenerating != null)
 				{
+					_Regrow(player, pair.Key);
 					regenerating["Quantity"] = _Number(regenerating["Quantity"]) + amount;
 					extra[pair.Key] = regenerating.DeepClone();
 				}

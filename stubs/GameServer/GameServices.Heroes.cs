@@ -188,6 +188,7 @@ namespace GameServer
 			JsonObject levels = _CharactersData()["SkillLevels"] as JsonObject;
 			int gold = _Number(levels?[level.ToString()]?["RequiredGold"]);
 			player.Profile["Gold"] = (long)Math.Max(0, _Number(player.Profile["Gold"]) - gold);
+			_Regrow(player, "SkillPoint");
 			JsonObject skillPoint = player.Profile["SkillPoint"] as JsonObject;
 			if (skillPoint != null)
 			{

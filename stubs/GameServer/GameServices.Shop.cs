@@ -84,6 +84,7 @@ namespace GameServer
 				}
 				else if (regenerating != null)
 				{
+					_Regrow(player, pair.Key);
 					regenerating["Quantity"] = _Number(regenerating["Quantity"]) + _Number(pair.Value);
 					extra[pair.Key] = regenerating.DeepClone();
 				}

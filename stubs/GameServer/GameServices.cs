@@ -44,6 +44,7 @@ namespace GameServer
 		private readonly JsonObject m_NewProfile;
 		private readonly JsonObject m_Actions;
 		private readonly JsonArray m_Mail;
+		private readonly JsonObject m_Currencies;				// Data/Currencies.json: the currencies that grow back
 		private readonly Dictionary<string, Player> m_PlayersByName = new Dictionary<string, Player>();
 		private readonly Dictionary<string, Player> m_PlayersByToken = new Dictionary<string, Player>();
 		private readonly List<Player> m_Players = new List<Player>();
@@ -58,6 +59,7 @@ namespace GameServer
 			m_NewProfile = (JsonObject)_ReadData(newProfile);
 			m_Actions = (JsonObject)_ReadData("Actions");
 			m_Mail = (JsonArray)_ReadData("Messages");
+			m_Currencies = (JsonObject)_ReadData("Currencies");
 		}
 
 		/// <summary>
@@ -522,6 +524,37 @@ namespace GameServer
 		{
 			JsonNode level = player.Profile["Level"];
 			return (level != null && int.TryParse(level.ToString(), out int n)) ? n : 1;
+		}
+
+		// The Energy or SkillPoint grown back since its BeginTime, counted as the client counts it before it shows or spends it
+		// (JServerManager.UpdateEnergy, UpdateSkillPoint): one each RegenSecond up to the level's Max, BeginTime moved on to the
+		// unit in progress, or to now once full
+		private void _Regrow(Player player, string currency)
+		{
+			JsonObject value = player.Profile[currency] as JsonObject;
+			JsonObject info = m_Currencies[currency] as JsonObject;
+			int level = (currency == "Energy") ? _Level(player) : _Number(player.Profile["VIP"]?["_VIP"]);
+			JsonNode max = info?["Max"]?[level.ToString()];
+			long regenTime = _Number(info?["RegenSecond"]) * 1000L;
+			if (value == null || max == null || regenTime <= 0)
+			{
+				return;
+			}
+
+			long now = _Now();
+			long beginTime = _Long(value["BeginTime"]);
+			int quantity = _Number(value["Quantity"]);
+			long count = (now > beginTime) ? (now - beginTime) / regenTime : 0;
+			if (quantity + count >= _Number(max))
+			{
+				value["Quantity"] = Math.Max(quantity, _Number(max));
+				value["BeginTime"] = now;
+			}
+			else if (count > 0)
+			{
+				value["Quantity"] = quantity + (int)count;
+				value["BeginTime"] = beginTime + count * regenTime;
+			}
 		}
 
 		private static string _Get(Dictionary<string, string> form, string key)

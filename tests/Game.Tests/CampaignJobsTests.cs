@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -225,6 +226,34 @@ namespace Game.Tests
 			Click("Dialog2Buttons/Button_2");
 			Assert.Contains(TextLine(POPUP + "PopupChangeCurrency/Board/Title", "Buy Energy"), Screen());
 			Assert.Equal(2, Number(Kept("cleo")["RaidTicket"]));
+			AssertClean();
+		}
+
+		// G4: energy grown back since the last raid (six RegenSeconds, the BeginTime the server and the client keep moved back)
+		// pays a raid, as the HUD counts it
+		[Fact]
+		public void RaidSpendsTheEnergyGrownBack()
+		{
+			LoginAs("gus");
+			Click("Content/Campaign");
+			Click("Chap_1/Node_0");
+			Click("RaidTicketPanel/Raid10");
+			Click("PopupRaidTicket/Exit");
+			object players = Server.Services.GetType().GetField("m_PlayersByName", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Server.Services);
+			object player = ((System.Collections.IDictionary)players)["anonymous:gus"];
+			JsonNode energy = ((JsonObject)player.GetType().GetField("Profile").GetValue(player))["Energy"];
+			energy["BeginTime"] = Number(energy["BeginTime"]) - 1800000;
+			JUserProfile.Instance.Energy.BeginTime -= 1800000;
+			Run("frames 100");
+			Assert.Contains(TextLine(ENERGY, "<color=#F5F9D1FF>6</color>/90"), Screen());
+
+			Click("RaidTicketPanel/Raid");
+			string screen = Screen();
+			Assert.Contains(TextLine(RAID + "Title", "1 BATTLE "), screen);
+			Assert.Contains(TextLine(ENERGY, "<color=#F5F9D1FF>0</color>/90"), screen);
+			JsonObject kept = Kept("gus");
+			Assert.Equal(1, Number(kept["RaidTicket"]));
+			Assert.Equal(0, Number(kept["Energy"]["Quantity"]));
 			AssertClean();
 		}
 
