@@ -9,7 +9,8 @@ namespace GameServer
 	/// The profile keeps the campaign in "Campaign" as JCampaign reads it: HighestChapter, HighestNodeID, ListNode (node id to its stars;
 	/// a node listed is open, 0 stars when not won yet) and Status (an elite node's Turn and ResetTimes). The nodes, their energy, the
 	/// nodes they open and their rewards (the RewardInfo rows of the game's tables: AccountExp, HeroExp, Gold and the item drops
-	/// "percent%itemID" of which MaxItem at most) are in Data/Campaign.json, with the exp each account and character level needs.
+	/// "percent%itemID" of which MaxItem at most) are in Data/Campaign.json, with the exp each character level needs; the exp each
+	/// account level needs is the client's UserProfileLevelInfo.
 	/// campaign_begin takes the node's entry fee (RequiredEnergyFee: what a lost match costs) and draws the drops, answered as the
 	/// profile's PreReward that the battle shares out among the enemies; campaign_end of a won match takes the rest of the node's
 	/// energy and an elite turn, gives the drops, the gold and the exp (split among the party, as JUserProfile.AddReward does) and
@@ -38,6 +39,7 @@ namespace GameServer
 		}
 
 		private JsonObject m_CampaignData;				// Data/Campaign.json
+		private JsonArray m_AccountLevels;				// the client's UserProfileLevelInfo, copied to Data/UserProfileLevelInfo.json
 		private readonly Dictionary<string, CampaignMatch> m_CampaignMatches = new Dictionary<string, CampaignMatch>();
 		private readonly Random m_RaidRandom = new Random();
 
@@ -70,6 +72,7 @@ namespace GameServer
 			if (m_CampaignData == null)
 			{
 				m_CampaignData = (JsonObject)_ReadData("Campaign");
+				m_AccountLevels = (JsonArray)_ReadData("UserProfileLevelInfo");
 			}
 		}
 
@@ -260,20 +263,21 @@ namespace GameServer
 			return true;
 		}
 
-		// The account's exp grows, raising its level at each level's exp and giving the level's bonus energy (Data/Campaign.json
-		// AccountLevels); "preLevel_newLevel_exp"
+		// The account's exp grows, raising its level at each next level's RequiredExp and giving that level's BonusEnergyLvlUp (the
+		// rows of the client's own table, levels 1 to 18 in order, the next level's at the index level; the last level is kept);
+		// "preLevel_newLevel_exp"
 		private string _AddAccountExp(Player player, int exp, JsonObject answer)
 		{
 			int level = _Level(player);
 			int oldLevel = level;
 			int total = _Number(player.Profile["Exp"]) + exp;
-			JsonObject levelInfo = m_CampaignData["AccountLevels"]?[level.ToString()] as JsonObject;
-			while (levelInfo != null && total >= _Number(levelInfo["Exp"]))
+			JsonNode levelInfo = level < m_AccountLevels.Count ? m_AccountLevels[level] : null;
+			while (levelInfo != null && total >= _Number(levelInfo["RequiredExp"]))
 			{
-				total -= _Number(levelInfo["Exp"]);
+				total -= _Number(levelInfo["RequiredExp"]);
 				level++;
-				_SpendEnergy(player, -_Number(levelInfo["BonusEnergy"]), answer);
-				levelInfo = m_CampaignData["AccountLevels"]?[level.ToString()] as JsonObject;
+				_SpendEnergy(player, -_Number(levelInfo["BonusEnergyLvlUp"]), answer);
+				levelInfo = level < m_AccountLevels.Count ? m_AccountLevels[level] : null;
 			}
 			player.Profile["Exp"] = total;
 			player.Profile["Level"] = level;

@@ -103,7 +103,7 @@ namespace Game.Tests
 
 		// G2 and G3: a party of two is asked to be filled; the full party (heroes and pets) is kept and fights node 20003 to
 		// its victory, which the server keeps with the next node; the next node, with the same party, is won too: the account
-		// levels up and chapter 2 opens, which the map's Next and Previous go over
+		// gets its exp and chapter 2 opens, which the map's Next and Previous go over
 		[Fact]
 		public void PartyWinsANodeThatOpensTheNextAndItsChapter()
 		{
@@ -150,9 +150,8 @@ namespace Game.Tests
 			Assert.Equal(new[] { "ava_h1", "ava_h2", "ava_h3", "ava_p1", "ava_p2" }, PartyShown(screen));
 
 			Click("NodeInfoPanel/Go");
-			screen = RunUntilShown(POPUP + "PopupUpAcc/", 50);
-			Assert.Contains(TextLine(POPUP + "PopupUpAcc/BG/TeamLvUpNext", "17"), screen);
-			Click("PopupUpAcc/BG/Exit");
+			RunUntilShown(VICTORY, 50);
+			Run("frames 100");
 			Click("PopupCampaignVictory/Quit");
 			screen = Screen();
 			Assert.StartsWith("scene MainMenuScene", screen);
@@ -166,7 +165,7 @@ namespace Game.Tests
 			kept = Kept("bram");
 			Assert.Equal(2, Number(kept["Campaign"]["HighestChapter"]));
 			Assert.Equal(20005, Number(kept["Campaign"]["HighestNodeID"]));
-			Assert.Equal(17, Number(kept["Level"]));
+			Assert.Equal(890, Number(kept["Exp"]));
 			AssertClean();
 		}
 

@@ -69,6 +69,43 @@ namespace Game.Tests
 			AssertClean();
 		}
 
+		// A3's guild level from play: a new account at the guild's checkpoint, 70005, 10 exp short of level 2 (UserProfileLevelInfo's
+		// 100), is refused the guild; the second node won again (30 exp) raises it to level 2, which the level-up popup shows with the
+		// next unlock; the main menu then points at the guild, which opens
+		[Fact]
+		public void WonNodeRaisesTheLevelThatOpensTheGuild()
+		{
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}}]" } });
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":20000}},{\"name\":\"lottery\",\"args\":{\"shopID\":\"401\"}}]" } });
+			WinNodes(PARTY, "20001", "20002", "20001");
+			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":70005}}]" } });
+
+			UnityEngine.PlayerPrefs.DeleteAll();
+			Assert.DoesNotContain("CanvasOnTop/Step_TutGuild1", LoginAs(USER));
+			Click("Guild");
+			Assert.Contains(TextLine(POPUP + "Dialog0Button/BG/Content", "Guilds are locked. <color=#FFFFFFFF>Unlocks at level 2</color>"), Screen());
+			Click("Dialog0Button/Dim");
+			Click("Content/Campaign");
+			Click("Chap_1/Node_1");
+			Click("CharacterParty/Btn_SetupParty");
+			Click("Characters/Grid/1");
+			Click("Characters/Grid/0");
+			Click("TeamSelectionPanel/Go");
+			Click("NodeInfoPanel/Go");
+			Run("frames 900");
+			Assert.Contains(TextLine(POPUP + "PopupUpAcc/BG/TeamLvUpNext", "2"), Screen());
+			Click("PopupUpAcc/BG/Exit");
+			Click("PopupCampaignVictory/Quit");
+			Click("HUDBack");
+			Assert.Contains("CanvasOnTop/Step_TutGuild1", Screen());
+			Click("Guild");
+			Assert.Contains("Canvas/GuildsPanel/Top/Create", Screen());
+			JsonObject kept = Kept(USER);
+			Assert.Equal(2, Number(kept["Level"]));
+			Assert.Equal(20, Number(kept["Exp"]));
+			AssertClean();
+		}
+
 		// A3's lottery step: a new account past its starting hero follows the main menu's pointer to the lottery, whose tutorial
 		// draw saves checkpoint 20000 and gives the tutorial's second hero, the party of the first nodes
 		[Fact]
