@@ -268,21 +268,21 @@ namespace GameServer
 			return true;
 		}
 
-		// The account's exp grows, raising its level at each next level's RequiredExp and giving that level's BonusEnergyLvlUp (the
-		// rows of the client's own table, levels 1 to 18 in order, the next level's at the index level; the last level is kept);
-		// "preLevel_newLevel_exp"
+		// The account's exp grows, leaving each level at its row's RequiredExp and giving its BonusEnergyLvlUp, as the client reads its
+		// own table (JUserProfile._AddAccountExp; the HUD and the account popup show the exp of the level's row, CUpAccPopup the
+		// bonus of the row left); the last row's level is kept; "preLevel_newLevel_exp"
 		private string _AddAccountExp(Player player, int exp, JsonObject answer)
 		{
 			int level = _Level(player);
 			int oldLevel = level;
 			int total = _Number(player.Profile["Exp"]) + exp;
-			JsonNode levelInfo = level < m_AccountLevels.Count ? m_AccountLevels[level] : null;
+			JsonNode levelInfo = level < m_AccountLevels.Count ? m_AccountLevels[level - 1] : null;
 			while (levelInfo != null && total >= _Number(levelInfo["RequiredExp"]))
 			{
 				total -= _Number(levelInfo["RequiredExp"]);
 				level++;
 				_SpendEnergy(player, -_Number(levelInfo["BonusEnergyLvlUp"]), answer);
-				levelInfo = level < m_AccountLevels.Count ? m_AccountLevels[level] : null;
+				levelInfo = level < m_AccountLevels.Count ? m_AccountLevels[level - 1] : null;
 			}
 			player.Profile["Exp"] = total;
 			player.Profile["Level"] = level;

@@ -17,7 +17,7 @@ namespace Game.Tests
 			manager.LoadListCharacterLevelInfo();
 			manager.LoadListTextAP();
 
-			Assert.Equal(100, manager.GetUserProfileLevelInfo(2).RequiredExp);
+			Assert.Equal(250, manager.GetUserProfileLevelInfo(2).RequiredExp);
 			Assert.Null(manager.GetUserProfileLevelInfo(19));
 			Assert.Equal(EItemType.consumable_item, manager.GetItemInfo("i_potion").Type);
 			Assert.Equal(2, manager.GetItemInfo("i_sword").MaxStar);
