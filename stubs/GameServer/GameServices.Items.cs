@@ -14,16 +14,16 @@ namespace GameServer
 	/// </summary>
 	public partial class GameServices
 	{
-		public const int ERROR_ITEM_MISSING = 402;		// a recipe crafted without all its parts
+		public const int ERROR_ITEM_MISSING = 402;		// a recipe crafted without all its parts, an item the hero has no slot for or the player lacks
 
 		private JsonObject m_Items;						// Data/Items.json
 
-		// The item action of the player; false when a craft lacks a part (nothing changes then)
+		// The item action of the player; false when a craft lacks a part or an equip can't be done (nothing changes then)
 		private bool _DoItemAction(Player player, string name, JsonObject args, JsonObject answer)
 		{
 			switch (name)
 			{
-				case "character_equip_item":	_EquipItem(player, args["heroID"]?.ToString() ?? string.Empty, _Number(args["itemIndex"]), answer); break;
+				case "character_equip_item":	return _EquipItem(player, args["heroID"]?.ToString() ?? string.Empty, _Number(args["itemIndex"]), answer);
 				case "craft_item":				return _CraftItem(player, args["itemRecipeID"]?.ToString() ?? string.Empty, answer);
 				case "user_use_exp_potion":		_UseExpPotions(player, args["data"]?.ToString() ?? string.Empty, answer); break;
 			}
@@ -31,19 +31,20 @@ namespace GameServer
 		}
 
 		// character_equip_item {heroID, itemIndex}: the item of that slot (1 to 6) of the hero's grade goes from ListItem to the
-		// hero, whose BonusAttribute gains the item's attributes (as CItemEquipPopupV2 and CHeroInfoEquipBoard do on the client)
-		private void _EquipItem(Player player, string heroID, int slot, JsonObject answer)
+		// hero, whose BonusAttribute gains the item's attributes (as CItemEquipPopupV2 and CHeroInfoEquipBoard do on the client);
+		// false when the hero, its slot's item or the item itself is missing, or the slot is taken
+		private bool _EquipItem(Player player, string heroID, int slot, JsonObject answer)
 		{
 			JsonObject hero = _FindCharacter(player, heroID);
 			string[] itemIDs = (_ItemsData()["GradeItems"]?[heroID]?[(hero != null ? _Number(hero["Grade"]) : 0).ToString()]?.ToString() ?? string.Empty).Split('|');
 			if (hero == null || slot < 1 || slot > itemIDs.Length || slot > ITEM_SLOTS || _Number(hero["ItemStar" + slot]) != -1)
 			{
-				return;
+				return false;
 			}
 			string itemID = itemIDs[slot - 1];
 			if (_ItemQuantity(player, itemID) < 1)
 			{
-				return;
+				return false;
 			}
 
 			hero["ItemStar" + slot] = 0;
@@ -52,7 +53,7 @@ namespace GameServer
 			JsonObject attributes = _ItemInfo(itemID)?["Attributes"] as JsonObject;
 			if (attributes == null)
 			{
-				return;
+				return true;
 			}
 			JsonObject bonus = hero["BonusAttribute"] as JsonObject;
 			if (bonus == null)
@@ -68,6 +69,7 @@ namespace GameServer
 					bonus[attribute.Key] = _Decimal(bonus[attribute.Key]) + value;
 				}
 			}
+			return true;
 		}
 
 		// craft_item {itemRecipeID}: the item's recipe parts leave ListItem, the item comes in; false when a part is short
