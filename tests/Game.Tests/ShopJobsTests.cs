@@ -64,8 +64,8 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// F4: the billing stand-in declines the game's purchase and the code's failure shows; a purchase the test completes
-		// raises the VIP level, kept by the server
+		// F4: the billing stand-in declines the game's purchase and the code's failure shows; a purchase the store completes is
+		// refused by the server until the test marks its receipt paid there too, and then raises the VIP level, kept by the server
 		[Fact]
 		public void PurchaseIsDeclinedUnlessCompletedAndThenRaisesTheVIPLevel()
 		{
@@ -76,6 +76,11 @@ namespace Game.Tests
 			Click("Dialog1Button/Button_1");
 			Assert.Equal(1, Number(Kept("vera")["VIP"]["_VIP"]));
 
+			StoreController.CompletePurchaseForTest("diamond_500", "receipt-vera");
+			Run("frames 100");
+			Assert.Equal(1, Number(Kept("vera")["VIP"]["_VIP"]));
+
+			Server.Services.CompletePurchaseForTest("receipt-vera", "diamond_500");
 			Assert.Equal(PurchaseProcessingResult.Complete, StoreController.CompletePurchaseForTest("diamond_500", "receipt-vera"));
 			Run("frames 100");
 			Assert.Contains("VIP Level Up", Screen());
