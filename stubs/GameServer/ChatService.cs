@@ -20,7 +20,8 @@ namespace GameServer
 	/// "chat single" {t: account id, c: {n, c}}, "joinroom" and "leaveroom" (a room name). A line goes out as the event
 	/// "public" (to every connection in the room) or "private" (to the account's connections), whose data is the JSON text
 	/// {"r": room (private: the sender's account id), "f": sender's account id, "t": time in ms, "c": {"n": name, "c": text}}.
-	/// When an account connects with a newer login, its older connection gets the error "409" and is ended.
+	/// The game's own changes come as the event "notice" (Notice). When an account connects with a newer login, its older
+	/// connection gets the error "409" and is ended.
 	/// </summary>
 	public class ChatService : IDisposable
 	{
@@ -341,7 +342,28 @@ namespace GameServer
 			line["f"] = from.AccountID;
 			line["t"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 			line["c"] = c;
+			_Push(ev, line, isTo);
+		}
 
+		/// <summary>
+		/// Pushes the event "notice" {"r": room, "t": time in ms, "c": content} that JChatManager reads (a text: "newMessage",
+		/// "ug", "ug_" and account ids, "gw_start", "gw_end"; or a typed {"t": "summonrarechar", "gwmatchbegin", "gwmatchend", ...})
+		/// to the connections of the account ids, or (none) to those in the room (its name as JChatManager.JoinRoom takes it, e.g.
+		/// "guild_" and the guild's id; null: the global room, every connection).
+		/// </summary>
+		public void Notice(string room, List<string> accountIDs, JsonNode content)
+		{
+			string name = (room == null) ? GLOBAL_ROOM : GLOBAL_ROOM + "." + room;
+			JsonObject line = new JsonObject();
+			line["r"] = name;
+			line["t"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			line["c"] = content.DeepClone();
+			_Push("notice", line, other => (accountIDs != null) ? accountIDs.Contains(other.AccountID) : (room == null || other.Rooms.Contains(name)));
+		}
+
+		// Sends the event whose data is the text of line to each connection that isTo picks
+		private void _Push(string ev, JsonObject line, Predicate<Connection> isTo)
+		{
 			JsonArray packet = new JsonArray();
 			packet.Add(ev);
 			packet.Add(line.ToJsonString(GameServices.JsonOptions));

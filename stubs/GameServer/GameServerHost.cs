@@ -95,6 +95,7 @@ namespace GameServer
 			}
 
 			m_Chat = new ChatService(m_Services);
+			m_Services.Notice = m_Chat.Notice;
 			m_Thread = new Thread(_Serve);
 			m_Thread.IsBackground = true;
 			m_Thread.Name = "GameServer";

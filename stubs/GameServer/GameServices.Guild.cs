@@ -181,6 +181,7 @@ namespace GameServer
 			}
 
 			_AddMember(guild, player, ROLE_JUNIOR);
+			_NoticeGuild(guild);
 			extra["guild"] = _GuildAnswer(guild);
 			return 0;
 		}
@@ -212,6 +213,7 @@ namespace GameServer
 				return ERROR_GUILD_REFUSED;
 			}
 			_AddMember(guild, candidate, ROLE_JUNIOR);
+			_NoticeGuild(guild, accountID);
 			return 0;
 		}
 
@@ -238,6 +240,7 @@ namespace GameServer
 				me.Role = previous;
 				_AddGuildHistory(guild, "ROLE", member.AccountID, me.AccountID, ROLE_ADMIN, previous);
 			}
+			_NoticeGuild(guild, member.AccountID);
 			return 0;
 		}
 
@@ -256,6 +259,7 @@ namespace GameServer
 
 			guild.Members.Remove(member);
 			_AddGuildHistory(guild, "KICK", me.AccountID, member.AccountID, null, null);
+			_NoticeGuild(guild, member.AccountID);
 			return 0;
 		}
 
@@ -269,6 +273,7 @@ namespace GameServer
 
 			guild.Members.Remove(me);
 			_AddGuildHistory(guild, "LEAVE", me.AccountID, null, null, null);
+			_NoticeGuild(guild);
 			if (guild.Members.Count == 0)
 			{
 				m_Guilds.Remove(guild);
@@ -702,6 +707,15 @@ namespace GameServer
 				record["wtic"] = _Number(player.Profile["GuildWish"]);
 				record["rtic"] = _Number(player.Profile["GuildReply"]);
 			}
+		}
+
+		// The guild's members changed: its members and those changed are told "ug_" and the ids changed (their clients reload the
+		// guild), or "ug" when none is named (the others reload it later)
+		private void _NoticeGuild(Guild guild, params string[] changed)
+		{
+			List<string> to = guild.Members.ConvertAll(m => m.AccountID);
+			to.AddRange(changed);
+			Notice?.Invoke("guild_" + guild.ID, to, (changed.Length == 0) ? "ug" : "ug_" + string.Join("_", changed));
 		}
 
 		// The member's record of today, begun when there is none (else null, when isBegun is false)

@@ -274,6 +274,7 @@ namespace GameServer
 			fight.Campaign.Deadline = Math.Min(war.End, _Now() + _Number(info["CampaignSeconds"]) * 1000L);
 			fight.Campaign.Match = _NewAssaultMatch(fight.Campaign, teams, levelInfo);
 			m_GuildWarFights[player] = fight;
+			_NoticeGuildWarFight(fight, "gwmatchbegin", 0);
 
 			JsonArray levelAttackNodes = (JsonArray)levelInfo["AttackNodes"];
 			for (int i = 0; i < teams.Count; i++)
@@ -391,6 +392,7 @@ namespace GameServer
 				m_GuildWarLast[guilds[i].ID] = war.ID;
 			}
 			m_GuildWars.Add(war);
+			_NoticeGuildWar(war, "gw_start");
 		}
 
 		// The guild's view of the war, as JGuildWar.LoadJSON reads it
@@ -448,9 +450,10 @@ namespace GameServer
 		{
 			m_GuildWarFights.Remove(fight.Campaign.Attacker);
 			bool isWon = fight.Campaign.Status == CAMPAIGN_WIN;
+			int taken = 0;
 			if (isWon)
 			{
-				int taken = fight.Defender.Star - fight.Defender.Lost;
+				taken = fight.Defender.Star - fight.Defender.Lost;
 				fight.Defender.Lost = fight.Defender.Star;
 				fight.Defender.Winners.Add(fight.Attacker.AccountID);
 				fight.Attacker.Gained += taken;
@@ -470,6 +473,27 @@ namespace GameServer
 			log["indexB"] = fight.Defender.Index;
 			log["status"] = isWon ? CAMPAIGN_WIN : CAMPAIGN_LOSE;
 			fight.Side.Log.Add(log);
+			_NoticeGuildWarFight(fight, "gwmatchend", taken);
+		}
+
+		// A member's attack told to its guild's room as CChatEvent shows it: the attacker, the defender and the stars taken
+		private void _NoticeGuildWarFight(GuildWarFight fight, string type, int star)
+		{
+			JsonObject content = new JsonObject();
+			content["t"] = type;
+			content["mname"] = _Text(fight.Campaign.Attacker.Profile["Name"]);
+			content["tname"] = _Text(fight.Campaign.Defender.Profile["Name"]);
+			content["star"] = star;
+			Notice?.Invoke("guild_" + fight.Side.Guild.ID, null, content);
+		}
+
+		// The war's begin or end told to the members of both guilds
+		private void _NoticeGuildWar(GuildWar war, string text)
+		{
+			foreach (GuildWarSide side in war.Sides)
+			{
+				Notice?.Invoke("guild_" + side.Guild.ID, side.Guild.Members.ConvertAll(m => m.AccountID), text);
+			}
 		}
 
 		// A war ends: its attacks running are lost, each side's record is kept and its stars taken add to its war points
@@ -509,6 +533,7 @@ namespace GameServer
 				m_GuildWarHistories.Add(record);
 				m_GuildWarPoints[side.Guild.ID] = (m_GuildWarPoints.TryGetValue(side.Guild.ID, out int points) ? points : 0) + taken;
 			}
+			_NoticeGuildWar(war, "gw_end");
 		}
 
 		// The wars whose time is over end, and so do the attacks whose time is over (lost)

@@ -60,6 +60,26 @@ namespace GameServer
 			_AnswerList(answer, listName).Add(character.DeepClone());
 
 			_AddItems(player, soulStoneID + "@" + (-cost), answer);
+			_NoticeRareHero(player, charID);
+		}
+
+		// A hero drawn or summoned at the highest DefaultStar of the heroes' data is told to the global room (CChatEvent's summon
+		// line: the player's name and the hero's id)
+		private void _NoticeRareHero(Player player, string heroID)
+		{
+			int highest = 0;
+			foreach (KeyValuePair<string, JsonNode> hero in _CharactersData()["Characters"] as JsonObject ?? new JsonObject())
+			{
+				highest = (_ListOf(hero.Key) == LIST_HERO) ? Math.Max(highest, _Number(hero.Value?["DefaultStar"])) : highest;
+			}
+			if (_ListOf(heroID) == LIST_HERO && _Number(_CharacterInfo(heroID)?["DefaultStar"]) == highest)
+			{
+				JsonObject content = new JsonObject();
+				content["t"] = "summonrarechar";
+				content["n"] = _Text(player.Profile["Name"]);
+				content["c"] = heroID;
+				Notice?.Invoke(null, null, content);
+			}
 		}
 
 		// A new character at level 1 of the star, grade and quality given, with its item slots empty

@@ -130,6 +130,7 @@ namespace GameServer
 				return rewardInfo;
 			}
 
+			_NoticeRareHero(player, reward);
 			JsonArray heroes = player.Profile["ListHero"] as JsonArray;
 			if (heroes == null)
 			{

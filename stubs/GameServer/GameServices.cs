@@ -50,6 +50,12 @@ namespace GameServer
 		private int m_NextMatch;
 
 		/// <summary>
+		/// Hands a notice on to the chat (GameServerHost sets it): the room it is in ("guild_" and a guild's id; null: the global
+		/// room), the account ids it goes to (null: the room's connections) and its content, a text or a typed {"t", ...}.
+		/// </summary>
+		public Action<string, List<string>, JsonNode> Notice;
+
+		/// <summary>
 		/// newProfile names the data file whose profile a new player gets (Profile: a new account, in the tutorial).
 		/// </summary>
 		public GameServices(string dataFolder, string newProfile)

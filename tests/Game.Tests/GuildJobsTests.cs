@@ -189,6 +189,26 @@ namespace Game.Tests
 			AssertClean();
 		}
 
+		// J4: a member kicked while online is told at once (the chat's "ug_" notice): its lobby, opened next, reloads the guild and
+		// leaves it, where it would show the guild kept before
+		[Fact]
+		public void KickedMemberOnlineReloadsItsGuild()
+		{
+			string guild = Act("ada", "guild_create", "{\"guildName\":\"Foxes\"}")["_id"].ToString();
+			string ben = Act("ben", "guild_join", "{\"guildName\":\"" + guild + "\"}")["m_MemberList"][1]["jid"].ToString();
+			LoginAs("ben");
+			Act("ada", "guild_kick", "{\"memberjid\":\"" + ben + "\"}");
+			for (int i = 0; i < 100 && !Logged("ug_" + ben); i++)
+			{
+				Run("frames 1");
+			}
+			Click("Guild");
+			string screen = Screen();
+			Assert.DoesNotContain("Foxes", screen);
+			Assert.DoesNotContain("Canvas/GuildPanel/", screen);
+			AssertClean();
+		}
+
 		// J5: the Approval tab lists the requests; one accepted joins the guild, the other rejected joins none
 		[Fact]
 		public void ApprovalTabAcceptsOneRequestAndRejectsAnother()

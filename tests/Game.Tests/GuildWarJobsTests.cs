@@ -57,7 +57,7 @@ namespace Game.Tests
 		}
 
 		// K1: a player without a guild is told to join one; the registration of the player's guild matches it with the guild waiting,
-		// whose report then opens on the war; Retreat, confirmed, ends it for both guilds
+		// and the chat's gw_start closes its dialog and opens the report on the war; Retreat, confirmed, ends it for both guilds
 		[Fact]
 		public void RegisterMatchesTheGuildsAndRetreatEndsTheWar()
 		{
@@ -77,13 +77,14 @@ namespace Game.Tests
 			Click("Content/GuildWar");
 			Assert.Contains(TextLine("Canvas/GuildWarPanel/TabWarReport/Registration/Cost", "Cost: 0 guild points"), Screen());
 			Click("Registration/Register");
-			Assert.Contains(TextLine(POPUP + "Dialog1Button/Title", "Registered"), Screen());
 			Assert.Equal("nina", Act("omar", "guild_war_battle_info", "{}")["GWBattle"]["History"]["nameB"].ToString());
-			Click("Dialog1Button/Button_1");
-
-			Click("HUDBack");
-			Click("Content/GuildWar");
+			for (int i = 0; i < 100 && !Logged("gw_start"); i++)
+			{
+				Run("frames 1");
+			}
+			Run("frames 5");
 			string screen = Screen();
+			Assert.DoesNotContain(POPUP + "Dialog1Button", screen);
 			Assert.Contains(TextLine(REPORT + "Team", "nina"), screen);
 			Assert.Contains(TextLine(REPORT + "Enemy", "Owls"), screen);
 			Assert.Contains(TextLine(REPORT + "ScrollEnemy/Grid/GuildWarEnemyMember/Name", "omar"), screen);
