@@ -358,7 +358,7 @@ namespace GameServer
 				}
 				else if (!_DoItemAction(player, name, args, extra))
 				{
-					return _Refuse(player, kept, ERROR_ITEM_MISSING, "Not enough parts to craft");
+					return _Refuse(player, kept, ERROR_ITEM_MISSING, "Refused: " + name);
 				}
 				_DoCharacterAction(player, name, args, extra);
 			}
