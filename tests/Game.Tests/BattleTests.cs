@@ -41,6 +41,7 @@ namespace Game.Tests
 				// 100 * 2 critical power, halved by resistance; 100 that pierces resistance
 				Assert.Equal(570, enemy.GetHealth());
 
+				enemy.GetCharacterData().SetChanceAccuracy(0f);
 				hero.ApplyDamage(enemy, EHitType.Normal, Damage(EElemental.Physical, 100));
 				battle.Tick(1);
 				Assert.Equal(1010, hero.GetHealth());

@@ -2592,6 +2592,15 @@ public class CCharacter : CGameCharacter {
 
         newFury = Mathf.Min(newFury, maxFury);
         SetFury((float)newFury);
+
+        // on auto, a full fury casts the ultimate as the skill button's command does (CInputController.UpdateInputCommand)
+        if (newFury >= maxFury && GetAutoPlaySkill() && !IsReplayMode)
+        {
+            CAction action = CAction.Create(EAction.CHARACTER_INPUT_PLAY_SKILL);
+            action.Write((byte)ESkillSlotType.NONE);
+            action.Write((ushort)1);
+            AddAction(action);
+        }
     }
 
     public void ApplyLevelUp(int level, int star = 1)
