@@ -253,8 +253,8 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// G6: in a battle of node 20001 (won with 3 stars, so Auto shows), a full hero's skill is cast, Auto turns the
-		// heroes' auto skills on and off, Pause stops the timer until Play, the music is switched, and Quit leaves for the map
+		// G6: in a battle of node 20001 (won with 3 stars, so Auto shows), a full hero's skill is cast by its button, with Auto
+		// on another's by itself once its fury is full, Pause stops the timer until Play, the music is switched, and Quit leaves for the map
 		[Fact]
 		public void BattleControlsCastAutoPauseAndQuit()
 		{
@@ -279,12 +279,21 @@ namespace Game.Tests
 			Assert.DoesNotContain(PLAY + "SkillV2_1/FuryClone", screen);
 			Assert.InRange(SliderAt(screen, PLAY + "SkillV2_1/Fury"), 0, 0.5f);
 
+			// Auto on: the next hero casts its ultimate by itself once its fury is full
+			Assert.InRange(SliderAt(screen, PLAY + "SkillV2_2/Fury"), 0.5f, 1f);
 			Click("Play/Auto");
 			Assert.NotEmpty(CEntityManager.Instance.OwnerHeroes);
 			Assert.All(CEntityManager.Instance.OwnerHeroes, hero => Assert.True(hero.GetAutoPlaySkill()));
+			for (int i = 0; i < 60 && SliderAt(screen, PLAY + "SkillV2_2/Fury") >= 0.5f; i++)
+			{
+				Run("frames 5");
+				screen = Screen();
+			}
+			Assert.InRange(SliderAt(screen, PLAY + "SkillV2_2/Fury"), 0, 0.5f);
 			Click("Play/Auto");
 			Assert.All(CEntityManager.Instance.OwnerHeroes, hero => Assert.False(hero.GetAutoPlaySkill()));
 
+			RunUntilShown(PLAY + "Quit  image  button\n", 10);
 			Click("Play/Quit");
 			screen = Screen();
 			Assert.Contains(PAUSE + "Play", screen);
@@ -301,6 +310,7 @@ namespace Game.Tests
 			Assert.DoesNotContain(PAUSE, screen);
 			Assert.NotEqual(paused, TextAt(screen, PLAY + "Time/Text"));
 
+			RunUntilShown(PLAY + "Quit  image  button\n", 10);
 			Click("Play/Quit");
 			Click("PopupPause/Quit");
 			screen = RunUntilShown(MAP + "Info/Title", 10);
