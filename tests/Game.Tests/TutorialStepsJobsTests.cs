@@ -40,6 +40,18 @@ namespace Game.Tests
 			}
 		}
 
+		// The campaign's node played from the main menu, its party the heroes at those places of the team selection
+		private void PlayNode(string node, string first, string second)
+		{
+			Click("Content/Campaign");
+			Click(node);
+			Click("CharacterParty/Btn_SetupParty");
+			Click("Characters/Grid/" + first);
+			Click("Characters/Grid/" + second);
+			Click("TeamSelectionPanel/Go");
+			Click("NodeInfoPanel/Go");
+		}
+
 		// A3: a player who won the first node (past the battle steps) and reached the crusade's level at checkpoint 120000 logs in:
 		// the main menu points at the crusade and saves checkpoint 130000, which the server keeps; the game quits there, and
 		// once the player is past the artisan's level a new login resumes from it: the main menu saves the last checkpoint
@@ -85,13 +97,7 @@ namespace Game.Tests
 			Click("Guild");
 			Assert.Contains(TextLine(POPUP + "Dialog0Button/BG/Content", "Guilds are locked. <color=#FFFFFFFF>Unlocks at level 2</color>"), Screen());
 			Click("Dialog0Button/Dim");
-			Click("Content/Campaign");
-			Click("Chap_1/Node_1");
-			Click("CharacterParty/Btn_SetupParty");
-			Click("Characters/Grid/1");
-			Click("Characters/Grid/0");
-			Click("TeamSelectionPanel/Go");
-			Click("NodeInfoPanel/Go");
+			PlayNode("Chap_1/Node_1", "1", "0");
 			Run("frames 900");
 			Assert.Contains(TextLine(POPUP + "PopupUpAcc/BG/TeamLvUpNext", "2"), Screen());
 			Click("PopupUpAcc/BG/Exit");
@@ -202,13 +208,7 @@ namespace Game.Tests
 
 			UnityEngine.PlayerPrefs.DeleteAll();
 			LoginAs(USER);
-			Click("Content/Campaign");
-			Click("Chap_1/Node_1");
-			Click("CharacterParty/Btn_SetupParty");
-			Click("Characters/Grid/1");
-			Click("Characters/Grid/0");
-			Click("TeamSelectionPanel/Go");
-			Click("NodeInfoPanel/Go");
+			PlayNode("Chap_1/Node_1", "1", "0");
 			Run("frames 400");
 			Assert.Contains(MOVE_STEP, Screen());
 
@@ -230,19 +230,12 @@ namespace Game.Tests
 		{
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"choose_started_hero\",\"args\":{\"choice\":\"h18\"}}]" } });
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"tutorial\",\"args\":{\"step\":20000}},{\"name\":\"lottery\",\"args\":{\"shopID\":\"401\"}}]" } });
-			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "cl_save" }, { "data", "{\"Level\":2}" } });
 			WinNodes(PARTY, "20001", "20002", "20003", "20004", "20005", "20006", "20007");
 			Ask(USER, "/profile", new Dictionary<string, string> { { "method", "action" }, { "data", "[{\"name\":\"guild_create\",\"args\":{\"guildName\":\"\",\"extra\":\"{}\"}},{\"name\":\"tutorial\",\"args\":{\"step\":80000}}]" } });
 
 			UnityEngine.PlayerPrefs.DeleteAll();
 			Assert.DoesNotContain("CanvasOnTop/Step_", LoginAs(USER));
-			Click("Content/Campaign");
-			Click("Chap_2/Node_3");
-			Click("CharacterParty/Btn_SetupParty");
-			Click("Characters/Grid/0");
-			Click("Characters/Grid/1");
-			Click("TeamSelectionPanel/Go");
-			Click("NodeInfoPanel/Go");
+			PlayNode("Chap_2/Node_3", "0", "1");
 			Run("frames 1500");
 			Assert.Contains("CanvasOnTop/Step_TutUnlockHero0", Screen());
 			Click("PopupCampaignVictory/Quit");
@@ -283,13 +276,7 @@ namespace Game.Tests
 
 			UnityEngine.PlayerPrefs.DeleteAll();
 			LoginAs(USER);
-			Click("Content/Campaign");
-			Click("Chap_1/Node_2");
-			Click("CharacterParty/Btn_SetupParty");
-			Click("Characters/Grid/1");
-			Click("Characters/Grid/0");
-			Click("TeamSelectionPanel/Go");
-			Click("NodeInfoPanel/Go");
+			PlayNode("Chap_1/Node_2", "1", "0");
 			Run("frames 500");
 			Assert.Contains(TARGET_STEP, Screen());
 
