@@ -55,7 +55,7 @@ using UnityEngine;
             MOBA.EEntityDataFields.MovementSpeed,
         };
         
-        private String m_TmpPath = Application.temporaryCachePath + "/tmp.txt";
+        private String m_TmpPath;
         private List<RCommand> m_ReplayData;
         private List<EntityInfoSnapshot> m_SnapshotDB;
         private float m_TotalTime = 0f;
@@ -447,6 +447,7 @@ using UnityEngine;
 
         void Awake() {
             m_pInstance = this;
+            m_TmpPath = Application.temporaryCachePath + "/tmp.txt";
             DontDestroyOnLoad(gameObject);
         }
 
@@ -549,6 +550,8 @@ using UnityEngine;
             if (response != null && response.IsSuccess()) {
                 JLog.Log(JLogLevel.eDEBUG, "[CReplayManager] End Upload: " + response.IsSuccess());
                 m_ReplayUploadName = response.Data.ToString();
+                RaiseEvent();
+            } else {
                 RaiseEvent();
             }
         }
