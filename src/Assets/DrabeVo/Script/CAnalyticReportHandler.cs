@@ -68,6 +68,10 @@ public class CAnalyticReportHandler : MonoBehaviour
 		{
 			WriteData(analyticReportDataDicList);
 		}
+		else
+		{
+			File.Delete(Application.persistentDataPath + "/" + mFileName);
+		}
 	}
 	
 	
