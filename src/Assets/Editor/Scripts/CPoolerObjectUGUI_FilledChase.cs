@@ -40,6 +40,7 @@ public class CPoolerObjectUGUI_FilledChase : CPoolerObjectUGUI
         Fill_3 = Background.transform.FindChild("Fill_3").GetComponent<Image>();
         Grid = transform.FindChild("Grid").gameObject;
         GetComponent<RectTransform>().SetParent(GameObject.Find("Canvas").FindObject("Pooler").transform, false);
+        UnsubscribeCharacter();
         Character = (CCharacter)Entity;
         Target = Character.UnityGameObject.GetComponent<CDummyMapping>().GetDummy(EDummyType.HealthBar).transform;
         Character.OnHPChange += OnCharacterHPChange;
@@ -162,13 +163,24 @@ public class CPoolerObjectUGUI_FilledChase : CPoolerObjectUGUI
         }
         if (characterHP <= 0)
         {
+          UnsubscribeCharacter();
           CPoolerManager.Instance.ReturnUGUI(this.gameObject);
         }
     }
 
     void OnCharacterKilled(CEntity entity)
     {
+        UnsubscribeCharacter();
         CPoolerManager.Instance.ReturnUGUI(gameObject);
+    }
+
+    void UnsubscribeCharacter()
+    {
+        if (Character != null)
+        {
+            Character.OnHPChange -= OnCharacterHPChange;
+            Character.OnKilled -= OnCharacterKilled;
+        }
     }
 
     #endregion
