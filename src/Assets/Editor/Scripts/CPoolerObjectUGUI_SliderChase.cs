@@ -21,6 +21,11 @@ public class CPoolerObjectUGUI_SliderChase : CPoolerObjectUGUI
     {
         base.Init();
         GetComponent<RectTransform>().SetParent(GameObject.Find("Canvas").FindObject("Pooler").transform,false);
+        if (Character != null)
+        {
+            Character.OnHPChange -= OnCharacterHPChange;
+            Character.OnKilled -= OnCharacterKilled;
+        }
         Character = (CCharacter)Entity;
         Target = Character.UnityGameObject.GetComponent<CDummyMapping>().GetDummy(EDummyType.HealthBar).transform;
         Slider = gameObject.GetComponent<Slider>();
