@@ -106,6 +106,11 @@ public class CAssaultHistoryPopup : CUGUIBase
 				}
 				mBattleIndex = 0;
 			}
+			else
+			{
+				this.mExit.OnButtonClick.AddListener(OnClickClose);
+				this.mDim.OnButtonClick.AddListener(OnClickClose);
+			}
 		}
 	}
 }
