@@ -907,6 +907,7 @@ public class CTeamSelectionPanel : CUGUIBase
                             CCampaignMapPanel campaignMapPanel = (CCampaignMapPanel)CUGUIManager.Instance.GetPanel("CampaignMapPanel");
                             campaignMapPanel.SetLastNode(true);
                         }, true);
+                        return;
                     }
 
                 }
@@ -1108,6 +1109,7 @@ public class CTeamSelectionPanel : CUGUIBase
         if (res == null)
         {
             CUGUIManager.Instance.HideLoading();
+            mDisableAcsync = false;
             Debug.LogError("OnMatchStart Failed (code=" + errCode + ")");
             return;
         }
@@ -1125,6 +1127,7 @@ public class CTeamSelectionPanel : CUGUIBase
         if (dataDic == null)
         {
             CUGUIManager.Instance.HideLoading();
+            mDisableAcsync = false;
             Debug.LogError(" OnMatchStart Failed! 1");
             return;
         }
@@ -1132,6 +1135,7 @@ public class CTeamSelectionPanel : CUGUIBase
         if (dataDic.ContainsKey("seed") == false || dataDic.ContainsKey("_id") == false)
         {
             CUGUIManager.Instance.HideLoading();
+            mDisableAcsync = false;
             Debug.LogError(" OnMatchStart Failed! 2");
             return;
         }
@@ -1330,6 +1334,17 @@ public class CTeamSelectionPanel : CUGUIBase
                 {
                     charIDs.Add(party[i]);
                     petAdded++;
+                }
+            }
+        }
+
+        if (CUserCache.GetGameMode() == MOBA.EGameMode.Crusade)
+        {
+            for (int i = 0; i < JUserProfile.Instance.Crusade.ListCharacterStatus.Count; i++)
+            {
+                if (JUserProfile.Instance.Crusade.ListCharacterStatus[i].HP <= 0)
+                {
+                    charIDs.Remove(JUserProfile.Instance.Crusade.ListCharacterStatus[i].ID);
                 }
             }
         }
