@@ -422,7 +422,7 @@ public class JRewardInfo
                     });
                     if (array4.Length == 2)
                     {
-                        float num = float.Parse(array4[0]);
+                        float num = float.Parse(array4[0], System.Globalization.CultureInfo.InvariantCulture);
                         string[] array5 = array4[1].Split(new char[]
                         {
                             '@'
