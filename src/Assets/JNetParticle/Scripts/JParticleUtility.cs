@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using JCore.MiniJSON;
 using System.IO;
+using System.Globalization;
 using UnityEngine;
 
 public class JParticleUtility
@@ -393,9 +394,9 @@ public class JParticleUtility
         string[] valuecomponent = value.Split(new char[] { ',' });
 
         return new Vector3(
-            float.Parse(valuecomponent[0]),
-            float.Parse(valuecomponent[1]),
-            float.Parse(valuecomponent[2])
+            float.Parse(valuecomponent[0], CultureInfo.InvariantCulture),
+            float.Parse(valuecomponent[1], CultureInfo.InvariantCulture),
+            float.Parse(valuecomponent[2], CultureInfo.InvariantCulture)
             );
     }
 
