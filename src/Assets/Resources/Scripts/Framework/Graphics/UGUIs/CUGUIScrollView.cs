@@ -82,7 +82,7 @@ public class CUGUIScrollView : MonoBehaviour
         }
 
         item.transform.SetAsFirstSibling();
-        listItem.Add(item);
+        listItem.Insert(0, item);
     }
 
     public void AddItemAsLast(GameObject item)
@@ -189,11 +189,11 @@ public class CUGUIScrollView : MonoBehaviour
 
         if (scrollLayoutType == ScrollLayoutType.Horizontal)
         {
-            float itemWidth = 0f;
+            float itemWidth = horizontalView.padding.horizontal;
             for (int i = 0; i < listItem.Count; i++)
             {
                 var layer = listItem[i].GetComponent<LayoutElement>();
-                itemWidth += horizontalView.padding.horizontal + layer.minWidth + horizontalView.spacing;
+                itemWidth += layer.minWidth + horizontalView.spacing;
             }
 
             if (listItem.Count > 0)
@@ -214,11 +214,11 @@ public class CUGUIScrollView : MonoBehaviour
 
         if (scrollLayoutType == ScrollLayoutType.Vertical)
         {
-            float itemHeight = 0f;
+            float itemHeight = verticalView.padding.vertical;
             for (int i = 0; i < listItem.Count; i++)
             {
                 var layer = listItem[i].GetComponent<LayoutElement>();
-                itemHeight += verticalView.padding.vertical + layer.minHeight + verticalView.spacing;
+                itemHeight += layer.minHeight + verticalView.spacing;
             }
 
             if (listItem.Count > 0)
@@ -268,6 +268,20 @@ public class CUGUIScrollView : MonoBehaviour
         }
     }
 
+    private IEnumerator MoveVerticalToTarget(float time, float target)
+    {
+        float i = 0f;
+        float rate = 1 / time;
+        var startPosition = scroll.verticalNormalizedPosition;
+
+        while (i < 1f)
+        {
+            i += rate * Time.deltaTime;
+            scroll.verticalNormalizedPosition = Mathf.Lerp(startPosition, target, i);
+            yield return 0;
+        }
+    }
+
     public void MoveToStart()
     {
         if (scroll.horizontal)
@@ -277,7 +291,7 @@ public class CUGUIScrollView : MonoBehaviour
 
         if (scroll.vertical)
         {
-            StartCoroutine(MoveToTarget(moveTime, 1f));
+            StartCoroutine(MoveVerticalToTarget(moveTime, 1f));
         }
     }
 
@@ -295,7 +309,7 @@ public class CUGUIScrollView : MonoBehaviour
 
         if (scroll.vertical)
         {
-            StartCoroutine(MoveToTarget(moveTime, 0f));
+            StartCoroutine(MoveVerticalToTarget(moveTime, 0f));
         }
     }
 
