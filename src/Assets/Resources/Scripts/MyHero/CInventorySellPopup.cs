@@ -250,7 +250,7 @@ public class CInventorySellPopup : CUGUIBase
                 JGem gem = m_pItem as JGem;
                 CArtisan.Instance.SellGem(gem._ID, _OnSaveProfileComplete);
                 JUserProfile.Instance.RemoveGem(gem._ID);
-                JUserProfile.Instance.AddGold(m_pItem.Info.SellPrice);
+                JUserProfile.Instance.AddGold(gem.SellPrice);
                 break;
             case MOBA.EItemType.tablet:
                 JRecipe rcp = m_pItem as JRecipe;
