@@ -65,6 +65,7 @@ public class CChangeAvatarPopup : CUGUIBase
 			CPoolerManager.Instance.ReturnUGUI(mListAvatar[i].gameObject);
 			mBoard.RemoveItem(mListAvatar[i].gameObject);
 		}
+		mListAvatar.Clear();
     }
 
 	public override void OnUpdateUGUI(float dt)
@@ -128,6 +129,7 @@ public class CChangeAvatarPopup : CUGUIBase
 					CPoolerManager.Instance.ReturnUGUI(mListAvatar[i].gameObject);
 					mBoard.RemoveItem(mListAvatar[i].gameObject);
 				}
+				mListAvatar.RemoveRange(numberAvatar, mListAvatar.Count - numberAvatar);
 
 				mBoard.Reposition();
 
