@@ -113,6 +113,7 @@ public class CUGUIButtonBasicWithSlider : CUGUIButton
 	{
 		_Reset();
 		Character = character;
+		isDie = false;
 		Character.OnHPChange += OnCharacterHPChange;
 		Character.OnFuryChange += OnCharacterFuryChange;
 		Character.OnFuryFull += OnFuryFull;
