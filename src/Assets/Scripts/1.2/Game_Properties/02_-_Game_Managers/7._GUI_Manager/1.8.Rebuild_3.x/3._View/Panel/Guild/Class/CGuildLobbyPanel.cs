@@ -212,11 +212,14 @@ public class CGuildLobbyPanel{
 	#region CallBack
 	private void _OnGuildLoadComplete(JClientV2.JResponse response){
 		if(response == null){
+			CUGUIManager.Instance.HideLoading();
 			return;
 		}
 		
 		if(response.Error > 0){
+			CUGUIManager.Instance.HideLoading();
 			mParentPanel.OnClickBack(null);
+			return;
 		}
 		_OnQuerryMembers();
 	}
