@@ -1711,6 +1711,8 @@ public class CAssaultMode
         if (assaultPiece == null)
             return;
         List<Vector3> boundaryList = GetBehaviourBoundary();
+        if (boundaryList.Count < 3)
+            return;
         float leftBotPosX = assaultPiece.transform.position.x + boundaryList[0].x;
         float leftBotPosY = boundaryList[0].y;
         float leftBotPosZ = assaultPiece.transform.position.z + boundaryList[0].z;
