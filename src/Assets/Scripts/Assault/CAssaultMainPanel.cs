@@ -237,7 +237,8 @@ public class CAssaultMainPanel
 		if(isSuccessful == false)
 		{
 			CUGUIManager.Instance.HideLoading();
-			_OnAssaultMatching();
+			CDialog0ButtonPopup errorPopup = CUGUIManager.Instance.ShowPopup("Dialog0ButtonPopup") as CDialog0ButtonPopup;
+			errorPopup.SetContent(CLanguageManager.LoadKey("_main_txtErrorServer"));
 			return;
 		}
 		
@@ -394,12 +395,14 @@ public class CAssaultMainPanel
 			
 			GameObject mDefenseMap = mDefenseMaps[JUserProfile.Instance.Assault.DefenseLevel - 1];
 			GameObject nodes = CGameUtility.FindObject(mDefenseMap, "Nodes");
-			if(mDefenseNodes == null || mDefenseNodes.Length < nodes.transform.childCount)
+			if(mDefenseNodes == null || mDefenseNodes.Length != nodes.transform.childCount
+			   || (mDefenseNodes.Length > 0 && mDefenseNodes[0].transform.parent != nodes.transform))
 			{	
 				mDefenseNodes = new CUGUIButtonBasic[nodes.transform.childCount];
 				for(int i = 0; i < mDefenseNodes.Length; ++i)
 				{
 					mDefenseNodes[i] = nodes.transform.GetChild(i).GetComponent<CUGUIButtonBasic>();
+					mDefenseNodes[i].OnButtonClick.RemoveListener(OnClickViewDefenseTeam);
 					mDefenseNodes[i].OnButtonClick.AddListener(OnClickViewDefenseTeam);
 				}
 			}
