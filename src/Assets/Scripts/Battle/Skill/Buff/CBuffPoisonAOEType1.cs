@@ -98,7 +98,10 @@ public class CBuffPoisonAOEType1 : CBuffBase
         pIntervalTimer.SetCountDown(fIntervalTime);
         buffTimer.SetCountDown(float.Parse(Values["poisonaoetime"].ToString()));
 
-        goPoisonAOE = CPoolerManager.Instance.UseParticle(vTarget, strParticleAOE.Split('-')[0], int.Parse(strParticleAOE.Split('-')[1]), false);
+        if (!string.IsNullOrEmpty(strParticleAOE))
+        {
+            goPoisonAOE = CPoolerManager.Instance.UseParticle(vTarget, strParticleAOE.Split('-')[0], int.Parse(strParticleAOE.Split('-')[1]), false);
+        }
     }
 
     public override void UpgradeBuff()
@@ -114,7 +117,7 @@ public class CBuffPoisonAOEType1 : CBuffBase
 
             Vector3 vCasterPosition = Character.GetPosition();
             CGameUtility.SpawnParticleAOE(Character, vTarget, nRange, (EScanMode)nScanMode, strParticleHit);
-            CGameUtility.ApplyDamageAOE(Character, null, vCasterPosition, (EScanMode)nScanMode, nRange, nPhysicDamage, nFireDamage, nIceDamage, nLightningDamage, nPoisonDamage, nDarknessDamage, nArcaneDamage, nLightDamage, isCritical, isAccuracy, isPierceShield, isPierceResistance, EHitType.Skill, strParticleHit, string.Empty, true);
+            CGameUtility.ApplyDamageAOE(Character, null, vTarget, (EScanMode)nScanMode, nRange, nPhysicDamage, nFireDamage, nIceDamage, nLightningDamage, nPoisonDamage, nDarknessDamage, nArcaneDamage, nLightDamage, isCritical, isAccuracy, isPierceShield, isPierceResistance, EHitType.Skill, strParticleHit, string.Empty, true);
 
             pIntervalTimer.SetCountDown(fIntervalTime);
         }
