@@ -97,7 +97,10 @@ public class CBuffPoisonAOEType2 : CBuffBase
         pIntervalTimer.SetCountDown(fIntervalTime);
         buffTimer.SetCountDown(float.Parse(Values["poisonaoetime"].ToString()));
 
-        goPoisonAOE = CPoolerManager.Instance.UseParticle(Character, strParticleAOE.Split('-')[0], int.Parse(strParticleAOE.Split('-')[1]));
+        if (!string.IsNullOrEmpty(strParticleAOE))
+        {
+            goPoisonAOE = CPoolerManager.Instance.UseParticle(Character, strParticleAOE.Split('-')[0], int.Parse(strParticleAOE.Split('-')[1]));
+        }
     }
 
     public override void UpgradeBuff()
