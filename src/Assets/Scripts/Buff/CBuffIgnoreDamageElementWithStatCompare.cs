@@ -150,6 +150,7 @@ public class CBuffIgnoreDamageElementWithStatCompare : CBuffBase
             case ECompare.Greater: return valueCasterBuff > valueTargetCompare * m_fComparePercent / 100f; 
             case ECompare.LessEqual: return valueCasterBuff <= valueTargetCompare * m_fComparePercent / 100f; 
             case ECompare.GreaterEqual: return valueCasterBuff >= valueTargetCompare * m_fComparePercent / 100f; 
+            case ECompare.NotEqual: return valueCasterBuff != valueTargetCompare * m_fComparePercent / 100f; 
 
             default: return false;
         }
@@ -185,10 +186,19 @@ public class CBuffIgnoreDamageElementWithStatCompare : CBuffBase
         m_pTargetBuff.RemoveIgnoreDarknessDamageCount(m_nIgnoreDmgDarknessCount);
         m_pTargetBuff.RemoveIgnoreArcaneDamageCount(m_nIgnoreDmgArcaneCount);
         m_pTargetBuff.RemoveIgnoreLightDamageCount(m_nIgnoreDmgLightCount);
+        m_nIgnoreDmgPhysicCount = 0;
+        m_nIgnoreDmgFireCount = 0;
+        m_nIgnoreDmgIceCount = 0;
+        m_nIgnoreDmgLightningCount = 0;
+        m_nIgnoreDmgPoisonCount = 0;
+        m_nIgnoreDmgDarknessCount = 0;
+        m_nIgnoreDmgArcaneCount = 0;
+        m_nIgnoreDmgLightCount = 0;
 
         if (m_goParticle != null)
         {
             CPoolerManager.Instance.ReturnParticle(m_goParticle);
+            m_goParticle = null;
         }
     }
 }
