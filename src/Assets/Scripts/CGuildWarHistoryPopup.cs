@@ -50,6 +50,7 @@ public class CGuildWarHistoryPopup : CUGUIBase
 			CPoolerManager.Instance.ReturnUGUI (mListMiniHistory[i].gameObject);
 			mBoard.RemoveItem (mListMiniHistory[i].gameObject);
 		}
+		mListMiniHistory.Clear ();
 	}
 
 	public override void OnUpdateUGUI (float deltaTime)
@@ -89,6 +90,7 @@ public class CGuildWarHistoryPopup : CUGUIBase
 					CPoolerManager.Instance.ReturnUGUI (mListMiniHistory[i].gameObject);
 					mBoard.RemoveItem (mListMiniHistory[i].gameObject);
 				}
+				mListMiniHistory.RemoveRange (len, mListMiniHistory.Count - len);
 				mBoard.Reposition (true);
 				mBoard.MoveToStartInstance ();
 				CUGUIManager.Instance.HideLoading ();
