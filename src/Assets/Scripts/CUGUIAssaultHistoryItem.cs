@@ -111,6 +111,7 @@ public class CUGUIAssaultHistoryItem : MonoBehaviour
 					mLose.SetActive(true);
 					mRankUp.SetActive(false);
 					mRankDown.SetActive(true);
+					mRankOffset.text = tRankOffset.ToString();
 				}
 				mName.text = (mInfo.Attacker.Name.Contains(":") ? mInfo.Attacker.Name.Split(':')[1] : mInfo.Attacker.Name);
 				mLevel.text = mInfo.Attacker.AccountLevel.ToString();
