@@ -7,6 +7,7 @@ public class CCustomLineRenderer : MonoBehaviour{
     private bool isManual;
     private bool isRendering;
     private bool willStop;
+    private bool isFading;
 
 	private float distance;
 
@@ -107,6 +108,7 @@ public class CCustomLineRenderer : MonoBehaviour{
 
         isManual = false;
         willStop = false;
+        isFading = false;
 
         posRen = PositionRendering.End;
 
@@ -249,7 +251,10 @@ public class CCustomLineRenderer : MonoBehaviour{
                 {
                     lineRenderer.material.SetTextureOffset("_MainTex", new Vector2((Time.time * UVTime + initialBeamOffset) % 50, offsetValue));
                 }
-                lineRenderer.material.SetTextureScale("_MainTex", new Vector2(1f, 1f / offsetCount));
+                if (offsetCount > 0)
+                {
+                    lineRenderer.material.SetTextureScale("_MainTex", new Vector2(1f, 1f / offsetCount));
+                }
                 break;
             default:
                 break;
@@ -266,7 +271,7 @@ public class CCustomLineRenderer : MonoBehaviour{
                 lineRenderer.SetPosition(index, nodeList[i - 1]);
             }
             index = nodeList.Count;
-            lineRenderer.SetPosition(index, nodeList[nodeList.Count - 2]);
+            lineRenderer.SetPosition(index, nodeList[nodeList.Count - 1]);
         }
         else
         {
@@ -275,7 +280,7 @@ public class CCustomLineRenderer : MonoBehaviour{
             lineRenderer.SetPosition(1, endPosition);
         }
 
-        if (!isSpawn)
+        if (!isSpawn && isRendering && !isFading)
         {
             if (particleEnd.Length > 0)
             {
@@ -296,6 +301,11 @@ public class CCustomLineRenderer : MonoBehaviour{
 
     public void StopRendering(PositionRendering posren = PositionRendering.End)
     {
+        if (isFading)
+        {
+            return;
+        }
+
         CPoolerManager.Instance.ReturnParticle(goParticleEnd);
         goParticleEnd = null;
         isSpawn = false;
@@ -306,6 +316,7 @@ public class CCustomLineRenderer : MonoBehaviour{
                 CPoolerManager.Instance.ReturnLineRenderer(gameObject);
                 break;
             case StyleStop.StopFade:
+                isFading = true;
                 lineRenderer.DOColor(new Color2(color, color), new Color2(new Color(color.r, color.g, color.b, 0f), new Color(color.r, color.g, color.b, 0f)), timeFade).OnComplete(CompleteLine);
                 break;
             default:
