@@ -119,7 +119,7 @@ namespace JNetworkLayer {
                 time = JSerializeProperties.SimulateTimeDelegate();
             }
             m_Revisions.Add( new JPropertiesRevision( value, time ) );
-            if ( CurrentValue.GetHashCode() != value.GetHashCode() )
+            if ( !EqualityComparer<T>.Default.Equals( m_CurrentValue, value ) )
             {
                 TimeLastChange = time;
                 CurrentValue = value;
