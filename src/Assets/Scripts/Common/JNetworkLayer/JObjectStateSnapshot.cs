@@ -78,7 +78,7 @@ namespace JNetworkLayer
             }
             ECompareResult equal = ECompareResult.Equal;
             for ( int i = 0; i < a.m_Data.Count; i++ ) {
-                if ( a.m_Data[ i ] != b.m_Data[ i ].GetHashCode() ) {
+                if ( a.m_Data[ i ] != b.m_Data[ i ].GetObjectValue().GetHashCode() ) {
                     equal = ECompareResult.NotEqual;
                     diffStatus.Add( true );
                 }
@@ -95,7 +95,7 @@ namespace JNetworkLayer
             }
             ECompareResult equal = ECompareResult.Equal;
             for ( int i = 0; i < a.m_Data.Count; i++ ) {
-                if ( a.m_Data[ i ].GetHashCode()  !=  b.m_Data[ i ].GetHashCode() ) {
+                if ( a.m_Data[ i ].GetObjectValue().GetHashCode()  !=  b.m_Data[ i ].GetObjectValue().GetHashCode() ) {
                     equal = ECompareResult.NotEqual;
                     diffStatus.Add( true );
                 }
