@@ -240,6 +240,9 @@ public class JCharacter {
         mGrade = grade;
         mLevel = level;
         mExp = 0;
+        for (int i = 0; i < mItemStars.Length; i++) {
+            mItemStars[i] = -1;
+        }
     }
 
     public Dictionary<string, float> GetItemBonus() {
@@ -474,6 +477,7 @@ public class JCharacter {
             mLevelInfo = CDataManager.Instance.GetCharacterLevelInfo(mLevel);
         }
         if (oldLevel != mLevel) {
+            mIsShouldUpdatePower = true;
             UpdatePower();
         }
         else if (oldExp == mExp) {
@@ -608,6 +612,7 @@ public class JCharacter {
         mJsonData["Level"] = mLevel;
         mJsonData["Exp"] = mExp;
         mJsonData["Power"] = mPower;
+        mJsonData["Quality"] = mQuality;
         mJsonData["Star"] = mStar;
         mJsonData["Grade"] = mGrade;
         
