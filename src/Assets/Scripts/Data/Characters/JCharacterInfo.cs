@@ -163,7 +163,7 @@ public class JCharacterInfo {
     }
 
     public string[] GetGradeItemIDs(int level) {
-        if (level < 0 || level > mListGradeItems.Count) {
+        if (level < 1 || level > mListGradeItems.Count) {
             return new String[0];
         }
         return mListGradeItems[level - 1]; 
