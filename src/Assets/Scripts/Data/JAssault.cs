@@ -279,8 +279,9 @@ public class JAssault
             mJsonData = new Dictionary<string, object>();
         mJsonData.Clear();
         mJsonData["CurrentArenaID"] = mCurrentArenaID ?? string.Empty;
+        mJsonData["LeagueID"] = mLeagueID;
         mJsonData["Rank"] = mRank;
-        mJsonData["NextTime"] = mLeagueEndTime;
+        mJsonData["LeagueEndTime"] = mLeagueEndTime;
         mJsonData["DefenseLevel"] = mDefenseLevel;
         mJsonData["NumPhoenixDown"] = mNumPhoenixDown;
         mJsonData["NumHealthPotion"] = mNumHealthPotion;
