@@ -237,7 +237,7 @@ public class CShopChangeCurrencyPopup : CUGUIBase
 		}
 		else if (countBuy >= mCountVIP)
 		{
-			mShopItems = mShopPackInfo.ListItems[mCountVIP - 1];
+			mShopItems = mShopPackInfo.ListItems[Math.Min(mCountVIP, mShopPackInfo.ListItems.Count) - 1];
 		}
 		
 		if (mShopItems != null)
