@@ -156,6 +156,7 @@ public class CInventoryUseExpPopup : CUGUIBase
         onlineAction.Action = EOnlineAction.UserUseEXPPotion;
         onlineAction.Data["data"] = JCore.MiniJSON.Json.Serialize(mActionCache);
         JAccount.Instance.AddOnlineAction(onlineAction);
+        mActionCache.Clear();
         JAccount.Instance.FlushAction(_SaveProfileComplete);
         CUGUIManager.Instance.ShowPopupOnTop("LoadingPopup", string.Empty);
     }
