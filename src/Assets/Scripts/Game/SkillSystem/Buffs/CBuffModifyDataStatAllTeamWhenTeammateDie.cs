@@ -32,6 +32,7 @@ public class CBuffModifyDataStatAllTeamWhenTeammateDie : CBuffBase
         tmpModifyValue = 0;
         for (int i = 0; i < CEntityManager.Instance.OwnerCharacters.Count; i++)
         {
+            CEntityManager.Instance.OwnerCharacters[i].OnKilled -= new System.Action<CEntity>(OnKilled);
             CEntityManager.Instance.OwnerCharacters[i].OnKilled += new System.Action<CEntity>(OnKilled);
             modifier[i] = CEntityManager.Instance.OwnerCharacters[i].GetPropertyModifier(dataField.ToString());
             if(modifier[i] != null)
@@ -39,6 +40,7 @@ public class CBuffModifyDataStatAllTeamWhenTeammateDie : CBuffBase
                 modifier[i].SetValue(tmpModifyValue);
             }            
         }
+        Character.OnPassPiece -= new System.Action(OnPassPiece);
         Character.OnPassPiece += new System.Action(OnPassPiece);
     }
 
@@ -86,8 +88,10 @@ public class CBuffModifyDataStatAllTeamWhenTeammateDie : CBuffBase
     public override void StopBuff()
     {
         StopParticle();
+        Character.OnPassPiece -= new System.Action(OnPassPiece);
         for (int i = 0; i < CEntityManager.Instance.OwnerCharacters.Count;i++)
         {
+            CEntityManager.Instance.OwnerCharacters[i].OnKilled -= new System.Action<CEntity>(OnKilled);
             if (modifier[i] != null)
             {
                 modifier[i].SetValue(0);
