@@ -58,8 +58,7 @@ public class CBuffModifyDataStatIncreaseByTime : CBuffBase
         {
             if(tmpCount < count)
             {
-                modifyValue += modifyValue;
-                modifier.SetValue(modifyValue);
+                modifier.SetValue(modifyValue * (tmpCount + 2));
                 tmpCount++;                
             }
             timerInterval.SetCountDown(timeInterval);
