@@ -204,7 +204,7 @@ public class CShopMainPanel
 
     public void OnEnter(string catalog)
     {
-        Refresh(Catalog);
+        Refresh(catalog);
     }
 
     private void OnRefreshButtonClick(PointerEventData arg0)
