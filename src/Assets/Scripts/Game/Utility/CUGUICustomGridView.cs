@@ -14,6 +14,10 @@ public class CUGUICustomGridView : MonoBehaviour
 	{
 		m_lsItemGameObject = new List<GameObject>();
 		m_lsItemRect = new List<RectTransform>();
+	}
+
+	private void Awake()
+	{
 		m_pGridLayoutGroup = gameObject.GetComponent<GridLayoutGroup>();
 		m_pGridView = gameObject.GetComponent<RectTransform>();
 	}
@@ -198,6 +202,7 @@ public class CUGUICustomGridView : MonoBehaviour
 			fGridLayoutGroupHeight -= m_pGridLayoutGroup.padding.horizontal;
 			fGridLayoutGroupHeight += m_pGridLayoutGroup.spacing.x;
 			fGridLayoutGroupHeight /= Mathf.Max(1, ( m_pGridLayoutGroup.cellSize.x + m_pGridLayoutGroup.spacing.x ));
+			fGridLayoutGroupHeight = Mathf.Max(1, Mathf.FloorToInt(fGridLayoutGroupHeight));
 			fGridLayoutGroupHeight = nColumnCount / fGridLayoutGroupHeight;
 			fGridLayoutGroupHeight = Mathf.CeilToInt(fGridLayoutGroupHeight);
 
