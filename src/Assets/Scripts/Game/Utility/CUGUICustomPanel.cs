@@ -20,6 +20,10 @@ public class CUGUICustomPanel : MonoBehaviour
 
         m_lsFixedItemGameObject = new List<GameObject>();
         m_lsFixedItemRect = new List<RectTransform>();
+	}
+
+	private void Awake()
+	{
         m_pPanelView = gameObject.GetComponent<RectTransform>();
 	}
 
