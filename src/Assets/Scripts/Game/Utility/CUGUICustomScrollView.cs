@@ -36,6 +36,10 @@ public class CUGUICustomScrollView : MonoBehaviour
         m_lsItemRect = new List<RectTransform>();
 
         m_lsGridLayoutGroup = new List<GridLayoutGroup>();
+    }
+
+    void Awake()
+    {
 		
 		m_pScrollRect = gameObject.GetComponent<ScrollRect>();
         m_pSrollView = gameObject.GetComponent<RectTransform>();
@@ -96,6 +100,8 @@ public class CUGUICustomScrollView : MonoBehaviour
 		if(m_pRectTMP == null)
 			return;
 
+        if (m_pContent == null)
+            Awake();
         item.transform.SetParent(m_pContent.transform, false);
 
 		m_lsItemGameObject.Add(item);
@@ -120,6 +126,8 @@ public class CUGUICustomScrollView : MonoBehaviour
         if (m_pRectTMP == null)
             return;
 
+        if (m_pContent == null)
+            Awake();
         item.transform.SetParent(m_pContent.transform, false);
         item.transform.SetAsFirstSibling();
 
@@ -145,6 +153,8 @@ public class CUGUICustomScrollView : MonoBehaviour
         if (m_pRectTMP == null)
             return;
 
+        if (m_pContent == null)
+            Awake();
         item.transform.SetParent(m_pContent.transform, false);
         item.transform.SetAsLastSibling();
 
