@@ -119,7 +119,7 @@ public class JCrusadeReward{
         if (data.ContainsKey("ListItemID"))
         {
             mListItemID.Clear();
-            mListItemID.AddRange(data["ListItemID"].ToString().Split(new char[] { '|' }));
+            mListItemID.AddRange(data["ListItemID"].ToString().Split(new char[] { '|' }, System.StringSplitOptions.RemoveEmptyEntries));
             _ParseItemInfo();
         }
     }
