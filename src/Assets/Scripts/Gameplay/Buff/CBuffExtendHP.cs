@@ -73,7 +73,7 @@ public class CBuffExtendHP : CBuffBase {
         if (modifier!=null)
         {
             int vv = 0;
-            vv = (int)(m_pTarget.GetHealth() - m_fExtendHP);
+            vv = m_pTarget.GetHealth() > 0 ? Mathf.Max(1, (int)(m_pTarget.GetHealth() - m_fExtendHP)) : 0;
             m_pTarget.SetHealth(vv);
 
             modifier.SetValue(0);
