@@ -58,7 +58,7 @@ public class CBuffHealHPEachTimeBeBeatenByPercentDamage  : CBuffBase
             m_fBuffTime = float.Parse( Values[ "BuffTime" ].ToString() );
              
             sKey = "HealPercent";
-            m_fHealPercent = ushort.Parse( Values[ "HealPercent" ].ToString() );
+            m_fHealPercent = float.Parse( Values[ "HealPercent" ].ToString() ) / 100f;
 
             sKey = "IsTriggerDamageAracene";
             m_nIsTriggerDamageAracene = ushort.Parse(Values[sKey].ToString());
