@@ -100,7 +100,12 @@ public class CInventoryMainPanel
         else if (m_pItemCollection[catalog] == null)
             m_pItemCollection[catalog] = new CCatalog<CItemSmall>();
         else if( catalog == MOBA.EItemType.gem || catalog == MOBA.EItemType.tablet )
+        {
+            m_crvItem.RemoveAllItem();
+            for (int index = 0; index < m_pItemCollection[catalog].Count; ++index)
+                CPoolerManager.Instance.Return(m_pItemCollection[catalog][index].Root);
             m_pItemCollection[catalog].Clear();
+        }
         else return;
 
         GameObject goTrans = null;
@@ -255,6 +260,9 @@ public class CInventoryMainPanel
     public void OnItemsChange()
     {
         if (m_pItemCollection == null)
+            return;
+
+        if (m_pSelectedItem == null || m_pSelectedItem.Info == null)
             return;
 
         RefreshGridView(m_pSelectedItem.Info.Type);
