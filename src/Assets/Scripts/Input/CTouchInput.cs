@@ -1017,6 +1017,7 @@ public class CTouchInput
 
         UpdateReadyCharacterIndicator();
         UpdateSelectedMainCharIndicator();
+        UpdateDirectionalLine();
         UpdateDirectionalCircle(dt);
         UpdateMarkerStatus(dt);
         UpdateUserForecastAttackIndicator();
