@@ -101,7 +101,7 @@ namespace JNetworkLayer
 		{
 			foreach( var con in m_Server.m_connections )
 			{
-				if ( con.Tag.ToString() == udid )
+				if ( con.Tag != null && con.Tag.ToString() == udid )
 					return con;
 			}
 			return null;
