@@ -82,7 +82,7 @@ namespace JNetworkLayer
 				return;
 
 			var recData = m_Data[ m_DataIndex ];
-			if ( recData.SimulateTime < curSimulateTime )
+			while ( !IsReplayEnd() && m_Data[ m_DataIndex ].SimulateTime < curSimulateTime )
 			{
 				_ProcessReplay( m_Data[ m_DataIndex++ ] );
 				JCore.JLog.Log( 2, "[NetworkReplayCompoment] Msg At" + m_DataIndex );
