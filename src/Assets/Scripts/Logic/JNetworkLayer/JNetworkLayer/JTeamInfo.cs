@@ -31,6 +31,7 @@ namespace JNetworkLayer
 			m_Data.Add( usr );
 			List< string > userIDs = GetTeamInfo( "_usrs" ) as List<string>;
 			userIDs.Add( usr.m_ID );
+			m_ChangedKeys.Add( "_usrs" );
 		}
 
 
@@ -42,6 +43,7 @@ namespace JNetworkLayer
 			m_Data.Remove( usr );
 			List< string > userIDs = GetTeamInfo( "_usrs" ) as List<string>;
 			userIDs.Remove( usr.m_ID );
+			m_ChangedKeys.Add( "_usrs" );
 		}
 
 		public void Clear()
