@@ -105,7 +105,8 @@ namespace JNetworkLayer
 		{
 			m_TemporaryList.Clear();
 			m_TemporaryList[ "_id" ] = m_PlayerInfo[ "_id" ];
-			m_TemporaryList[ "cre" ] = m_PlayerInfo[ "cre" ];
+			if ( m_PlayerInfo.ContainsKey( "cre" ) )
+				m_TemporaryList[ "cre" ] = m_PlayerInfo[ "cre" ];
 			
 			foreach(  var key in m_ChangedKeys )
 			{
