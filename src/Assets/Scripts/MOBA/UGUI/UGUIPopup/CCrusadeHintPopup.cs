@@ -23,6 +23,8 @@ public class CCrusadeHintPopup : CUGUIBase
 	
 	private int				mCountHeroLoaded;
 
+	private int				mCountHeroShown;
+
 	private List<CUGUIButtonCharacter>	mListHero = new List<CUGUIButtonCharacter>();
 
 	public CCrusadeHintPopup( int id, string name, CUGUIManager.UGUIState state ) : base( id, name, state, string.Empty ) {}
@@ -76,6 +78,7 @@ public class CCrusadeHintPopup : CUGUIBase
 		_LoadHints();
 
 		mCountHeroLoaded = 1;
+		mCountHeroShown = 0;
 		CUGUIManager.Instance.IsShowLoading();
 	}
 
@@ -116,14 +119,14 @@ public class CCrusadeHintPopup : CUGUIBase
 					infoHero = CDataManager.Instance.GetCharacterInfo( mPackInfo.ListSuggestedHero[index] );
 					if( infoHero != null )
 					{
-						if( index >= mListHero.Count )
+						if( mCountHeroShown >= mListHero.Count )
 						{
 							GameObject clone = CPoolerManager.Instance.UseUGUI( "SampleHeroV2" );
 							mBoard.AddItem( clone );
 							mListHero.Add( clone.GetComponent<CUGUIButtonCharacter>() );
 						}
 
-						CUGUIButtonCharacter hero = mListHero[index];
+						CUGUIButtonCharacter hero = mListHero[mCountHeroShown++];
 						hero.Init( false );
 
 						jhero = JUserProfile.Instance.GetCharacter( infoHero._ID );
@@ -151,7 +154,7 @@ public class CCrusadeHintPopup : CUGUIBase
 			{
 				mCountHeroLoaded = 0;
 
-				for( int i = count; i < mListHero.Count; ++i )
+				for( int i = mCountHeroShown; i < mListHero.Count; ++i )
 				{
 					CPoolerManager.Instance.ReturnUGUI( mListHero[i].gameObject );
 					mBoard.RemoveItem( mListHero[i].gameObject );
