@@ -275,6 +275,7 @@ public class CBuffBirdySpawning : CBuffBase
 	public override void StopBuff()
 	{
 		m_pTarget.OnIntoEndPiece -= Reset;
+		Reset();
 		if (m_pSoundStart != null)
 		{
 			m_pSoundStart.Stop();
