@@ -350,14 +350,14 @@ public class CTeamSelection3DPanel : CUGUIBase
 		{
 			if (m_lsButtonCharacter[i].IsSelected == false)
 			{
-				if (m_ModelCollection[m_lsButtonCharacter[i]] != null)
+				if (m_ModelCollection.ContainsKey(m_lsButtonCharacter[i]) && m_ModelCollection[m_lsButtonCharacter[i]] != null)
 				{
 					m_ModelCollection[m_lsButtonCharacter[i]].SetActive(false);
 				}
 			}
 			else
 			{
-				if (m_ModelCollection[m_lsButtonCharacter[i]] != null)
+				if (m_ModelCollection.ContainsKey(m_lsButtonCharacter[i]) && m_ModelCollection[m_lsButtonCharacter[i]] != null)
 				{
 					model = m_ModelCollection[m_lsButtonCharacter[i]];
 					btnSlot = m_lsButtonSlot[slotIndex++];
