@@ -34,6 +34,8 @@ namespace Game.Tests
 			recorder.OnCreateEntity(hero, 1, "h001", string.Empty, 0, "h001", false, "{\"s\":1,\"lv\":3,\"star\":1}");
 			recorder.OnCreateEntity(boss, 1, "m001", string.Empty, 1, "m001", true, "{\"s\":1.5,\"lv\":5,\"star\":2}");
 			recorder.OnMatchStart();
+			// CMatchManager's start delay: a second before it ticks the controllers and the recorder
+			PlayerLoop.RunFrame(1f);
 			for (int step = 1; step <= 4; step++)
 			{
 				hero.SetPosition(new Vector3(step, 0f, 0f));

@@ -247,6 +247,8 @@ public class CMatchManager : MonoBehaviour
 			return mCrusadeMode.State == EMatchState.Ending;
 		if( mArenaMode != null )
 			return mArenaMode.State == EMatchState.Ending;
+		if( mGuildWarMode != null )
+			return mGuildWarMode.State == EMatchState.Ending;
 
 		return mCampaignMode.State == EMatchState.Ending;
 	}
@@ -296,9 +298,9 @@ public class CMatchManager : MonoBehaviour
 
 			if( false == mStartDelayTimer.IsDone() )
 			{
-				mStartDelayTimer = null;
 				return;
 			}
+			mStartDelayTimer = null;
 		}
 		
 		bool updateController = false;
@@ -387,7 +389,7 @@ public class CMatchManager : MonoBehaviour
 			if ( nShakeIntensity <= 0 )
 			{
 				vOriginalPosOfCamera = mRealCamera.localPosition;
-				qOriginalRotOfCamera = mRealCamera.localRotation;
+				mRealCamera.localRotation = qOriginalRotOfCamera;
 			}else{
 				mRealCamera.localRotation = new Quaternion(qOriginalRotOfCamera.x + (UnityEngine.Random.Range(-nShakeIntensity,nShakeIntensity) * .0005f),
 														qOriginalRotOfCamera.y + (UnityEngine.Random.Range(-nShakeIntensity,nShakeIntensity) * .0005f),
