@@ -350,6 +350,7 @@ public class PathFindSystem : MonoBehaviour
         // Nếu trong tập hợp đang checking node vẫn còn các node thì return true tiếp tục tìm kiếm.
         if (m_NodesChecking.Count > 0)
             return true;
+        m_PathRequestPool.Return(m_PathRequestTMP);
         throw new Exception("[PathFindingSystem] FindWay. Can't get path result.");
     }
 
@@ -393,8 +394,8 @@ public class PathFindSystem : MonoBehaviour
         if (m_Grid.GetLength(1) == 0)
             return null;
 
-        int nZIndex = Mathf.RoundToInt((position.z + m_nMaxHeight) / m_nNodeSize);
-        int nXIndex = Mathf.RoundToInt((position.x + m_nMaxWidth) / m_nNodeSize);
+        int nZIndex = Mathf.RoundToInt((position.z - m_nMinHeight) / m_nNodeSize);
+        int nXIndex = Mathf.RoundToInt((position.x - m_nMinWidth) / m_nNodeSize);
         nZIndex = Mathf.Clamp(nZIndex, 0, m_nGridWidth - 1);
         nXIndex = Mathf.Clamp(nXIndex, 0, m_nGridHeight - 1);
 
@@ -740,6 +741,7 @@ public class PathFindSystem : MonoBehaviour
     {
         int result = int.MaxValue;
         float floatResult = 0;
+        float fFractionDivisor = 1.0f;
         int c = 0;
         byte m_State = 0;
         int sign = 1;
@@ -780,11 +782,13 @@ public class PathFindSystem : MonoBehaviour
                 // Kiểm tra kết thúc số sau dấu chấm.
                 case 2:
                     if (c >= '0' && c <= '9')
+                    {
                         floatResult = floatResult * 10.0f + (float)(c - '0');
+                        fFractionDivisor *= 10.0f;
+                    }
                     else
                     {
-                        while (floatResult >= 1.0f)
-                            floatResult /= 10.0f;
+                        floatResult /= fFractionDivisor;
                         bReadingEnd = true;
                     }
                     break;
