@@ -93,7 +93,7 @@ public class CUGUIGuildMission : MonoBehaviour
             }
 
             // Cap nhat qua
-            int realRewardCount = mTaskInfo.Reward.Count;
+            int realRewardCount = mTaskInfo.Reward.Count + (mTaskInfo.GuildPoint > 0 ? 1 : 0);
             if (realRewardCount > mRewards.Length) {
                 realRewardCount = mRewards.Length;
             }
