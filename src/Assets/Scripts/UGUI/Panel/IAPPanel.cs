@@ -154,6 +154,7 @@ public class CIAPPanel : CUGUIBase
     public override void OnExit()
     {
         back.OnButtonClick.RemoveAllListeners();
+        shopbtn.OnButtonClick.RemoveAllListeners();
         for ( int i = 0 ; i < scroll.Count ; i++ )
         {
             if ( scroll.GetListItems()[i].GetComponent<CIAPPack_One>() != null )
