@@ -131,6 +131,8 @@ public class CMailDetailPopup : CUGUIBase
 	void _OnFlushActionCallback(bool result)
 	{
 		CUGUIManager.Instance.HideLoading ();
+		if (!result)
+			return;
 		HidePopup ();
 
 		CRewardPopup popup = CUGUIManager.Instance.ShowPopup ("RewardPopup", string.Empty) as CRewardPopup;
@@ -201,7 +203,7 @@ public class CMailDetailPopup : CUGUIBase
 		txtSender.text = string.Format(@"- {0} -", mMsgData.SenderName);
 
 		extraDataGift.Clear ();
-		extraDataGift = mMsgData.ExtraData;
+		extraDataGift = new Dictionary<string, object> (mMsgData.ExtraData);
 		foreach (KeyValuePair<string, object> kvp in mMsgData.ExtraData) 
 		{
 			string key = kvp.Key;
