@@ -166,6 +166,12 @@ namespace JClientV2
             }
             
             List<object> json = Json.Deserialize(data) as List<object>; 
+            if (json == null)
+            {
+                CheckResponseCallbackFailed();
+                m_CheckingRequest.Clear();
+                return;
+            }
             if (json != null)
             {
                 for (int i = 0; i < json.Count; ++i)
