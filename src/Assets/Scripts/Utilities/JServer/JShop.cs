@@ -113,11 +113,16 @@ namespace JClientV2
                 LoadShopData(m_ShopData);
                 return;
             }
-            m_ShopData = Json.Deserialize(data) as Dictionary<string, object>;
-            if (m_ShopData != null)
+            Dictionary<string, object> shopData = Json.Deserialize(data) as Dictionary<string, object>;
+            if (shopData != null)
             {
+                m_ShopData = shopData;
                 SaveCacheData(data);
                 LoadShopData(m_ShopData);
+            }
+            else
+            {
+                m_ProcessingState = JShopState.ErrorWhileParseRefreshingData;
             }
         }
         void SaveCacheData(string data)
