@@ -70,7 +70,6 @@ namespace JClientV2
                 InitConfig();
                 return;
             }
-            configData.Clear();
             m_AuthDatabase = configData;
 
         }
