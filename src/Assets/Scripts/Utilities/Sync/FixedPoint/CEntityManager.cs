@@ -165,7 +165,7 @@ public class CEntityManager
         mListEnemyPet.Clear();
         mListAllyByPiece.Clear();
         mListEnemyByPiece.Clear();
-        mLookupTable = null;
+        mLookupTable = new CEntity[LOOKUPTABLE_SIZE];
     }
 
     public static void DestroyInstance()
