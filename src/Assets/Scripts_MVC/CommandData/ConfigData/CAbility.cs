@@ -142,6 +142,8 @@ public class CAbility
 		// Get skill config
 		Dictionary<string, object> skill = null;
 		skill = this.GetSkillConfig(m_nAbilityID, m_nAbilityLevel);
+		if( skill == null )
+			return;
 
 		foreach( KeyValuePair<string, object> pair in skill )
 		{
