@@ -245,6 +245,7 @@ public class CAssaultPanel : CUGUIBase
         }
 
         OnVisible();
+        mIsLoadingMatchData = false;
     }
 
     public void OnClickBack(UnityEngine.EventSystems.PointerEventData arg0)
