@@ -66,14 +66,15 @@ public class JItem
 	}
 	public void Remove(int quantity, System.Action<bool> callback)
 	{
-		if( mQuantity - quantity >= 0 )
+		bool removed = mQuantity - quantity >= 0;
+		if( removed )
 		{
 			mQuantity -= quantity;
 		}
 
 		if( callback != null )
 		{
-			callback(false);
+			callback(removed);
 		}
 	}
 
