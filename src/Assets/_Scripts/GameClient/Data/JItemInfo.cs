@@ -146,7 +146,7 @@ public class JItemInfo
 	{
 		if( star < 0 || star >= mListAttributesStar.Count )
 		{
-			return mListAttributesStar[0];
+			return Attributes;
 		}
 		if( star == 0 )
 		{
