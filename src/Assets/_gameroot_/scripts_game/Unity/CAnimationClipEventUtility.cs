@@ -35,10 +35,10 @@ public static class CAnimationClipEventUtility
                     Dictionary<string, object> levelParam = (Dictionary<string, object>)level;
                     AnimationEvent animationEvent = new AnimationEvent();
                     animationEvent.functionName = (string)levelParam["Function"];
-                    animationEvent.time = float.Parse((string)levelParam["Time"]);
+                    animationEvent.time = float.Parse((string)levelParam["Time"], System.Globalization.CultureInfo.InvariantCulture);
                     if (levelParam.ContainsKey("Float"))
                     {
-                        animationEvent.floatParameter = float.Parse((string)levelParam["Float"]);
+                        animationEvent.floatParameter = float.Parse((string)levelParam["Float"], System.Globalization.CultureInfo.InvariantCulture);
                     }
                     if (levelParam.ContainsKey("Int"))
                     {
