@@ -80,6 +80,7 @@ public class CAssaultVictoryPopup : CUGUIBase {
             mDecorTitle.sprite = CUGUIAssetManager.LoadAtlas_General2("Result_chienthang");
         }
         ParentPanel.SetActive(true);
+        this.mQuit.OnButtonClick.RemoveAllListeners();
         this.mQuit.OnButtonClick.AddListener(OnClickQuit);
         if (mDataEnemyName != null)
         {
