@@ -299,6 +299,7 @@ public class CNodeInfoPanel : CUGUIBase {
         mInfoViewLeftBtn.OnButtonClick.RemoveAllListeners();
         mCampaignNormalBtn.OnButtonClick.RemoveAllListeners();
         mReset.OnButtonClick.RemoveAllListeners();
+        mCharPartyChange.OnButtonClick.RemoveAllListeners();
         mCampaignNormalBtn.OnButtonClick.RemoveAllListeners();
         // RemoveListenner elite btn for tab
         for (var i = 0; i < mNumOfEliteTab; i++) {
@@ -702,6 +703,10 @@ public class CNodeInfoPanel : CUGUIBase {
     }
 
     void _OnSaveProfileComplete(bool isSucces) {
+        if (!isSucces) {
+            CUGUIManager.Instance.HideLoading();
+            return;
+        }
         _OnCampaignRaidComplete();
     }
 
@@ -732,7 +737,7 @@ public class CNodeInfoPanel : CUGUIBase {
         List<string> resultList = new List<string>();
         string[] result = CUserCache.GetCampaignTeamParty(m_LastTeamPartyIndex);
         for (int i = 0; i < result.Length; ++i) {
-            if (result[i][0] == 'h') {
+            if (result[i].Length > 0 && result[i][0] == 'h') {
                 resultList.Add(result[i]);
             }
         }
@@ -743,7 +748,7 @@ public class CNodeInfoPanel : CUGUIBase {
         List<string> resultList = new List<string>();
         string[] result = CUserCache.GetCampaignTeamParty(m_LastTeamPartyIndex);
         for (int i = 0; i < result.Length; ++i) {
-            if (!(result[i][0] == 'h')) {
+            if (result[i].Length > 0 && !(result[i][0] == 'h')) {
                 resultList.Add(result[i]);
             }
         }
