@@ -534,7 +534,7 @@ public class CMultiMode
 	
 	bool LoadUGUI()
 	{
-		m_lstPreloadItem.AddRange(CDataManager.Instance.GetPreloadUGUI().ToArray());
+		CPoolerManager.Instance.PreloadTexts(CDataManager.Instance.GetPreloadUGUI());
 		return true;
 	}
 	
@@ -639,7 +639,7 @@ public class CMultiMode
 				m_eLoadingStep = MOBA.EMatchLoading.Particle;
 			break;
 		case MOBA.EMatchLoading.Particle:
-			if ( LoadProjectiles() == true )
+			if ( LoadParticles() == true )
 				m_eLoadingStep = MOBA.EMatchLoading.Audio;
 			break;
 		case MOBA.EMatchLoading.Audio:
@@ -799,7 +799,7 @@ public class CMultiMode
 		MOBA.ETeam loseTeam = ETeam.TeamB;
 		int nCountHeroTeamL = CEntityManager.Instance.CountActiveCharacterByTeam(MOBA.ETeam.TeamA);
 		int nCountHeroTeamR = CEntityManager.Instance.CountActiveCharacterByTeam(MOBA.ETeam.TeamB);
-		if (nCountHeroTeamL * nCountHeroTeamR != 0)
+		if (nCountHeroTeamL * nCountHeroTeamR != 0 && _CheckEndTime(curTime) == false)
 			return;
 		if (nCountHeroTeamL <= 0)
 		{
