@@ -756,7 +756,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] ApplyDamage(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". " 
-                + exceptionApplyDamage + ": " + data[exceptionApplyDamage]);
+                + exceptionApplyDamage + ": " + (data.ContainsKey(exceptionApplyDamage) ? data[exceptionApplyDamage] : string.Empty));
         }
     }
 
@@ -2358,7 +2358,8 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         m_lsTriggerEntity.Clear();
 
         m_pTriggerTimer.Update(dt);
-        if (m_pTriggerTimer.IsJustDone())
+        bool _is_scanned = m_pTriggerTimer.IsJustDone();
+        if (_is_scanned)
         {
             CGameUtility.FindTargetAOE(m_pSkill, m_lsTriggerEntity, null, m_pSkill.GetPosition(),
                                             MOBA.EScanMode.AoeArea, m_fSkillSize, 0);
@@ -2381,14 +2382,17 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
                 m_lsTriggerEnterExitBuffer.Add(m_lsTriggerEntity[i].UDID);
             }
         }
-        for (int i = 0; i < m_lsTriggerEntity.Count; i++)
+        for (int i = m_lsTriggerEnterExitBuffer.Count - 1; _is_scanned && i >= 0; i--)
         {
-            if (m_lsTriggerEntity[i].UnityGameObject.activeSelf
-                && !m_lsTriggerEnterExitBuffer.Contains(m_lsTriggerEntity[i].UDID)
-                && m_lsTriggerEntity[i].Type == MOBA.EEntityType.Character)
+            ushort _udid = m_lsTriggerEnterExitBuffer[i];
+            if (!m_lsTriggerEntity.Exists(e => e.UDID == _udid && e.UnityGameObject.activeSelf))
             {
-                AddSkillTrigger(MOBA.ESkillEntry.OnTriggerExit, m_lsTriggerEntity[i]);
-                m_lsTriggerEnterExitBuffer.Remove(m_lsTriggerEntity[i].UDID);
+                CEntity _exit_entity = CEntityManager.Instance.FindEntityByUDID(_udid);
+                if (_exit_entity != null)
+                {
+                    AddSkillTrigger(MOBA.ESkillEntry.OnTriggerExit, _exit_entity);
+                }
+                m_lsTriggerEnterExitBuffer.RemoveAt(i);
             }
         }
     }
@@ -2400,6 +2404,10 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
             case MOBA.ESkillControllerState.Begin:
                 {
                     RefreshData();
+                    if (m_eState == MOBA.ESkillControllerState.End)
+                    {
+                        break;
+                    }
                     SkillPosition = m_pOwner.GetPosition();
                     GetEntity().SetTeam(m_pOwner.Team);
                     SetState(MOBA.ESkillControllerState.Activate);
@@ -2664,9 +2672,9 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         m_StateFunction["FuncApplyBuffAOEWithPlus"] = ApplyBuffAOEWithPlus;
         m_StateFunction["FuncApplyBuffAOEWithStraight"] = ApplyBuffAOEWithStraight;
         m_StateFunction["FuncAddBuff"] = FuncAddBuff;
-        m_StateFunction["FuncStatistical"] = ApplyBuff;
-        m_StateFunction["FuncSuicide"] = ApplyBuff;
-        m_StateFunction["FuncSetAnim"] = ApplyBuff;
+        m_StateFunction["FuncStatistical"] = Statistical;
+        m_StateFunction["FuncSuicide"] = Suicide;
+        m_StateFunction["FuncSetAnim"] = SetAnim;
         m_StateFunction["FuncAddBuffPoison"] = FuncAddBuff;
         m_StateFunction["FuncAddBuffPoisonAOE"] = FuncAddBuff;
         m_StateFunction["FuncAddBuffPoisonAOEType1"] = FuncAddBuff;
@@ -3092,9 +3100,10 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
             offset.y = temp_pos.y;
             offset.x = temp_pos.z;
             offset.z = -temp_pos.x;
+            offset += m_pTarget.GetPosition();
             offset = PathFindSystem.Instance.GetClosestNode(offset, true, -1).Position;
 
-            CProjectile projectile = CPoolerProjectile.Instance.SpawnProjectile(_idprojectile, m_pOwner.UDID, m_pTarget.GetPosition() + offset,
+            CProjectile projectile = CPoolerProjectile.Instance.SpawnProjectile(_idprojectile, m_pOwner.UDID, offset,
                 0, 0, 0, 0, 0, 0, 0, 0, MOBA.EHitType.Normal);
             if (m_lsSubProjectile == null)
             {
