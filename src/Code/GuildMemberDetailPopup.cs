@@ -300,7 +300,7 @@ public class CGuildMemberDetailPopup : CUGUIBase
 		mGuildPointToday.text = (memberHistory == null ? 0 : memberHistory.GuildPoint) + "/" + CDataManager.Instance.GuildInfo.Base.MemberMaxPointPerDay;
 		JGuild.MemberHistory pastAllHistory;
 		int totalpast3day = 0;
-		if(memberHistory != null)
+		if(memberInfo != null)
 		{
 			for(int i = 1; i <= 3; i++)
 			{
