@@ -107,8 +107,10 @@ public class JArenaOpponentInfo
         {
             dataUser = (Dictionary<string, object>)data["target"];
         }
-
-        dataUser = (Dictionary<string, object>)data["Arena"];
+        else
+        {
+            dataUser = (Dictionary<string, object>)data["Arena"];
+        }
 
         mArena = new JArena();
         mArena.LoadJSON(dataUser);
