@@ -1024,6 +1024,7 @@ public class JUserProfile
                 {
                     ConvertVersion1_2(data);
                     ConvertVersion2_3(data);
+                    ConvertVersion3_4(data);
                     isNeedReUpload = true;
                 }
                 else if (mVersion == 2)
