@@ -190,7 +190,8 @@ public class CAssaultEnemyInfoPanel
             }
 
             GameObject map = mDefenseMaps[mEnemyInfo.Assault.DefenseLevel - 1];
-            if (mDefenseNodes == null || mDefenseNodes.Length != mEnemyInfo.Assault.ListDefenseNode.Count)
+            if (mDefenseNodes == null || mDefenseNodes.Length != mEnemyInfo.Assault.ListDefenseNode.Count
+                || (mDefenseNodes.Length > 0 && !mDefenseNodes[0].transform.IsChildOf(map.transform)))
             {
                 GameObject nodes = CGameUtility.FindObject(map, "Nodes");
                 mDefenseNodes = new CUGUIButton[nodes.transform.childCount];
