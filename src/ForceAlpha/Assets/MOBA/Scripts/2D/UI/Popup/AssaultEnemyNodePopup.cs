@@ -164,7 +164,7 @@ public class CAssaultEnemyNodePopup : CUGUIBase
     {
 		OnClickClose(null);
 
-        if ((JUserProfile.Instance.Assault.CurrentArenaID != string.Empty && mData != null) || mData.IsDestroyed == false)
+        if (JUserProfile.Instance.Assault.CurrentArenaID != string.Empty && mData != null && mData.IsDestroyed == false)
         {
             CUserCache.SetGameAction(MOBA.EGameAction.SetCurrentTeam);
             CUserCache.SetAssaultCurrentTargetNode(mData._Node);
