@@ -639,7 +639,7 @@ public class CCharacter : CGameCharacter {
                             if (IsParticleGameobjectExists(id, idProfile))
                             {
                                 GetParticleGameobject(id, idProfile).GetComponent<CPoolerObjectParticle>().AddCount();
-                                return;
+                                break;
                             }
 
                             GameObject go = CPoolerManager.Instance.UseParticle(this, id.ToString(), idProfile);
@@ -1716,6 +1716,7 @@ public class CCharacter : CGameCharacter {
 
     public override void SetIAS(float IAS)
     {
+        m_fIAS.SetValue(IAS);
         if (m_fIAS.CurrentValue > 400f)
         {
             m_fIAS.SetValue(400f);
@@ -2679,7 +2680,7 @@ public class CCharacter : CGameCharacter {
         if (index < 0)
             return false;
         if (index >= m_pSkillComponentDataList.Count)
-            return true;
+            return false;
         if (m_pSkillComponentDataList[index] == null)
             return false;
         return m_pSkillComponentDataList[index].IsSkillActive();
