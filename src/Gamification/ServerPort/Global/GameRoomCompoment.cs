@@ -393,6 +393,10 @@ namespace JNetworkLayer
                 if (!usrInfo.IsLoadingComplete())
                 {
 
+                    if (!usrInfo.m_ExternalPlayerInfo.ContainsKey("_beginLoadingTime"))
+                    {
+                        usrInfo.m_ExternalPlayerInfo["_beginLoadingTime"] = nowMS;
+                    }
                     long beginLoadingTime = (long)usrInfo.m_ExternalPlayerInfo["_beginLoadingTime"];
                     if (nowMS - beginLoadingTime > this.MaxLoadingTimeAllowedMS)
                     {
