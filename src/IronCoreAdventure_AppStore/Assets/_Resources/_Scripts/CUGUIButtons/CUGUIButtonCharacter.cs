@@ -151,7 +151,7 @@ public class CUGUIButtonCharacter : CUGUIButtonBasic
 			mHealthBar = CGameUtility.FindObjectChild(gameObject, "Health").GetComponent<Slider>();
 			mFuryBar = CGameUtility.FindObjectChild(gameObject, "Fury").GetComponent<Slider>();
 		}
-		SetGray(false);
+		SetGray(isGray);
     }
 
     public void SetData(JCharacter data)
