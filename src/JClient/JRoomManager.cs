@@ -276,7 +276,10 @@ namespace JClientV2
 				if (JClientV2.JServerConnector.GetInstance().Request(JClientV2.JServerRequestTypeEnum.JServiceGetRoomlist,
 					postData, RoomRefreshCallback))
 				{
-					m_ProcessingState = RoomManagerState.Processing;
+					if (m_ProcessingState == RoomManagerState.None)
+					{
+						m_ProcessingState = RoomManagerState.Processing;
+					}
 					return true;
 				}
 				else
@@ -412,7 +415,10 @@ namespace JClientV2
 				_ParseGameRoomData(arg3);
 			}
 
-			m_ProcessingState = RoomManagerState.None;
+			if (m_ProcessingState == RoomManagerState.Processing)
+			{
+				m_ProcessingState = RoomManagerState.None;
+			}
 		}
 	}
 }
