@@ -212,7 +212,7 @@ namespace JNetworkLayer
                 case GameRoomCompoment.InternalState.GameRoomLoading:
                     break;
                 case GameRoomCompoment.InternalState.GameRoomActionPharse:
-                    m_SimulateTime += (int)(dt * 1000);
+                    m_SimulateTime += dt * 1000;
                     break;
             }
         }
