@@ -141,6 +141,10 @@ namespace JNetworkLayer
         public void AddTurnAction(Int32 turn, JAction action)
         {
             Int32 delta = turn - m_CurrentTurn;
+            if (delta < 0)
+            {
+                delta = 0;
+            }
             if (delta > MAX_CACHE_TURN)
             {
                 delta = MAX_CACHE_TURN;
