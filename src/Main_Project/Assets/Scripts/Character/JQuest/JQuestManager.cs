@@ -56,7 +56,7 @@ public class JQuestManager
 
                 TaskDoneType.Add("event");
 
-                return;
+                continue;
             }
 
             if (task.Info.IsTimeConditionTask())
