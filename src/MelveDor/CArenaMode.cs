@@ -676,6 +676,7 @@ public class CArenaMode
             {
                 character = CEntityManager.Instance.EnemyHeroes[i - CEntityManager.Instance.OwnerHeroes.Count];
             }
+            mLoadingQuantity++;
             if (character == null)
             {
                 continue;
@@ -706,7 +707,6 @@ public class CArenaMode
                     }
                 }
             }
-            mLoadingQuantity++;
         }
         return false;
     }
@@ -834,10 +834,16 @@ public class CArenaMode
 
     private bool LoadFSM()
     {
+        if (mLoadingTarget == -1)
+        {
+            mLoadingTarget = 1;
+            mLoadingQuantity = 0;
+        }
         int countPerFrame = 10;
 
         if (!CPoolerManager.Instance.PreloadFSM(mListFSM, mLoadingQuantity, countPerFrame))
         {
+            mLoadingTarget = -1;
             mLoadingFrame = -1;
             return true;
         }
@@ -1291,7 +1297,7 @@ public class CArenaMode
         {
             if (callback != null)
             {
-                callback(response.Error, null);
+                callback(-1, null);
             }
             return;
         }
