@@ -12,11 +12,11 @@ namespace JCore
                 return default(T);
             }
             Int32 midpoint = (left + right) / 2;
-            if (compare(searchValue, arr[midpoint]) == 1)
+            if (compare(searchValue, arr[midpoint]) > 0)
             {
                 return JBinarySearch<T>.BinarySearch(arr, searchValue, midpoint + 1, right, compare);
             }
-            else if (compare(searchValue, arr[midpoint]) == -1)
+            else if (compare(searchValue, arr[midpoint]) < 0)
             {
                 return JBinarySearch<T>.BinarySearch(arr, searchValue, left, midpoint - 1, compare);
             }
@@ -35,11 +35,11 @@ namespace JCore
                 return default(T);
             }
             Int32 midpoint = (left + right) / 2;
-            if (compareByFiled(arr[midpoint], searchValue) == -1)
+            if (compareByFiled(arr[midpoint], searchValue) < 0)
             {
                 return JBinarySearch<T, V>.BinarySearch(arr, searchValue, midpoint + 1, right, compareByFiled);
             }
-            else if (compareByFiled(arr[midpoint], searchValue) == 1)
+            else if (compareByFiled(arr[midpoint], searchValue) > 0)
             {
                 return JBinarySearch<T, V>.BinarySearch(arr, searchValue, left, midpoint - 1, compareByFiled);
             }
