@@ -28,10 +28,10 @@ namespace JCore
                 left = left;
                 right = sharedLeft;
 
-                temp = input[left];
-
                 if (i > right)
                     continue;
+
+                temp = input[left];
 
                 while (i < right)
                 {
@@ -48,7 +48,7 @@ namespace JCore
 
                 if (left <= right)
                 {
-                    if (compare(input[left], input[right]) == 1)
+                    if (compare(input[left], input[right]) > 0)
                     {
                         T leftB = input[left];
                         input[left] = input[right];
