@@ -262,6 +262,11 @@ public class CProjectileController : MonoBehaviour, IMobaFixupdate, JUnityContro
         {
             case MOBA.EProjectileFlyType.Follow:
                 {
+                    if ( m_pLogicPath == null )
+                    {
+                        return false;
+                    }
+
                     if ( m_pLogicPath.IsComplete() == true )
                     {
                         JTrajectoryPathFactory.Instance.Return( m_pLogicPath );
@@ -305,7 +310,7 @@ public class CProjectileController : MonoBehaviour, IMobaFixupdate, JUnityContro
                         transform.position = Vector3.MoveTowards( transform.position, m_pTargetTransform.position, m_pInfo.speed * Time.fixedDeltaTime );
                     }
 
-                    if ( ( m_pTargetTransform.position - transform.position ).sqrMagnitude <= 1.0f )
+                    if ( m_pTargetTransform != null && ( m_pTargetTransform.position - transform.position ).sqrMagnitude <= 1.0f )
                     {
                         // Hit
                         return;
@@ -334,7 +339,7 @@ public class CProjectileController : MonoBehaviour, IMobaFixupdate, JUnityContro
         CReplayManager.Instance.ForceUpdateEntityInfo( m_pEntity );
 
         // Play sound
-        if ( m_pInfo.soundFX != string.Empty )
+        if ( m_pCaster != null && m_pInfo.soundFX != string.Empty )
         {
             string m_pHeroModel = m_pCaster.GetCharacterData()._Model;
 
