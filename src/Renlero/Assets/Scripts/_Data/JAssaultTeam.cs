@@ -205,6 +205,7 @@ public class JAssaultTeam
         isAssistant = false;
         if (index >= 0 && index < mListCharacterData.Count && mListCharacterData[index].Index == index)
         {
+            isAssistant = mListCharacterData[index].IsAssistant;
             return mListCharacterData[index].Data;
         }
         for (int i = 0; i < mListCharacterData.Count; ++i)
