@@ -181,6 +181,10 @@ public class JCampaign
 
         JCampaignNode curNode = this.GetNode(curEliteNodeID);
         JCampaignNode nextNode = null;
+        if (curNode == null)
+        {
+            return null;
+        }
         List<int> temp = curNode.Info.NodeUnlockList;
         if (temp != null && temp.Count > 0)
         {
@@ -198,7 +202,7 @@ public class JCampaign
         data["HighestChapter"] = mHighestChapter;
         data["HighestNodeID"] = mHighestNodeID;
         List<object> list = new List<object>();
-        for (int i = 0; i < mListActivedNode.Count; ++i)
+        for (int i = 0; mListActivedNode != null && i < mListActivedNode.Count; ++i)
         {
             Dictionary<string, object> node = new Dictionary<string, object>();
             mListActivedNode[i].SaveJSON(node);
@@ -208,7 +212,7 @@ public class JCampaign
 
         Dictionary<string, object> status = new Dictionary<string, object>();
 
-        for (int i = 0; i < mListEliteActiveNode.Count; ++i )
+        for (int i = 0; mListEliteActiveNode != null && i < mListEliteActiveNode.Count; ++i )
         {
             Dictionary<string, object> eliteNode = new Dictionary<string, object>();
             eliteNode.Add("Turn", mListEliteActiveNode[i].Turn);
