@@ -52,7 +52,11 @@ public class CAnimEventController : MonoBehaviour
         for (int i = 0; i < mCurStateAnim.ListFunctionName.Count; ++i)
         {
             action = mCharacterController.GetAnimationCallback(mCurStateAnim.ListFunctionName[i]);
-            if (action == null)continue;
+            if (action == null)
+            {
+                mListCurCallBackItem.Add(null);
+                continue;
+            }
             duration = (int)(mCurStateAnim.Length * ( 1.0f/speed) * 1000);
             normalizedTime = (int)(duration * mCurStateAnim.ListNormalizedTime[i]);
             CallBackItem cI = CJobScheduler.Instance.RegisterCallback((int)duration, (int)normalizedTime, action, true, mCurStateAnim.ListExtraArgs[i]);
@@ -73,8 +77,9 @@ public class CAnimEventController : MonoBehaviour
         if (mCurStateAnim == null)return;
         float duration, normalizedTime;
         float speed = mAnimator.speed;
-        for (int i = 0; i < mCurStateAnim.ListFunctionName.Count; ++i)
+        for (int i = 0; i < mCurStateAnim.ListFunctionName.Count && i < mListCurCallBackItem.Count; ++i)
         {
+            if (mListCurCallBackItem[i] == null) continue;
             duration = (int)(mCurStateAnim.Length * (1.0f/speed) * 1000);
             normalizedTime = (int)(duration * mCurStateAnim.ListNormalizedTime[i]);
             
@@ -85,6 +90,7 @@ public class CAnimEventController : MonoBehaviour
     {
         for (int i = 0; i < mListCurCallBackItem.Count; ++i)
         {
+            if (mListCurCallBackItem[i] == null) continue;
             CJobScheduler.Instance.UnRegisterCallback(mListCurCallBackItem[i]);
         }
     }
