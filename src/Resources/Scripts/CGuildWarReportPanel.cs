@@ -220,6 +220,7 @@ public class CGuildWarReportPanel{
 					CPoolerManager.Instance.ReturnUGUI(mListMyMember[i].gameObject);
 					mMyBoard.RemoveItem(mListMyMember[i].gameObject);
 				}
+				mListMyMember.RemoveRange(count, mListMyMember.Count - count);
 
 				mMyBoard.Reposition(true);
 				mMyBoard.MoveToStartInstance();
@@ -434,6 +435,11 @@ public class CGuildWarReportPanel{
 	{
 		CUGUIManager.Instance.HideLoading();
 
+		if(response == null || response.Error > 0)
+		{
+			return;
+		}
+
 		CDialog1ButtonPopup popup = (CDialog1ButtonPopup)CUGUIManager.Instance.ShowPopupOnTop("Dialog1ButtonPopup");
 		popup.SetContent(CLanguageManager.LoadKey("_g_titleGWRegisterSuccessful"), CLanguageManager.LoadKey("_g_contentGWRegisterSuccessful"), CLanguageManager.LoadKey("_main_btnClose"));
 
@@ -445,6 +451,11 @@ public class CGuildWarReportPanel{
 	void _OnGuildWarRetreatComplete(JResponse response)
 	{
 		CUGUIManager.Instance.HideLoading();
+
+		if(response == null || response.Error > 0)
+		{
+			return;
+		}
 
 		JUserProfile.Instance.GuildWar.LoadMatch(null);
 		JUserProfile.Instance.GuildWar.Clear();
