@@ -1408,7 +1408,7 @@ public class CTeamSelection2DPanel : CUGUIBase
 			}
 			else
 			{
-				if(amountAll > neededHero)
+				if(amountAll > selectedHero)
 					return true;
 			}
 		}
