@@ -232,6 +232,12 @@ public class CAudioManager : MonoBehaviour
             m_fTimeFadingMusic2D = fFadeTime;
             m_fTimeFadingMusic2DTMP = fFadeTime * 2;
             m_isMusic2DLoop = false;
+            if (m_lsMusicRequest == null) { m_lsMusicRequest = new Queue<MusicRequest>(); }
+            m_lsMusicRequest.Clear();
+            if (m_pMusic2DAudioSource != null && m_pMusic2DAudioSource.clip != null)
+            {
+                m_lsMusicRequest.Enqueue(new MusicRequest(m_pMusic2DAudioSource.clip, false, fFadeTime));
+            }
         }
         else
         {
@@ -584,10 +590,11 @@ public class CAudioManager : MonoBehaviour
         source.maxDistance = 750;
         source.Play();
 
-        if (m_lsSFX3DAudioSource == null || m_lsSFX3DAudioSource.Count == 0)
+        if (m_lsSFX3DAudioSource == null)
         {
-            m_lsSFX3DAudioSource = CPoolerManager.Instance.Pooler["AudioSourcePooler"].PoolerOccupied;
+            m_lsSFX3DAudioSource = new List<GameObject>();
         }
+        m_lsSFX3DAudioSource.Add(pAudioObject);
 
         return source;
     }
@@ -814,10 +821,11 @@ public class CAudioManager : MonoBehaviour
         source.maxDistance = 750;
         source.Play();
 
-        if (m_lsVoice3DAudioSource == null || m_lsVoice3DAudioSource.Count == 0)
+        if (m_lsVoice3DAudioSource == null)
         {
-            m_lsVoice3DAudioSource = CPoolerManager.Instance.Pooler["AudioSourcePooler"].PoolerOccupied;
+            m_lsVoice3DAudioSource = new List<GameObject>();
         }
+        m_lsVoice3DAudioSource.Add(pAudioObject);
 
         return source;
     }
@@ -937,12 +945,12 @@ public class CAudioManager : MonoBehaviour
     {
         if (m_dicMusicAudioClip != null)
         {
-            foreach (var pair in m_dicSFXAudioClip)
+            foreach (var pair in m_dicMusicAudioClip)
             {
                 Resources.UnloadAsset(pair.Value);
             }
 
-            m_dicSFXAudioClip.Clear();
+            m_dicMusicAudioClip.Clear();
         }
     }
 
@@ -1003,7 +1011,7 @@ public class CAudioManager : MonoBehaviour
         {
             for (int i = 0; i < m_lsSFX3DAudioSource.Count; ++i)
             {
-                Destroy(m_lsSFX3DAudioSource[i]);
+                CPoolerManager.Instance.ReturnAudio3D(m_lsSFX3DAudioSource[i]);
             }
             m_lsSFX3DAudioSource.Clear();
         }
@@ -1106,7 +1114,7 @@ public class CAudioManager : MonoBehaviour
         {
             for (int i = 0; i < m_lsVoice3DAudioSource.Count; ++i)
             {
-                Destroy(m_lsVoice3DAudioSource[i]);
+                CPoolerManager.Instance.ReturnAudio3D(m_lsVoice3DAudioSource[i]);
             }
             m_lsVoice3DAudioSource.Clear();
         }
