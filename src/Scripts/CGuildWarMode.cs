@@ -929,7 +929,7 @@ public class CGuildWarMode
             Vector3 pos = mListPosDefenseAssistant[idxArray];
 			if (charStatus.HP > 0f)
 			{
-				CCharacterData logicData = CDataManager.Instance.GetCharacterData(charData._ID, true);
+				CCharacterData logicData = CDataManager.Instance.GetCharacterData(charData.Info.CharLogicID, true);
 				CCharacter character = _LoadCharacter((ushort)charIndex, charData, logicData, charStatus, ETeam.TeamB, pos, Vector3.zero, true, false);
 
 				CEntityManager.Instance.EnemyAssistants.Add(character);
@@ -1175,7 +1175,10 @@ public class CGuildWarMode
 
 			JCharacter charData = CDataManager.Instance.FakeProfile.GuildWar.MatchData.Attacker.GetCharacterData(character.Name);
 			if (charData == null || charData.GemTabletData == null)
+			{
+				mLoadingQuantity ++;
 				continue;
+			}
 
 			oldSkillCount = character.SkillComponentDataList.Count;
 			if (charData != null)
