@@ -261,7 +261,10 @@ public class CHeroInfoSkillBoard : CHeroInfoBaseBoard
 		{
 			JSkill skill = pChar.GetSkillByIndex(i);
 			if(skill == null || skill.Info == null)
+			{
+				mSkillDisplay[i].SetActive(false);
 				continue;
+			}
 			
 			mSkillDisplay[i].SkillLogic = skill;
 			mSkillDisplay[i].Init();
@@ -408,7 +411,7 @@ public class CHeroInfoSkillBoard : CHeroInfoBaseBoard
 			{
 				JUserProfile.Instance.SkillPoint.Quantity		+= value1;
 				JUserProfile.Instance.SkillPoint.Quantity 		 = Mathf.Min(JUserProfile.Instance.SkillPoint.Quantity, pInfo.MaxSkillPoint);
-				JUserProfile.Instance.SkillPoint.BeginTime		= JTimeManager.GetServerTimeNow() - value2;
+				JUserProfile.Instance.SkillPoint.BeginTime		= JTimeManager.GetServerTimeNow() - value2 * 1000L;
 			}
 			mSkillPoint.text = JUserProfile.Instance.SkillPoint.Quantity + "/" + pInfo.MaxSkillPoint + " (" + CGameUtility.ConvertTime(JUserProfile.Instance.SkillPoint.Info.RegenSecond - value2) + ")";
 		}
