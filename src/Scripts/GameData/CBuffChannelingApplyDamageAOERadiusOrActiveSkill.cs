@@ -122,7 +122,7 @@ public class CBuffChannelingApplyDamageAOERadiusOrActiveSkill : CBuffBase
 				this.m_pCaster.ActiveSubSkill( int.Parse( pField[ 0]), int.Parse( pField[ 1]), Character.UDID);
 			}
 
-			this.m_pCaster.OnKilled				-= OnCharacterKilled;
+			this.Character.OnKilled				-= OnCharacterKilled;
 
 			this.eState							= EBuffState.Stop;
 
@@ -150,6 +150,7 @@ public class CBuffChannelingApplyDamageAOERadiusOrActiveSkill : CBuffBase
 	
 	public override void StopBuff()
 	{
+		this.Character.OnKilled				-= OnCharacterKilled;
 		CPoolerManager.Instance.ReturnParticle( this.m_goParticleChanneling);
 	}
 	
@@ -157,6 +158,7 @@ public class CBuffChannelingApplyDamageAOERadiusOrActiveSkill : CBuffBase
 
 	private void OnCharacterKilled( CEntity obj)
 	{
+		this.Character.OnKilled				-= OnCharacterKilled;
 		this.ApplyDamageAOERadius();
 	}
 
