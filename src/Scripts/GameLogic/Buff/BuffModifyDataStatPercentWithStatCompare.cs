@@ -160,6 +160,7 @@ public class CBuffModifyDataStatPercentWithStatCompare : CBuffBase
 
         this.modifier.SetValue(0f);
         this.pTargetEnemy = this.pTargetBuff.GetTargetEntity() as CCharacter;
+        if (this.pTargetEnemy == null) { this.AddIconStatus(((byte)eDataField).ToString(), 0f); return; }
 
         float fCompareSource = float.Parse(pTargetBuff.GetPropertyValue(this.eCompareDataField).ToString());
         float fCompareTarget = float.Parse(pTargetEnemy.GetPropertyValue(this.eCompareDataField).ToString());
