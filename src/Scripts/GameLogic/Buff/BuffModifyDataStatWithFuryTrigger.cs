@@ -36,6 +36,7 @@ public class CBuffModifyDataStatWithFuryTrigger : CBuffBase
     private float m_fModifyValue;
 
     private IPropertyModifier modifier;
+    private bool m_bHealthAdded;
 
     public CBuffModifyDataStatWithFuryTrigger(CCharacter character, int id, Dictionary<string, object> values)
         : base(character, id, values)
@@ -106,7 +107,7 @@ public class CBuffModifyDataStatWithFuryTrigger : CBuffBase
     {
         if (modifier != null)
         {
-            if (m_eModifyField == EEntityDataFields.HP)
+            if (m_eModifyField == EEntityDataFields.HP && m_bHealthAdded)
             {
                 float hp = 0;
                 hp = pTargetBuff.GetHealth() - m_fModifyValue;
@@ -165,8 +166,9 @@ public class CBuffModifyDataStatWithFuryTrigger : CBuffBase
         if (flag)
         {
             modifier.SetValue(m_fModifyValue);
-            if (m_eModifyField == EEntityDataFields.HP)
+            if (m_eModifyField == EEntityDataFields.HP && !m_bHealthAdded)
             {
+                m_bHealthAdded = true;
                 pTargetBuff.SetHealth((int)(((float)m_fModifyValue) + pTargetBuff.GetHealth()));
             }
         }
