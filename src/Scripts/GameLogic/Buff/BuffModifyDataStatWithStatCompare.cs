@@ -38,6 +38,7 @@ public class CBuffModifyDataStatWithStatCompare : CBuffBase
 
 
     private IPropertyModifier modifier;
+    private bool bHealthGranted;
 
     public CBuffModifyDataStatWithStatCompare(CCharacter character, int id, Dictionary<string, object> values)
         : base(character, id, values)
@@ -110,8 +111,9 @@ public class CBuffModifyDataStatWithStatCompare : CBuffBase
     {
         if (modifier != null)
         {
-            if (eDataField == EEntityDataFields.HP)
+            if (eDataField == EEntityDataFields.HP && bHealthGranted)
             {
+                bHealthGranted = false;
                 float hp = 0;
                 hp = pTargetBuff.GetHealth() - fModifyValue;
                 hp = UnityEngine.Mathf.Max(hp, 1f);
@@ -144,6 +146,7 @@ public class CBuffModifyDataStatWithStatCompare : CBuffBase
 
         this.modifier.SetValue(0f);
         this.pTargetEnemy = this.pTargetBuff.GetTargetEntity() as CCharacter;
+        if (this.pTargetEnemy == null) { return; };
 
 
         float fCompareSource = float.Parse(pTargetBuff.GetPropertyValue(this.eCompareDataField).ToString());
@@ -178,6 +181,7 @@ public class CBuffModifyDataStatWithStatCompare : CBuffBase
             if (eDataField == EEntityDataFields.HP)
             {
                 pTargetBuff.SetHealth((int)(((float)fModifyValue) + pTargetBuff.GetHealth()));
+                bHealthGranted = true;
             }
         }
 
