@@ -83,6 +83,10 @@ public class CIAPPack_BigOne : MonoBehaviour {
     IEnumerator GetStoreImage(string _storeImageURL) {
         WWW www = new WWW(_storeImageURL);
         yield return www;
+        if (!string.IsNullOrEmpty(www.error)) {
+            buy.gameObject.SetActive(true);
+            yield break;
+        }
 
         defaultImage.SetActive(false);
         storeImage.texture = www.texture;
