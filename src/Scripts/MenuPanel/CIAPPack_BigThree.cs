@@ -120,6 +120,13 @@ public class CIAPPack_BigThree : MonoBehaviour {
         WWW www = new WWW(_storeImageURL);
         yield return www;
 
+        if (!string.IsNullOrEmpty(www.error)) {
+            buy_0.gameObject.SetActive(true);
+            buy_1.gameObject.SetActive(true);
+            buy_2.gameObject.SetActive(true);
+            yield break;
+        }
+
         defaultImage.SetActive(false);
         storeImage.texture = www.texture;
 
