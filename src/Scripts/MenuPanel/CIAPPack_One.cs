@@ -83,6 +83,11 @@ public class CIAPPack_One : MonoBehaviour {
         WWW www = new WWW(_storeImageURL);
         yield return www;
 
+        if (!string.IsNullOrEmpty(www.error)) {
+            buy.gameObject.SetActive(true);
+            yield break;
+        }
+
         defaultImage.SetActive(false);
         storeImage.texture = www.texture;
 
