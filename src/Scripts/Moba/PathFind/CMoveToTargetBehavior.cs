@@ -147,9 +147,12 @@ class CMoveToTargetBehavior : IPathFindBehavior
 
 		m_vTarget = target;
 		m_fStopDistance = stopDistance;
+		if (!m_bIsWalking)
+		{
+			m_lsPath.Clear();
+			m_nWaypointIndex = 0;
+		}
 		m_bIsWalking = true;
-		m_lsPath.Clear();
-		m_nWaypointIndex = 0;
 		RequestPath();
 		return m_vTarget;
 	}
