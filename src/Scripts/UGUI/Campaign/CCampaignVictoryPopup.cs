@@ -553,7 +553,7 @@ public class CCampaignVictoryPopup : CUGUIBase
             }
             nextNodeInfo = JUserProfile.Instance.Campaign.GetNode(idNodeToFind);
         }
-        while (nextNodeInfo.Star == -1 && nextNodeInfo._ID < JUserProfile.Instance.Campaign.HighestNodeID);
+        while (nextNodeInfo != null && nextNodeInfo.Star == -1 && nextNodeInfo._ID < JUserProfile.Instance.Campaign.HighestNodeID);
 
         if (nextNodeInfo != null)
         {
