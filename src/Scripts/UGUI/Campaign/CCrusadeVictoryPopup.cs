@@ -101,6 +101,7 @@ public class CCrusadeVictoryPopup : CUGUIBase
 
         ParentPanel.SetActive(true);
 
+        mQuit.OnButtonClick.RemoveAllListeners();
         mQuit.OnButtonClick.AddListener(OnClickQuit);
 
         int rewards = 0;
