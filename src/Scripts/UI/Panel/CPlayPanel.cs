@@ -215,7 +215,8 @@ public class CPlayPanel : CUGUIBase
     private void OnClickQuit(UnityEngine.EventSystems.PointerEventData arg0)
     {
         CAudioManager.Instance.SetVolumeMusic2D(0.5f);
-        CMatchManager.Instance.Quit();
+        if (mActionQuit != null) mActionQuit();
+        else CMatchManager.Instance.Quit();
     }
 
     //---------------AUTO--------------------
