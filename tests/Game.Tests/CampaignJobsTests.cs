@@ -145,6 +145,7 @@ namespace Game.Tests
 			Assert.Equal(52, Number(kept["Energy"]["Quantity"]));
 			Assert.Equal(1150, Number(kept["Gold"]));
 
+			Run("frames 100");
 			Click("PopupCampaignVictory/Next");
 			screen = Screen();
 			Assert.Contains(TextLine(NODE + "TextTitle", "1-4 Watchtower"), screen);

@@ -163,7 +163,7 @@ public class CFuryCompoment
                   pActionData.UpdateCommmandSkill(data.GetFuryRegen() * pActionData.FURY_REGEN_COEFFICIENT);
               }
 
-              result = FurryRegen;
+              result += FurryRegen;
               m_FurryRegenTimer.SetCountDown(1f);
           }
           return result;
