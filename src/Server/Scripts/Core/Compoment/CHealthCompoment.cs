@@ -28,7 +28,7 @@ public class CHealthCompoment
             CCharacterData data = m_pCharacter.GetCharacterData();
             HealthRegen = (int)data.GetHPRegen();
 
-            result = HealthRegen;
+            result += HealthRegen;
             m_HealthRegenTimer.SetCountDown(1f);
         }
         return result;
