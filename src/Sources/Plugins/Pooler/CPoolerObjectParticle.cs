@@ -82,7 +82,7 @@ public class CPoolerObjectParticle : CPoolerObject {
 
     public override void UpdatePoolerObject(){
         if(!isAlive){
-            particleTimer.Update(Time.fixedDeltaTime);
+            particleTimer.Update(Time.deltaTime);
             if(particleTimer.IsJustDone())
             {
                 PlayNextParticle(true);
@@ -190,7 +190,7 @@ public class CPoolerObjectParticle : CPoolerObject {
             }
         } else {
             if ( Entity != null ) {
-                go.gameObject.transform.localScale /= Entity.ScaleRatio;
+                go.gameObject.transform.localScale /= Entity.ParticleScaleRatio;
             }
         }
 
@@ -209,11 +209,11 @@ public class CPoolerObjectParticle : CPoolerObject {
             particleSys.GetComponent<Renderer>().enabled = false;
 
             if ( Entity != null ) {
-                particleSys.startSize /= Entity.ScaleRatio;
+                particleSys.startSize /= Entity.ParticleScaleRatio;
             }
         } else {
             if ( Entity != null ) {
-                go.gameObject.transform.localScale /= Entity.ScaleRatio;
+                go.gameObject.transform.localScale /= Entity.ParticleScaleRatio;
             }
         }
         
