@@ -140,6 +140,8 @@ public class CBuffDragonyRevival : CBuffBase
             pair.Key.RemoveImmortalCount(pair.Value);
         }
         m_dicImmortalCount.Clear();
+
+        Reset();
     }
 
     public override void DestroyBuff()
