@@ -51,7 +51,7 @@ public class CGuildCreatePopup : CUGUIBase
 	}
 
 	public override void OnExit(){
-		ParentPanel.SetActive(true);
+		ParentPanel.SetActive(false);
 		mDim.OnButtonClick.RemoveAllListeners();
 		mExit.OnButtonClick.RemoveAllListeners();
 		mCreate.OnButtonClick.RemoveAllListeners();
