@@ -49,7 +49,7 @@ namespace SocketIO
 			}
 		}
 
-		/// <summary>The value when this is a string, else null.</summary>
+		/// <summary>The value when this is a string (as it stands in the JSON, its escapes kept), else null.</summary>
 		public string str { get; private set; }
 
 		/// <summary>The value when this is a number.</summary>
@@ -132,7 +132,8 @@ namespace SocketIO
 					}
 					return obj;
 				case JsonValueKind.String:
-					return CreateString(element.GetString());
+					string raw = element.GetRawText();
+					return CreateString(raw.Substring(1, raw.Length - 2));
 				case JsonValueKind.Number:
 					obj = new JSONObject(Type.NUMBER);
 					obj.n = element.GetDouble();

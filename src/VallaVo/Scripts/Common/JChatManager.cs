@@ -424,7 +424,7 @@ class JChatManager
     string GetContentAsString(SocketIOEvent SocketIOData)
     {
         string content = SocketIOData.data.str;
-        content = content.Replace("\\", string.Empty);
+        content = Json.Deserialize("\"" + content + "\"") as string;
 
         return content;
     }
