@@ -23,7 +23,7 @@
                 {
                     if (m_Instance == null)
                     {
-                        m_Instance = new CRuneManager();
+                        m_Instance = new GameObject("CRuneManager").AddComponent<CRuneManager>();
                     }
                     return m_Instance;
                 }
