@@ -4470,6 +4470,10 @@ public class CDataManager
         else{
             ParsePreloadParticle(characterID, jsonFormatContent);
         }
+        if (!mDicPreloadResources.ContainsKey(characterID))
+        {
+            return new List<CPoolerManager.PreloadItem>();
+        }
         return mDicPreloadResources[characterID];
     }
 
