@@ -294,6 +294,8 @@ public class CShopGreenMarketInfoPopup : CUGUIBase
                 continue;
 
             JGem gem = item as JGem;
+            if (gem != null && gem.isEquiped)
+                continue;
             if (gem != null && !gem.isEquiped)
             {
                 obj = CPoolerManager.Instance.UseUGUI("GemSmall");
