@@ -262,20 +262,14 @@ public class JRecipe : JItem
         var lsRecipeGems = m_dicCondition["Gems"] as List<EElemental>;
         for (int k = 0; k < lsRecipeGems.Count; k++)
         {
-            foreach (JGem gem in lsGem)
-            {
-                if (gem == null)
-                    break;
+            JGem gem = lsGem.Find(g => g != null && g.eElemental == lsRecipeGems[k]);
+            if (gem == null)
+                return false;
 
-                if (gem.eElemental == lsRecipeGems[k])
-                {
-                    lsGem.Remove(gem);
-                    break;   
-                }
-            }
+            lsGem.Remove(gem);
         }
 
-        return lsGem.Count == 0;
+        return !lsGem.Exists(g => g != null);
     }
 
     private void FillData()
@@ -411,7 +405,7 @@ public class JRecipe : JItem
                     if (skill.ContainsKey("skillID"))
                     {
                         m_lsAbilities.Add(uint.Parse(skill["skillID"].ToString()));
-                        m_strDesDebug += "Ability " + (k+1) + ": " + m_lsAbilities[k] + "\n";
+                        m_strDesDebug += "Ability " + (k+1) + ": " + m_lsAbilities[m_lsAbilities.Count - 1] + "\n";
                     }
                     else
                     {
@@ -420,7 +414,7 @@ public class JRecipe : JItem
                     if (skill.ContainsKey("offset"))
                     {
                         m_lsAbilityOffsets.Add(ushort.Parse(skill["offset"].ToString()));
-                        m_strDesDebug += "Ability Offset " + (k+1) + ": " + m_lsAbilityOffsets[k] + "\n";
+                        m_strDesDebug += "Ability Offset " + (k+1) + ": " + m_lsAbilityOffsets[m_lsAbilityOffsets.Count - 1] + "\n";
                     }
                     else
                     {
@@ -435,7 +429,7 @@ public class JRecipe : JItem
             for (int k = 0; k < m_lsAbilityOffsets.Count; k++)
                 sum += m_lsAbilityOffsets[k];
 
-            m_nOffset = UnityEngine.Mathf.RoundToInt(sum/m_lsAbilityOffsets.Count);
+            m_nOffset = UnityEngine.Mathf.RoundToInt((float)sum/m_lsAbilityOffsets.Count);
         }
         else
             m_nOffset = 0;
