@@ -349,13 +349,17 @@ public class CCharacterController : MonoBehaviour, IMobaFixupdate, JUnityControl
 
         float fLifeTime = float.Parse(args[1]);
         
-        var go = CPoolerManager.Instance.UseLineRenderer( m_pCharEntity.CharController.DummyMapping.GetDummy( eDummyType ).transform , this.m_pCharEntity.GetTargetEntity().UnityGameObject.transform , args[0] , fLifeTime );
+        CEntity target = this.m_pCharEntity.GetTargetEntity();
+        if (target == null)
+            return;
+
+        var go = CPoolerManager.Instance.UseLineRenderer( m_pCharEntity.CharController.DummyMapping.GetDummy( eDummyType ).transform , target.UnityGameObject.transform , args[0] , fLifeTime );
         if (go != null)
         {
             CPoolerObjectLineRenderer lineRenderer = go.GetComponent<CPoolerObjectLineRenderer>();
             if (lineRenderer != null)
             {
-                CReplayManager.Instance.OnSpawnLineRendererDummyToDummy(m_pCharEntity.UDID, (byte)eDummyType, m_pCharEntity.GetTargetEntity().UDID, 255, args[0], fLifeTime, lineRenderer.UDID);                
+                CReplayManager.Instance.OnSpawnLineRendererDummyToDummy(m_pCharEntity.UDID, (byte)eDummyType, target.UDID, 255, args[0], fLifeTime, lineRenderer.UDID);                
             }
         }
     }
