@@ -85,7 +85,7 @@ public class CBuffIgnoreDamageEnemyWithStatCompare : CBuffBase
 
     public override void StopBuff()
     {
-
+        RemoveIgnoreDamage(m_pTargetToCompare);
     }
 
     public override void DestroyBuff()
@@ -106,7 +106,7 @@ public class CBuffIgnoreDamageEnemyWithStatCompare : CBuffBase
         {
             return;
         }
-        if (m_pTargetBuff.GetTargetEntity() == m_pTargetToCompare)
+        if (m_pTargetBuff == null || m_pTargetBuff.GetTargetEntity() == m_pTargetToCompare)
         {
             return;
         }
@@ -194,6 +194,7 @@ public class CBuffIgnoreDamageEnemyWithStatCompare : CBuffBase
         if (m_goParticle != null)
         {
             CPoolerManager.Instance.ReturnParticle(m_goParticle);
+            m_goParticle = null;
         }
     }
 
