@@ -776,6 +776,13 @@ public class CHeroInfoEquipBoard : CHeroInfoBaseBoard
 
     private void _OnActionEvolveStarComplete(bool s)
     {
+        if (!s)
+        {
+            CUGUIManager.Instance.HideLoading();
+            CDialog0ButtonPopup popup = (CDialog0ButtonPopup)CUGUIManager.Instance.ShowPopup("Dialog0ButtonPopup");
+            popup.SetContent(CLanguageManager.LoadKey("_ch_txtSomethingWrong"), false);
+            return;
+        }
         _OnEvolveStarComplete();
     }
 
