@@ -1090,10 +1090,12 @@ public class CCampaignMode
 			}
 			if (CDataManager.Instance.FakeProfile.GetCharacter(cCharacter.Name) == null)
 			{
+				mLoadingQuantity++;
 				continue;
 			}
 			if (CDataManager.Instance.FakeProfile.GetCharacter(cCharacter.Name).GemTabletData == null)
 			{
+				mLoadingQuantity++;
 				continue;
 			}
 			num3 = cCharacter.SkillComponentDataList.Count;
@@ -2799,7 +2801,7 @@ public class CCampaignMode
 		{
 			if (action != null)
 			{
-				action(jResponse.Error, null);
+				action(-1, null);
 			}
 			return;
 		}
