@@ -245,6 +245,7 @@ public class CMineCollectionPopup :  CUGUIBase
             CollectExp.SetActive(false);
             return;
         }
+        foreach (Image img in ExpImgList) img.gameObject.SetActive(false);
         for (int i = 0; i < rewardInfo.ListItem.Count; i++)
         {
             ExpImgList[i].gameObject.SetActive(true);
@@ -291,6 +292,7 @@ public class CMineCollectionPopup :  CUGUIBase
             return;
         }
 
+        foreach (Image img in GemImgList) img.transform.parent.gameObject.SetActive(false);
         int MaxGemShow = mJGemList.Count <= rewardInfo.MaxItem ? mJGemList.Count : rewardInfo.MaxItem;
         for (int i = 0; i < MaxGemShow; i++)
         {
@@ -310,7 +312,7 @@ public class CMineCollectionPopup :  CUGUIBase
         }
         else if(GoldEarned >= 0 &&ExpItemEarned <= 0)
         {
-            CollectGem.transform.position = CollectExp.transform.position;
+            CollectGem.transform.position = CollectExpPos;
         }
         else
         {
