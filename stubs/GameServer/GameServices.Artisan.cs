@@ -343,7 +343,7 @@ namespace GameServer
 
 		#region Sell
 		// gem_sell {"gemID"} / recipe_sell {"recipeID"}: a free gem or recipe leaves the list; Gold grows by what the sell popup adds
-		// (a gem: the SellPrice of its type in ItemInfo; a recipe: the SellingPrice of its offset in RecipeInfo)
+		// (a gem: the SellPrice of its rarity in GemRare; a recipe: the SellingPrice of its offset in RecipeInfo)
 		private bool _SellOwned(Player player, string listName, string id)
 		{
 			JsonArray list = player.Profile[listName] as JsonArray;
@@ -354,7 +354,7 @@ namespace GameServer
 			}
 
 			int price = (listName == "Gem")
-				? _Number(_TableRow("ItemInfo", "_ID", _Text(owned["type"]))?["SellPrice"])
+				? _Number(_TableRow("GemRare", "ID", _Number(owned["data"]?["rare"]).ToString())?["SellPrice"])
 				: _Number(_TableRow("RecipeInfo", "RecipeOffset", _RecipeOffset(owned).ToString())?["SellingPrice"]);
 			list.Remove(owned);
 			player.Profile["Gold"] = _Number(player.Profile["Gold"]) + price;
