@@ -155,6 +155,9 @@ public class CBuffIgnoreDamageEnemyWithStatCompare : CBuffBase
             case ECompare.GreaterEqual:
                 return n1 >= n2 * m_fComparePercent / 100;
 
+            case ECompare.NotEqual:
+                return n1 != n2 * m_fComparePercent / 100;
+
             default:
                 return false;
         }

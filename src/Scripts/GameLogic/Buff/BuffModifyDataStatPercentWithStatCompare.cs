@@ -183,6 +183,9 @@ public class CBuffModifyDataStatPercentWithStatCompare : CBuffBase
             case ECompare.GreaterEqual:
                 flag = fCompareSource >= fCompareTarget * (1.0f + this.fCompareValue);
                 break;
+            case ECompare.NotEqual:
+                flag = fCompareSource != fCompareTarget * (1.0f + this.fCompareValue);
+                break;
             default:
                 break;
         }
