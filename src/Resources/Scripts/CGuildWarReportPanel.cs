@@ -287,6 +287,7 @@ public class CGuildWarReportPanel{
 					CPoolerManager.Instance.ReturnUGUI(mListEnemyMember[i].gameObject);
 					mEnemyBoard.RemoveItem(mListEnemyMember[i].gameObject);
 				}
+				mListEnemyMember.RemoveRange(count, mListEnemyMember.Count - count);
 
 				mEnemyBoard.Reposition(true);
 				mEnemyBoard.MoveToStartInstance();

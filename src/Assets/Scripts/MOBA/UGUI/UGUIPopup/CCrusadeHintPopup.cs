@@ -159,6 +159,7 @@ public class CCrusadeHintPopup : CUGUIBase
 					CPoolerManager.Instance.ReturnUGUI( mListHero[i].gameObject );
 					mBoard.RemoveItem( mListHero[i].gameObject );
 				}
+				mListHero.RemoveRange( mCountHeroShown, mListHero.Count - mCountHeroShown );
 
 				mBoard.Reposition( true );
 				mBoard.MoveToStartInstance();
