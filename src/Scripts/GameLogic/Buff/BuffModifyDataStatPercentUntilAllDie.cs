@@ -76,6 +76,8 @@ public class CBuffModifyDataStatPercentUntilAllDie : CBuffBase
     public override void StopBuff()
     {
         StopParticle(null);
+        m_pCaster.OnKilled -= OnCharacterKilled;
+        m_pTarget.OnKilled -= OnCharacterKilled;
 
         if (modifier != null)
         {

@@ -65,6 +65,8 @@ public class CBuffModifyDataStatUntilAllDie : CBuffBase
     public override void StopBuff()
     {
         StopParticle(null);
+        owner.OnKilled -= OnCharacterKilled;
+        Character.OnKilled -= OnCharacterKilled;
 
         if (modifier != null)
         {

@@ -111,6 +111,7 @@ public class CBuffModifyDataStatWhenEnemyDie : CBuffBase
         {
             this.listEnemy[i].OnKilled -= OnKilled;
         }
+        this.Character.OnPassPiece -= OnPassPiece;
     }
 
     public override void DestroyBuff()

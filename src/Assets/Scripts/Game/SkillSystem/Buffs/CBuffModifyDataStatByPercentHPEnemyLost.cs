@@ -78,6 +78,7 @@ public class CBuffModifyDataStatByPercentHPEnemyLost : CBuffBase
     public override void StopBuff()
     {
         StopParticle();
+        Character.OnPassPiece -= new System.Action(OnPassPiece);
         if (modifier != null)
         {
             modifier.SetValue(0);
