@@ -231,7 +231,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncSpawnProjectile(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -369,7 +369,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncSpawnProjectileDropDown(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -852,7 +852,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] ApplyDamageData(). SkillID: " + (GetEntity() as CSkill).GetSkillID() 
-                + ". " + exceptionApplyDamage + ": " + data[exceptionApplyDamage]);
+                + ". " + exceptionApplyDamage + ": " + (data.ContainsKey(exceptionApplyDamage) ? data[exceptionApplyDamage] : string.Empty));
         }
     }
 
@@ -964,7 +964,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] ApplyDamageWithData(). SkillID: " + (GetEntity() as CSkill).GetSkillID() 
-                + ". " + exceptionApplyDamage + ": " + data[exceptionApplyDamage]);
+                + ". " + exceptionApplyDamage + ": " + (data.ContainsKey(exceptionApplyDamage) ? data[exceptionApplyDamage] : string.Empty));
         }
     }
 
@@ -1078,7 +1078,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] ApplyDamageWithData(). SkillID: " + (GetEntity() as CSkill).GetSkillID()
-                + ". " + exceptionApplyDamage + ": " + data[exceptionApplyDamage]);
+                + ". " + exceptionApplyDamage + ": " + (data.ContainsKey(exceptionApplyDamage) ? data[exceptionApplyDamage] : string.Empty));
         }
     }
 
@@ -1189,7 +1189,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] ApplyDamageAOE(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". " 
-                + exceptionApplyDamage + ": " + data[exceptionApplyDamage]);
+                + exceptionApplyDamage + ": " + (data.ContainsKey(exceptionApplyDamage) ? data[exceptionApplyDamage] : string.Empty));
         }
     }
 
@@ -1303,7 +1303,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] ApplyDamageAOEWithRadius(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + exceptionApplyDamage + ": " + data[exceptionApplyDamage]);
+                + exceptionApplyDamage + ": " + (data.ContainsKey(exceptionApplyDamage) ? data[exceptionApplyDamage] : string.Empty));
         }
     }
 
@@ -1415,7 +1415,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] ApplyDamageAOEWithArc(). SkillID: " + (GetEntity() as CSkill).GetSkillID() 
-                + ". " + exceptionApplyDamage + ": " + data[exceptionApplyDamage]);
+                + ". " + exceptionApplyDamage + ": " + (data.ContainsKey(exceptionApplyDamage) ? data[exceptionApplyDamage] : string.Empty));
         }
     }
 
@@ -1547,7 +1547,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] ApplyDamageAOEWithStraight(). SkillID: " + (GetEntity() as CSkill).GetSkillID() 
-                + ". " + exceptionApplyDamage + ": " + data[exceptionApplyDamage]);
+                + ". " + exceptionApplyDamage + ": " + (data.ContainsKey(exceptionApplyDamage) ? data[exceptionApplyDamage] : string.Empty));
         }
     }
 
@@ -1686,7 +1686,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] ApplyDamageAOEWithPlus(). SkillID: " + (GetEntity() as CSkill).GetSkillID() 
-                + ". " + exceptionApplyDamage + ": " + data[exceptionApplyDamage]);
+                + ". " + exceptionApplyDamage + ": " + (data.ContainsKey(exceptionApplyDamage) ? data[exceptionApplyDamage] : string.Empty));
         }
     }
 
@@ -1750,7 +1750,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] ApplyDamageAndSetHPDependentPercentFury(). SkillID: " + (GetEntity() as CSkill).GetSkillID() 
-                + ". " + exceptionApplyHeal + ": " + data[exceptionApplyHeal]);
+                + ". " + exceptionApplyHeal + ": " + (data.ContainsKey(exceptionApplyHeal) ? data[exceptionApplyHeal] : string.Empty));
         }
     }
 
@@ -1773,7 +1773,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncApplyHeal(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -1806,7 +1806,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncApplyFury(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -1852,7 +1852,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncApplyFuryAOE(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -1888,7 +1888,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch(Exception)
         {
             Debug.LogError("[CSkillController] SpawnParticle(). SkillID: " + (GetEntity() as CSkill).GetSkillID()
-                + ". " + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + ". " + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -1916,7 +1916,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] SpawnParticleAtSkillPosition(). SkillID: " + (GetEntity() as CSkill).GetSkillID()
-                + ". " + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + ". " + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -1943,7 +1943,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] SpawnParticleTargetPosition(). SkillID: " + (GetEntity() as CSkill).GetSkillID()
-                + ". " + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + ". " + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -1975,7 +1975,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] SpawnCacheParticleAtSkillPosition(). SkillID: " + (GetEntity() as CSkill).GetSkillID()
-                + ". " + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + ". " + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -2019,7 +2019,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] SpawnCacheSubParticleHorizontalAtPosition(). SkillID: " + (GetEntity() as CSkill).GetSkillID()
-                + ". " + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + ". " + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -2049,7 +2049,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] UnspawnCacheParticle(). SkillID: " + (GetEntity() as CSkill).GetSkillID()
-                + ". " + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + ". " + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -2070,7 +2070,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] UnspawnParticle(). SkillID: " + (GetEntity() as CSkill).GetSkillID()
-                + ". " + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + ". " + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -2741,7 +2741,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncPlaySoundFX(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
     private void FuncHealPercentData(Dictionary<string, string> obj)
@@ -2824,7 +2824,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncHealPercentData(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
     private void FuncActiveSkill(Dictionary<string, string> obj)
@@ -2866,7 +2866,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncActiveSkill(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -2882,7 +2882,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncRemoveNonePassiveBuffs(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -2899,7 +2899,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncSetRefreshTime(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -2946,7 +2946,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncSetWaitTime(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -2965,7 +2965,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncTimeOut(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -3002,7 +3002,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncAddBuff(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -3034,7 +3034,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncAddBuffAOE(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -3076,7 +3076,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncAddBuffAOEAtTarget(). SkillID: " 
-                + (GetEntity() as CSkill).GetSkillID() + ". " + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + (GetEntity() as CSkill).GetSkillID() + ". " + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -3114,7 +3114,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncSpawnSubProjectileHorizontal(). SkillID: " + (GetEntity() as CSkill).GetSkillID() 
-                + ". " + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + ". " + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -3141,7 +3141,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncSetPositionOffset(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
@@ -3157,7 +3157,7 @@ public class CSkillController : MonoBehaviour, IMobaFixupdate, JUnityControllerI
         catch (Exception)
         {
             Debug.LogError("[CSkillController] FuncSetAnimState(). SkillID: " + (GetEntity() as CSkill).GetSkillID() + ". "
-                + m_strExceptionAction + ": " + obj[m_strExceptionAction]);
+                + m_strExceptionAction + ": " + (obj.ContainsKey(m_strExceptionAction) ? obj[m_strExceptionAction] : string.Empty));
         }
     }
 
