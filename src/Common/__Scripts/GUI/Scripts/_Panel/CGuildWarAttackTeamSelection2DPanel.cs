@@ -185,12 +185,12 @@ public class CGuildWarAttackTeamSelection2DPanel : CTeamSelection2DPanel
 
     public override void OnClickGo(PointerEventData arg0)
     {
-        if (CheckTeamEmpty(ETeam.TeamA))
+        if (CheckTeamEmpty(mIsTeamA ? ETeam.TeamA : ETeam.TeamB))
         {
             CDialog1ButtonPopup dialog = (CDialog1ButtonPopup)CUGUIManager.Instance.ShowPopup("Dialog1ButtonPopup", string.Empty);
             dialog.SetContent(CLanguageManager.LoadKey("_ch_titleTeamEmpty"), CLanguageManager.LoadKey("_ch_contentTeamEmpty"), CLanguageManager.LoadKey("_main_btnClose"));
         }
-        else if (!CheckTeamFull(ETeam.TeamA))
+        else if (!CheckTeamFull(mIsTeamA ? ETeam.TeamA : ETeam.TeamB))
         {
             CDialog2ButtonsPopup dialog = (CDialog2ButtonsPopup)CUGUIManager.Instance.ShowPopup("Dialog2ButtonsPopup", string.Empty);
             dialog.SetContent(CLanguageManager.LoadKey("_ch_titleTeamNotFull"), CLanguageManager.LoadKey("_ch_contentTeamNotFull"), CLanguageManager.LoadKey("_main_btnNo"), CLanguageManager.LoadKey("_main_btnYes"));
