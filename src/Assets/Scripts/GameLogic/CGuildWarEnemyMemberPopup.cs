@@ -142,7 +142,8 @@ public class CGuildWarEnemyMemberPopup : CUGUIBase {
 				}
 				GameObject current = mDefenseMaps[mMemberData.AssaultInfo.Assault.DefenseLevel - 1];
 				current.SetActive(true);
-				if (mDefenseNodes == null || mDefenseNodes.Length != mMemberData.AssaultInfo.Assault.ListDefenseNode.Count) {
+				if (mDefenseNodes == null || mDefenseNodes.Length != mMemberData.AssaultInfo.Assault.ListDefenseNode.Count
+					|| (mDefenseNodes.Length > 0 && !mDefenseNodes[0].transform.IsChildOf(current.transform))) {
 					GameObject nodes = CGameUtility.FindObject(current, "Nodes");
 					mDefenseNodes = new CUGUIButton[nodes.transform.childCount];
 					for (int i = 0; i < mDefenseNodes.Length; i++) {
