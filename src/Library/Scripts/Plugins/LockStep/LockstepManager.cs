@@ -118,6 +118,10 @@ namespace JNetworkLayer
         public void ReplaceTurnAction(Int32 turn, JAction action, short type)
         {
             Int32 delta = turn - m_CurrentTurn;
+            if (delta < 0)
+            {
+                delta = 0;
+            }
             if (delta > MAX_CACHE_TURN)
             {
                 delta = MAX_CACHE_TURN;
@@ -158,6 +162,10 @@ namespace JNetworkLayer
         public void AddTurnAction(Int32 turn, List<JAction> actions)
         {
             Int32 delta = turn - m_CurrentTurn;
+            if (delta < 0)
+            {
+                delta = 0;
+            }
             if (delta > MAX_CACHE_TURN)
             {
                 delta = MAX_CACHE_TURN;
