@@ -945,7 +945,7 @@ public class CAssaultMode
 
                 if (charStatus.HP > 0f)
                 {
-                    CCharacterData logicData = CDataManager.Instance.GetCharacterData(charData._ID);
+                    CCharacterData logicData = CDataManager.Instance.GetCharacterData(charData.Info.CharLogicID);
                     CCharacter character = _LoadCharacter((ushort)characterIndex, charData, logicData, charStatus, MOBA.ETeam.TeamB, pos, Vector3.zero, true, false);
 
                     CEntityManager.Instance.EnemyAssistants.Add(character);
