@@ -1305,14 +1305,17 @@ public class CCrusadeMode
             character = CEntityManager.Instance.OwnerHeroes[i];
             if (character == null)
             {
+                ++mLoadingQuantity;
                 continue;
             }
             if (CDataManager.Instance.FakeProfile.GetCharacter(character.Name) == null)
             {
+                ++mLoadingQuantity;
                 continue;
             }
             if (CDataManager.Instance.FakeProfile.GetCharacter(character.Name).GemTabletData == null)
             {
+                ++mLoadingQuantity;
                 continue;
             }
 

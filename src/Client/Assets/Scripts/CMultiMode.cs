@@ -427,12 +427,21 @@ public class CMultiMode
 		{
 			character = CEntityManager.Instance.OwnerHeroes[i];
 			if ( character == null )
+			{
+				m_nLoadingQuantity++;
 				continue;
+			}
 			
 			if ( JUserProfile.Instance.GetCharacter(character.Name) == null )
+			{
+				m_nLoadingQuantity++;
 				continue;
+			}
 			if ( JUserProfile.Instance.GetCharacter(character.Name).GemTabletData == null )
+			{
+				m_nLoadingQuantity++;
 				continue;
+			}
 			
 			skillCount = character.SkillComponentDataList.Count;
 			

@@ -1176,12 +1176,21 @@ public class CAssaultMode
             character = CEntityManager.Instance.OwnerHeroes[i];
 
             if (character == null)
+            {
+                mLoadingQuantity++;
                 continue;
+            }
             if (CDataManager.Instance.FakeProfile.GetCharacter(character.Name) == null)
+            {
+                mLoadingQuantity++;
                 continue;
+            }
 
             if (CDataManager.Instance.FakeProfile.GetCharacter(character.Name).GemTabletData == null)
+            {
+                mLoadingQuantity++;
                 continue;
+            }
 
             lastIndex = character.SkillComponentDataList.Count;
             JCharacter charData = CDataManager.Instance.FakeProfile.AssaultMatch.Attacker.GetCharacterData(character.Name);            

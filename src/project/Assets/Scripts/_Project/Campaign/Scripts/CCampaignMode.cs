@@ -1022,11 +1022,13 @@ public class CCampaignMode
 			CCharacter cCharacter = CEntityManager.Instance.Characters[i];
 			if (cCharacter == null)
 			{
+				mLoadingQuantity++;
 				continue;
 			}
 			CCharacterController charController = cCharacter.CharController;
 			if (charController == null)
 			{
+				mLoadingQuantity++;
 				continue;
 			}
 			list = cCharacter.GetCharacterData().GetSkillID();
@@ -1086,6 +1088,7 @@ public class CCampaignMode
 			CCharacter cCharacter = CEntityManager.Instance.OwnerHeroes[i];
 			if (cCharacter == null)
 			{
+				mLoadingQuantity++;
 				continue;
 			}
 			if (CDataManager.Instance.FakeProfile.GetCharacter(cCharacter.Name) == null)
@@ -1155,11 +1158,13 @@ public class CCampaignMode
 			CCharacter cCharacter = CEntityManager.Instance.Characters[i];
 			if (cCharacter == null)
 			{
+				mLoadingQuantity++;
 				continue;
 			}
 			CCharacterController charController = cCharacter.CharController;
 			if (charController == null)
 			{
+				mLoadingQuantity++;
 				continue;
 			}
 			charController.InitPassiveSkill();
