@@ -178,7 +178,7 @@ public class CBuffModifyDataStatWithStatCompare : CBuffBase
         if (flag)
         {
             modifier.SetValue(fModifyValue);
-            if (eDataField == EEntityDataFields.HP)
+            if (eDataField == EEntityDataFields.HP && !bHealthGranted)
             {
                 pTargetBuff.SetHealth((int)(((float)fModifyValue) + pTargetBuff.GetHealth()));
                 bHealthGranted = true;
