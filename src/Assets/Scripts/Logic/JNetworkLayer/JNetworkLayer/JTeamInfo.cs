@@ -51,6 +51,7 @@ namespace JNetworkLayer
 			m_Data.Clear();
 			List< string > userIDs = GetTeamInfo( "_usrs" ) as List<string>;
 			userIDs.Clear();
+			m_ChangedKeys.Add( "_usrs" );
 		}
 
 		public object GetTeamInfo( string key ) 
