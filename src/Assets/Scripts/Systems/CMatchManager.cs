@@ -249,6 +249,10 @@ public class CMatchManager : MonoBehaviour
 			return mArenaMode.State == EMatchState.Ending;
 		if( mGuildWarMode != null )
 			return mGuildWarMode.State == EMatchState.Ending;
+		if( mHookMode != null )
+			return mHookMode.State == EMatchState.Ending;
+		if( mReplayViewerMode != null )
+			return mReplayViewerMode.State == EMatchState.Ending;
 
 		return mCampaignMode.State == EMatchState.Ending;
 	}
