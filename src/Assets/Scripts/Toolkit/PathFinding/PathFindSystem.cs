@@ -307,7 +307,10 @@ public class PathFindSystem : MonoBehaviour
             m_StartNode = GetClosestNode(m_PathRequestTMP.StartPosition);
             m_TargetNode = GetClosestNode(m_PathRequestTMP.TargetPosition);
             if (m_TargetNode == null || m_StartNode == null)
+            {
+                m_PathRequestPool.Return(m_PathRequestTMP);
                 throw new Exception("[PathFindingSystem] FindWay. Can't get node to find path result.");
+            }
             if (m_StartNode.ID == m_TargetNode.ID)
             {
                 m_PathRequestTMP.PathResult.Clear();
