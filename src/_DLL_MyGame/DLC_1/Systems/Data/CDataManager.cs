@@ -4489,7 +4489,7 @@ public class CDataManager
         else {
             return ParsePreloadFSM(jsonFormatContent);
         }
-        return null;
+        return new List<CPoolerManager.PreloadItem>();
     }
     //---------------
     public List<CPoolerManager.PreloadItem> GetPreloadUGUI()
