@@ -102,7 +102,7 @@ public class CPoolerObjectUGUI_FilledChase : CPoolerObjectUGUI
     #region Private Methods
     void AnimSliderChase()
     {
-        timer.Update(Time.fixedDeltaTime);
+        timer.Update(Time.deltaTime);
         if (timer.IsJustDone())
         {
             isAnim = true;
@@ -112,7 +112,7 @@ public class CPoolerObjectUGUI_FilledChase : CPoolerObjectUGUI
         {
             if (isAnim)
             {
-                Fill_2.fillAmount -= Time.fixedDeltaTime;
+                Fill_2.fillAmount -= Time.deltaTime;
             }
             else
             {
