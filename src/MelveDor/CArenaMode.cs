@@ -600,11 +600,13 @@ public class CArenaMode
             character = CEntityManager.Instance.Characters[i];
             if (character == null)
             {
+                mLoadingQuantity++;
                 continue;
             }
             charCtrl = character.CharController;
             if (charCtrl == null)
             {
+                mLoadingQuantity++;
                 continue;
             }
 
@@ -757,11 +759,13 @@ public class CArenaMode
             character = CEntityManager.Instance.Characters[i];
             if (character == null)
             {
+                mLoadingQuantity++;
                 continue;
             }
             charCtrl = character.CharController;
             if (charCtrl == null)
             {
+                mLoadingQuantity++;
                 continue;
             }
 

@@ -1102,11 +1102,17 @@ public class CGuildWarMode
 		{
 			character = CEntityManager.Instance.Characters[i];
 			if (character == null)
+			{
+				mLoadingQuantity ++;
 				continue;
+			}
 
 			entity = character.CharController;
 			if (entity == null)
+			{
+				mLoadingQuantity ++;
 				continue;
+			}
 
             skillIDs = character.GetCharacterData().GetSkillID();
 			for (int j = 0; j < skillIDs.Count; ++j)
@@ -1171,7 +1177,10 @@ public class CGuildWarMode
         {
 			character = CEntityManager.Instance.OwnerHeroes[i];
 			if (character == null)
+			{
+				mLoadingQuantity ++;
 				continue;
+			}
 
 			JCharacter charData = CDataManager.Instance.FakeProfile.GuildWar.MatchData.Attacker.GetCharacterData(character.Name);
 			if (charData == null || charData.GemTabletData == null)
@@ -1249,11 +1258,17 @@ public class CGuildWarMode
 		{
 			character = CEntityManager.Instance.Characters[i];
 			if (character == null)
+			{
+				mLoadingQuantity ++;
 				continue;
+			}
 
 			entity = character.CharController;
 			if (entity == null)
+			{
+				mLoadingQuantity ++;
 				continue;
+			}
 
 			entity.InitPassiveSkill(0);
 			mLoadingQuantity ++;

@@ -1231,12 +1231,14 @@ public class CCrusadeMode
             character = CEntityManager.Instance.Characters[i];
             if (character == null)
             {
+                ++mLoadingQuantity;
                 continue;
             }
 
             controller = character.CharController;
             if(controller == null)
             {
+                ++mLoadingQuantity;
                 continue;
             }
 
@@ -1386,12 +1388,14 @@ public class CCrusadeMode
             character = CEntityManager.Instance.Characters[i];
             if (character == null)
             {
+                ++mLoadingQuantity;
                 continue;
             }
 
             controller = character.CharController;
             if(controller == null)
             {
+                ++mLoadingQuantity;
                 continue;
             }
 

@@ -366,10 +366,16 @@ public class CMultiMode
 		{
 			character = CEntityManager.Instance.Characters[i];
 			if ( character == null ) 
+			{
+				m_nLoadingQuantity++;
 				continue;
+			}
 			controller = character.CharController;
 			if ( controller == null ) 
+			{
+				m_nLoadingQuantity++;
 				continue;
+			}
 			
 			listSkillID = character.GetCharacterData().GetSkillID();
 			for ( int j = 0; j < listSkillID.Count; j++ )
@@ -509,10 +515,16 @@ public class CMultiMode
 		{
 			character = CEntityManager.Instance.Characters[i];
 			if ( character == null ) 
+			{
+				m_nLoadingQuantity++;
 				continue;
+			}
 			controller = character.CharController;
 			if ( controller == null ) 
+			{
+				m_nLoadingQuantity++;
 				continue;
+			}
 			
 			controller.InitPassiveSkill(0);
 			

@@ -1115,12 +1115,18 @@ public class CAssaultMode
             character = CEntityManager.Instance.Characters[i];
 
             if (character == null)
+            {
+                mLoadingQuantity++;
                 continue;
+            }
 
             characterController = (CCharacterController)character.CharController;
 
             if (characterController == null)
+            {
+                mLoadingQuantity++;
                 continue;
+            }
 
             skillID = (List<uint>)character.GetCharacterData().GetSkillID();
 
@@ -1253,12 +1259,18 @@ public class CAssaultMode
             character = CEntityManager.Instance.Characters[i];
 
             if (character == null)
+            {
+                mLoadingQuantity++;
                 continue;
+            }
 
             characterController = (CCharacterController)character.CharController;
 
             if (characterController == null)
+            {
+                mLoadingQuantity++;
                 continue;
+            }
 
             characterController.InitPassiveSkill(0);
 
