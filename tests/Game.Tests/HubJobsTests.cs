@@ -158,12 +158,13 @@ namespace Game.Tests
 				Assert.Single(received);
 				Assert.Contains("hello zoe", received[0]);
 
-				other.Emit("chat message", new SocketIO.JSONObject(new Dictionary<string, string> { { "n", "zoe" }, { "c", "hi yan" } }));
+				// a line with quotes reaches the screen as typed
+				other.Emit("chat message", new SocketIO.JSONObject(new Dictionary<string, string> { { "n", "zoe" }, { "c", "hi \"yan\"" } }));
 				Run("frames 40");
 				string screen = Screen();
 				Assert.Contains(POPUP + "PopupChat/BG/Mid/Scroll/Grid/ChatLine", screen);
-				Assert.Contains("/Chat  text \"<color=#7FD4FFFF>zoe</color>: hi yan\"", screen);
-				Assert.Contains(TextLine(HUD + "BotBar/BG_Bot/ChatBox/Chat_1", "<color=#7FD4FFFF>zoe</color>: hi yan"), screen);
+				Assert.Contains("/Chat  text \"<color=#7FD4FFFF>zoe</color>: hi \\\"yan\\\"\"", screen);
+				Assert.Contains(TextLine(HUD + "BotBar/BG_Bot/ChatBox/Chat_1", "<color=#7FD4FFFF>zoe</color>: hi \\\"yan\\\""), screen);
 				Click("PopupChat/Dim");
 
 				elsewhere = ChatAs("yan", new List<string>());
