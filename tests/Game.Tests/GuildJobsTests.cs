@@ -300,10 +300,13 @@ namespace Game.Tests
 			LoginAs("quin");
 			Click("Guild");
 			Click("BG_Left/Mission");
-			Assert.Contains(TextLine(MISSION + "Point", "0/10"), Screen());
+			string screen = Screen();
+			Assert.Contains(TextLine(MISSION + "Point", "0/10"), screen);
+			// the mission's gold shows beside its guild points
+			Assert.Contains(TextLine(MISSION + "Rewards/2/Value", "100"), screen);
 			Click("Current/Bot/Add");
 			Click("InventoryItem#1");
-			string screen = Screen();
+			screen = Screen();
 			Assert.Contains(DONATE + "Scroll/Grid/InventoryItem#1/Img  image i_potion", screen);
 			Assert.Contains(TextLine(DONATE + "Scroll/Grid/InventoryItem#1/Amount", "6"), screen);
 			Assert.Contains(TextLine(DONATE + "Bot/Quantity", "1/10"), screen);
