@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The start-up and account jobs (A1, A2, A4 to A8 of the inventory) as a player plays them from the Player.
+	// The start-up and account jobs as a player plays them from the Player.
 	public class AccountJobsTests : PlayerJobTest
 	{
 		private const string LOGIN_POPUP = "Canvas/LoginPanel/Login_01/LoginPopup";
@@ -65,7 +65,7 @@ namespace Game.Tests
 			}
 		}
 
-		// A5: the name is checked, then saved; a forbidden one is refused with the code's dialog, an empty one leaves
+		// The name is checked, then saved; a forbidden one is refused with the code's dialog, an empty one leaves
 		// nothing to check; the new name shows on the HUD and the account popup, and the server keeps it
 		[Fact]
 		public void ChangeNameChecksThenSavesAndRefusesForbiddenAndTakenNames()
@@ -94,7 +94,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// A6: the account avatars are listed; the one chosen is saved when the popup closes and shows on the HUD
+		// The account avatars are listed; the one chosen is saved when the popup closes and shows on the HUD
 		[Fact]
 		public void ChangeAvatarListsTheAvatarsAndKeepsTheOneChosen()
 		{
@@ -115,7 +115,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// A7: the support mail opens through Application.OpenURL; the Facebook link is kept on the player, so a
+		// The support mail opens through Application.OpenURL; the Facebook link is kept on the player, so a
 		// Facebook login with that id logs this player in
 		[Fact]
 		public void CustomerServiceMailsSupportAndLinksFacebook()
@@ -140,7 +140,7 @@ namespace Game.Tests
 			}
 		}
 
-		// A8: language, quality, music and power saving are kept when the popup closes and after the game restarts
+		// Language, quality, music and power saving are kept when the popup closes and after the game restarts
 		[Fact]
 		public void OptionsAreKeptAfterTheGameRestarts()
 		{

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The assault's jobs (I1 to I8 of the inventory) as a player plays them from the Player, against a second player,
+	// The assault's jobs as a player plays them from the Player, against a second player,
 	// bob, who sets his defense through the stand-in's own requests.
 	public class AssaultJobsTests : PlayerJobTest
 	{
@@ -69,7 +69,7 @@ namespace Game.Tests
 			return screen;
 		}
 
-		// I1 and I2: bob, who set a defense, is among the opponents with his rank; the own defense node's popup edits its team,
+		// Bob, who set a defense, is among the opponents with his rank; the own defense node's popup edits its team,
 		// Go with a team not full asks first, and the team is kept by the server and shown on the node
 		[Fact]
 		public void OpponentsShowTheDefenderAndTheOwnNodeKeepsTheTeamEdited()
@@ -108,7 +108,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// I3 and I8: an opponent's info shows his outpost and a node his team; Fight with no ticket opens the exchange popup
+		// An opponent's info shows his outpost and a node his team; Fight with no ticket opens the exchange popup
 		// that sells five, no campaign starting; the ladder ranks both players of the league
 		[Fact]
 		public void OpponentInfoFightWithoutTicketAndTheLadder()
@@ -155,7 +155,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// I4: a node that the attack node reaches (bob left D1 empty: destroyed from the start, M open) shows the fight against
+		// A node that the attack node reaches (bob left D1 empty: destroyed from the start, M open) shows the fight against
 		// its team; Change picks another team (an empty one refused first: the heroes without the pets, a team not full asks
 		// first), which fights M in the play scene; the campaign's last node won shows the victory, and the server keeps the
 		// campaign won (lost in bob's history, as he sees it), alice in bob's place and the team that fought
@@ -218,7 +218,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// I5: an attacker's items: the phoenix down, for a fallen attacker, is off for one alive; the fury potion fills half his fury
+		// An attacker's items: the phoenix down, for a fallen attacker, is off for one alive; the fury potion fills half his fury
 		// for three diamonds: the popup and the battlefield count one less, and the server keeps the campaign's count and the
 		// attacker's fury
 		[Fact]
@@ -260,7 +260,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// I6: Retreat asks first; confirmed, the campaign is lost: bob keeps his place, both players keep its history (won in bob's) and alice
+		// Retreat asks first; confirmed, the campaign is lost: bob keeps his place, both players keep its history (won in bob's) and alice
 		// rests (ClearCooldown ends the rest for five diamonds); a campaign whose time runs out on the battlefield retreats by itself
 		[Fact]
 		public void RetreatAndTheTimerEndTheCampaign()
@@ -311,7 +311,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// I7: the campaign won is listed in the history with its opponent; its popup shows the battle fought, and Replay plays the
+		// The campaign won is listed in the history with its opponent; its popup shows the battle fought, and Replay plays the
 		// match uploaded in the replay viewer, which ends paused; Quit goes back to the main menu
 		[Fact]
 		public void HistoryListsTheCampaignAndReplaysItsMatch()

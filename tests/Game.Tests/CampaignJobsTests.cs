@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The campaign and battle jobs (G1 to G6 and L2 of the inventory) as a player plays them from the Player, on the
+	// The campaign and battle jobs as a player plays them from the Player, on the
 	// profile of a player past the tutorial: nodes 20001 (3 stars) and 20002 (2 stars) won, 20003 open, elite 22002 without turns.
 	public class CampaignJobsTests : PlayerJobTest
 	{
@@ -64,7 +64,7 @@ namespace Game.Tests
 			return avatars;
 		}
 
-		// G1: the map of chapter 1 shows the nodes won, the node open next and the one still locked (which opens nothing);
+		// The map of chapter 1 shows the nodes won, the node open next and the one still locked (which opens nothing);
 		// a node won opens its panel, with its elite tabs
 		[Fact]
 		public void CampaignMapOpensANodeWithItsNormalAndEliteTabs()
@@ -102,7 +102,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// G2 and G3: a party of two is asked to be filled; the full party (heroes and pets) is kept and fights node 20003 to
+		// A party of two is asked to be filled; the full party (heroes and pets) is kept and fights node 20003 to
 		// its victory, which the server keeps with the next node; the next node, with the same party, is won too: the account
 		// gets its exp and chapter 2 opens, which the map's Next and Previous go over
 		[Fact]
@@ -171,7 +171,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// G4: a node won with 2 stars is refused a raid; ten raids of node 20001 take ten tickets and their energy and list
+		// A node won with 2 stars is refused a raid; ten raids of node 20001 take ten tickets and their energy and list
 		// the rewards the server gave; with no energy left, a raid offers the energy exchange
 		[Fact]
 		public void RaidClearsANodeWonWithThreeStarsForTicketsAndEnergy()
@@ -229,7 +229,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// G4: energy grown back since the last raid (six RegenSeconds, the BeginTime the server and the client keep moved back)
+		// Energy grown back since the last raid (six RegenSeconds, the BeginTime the server and the client keep moved back)
 		// pays a raid, as the HUD counts it
 		[Fact]
 		public void RaidSpendsTheEnergyGrownBack()
@@ -257,7 +257,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// G5: the elite node without turns gets them back for the diamonds its dialog asks
+		// The elite node without turns gets them back for the diamonds its dialog asks
 		[Fact]
 		public void EliteResetGivesTheTurnsBackForDiamonds()
 		{
@@ -282,7 +282,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// G6: in a battle of node 20001 (won with 3 stars, so Auto shows), a full hero's skill is cast by its button, with Auto
+		// In a battle of node 20001 (won with 3 stars, so Auto shows), a full hero's skill is cast by its button, with Auto
 		// on another's by itself once its fury is full, Pause stops the timer until Play, the music is switched, and Quit leaves for the map
 		[Fact]
 		public void BattleControlsCastAutoPauseAndQuit()
@@ -350,7 +350,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// L2: the HUD's TestCampaign fights its battle to the victory popup and Quit and Back return to the main menu
+		// The HUD's TestCampaign fights its battle to the victory popup and Quit and Back return to the main menu
 		[Fact]
 		public void TestCampaignRunsItsBattleAndReturnsToTheMainMenu()
 		{

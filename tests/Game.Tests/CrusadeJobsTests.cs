@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The crusade jobs (H1 to H5 of the inventory) as a new player plays them from the Player: its 50 diamonds buy a crusade
+	// The crusade jobs as a new player plays them from the Player: its 50 diamonds buy a crusade
 	// ticket and a revival. The server keeps the run in the profile's "CRUSADE".
 	public class CrusadeJobsTests : PlayerJobTest
 	{
@@ -34,7 +34,7 @@ namespace Game.Tests
 			Click("PopupChangeCurrency/Board/Buy");
 		}
 
-		// H1: the Today, Weekly and Event tabs show their packages, a package's hint shows, the New Year event package is over (dimmed,
+		// The Today, Weekly and Event tabs show their packages, a package's hint shows, the New Year event package is over (dimmed,
 		// its level is not entered) and a level of Today opens its map
 		[Fact]
 		public void PackagesShowTheirTabsAndHintAndAnOpenLevelOpensItsMap()
@@ -78,7 +78,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// H2 (and H1's Crusade button with a run going): Start without a ticket opens the exchange popup, whose Buy starts the run; the
+		// The crusade button with a run going: Start without a ticket opens the exchange popup, whose Buy starts the run; the
 		// Crusade button then opens the run's map; Retreat, once confirmed, ends it and the reward popup shows its total: nothing won
 		[Fact]
 		public void StartBuysATicketAndRetreatEndsTheRun()
@@ -117,7 +117,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// H3, H5, H4 and H2: the first node's party set up plays its battle to a victory, the weakest hero fallen for the run and the map
+		// The first node's party set up plays its battle to a victory, the weakest hero fallen for the run and the map
 		// opening the next node; the treasure node picked shows its reward; the fallen hero revived for the revival's diamonds; Retreat
 		// shows the run's total
 		[Fact]
@@ -181,7 +181,7 @@ namespace Game.Tests
 			Assert.Equal(20, Number(Kept("jude")["Diamond"]));
 			Assert.DoesNotContain((JsonArray)CrusadeOf("jude")["ListCharacter"], Fallen);
 
-			// H2 with a run that won: Retreat shows the run's total
+			// With a run that won: Retreat shows the run's total
 			Click("Dialog1Button/Button_1");
 			Click("PopupCrusadeNode/Exit");
 			Click("Retreat/Retreat");

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The guild jobs (J1 to J9 of the inventory) as a player plays them from the Player, on the profile of a player past the
+	// The guild jobs as a player plays them from the Player, on the profile of a player past the
 	// tutorial; the guild's other players play through the server stand-in's own requests.
 	public class GuildJobsTests : PlayerJobTest
 	{
@@ -41,7 +41,7 @@ namespace Game.Tests
 			return null;
 		}
 
-		// J1: an empty search is refused; Search lists the guilds whose name holds the text, Refresh the suggestions; a guild
+		// An empty search is refused; Search lists the guilds whose name holds the text, Refresh the suggestions; a guild
 		// that needs approval keeps the request, an open one takes the player and GuildPanel opens on it
 		[Fact]
 		public void GuildsAreSearchedAndJoined()
@@ -84,7 +84,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// J2: the popup's guild takes its creator's name: refused while another guild has it, created at its price once
+		// The popup's guild takes its creator's name: refused while another guild has it, created at its price once
 		// the name is free, with the creator its leader
 		[Fact]
 		public void CreatePopupMakesAGuildOnlyWithAFreeName()
@@ -111,7 +111,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// J3: the lobby lists the members with their names, levels and roles, and the guild point's popup opens
+		// The lobby lists the members with their names, levels and roles, and the guild point's popup opens
 		[Fact]
 		public void LobbyListsTheMembersWithLevelsAndRoles()
 		{
@@ -135,7 +135,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// J4: the leader promotes a junior, kicks another, may not leave while leading others, hands the lead over (the old
+		// The leader promotes a junior, kicks another, may not leave while leading others, hands the lead over (the old
 		// leader takes the new one's role) and then leaves to GuildsPanel. A lobby row keeps the role it showed first, so
 		// roles are read in the member's detail popup.
 		[Fact]
@@ -189,7 +189,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// J4: a member kicked while online is told at once (the chat's "ug_" notice): its lobby, opened next, reloads the guild and
+		// A member kicked while online is told at once (the chat's "ug_" notice): its lobby, opened next, reloads the guild and
 		// leaves it, where it would show the guild kept before
 		[Fact]
 		public void KickedMemberOnlineReloadsItsGuild()
@@ -209,7 +209,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// J5: the Approval tab lists the requests; one accepted joins the guild, the other rejected joins none
+		// The Approval tab lists the requests; one accepted joins the guild, the other rejected joins none
 		[Fact]
 		public void ApprovalTabAcceptsOneRequestAndRejectsAnother()
 		{
@@ -241,7 +241,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// J6: the leader's notice, avatar, join settings and name; a name another guild has is refused at its check, a free
+		// The leader's notice, avatar, join settings and name; a name another guild has is refused at its check, a free
 		// one is checked and then bought
 		[Fact]
 		public void LeaderChangesNoticeAvatarSettingsAndName()
@@ -291,7 +291,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// J7: an item donated in the Mission tab counts toward the mission, and the donor's guild coins show in RewardPopup
+		// An item donated in the Mission tab counts toward the mission, and the donor's guild coins show in RewardPopup
 		[Fact]
 		public void DonationAddsToTheMissionAndPaysGuildCoins()
 		{
@@ -324,7 +324,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// J8: the player, wished by one member, asks a wish of another (GuildWishPopup, its reward shown), receives the wish
+		// The player, wished by one member, asks a wish of another (GuildWishPopup, its reward shown), receives the wish
 		// made to it (RewardPopup) and replies (GuildReplyPopup); the wisher is rewarded for the reply
 		[Fact]
 		public void WishIsAskedReceivedAndReplied()
@@ -369,7 +369,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// J9: the History tab lists the guild's events, the latest first, with their members' names and roles, as the server
+		// The History tab lists the guild's events, the latest first, with their members' names and roles, as the server
 		// keeps them
 		[Fact]
 		public void HistoryTabListsTheGuildsEvents()

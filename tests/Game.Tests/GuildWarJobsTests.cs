@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The guild war's jobs (K1 to K4 of the inventory) as a player plays them from the Player, against a guild whose players, and the
+	// The guild war's jobs as a player plays them from the Player, against a guild whose players, and the
 	// player's own guild mates, play through the stand-in's own requests.
 	public class GuildWarJobsTests : PlayerJobTest
 	{
@@ -56,7 +56,7 @@ namespace Game.Tests
 			return null;
 		}
 
-		// K1: a player without a guild is told to join one; the registration of the player's guild matches it with the guild waiting,
+		// A player without a guild is told to join one; the registration of the player's guild matches it with the guild waiting,
 		// and the chat's gw_start closes its dialog and opens the report on the war; Retreat, confirmed, ends it for both guilds
 		[Fact]
 		public void RegisterMatchesTheGuildsAndRetreatEndsTheWar()
@@ -96,7 +96,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// K2: the report lists both guilds' members, a guild mate's stars and attacks used; the mate's personal report shows the attack
+		// The report lists both guilds' members, a guild mate's stars and attacks used; the mate's personal report shows the attack
 		// won and the stars it took
 		[Fact]
 		public void WarReportShowsAMateAttackAndItsPersonalReport()
@@ -123,7 +123,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// K3: an enemy member's Fight opens the popup of his defense, the force selection and the battlefield; a fury potion is paid and
+		// An enemy member's Fight opens the popup of his defense, the force selection and the battlefield; a fury potion is paid and
 		// kept, Retreat loses that attack; the next attack's node popup, Change and Go play the battle, won: the defender's stars taken
 		[Fact]
 		public void AttackUsesAnItemRetreatsThenWinsABattle()
@@ -175,7 +175,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// K4: a war over is in both guilds' history, attack and defense, with the members' stars in its popup; the guild's board ranks its
+		// A war over is in both guilds' history, attack and defense, with the members' stars in its popup; the guild's board ranks its
 		// members by their stars, and the leaderboard's guild war tab the guilds by their war points
 		[Fact]
 		public void HistoryAndBoardsShowAWarOver()

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The heroes, artisan and inventory jobs (C1 to C10, D1, D2 and E1 of the inventory) as a player plays them from the
+	// The heroes, artisan and inventory jobs as a player plays them from the
 	// Player, on the profile of a player past the tutorial.
 	public class HeroJobsTests : PlayerJobTest
 	{
@@ -38,7 +38,7 @@ namespace Game.Tests
 			Run("frames 90");
 		}
 
-		// C1: the collection filters by role and kind and shows the heroes not owned with their soul stones; one with enough
+		// The collection filters by role and kind and shows the heroes not owned with their soul stones; one with enough
 		// stones is summoned, one with too few is not
 		[Fact]
 		public void HeroCollectionFiltersAndSummonsAHero()
@@ -80,7 +80,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// C2: a hero's level, power, skills, attributes and story, then the next hero
+		// A hero's level, power, skills, attributes and story, then the next hero
 		[Fact]
 		public void HeroInfoShowsSkillsAttributesStoryAndTheNextHero()
 		{
@@ -114,7 +114,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// C3: the sword equipped from its popup, then the shield by Equip All (crafted from its parts); sent when the
+		// The sword equipped from its popup, then the shield by Equip All (crafted from its parts); sent when the
 		// hero info is left
 		[Fact]
 		public void EquipBoardEquipsOneItemThenAll()
@@ -146,7 +146,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// C4: the shield crafted from its recipe's parts; the helmet, a part short, is refused and not sent
+		// The shield crafted from its recipe's parts; the helmet, a part short, is refused and not sent
 		[Fact]
 		public void RecipeCraftsAnItemFromItsParts()
 		{
@@ -180,7 +180,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// C5: the boots' find view lists the nodes that drop them; a node opens its info panel
+		// The boots' find view lists the nodes that drop them; a node opens its info panel
 		[Fact]
 		public void ItemFindOpensTheNodeThatDropsTheItem()
 		{
@@ -201,7 +201,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// C6: an EXP potion used on the hero raises his level; sent when the popup closes
+		// An EXP potion used on the hero raises his level; sent when the popup closes
 		[Fact]
 		public void UseExpPotionRaisesAHerosLevel()
 		{
@@ -225,7 +225,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// C7: Blade Dancer, all items on, promoted a grade; her star refused for too few soul stones, Stone Warden's
+		// Blade Dancer, all items on, promoted a grade; her star refused for too few soul stones, Stone Warden's
 		// star evolved with his
 		[Fact]
 		public void EquipBoardPromotesGradeAndEvolvesStar()
@@ -263,7 +263,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// C8: Ember Mage's quality evolved for the soul stones and diamonds that the popup asks
+		// Ember Mage's quality evolved for the soul stones and diamonds that the popup asks
 		[Fact]
 		public void EvolveQualitySpendsSoulStonesAndDiamonds()
 		{
@@ -287,7 +287,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// C9: Stomp levelled up with the three skill points, for gold; with none left the skill point exchange opens; the
+		// Stomp levelled up with the three skill points, for gold; with none left the skill point exchange opens; the
 		// level-ups are sent when the hero info is left
 		[Fact]
 		public void SkillBoardLevelsUpASkillUntilThePointsRunOut()
@@ -318,7 +318,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// C10: the pet Fire Sprite unsummoned for soul stones
+		// The pet Fire Sprite unsummoned for soul stones
 		[Fact]
 		public void HeroInfoUnsummonsAPetForSoulStones()
 		{
@@ -342,7 +342,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// D1: a gem of the element chosen goes onto the hero's tablet, and one taken off costs its level's remove price;
+		// A gem of the element chosen goes onto the hero's tablet, and one taken off costs its level's remove price;
 		// the server keeps the tablet
 		[Fact]
 		public void ArtisanEquipsAndRemovesGemsOnAHerosTablet()
@@ -370,7 +370,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// D2: a gem fed with another rises a level at the panel's price; the feed gem is spent
+		// A gem fed with another rises a level at the panel's price; the feed gem is spent
 		[Fact]
 		public void UpgradeGemRaisesAGemWithAFeedGem()
 		{
@@ -393,7 +393,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// E1: an amount of an item is sold (In, De, Max), then a gem; gold rises by the table's prices
+		// An amount of an item is sold (In, De, Max), then a gem; gold rises by the table's prices
 		[Fact]
 		public void InventorySellsAnAmountOfAnItemAndAGem()
 		{

@@ -5,13 +5,13 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The hub and social jobs (B1 to B7 of the inventory) as a player plays them from the Player.
+	// The hub and social jobs as a player plays them from the Player.
 	public class HubJobsTests : PlayerJobTest
 	{
 		private const string COIN = HUD + "TopBar/Information/Consumables/Coin/Text";
 		private const string MAIL_GRID = "Canvas/MailBoxPanel/PanelMail/Scroll/Grid/";
 
-		// B6: a gift's reward is added once and shown; the claimed gift leaves the mailbox and the server keeps it
+		// A gift's reward is added once and shown; the claimed gift leaves the mailbox and the server keeps it
 		// claimed; ClaimAll takes the rest and leaves the messages
 		[Fact]
 		public void MailGiftsAreClaimedOnceAndClaimAllLeavesTheMessages()
@@ -45,7 +45,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// B7: a finished task is claimed once, its reward shown and kept by the server; an unfinished one has nothing to
+		// A finished task is claimed once, its reward shown and kept by the server; an unfinished one has nothing to
 		// claim; ClaimAll takes the other finished tasks of the tab
 		[Fact]
 		public void FinishedTasksAreClaimedAndUnfinishedOnesAreNot()
@@ -72,7 +72,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// B2: the account level board lists the players the server keeps, with their names and avatars, and the
+		// The account level board lists the players the server keeps, with their names and avatars, and the
 		// player's own rank; the main menu's top ranks show the same players
 		[Fact]
 		public void LeaderboardListsThePlayersTheServerKeepsWithTheOwnRank()
@@ -93,7 +93,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// B4: the daily reward shows by itself at the day's first login with the day signed in marked, again from
+		// The daily reward shows by itself at the day's first login with the day signed in marked, again from
 		// the HUD's Daily button, and not by itself at the day's second login
 		[Fact]
 		public void DailyRewardShowsAtTheFirstLoginOfTheDayOnly()
@@ -132,7 +132,7 @@ namespace Game.Tests
 			return socket;
 		}
 
-		// B5: a line sent from the chat popup reaches another player, and another player's line shows in the popup and
+		// A line sent from the chat popup reaches another player, and another player's line shows in the popup and
 		// on the HUD; an empty line is not sent; a second login of the account elsewhere ends this one with the code's dialog
 		[Fact]
 		public void ChatLinesReachTheOtherPlayerAndASecondLoginEndsTheFirst()
@@ -182,7 +182,7 @@ namespace Game.Tests
 			}
 		}
 
-		// B1: a locked feature shows its unlock level, Arena its "coming soon"; HUDBack returns to the screen before;
+		// A locked feature shows its unlock level, Arena its "coming soon"; HUDBack returns to the screen before;
 		// energy below its maximum regenerates from its BeginTime, one each RegenSecond
 		[Fact]
 		public void NavigationShowsLockedFeaturesReturnsBackAndRegeneratesEnergy()
@@ -214,7 +214,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// B3: the running events are listed, the ended one not; a row shows its texts and progress, and Go opens the
+		// The running events are listed, the ended one not; a row shows its texts and progress, and Go opens the
 		// panel the event names
 		[Fact]
 		public void EventsListTheRunningOnesAndGoOpensTheirPanel()

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The multiplayer job (L1 of the inventory) from the Player, on the game's match server (examples/MatchServer, its own
+	// The multiplayer job from the Player, on the game's match server (examples/MatchServer, its own
 	// process: the match it plays runs on the engine's frame loop): alice plays from the Player; bob, the second player,
 	// is a client of the game's JBaseGameClient in the test, pumped by the Player's frames, that picks his heroes, readies,
 	// loads at once and confirms each turn as CMultiMode does.

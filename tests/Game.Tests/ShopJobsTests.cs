@@ -7,14 +7,14 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The shop, IAP, lottery and mine jobs (F1 to F7 of the inventory) as a player plays them from the Player, on the
+	// The shop, IAP, lottery and mine jobs as a player plays them from the Player, on the
 	// profile of a player past the tutorial.
 	public class ShopJobsTests : PlayerJobTest
 	{
 		private const string COIN = HUD + "TopBar/Information/Consumables/Coin/Text";
 		private const string NO_MONEY = "You do not have enough money.";
 
-		// F1: an offer bought lowers the currency, adds the item and sells the row out; one too dear gives the code's message
+		// An offer bought lowers the currency, adds the item and sells the row out; one too dear gives the code's message
 		[Fact]
 		public void ShopBuysAnOfferAndRefusesOneTooDear()
 		{
@@ -35,7 +35,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// F2: a refresh pays its price and the board shows the next offers
+		// A refresh pays its price and the board shows the next offers
 		[Fact]
 		public void ShopRefreshPaysAndShowsNewOffers()
 		{
@@ -51,7 +51,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// F3: the HUD's gold button exchanges diamonds for gold, which the server adds to the gold kept after a price paid
+		// The HUD's gold button exchanges diamonds for gold, which the server adds to the gold kept after a price paid
 		[Fact]
 		public void GoldButtonExchangesDiamondsForGold()
 		{
@@ -82,7 +82,7 @@ namespace Game.Tests
 			Assert.Equal(before, Kept("nell").ToJsonString());
 		}
 
-		// F4: the billing stand-in declines the game's purchase and the code's failure shows; a purchase the store completes is
+		// The billing stand-in declines the game's purchase and the code's failure shows; a purchase the store completes is
 		// refused by the server until the test marks its receipt paid there too, and then raises the VIP level, kept by the server
 		[Fact]
 		public void PurchaseIsDeclinedUnlessCompletedAndThenRaisesTheVIPLevel()
@@ -118,7 +118,7 @@ namespace Game.Tests
 			return screen;
 		}
 
-		// F5: the free ticket draws once, then a diamond BUY10 is charged and its ten rewards are added; without enough
+		// The free ticket draws once, then a diamond BUY10 is charged and its ten rewards are added; without enough
 		// diamonds for another the code's message shows
 		[Fact]
 		public void LotteryDrawsWithTheFreeTicketAndWithDiamondsUntilTooFewAreLeft()
@@ -140,7 +140,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// F6 and F7: the gold mine's yield since its begin time is collected once, then there is nothing to collect; the
+		// The gold mine's yield since its begin time is collected once, then there is nothing to collect; the
 		// mine's upgrade pays its gold and raises the level, and the next one, short of gold, can't be confirmed
 		[Fact]
 		public void MineCollectsItsYieldOnceAndUpgradesWhileTheGoldLasts()

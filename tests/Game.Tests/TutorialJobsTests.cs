@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The tutorial (A3 of the inventory) as a new account plays it from the Player: the server gives a new player the
+	// The tutorial as a new account plays it from the Player: the server gives a new player the
 	// profile of a new account (Tutorial 1, level 1, no hero).
 	public class TutorialJobsTests : PlayerJobTest
 	{
@@ -38,7 +38,7 @@ namespace Game.Tests
 			Click(LEFT + "Dim");
 		}
 
-		// A3: the first login plays the hook intro (PlaySceneIntro) through its three talks to its storyline, then the starting
+		// The first login plays the hook intro (PlaySceneIntro) through its three talks to its storyline, then the starting
 		// hero is shown and Start gives it: the main menu shows, the server keeps the hero, and the next login goes to the
 		// main menu, not to the hook again
 		[Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The tutorial's guided steps (A3 of the inventory: CTutorialManager's overlays and checkpoints) as a new account plays them
+	// The tutorial's guided steps (CTutorialManager's overlays and checkpoints) as a new account plays them
 	// from the Player: the server gives a new player the profile of a new account, whose progress the stand-in's own requests
 	// take to a saved checkpoint before the login, as the game's requests would have.
 	public class TutorialStepsJobsTests : PlayerJobTest
@@ -52,7 +52,7 @@ namespace Game.Tests
 			Click("NodeInfoPanel/Go");
 		}
 
-		// A3: a player who won the first node (past the battle steps) and reached the crusade's level at checkpoint 120000 logs in:
+		// A player who won the first node (past the battle steps) and reached the crusade's level at checkpoint 120000 logs in:
 		// the main menu points at the crusade and saves checkpoint 130000, which the server keeps; the game quits there, and
 		// once the player is past the artisan's level a new login resumes from it: the main menu saves the last checkpoint
 		// by itself, the server ends the tutorial (Tutorial 0, IsTutorial false), and no step shows any more
@@ -81,7 +81,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// A3's guild level from play: a new account at the guild's checkpoint, 70005, 10 exp short of level 2 (UserProfileLevelInfo's
+		// The tutorial's guild level from play: a new account at the guild's checkpoint, 70005, 10 exp short of level 2 (UserProfileLevelInfo's
 		// 100), is refused the guild; the second node won again (30 exp) raises it to level 2, which the level-up popup shows with the
 		// next unlock; the main menu then points at the guild, which opens
 		[Fact]
@@ -112,7 +112,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// A3's lottery step: a new account past its starting hero follows the main menu's pointer to the lottery, whose tutorial
+		// The tutorial's lottery step: a new account past its starting hero follows the main menu's pointer to the lottery, whose tutorial
 		// draw saves checkpoint 20000 and gives the tutorial's second hero, the party of the first nodes
 		[Fact]
 		public void TutorialDrawGivesTheSecondHero()
@@ -134,7 +134,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// A3's assault steps: past the first node, at the assault's level (checkpoint 90000, the name already changed), the main menu
+		// The tutorial's assault steps: past the first node, at the assault's level (checkpoint 90000, the name already changed), the main menu
 		// points at the assault, whose panel finds a second player who set a defense team; the opponent's info, then the attack team
 		// sent against him, which saves checkpoint 100000 on the server
 		[Fact]
@@ -163,7 +163,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// A3's skill-up steps: past the third node (chapter 1, node 20004 open), the guild made (checkpoint 80000) and at the
+		// The tutorial's skill-up steps: past the third node (chapter 1, node 20004 open), the guild made (checkpoint 80000) and at the
 		// skill-up's level, the main menu points at the heroes, the campaign's pointer back to it, then the heroes, the hero's
 		// skill tab and its skill; the skill raised saves checkpoint 90000 and the hero's skill level on the server
 		[Fact]
@@ -194,7 +194,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// A3's move step: a new account with the tutorial's two heroes (the lottery's tutorial draw), past the first node and the
+		// The tutorial's move step: a new account with the tutorial's two heroes (the lottery's tutorial draw), past the first node and the
 		// sword, puts both in its party and plays the second node; in its second piece the creep c6 goes for the second hero, h1,
 		// and the battle waits on Tut_Move until the player swipes that hero away (the other hero's swipe is refused), then goes
 		// on to its victory, checkpoint 50000
@@ -222,7 +222,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// A3's hero unlock steps: at checkpoint 80000 (the guild made, the tutorial's two heroes) past node 20007, node 20008 won
+		// The tutorial's hero unlock steps: at checkpoint 80000 (the guild made, the tutorial's two heroes) past node 20007, node 20008 won
 		// opens 20009; the victory popup, the campaign, the main menu and the lottery point on to the diamond draw (its ten draws
 		// are refused, too few diamonds), which gives a third hero that the server keeps, and the pointers stop
 		[Fact]
@@ -263,7 +263,7 @@ namespace Game.Tests
 			AssertClean();
 		}
 
-		// A3's target step: past the second node (50000), the third node's second piece holds the creep c5 behind c6, and the
+		// The tutorial's target step: past the second node (50000), the third node's second piece holds the creep c5 behind c6, and the
 		// battle waits on Tut_Target until the hero ahead, h1, is swiped onto c5 (the other hero's swipe and a swipe onto the
 		// ground are refused); the node is then won, checkpoint 60000
 		[Fact]
