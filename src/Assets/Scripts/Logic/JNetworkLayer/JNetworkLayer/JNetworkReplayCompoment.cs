@@ -81,7 +81,6 @@ namespace JNetworkLayer
 			if ( IsReplayEnd() )
 				return;
 
-			var recData = m_Data[ m_DataIndex ];
 			while ( !IsReplayEnd() && m_Data[ m_DataIndex ].SimulateTime < curSimulateTime )
 			{
 				_ProcessReplay( m_Data[ m_DataIndex++ ] );
