@@ -550,10 +550,8 @@ using UnityEngine;
             if (response != null && response.IsSuccess()) {
                 JLog.Log(JLogLevel.eDEBUG, "[CReplayManager] End Upload: " + response.IsSuccess());
                 m_ReplayUploadName = response.Data.ToString();
-                RaiseEvent();
-            } else {
-                RaiseEvent();
             }
+            RaiseEvent();
         }
 
         private void RaiseEvent() {
