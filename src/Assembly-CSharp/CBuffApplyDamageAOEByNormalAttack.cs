@@ -127,6 +127,11 @@ public class CBuffApplyDamageAOEByNormalAttack : CBuffBase
     public override void UpdateBuff(float deltaTime)
     {
         UpdateOnAttack(deltaTime);
+
+        buffTimer.Update(deltaTime);
+
+        if (buffTimer.IsJustDone())
+            eState = EBuffState.Stop;
     }
 
     public override void StopBuff()
@@ -222,12 +227,6 @@ public class CBuffApplyDamageAOEByNormalAttack : CBuffBase
         {
             goParticleAOE = CPoolerManager.Instance.UseParticle(vActionPosition, pParticleAOE[0], int.Parse(pParticleAOE[1]));
         }
-
-
-        buffTimer.Update(deltaTime);
-
-        if (buffTimer.IsJustDone())
-            eState = EBuffState.Stop;
     }
 
 

@@ -103,6 +103,20 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void AnAreaDamageOnAttackBuffRunsOutWhileTheCharacterDoesNotAttack()
+		{
+			using (BattleScene battle = new BattleScene())
+			{
+				CCharacter hero = battle.Add("h1", ETeam.TeamA, 0f);
+				CCharacter enemy = battle.Add("h2", ETeam.TeamB, 2f);
+				CBuffBase onAttack = hero.ActionAddBuff(60, Values("bufftime", "0.09", "chancepercent", "100", "Range", "3", "ScanMode", "0",
+					"Caster", hero.UDID.ToString(), "Target", enemy.UDID.ToString()));
+				battle.Tick(12);
+				Assert.Equal(CBuffBase.EBuffState.Destroy, onAttack.State);
+			}
+		}
+
 		private static Dictionary<string, object> Poison(ushort caster)
 		{
 			return Values("BuffTime", "0.09", "IntervalTime", "0.03", "Caster", caster.ToString(), "PhysicDamage", "20", "FireDamage", "0", "IceDamage", "0",
