@@ -73,6 +73,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AChangeIsSentForItsConfirmTurnsThenNoMore()
+		{
+			JObjectState state = State(1);
+			((JObjectProperties<int>)state.FindProperty("p0")).SetValue(2);
+			int sent = 0;
+			while (state.IsStateChange() && sent < 10)
+			{
+				state.Serialize(Peer.CreateMessage());
+				sent++;
+			}
+			Assert.Equal(state.MaxConfirmTurn - 1, sent);
+		}
+
+		[Fact]
 		public void ReadingAPropertyTheReaderLacksIsRejected()
 		{
 			NetOutgoingMessage msg = Peer.CreateMessage();

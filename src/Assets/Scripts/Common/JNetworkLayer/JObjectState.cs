@@ -189,8 +189,8 @@ namespace JNetworkLayer {
                 }
 
                 m_LastChangeHashTag = _CalculateHashTag();
-                m_ConfirmTurnCount++;
             }
+            m_ConfirmTurnCount++;
             return;
         }
 
@@ -208,8 +208,8 @@ namespace JNetworkLayer {
                 }
 
                 m_LastChangeHashTag = _CalculateHashTag();
-                m_ConfirmTurnCount++;
             }
+            m_ConfirmTurnCount++;
         }
     
         /// <summary>
