@@ -72,8 +72,8 @@ namespace Game.Tests
 				List<object> earlier = new List<object>();
 				Assert.True(score.GetObjectValueAtSimulateTime(1.5f, out value, earlier));
 				Assert.Equal(10, value);
-				Assert.False(score.GetObjectValueAtSimulateTime(5f, out value, earlier));
-				Assert.Null(value);
+				Assert.True(score.GetObjectValueAtSimulateTime(5f, out value, earlier));
+				Assert.Equal(20, value);
 				Assert.Equal(2f, score.TimeLastChange);
 			}
 			finally

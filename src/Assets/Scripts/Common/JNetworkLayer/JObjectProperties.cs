@@ -195,6 +195,10 @@ namespace JNetworkLayer {
                 }
                 Values.Add( m_Revisions[ i ].Value );
             }
+            if ( m_Revisions.Count > 0 && m_Revisions[ m_Revisions.Count - 1 ].time <= simulateTime ) {
+                LeftValue = RightValue = m_Revisions[ m_Revisions.Count - 1 ];
+                return true;
+            }
             LeftValue = new JPropertiesRevision();
             RightValue = new JPropertiesRevision();
             return false;
