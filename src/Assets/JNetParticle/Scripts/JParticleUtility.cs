@@ -46,11 +46,13 @@ public class JParticleUtility
 
                 if (profile.ContainsKey("nextparticle"))
                 {
-                    nextparticles = pProfile.nextparticle = profile["nextparticle"].ToString();
+                    pProfile.nextparticle = profile["nextparticle"].ToString();
+                    if (pProfile.nextparticle != string.Empty)
+                        nextparticles += (nextparticles == string.Empty ? string.Empty : ",") + pProfile.nextparticle;
                 }
                 else
                 {
-                    nextparticles = pProfile.nextparticle = string.Empty;
+                    pProfile.nextparticle = string.Empty;
                 }
 
                 listProfile.Add(pProfile);
