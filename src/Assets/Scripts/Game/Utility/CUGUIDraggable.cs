@@ -41,9 +41,9 @@ public class CUGUIDraggable : MonoBehaviour , IBeginDragHandler ,IEndDragHandler
 
 		if (this.transform.parent != this.startParent)
 		{
-			this.transform.position = this.startPosition;
-
 			this.transform.SetParent(this.startParent, false);
+
+			this.transform.position = this.startPosition;
 		}
 
 		this.GetComponent<CanvasGroup>().blocksRaycasts = true;
