@@ -144,7 +144,7 @@ namespace MOBA
         CounterResistance_Darkness          = 119,
         CounterResistance_Arcane            = 120,
         CounterResistance_Light             = 121,
-        Defence                             = 137,
+        Defence                             = 142,
         ResistancePower                     = 112,  // 물리 데미지 깍는 비율
         ResistanceFactor                    = 113,
         Shield_Physical                     = 37, // 보호막

@@ -1855,7 +1855,7 @@ public class CCharacterData : CEntityData {
             case EEntityDataFields.CounterResistance_Arcane:        return _counterResistance_Arcane;
             case EEntityDataFields.CounterResistance_Light:         return _counterResistance_Light;
 
-            case EEntityDataFields.BaseResistance_Light:    return _defence;
+            case EEntityDataFields.Defence:                 return _defence;
             case EEntityDataFields.ResistancePower:         return _resistancePower;
             case EEntityDataFields.ResistanceFactor:        return _resistanceFactor;
             case EEntityDataFields.LifeStealPower:          return _lifeStealPower;
