@@ -271,7 +271,7 @@ namespace JClientV2
 			if (JClientV2.JServerConnector.GetInstance().GetState() == JClientV2.JServerConnector.JServerConnectorState.Connected)
 			{
 				Dictionary<string, string> postData = new Dictionary<string, string>();
-				postData.Add("query ", filter);
+				postData.Add("query", filter);
 
 				if (JClientV2.JServerConnector.GetInstance().Request(JClientV2.JServerRequestTypeEnum.JServiceGetRoomlist,
 					postData, RoomRefreshCallback))
