@@ -683,11 +683,13 @@ public class CArenaMode
             {
                 continue;
             }
-            if (JUserProfile.Instance.GetCharacter(character.Name) == null)
+            JCharacter profileCharacter = i < CEntityManager.Instance.OwnerHeroes.Count ? JUserProfile.Instance.GetCharacter(character.Name)
+                : CDataManager.Instance.ArenaMatchInfo.OpponentInfo.ListDefenseCharacter.Find(c => c._ID == character.Name);
+            if (profileCharacter == null)
             {
                 continue;
             }
-            if (JUserProfile.Instance.GetCharacter(character.Name).GemTabletData == null)
+            if (profileCharacter.GemTabletData == null)
             {
                 continue;
             }
@@ -695,8 +697,8 @@ public class CArenaMode
 
             currentHaveSkill = character.SkillComponentDataList.Count;
 
-            listSkillID = JUserProfile.Instance.GetCharacter(character.Name).GemTabletData.ListAbilityID;
-            listSkillLevel = JUserProfile.Instance.GetCharacter(character.Name).GemTabletData.ListAbilityLevel;
+            listSkillID = profileCharacter.GemTabletData.ListAbilityID;
+            listSkillLevel = profileCharacter.GemTabletData.ListAbilityLevel;
             for (int j = 0; j < listSkillID.Count; j++)
             {
                 character.SkillComponentDataList.Add(null);
