@@ -145,7 +145,7 @@ public class CPoolerObjectUGUI_SliderChase : CPoolerObjectUGUI
     /// <param name="team"></param>
     public void SetTeam(MOBA.ETeam team)
     {
-       if (CEntityManager.Instance.OwnerHeroes[0].Team == team)
+       if (CEntityManager.Instance.OwnerHeroes.Count > 0 && CEntityManager.Instance.OwnerHeroes[0].Team == team)
         {
             Slider.gameObject.transform.FindChild("Background/Fill").GetComponent<Image>().color = new Color(0.5764706f, 0.8f, 0.18431373f);
         }
