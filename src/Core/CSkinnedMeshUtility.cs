@@ -222,13 +222,16 @@ public class CSkinnedMeshUtility : MonoBehaviour
 		private List<Vector3> m_lsNormals = new List<Vector3>();
 		private List<Vector2> m_lsUV = new List<Vector2>();
 		private List<Color> m_lsColors = new List<Color>();
-		private List<int> m_lsTriangles = new List<int>();
+		private List<List<int>> m_lsSubMeshes = new List<List<int>>();
+		private List<BoneWeight> m_lsBoneWeights = new List<BoneWeight>();
 		private bool m_bHasNormals;
 		private bool m_bHasUV;
 		private bool m_bHasColors;
+		private bool m_bHasBoneWeights;
 
 		private List<Material> m_lsMaterials = new List<Material>();
 		private List<Transform> m_lsBones = new List<Transform>();
+		private List<Matrix4x4> m_lsBindposes = new List<Matrix4x4>();
 		private Transform m_RootBone;
 
 		private bool m_bHasBounds;
@@ -236,7 +239,33 @@ public class CSkinnedMeshUtility : MonoBehaviour
 
 		public void Add(SkinnedMeshRenderer source, Transform sourceRoot, Dictionary<string, Transform> dicBones, bool mergeSubMeshes, bool useMatrices)
 		{
-			AddMesh(source, sourceRoot, useMatrices);
+			// Bones, bound again by name to the model's skeleton (a bone that it lacks stays the part's own), each with
+			// its bind pose seen from the space the part's vertices are placed in
+			Transform[] bones = source.bones;
+			int[] boneMap = new int[bones.Length];
+			Matrix4x4[] bindposes = source.sharedMesh != null ? source.sharedMesh.bindposes : new Matrix4x4[0];
+			Matrix4x4 meshFromModel = useMatrices ? source.transform.worldToLocalMatrix * sourceRoot.localToWorldMatrix : Matrix4x4.identity;
+			for (int i = 0; i < bones.Length; i++)
+			{
+				Transform bone = MapBone(bones[i], dicBones);
+				if (bone == null)
+				{
+					bone = bones[i];
+				}
+				if (bone == null)
+				{
+					continue;
+				}
+				boneMap[i] = m_lsBones.IndexOf(bone);
+				if (boneMap[i] < 0)
+				{
+					boneMap[i] = m_lsBones.Count;
+					m_lsBones.Add(bone);
+					m_lsBindposes.Add((i < bindposes.Length ? bindposes[i] : bones[i].worldToLocalMatrix * source.transform.localToWorldMatrix) * meshFromModel);
+				}
+			}
+
+			AddMesh(source, sourceRoot, useMatrices, boneMap, mergeSubMeshes);
 
 			// Materials
 			Material[] materials = source.sharedMaterials;
@@ -253,16 +282,6 @@ public class CSkinnedMeshUtility : MonoBehaviour
 				m_lsMaterials.Add(materials[i]);
 			}
 
-			// Bones, bound again by name to the model's skeleton
-			Transform[] bones = source.bones;
-			for (int i = 0; i < bones.Length; i++)
-			{
-				Transform bone = MapBone(bones[i], dicBones);
-				if (bone != null && !m_lsBones.Contains(bone))
-				{
-					m_lsBones.Add(bone);
-				}
-			}
 			if (m_RootBone == null)
 			{
 				m_RootBone = MapBone(source.rootBone, dicBones);
@@ -305,7 +324,16 @@ public class CSkinnedMeshUtility : MonoBehaviour
 				{
 					mesh.SetColors(m_lsColors);
 				}
-				mesh.SetTriangles(m_lsTriangles, 0);
+				mesh.subMeshCount = m_lsSubMeshes.Count;
+				for (int i = 0; i < m_lsSubMeshes.Count; i++)
+				{
+					mesh.SetTriangles(m_lsSubMeshes[i], i);
+				}
+				if (m_bHasBoneWeights)
+				{
+					mesh.boneWeights = m_lsBoneWeights.ToArray();
+				}
+				mesh.bindposes = m_lsBindposes.ToArray();
 				mesh.RecalculateBounds();
 			}
 
@@ -317,7 +345,7 @@ public class CSkinnedMeshUtility : MonoBehaviour
 			target.enabled = true;
 		}
 
-		private void AddMesh(SkinnedMeshRenderer source, Transform sourceRoot, bool useMatrices)
+		private void AddMesh(SkinnedMeshRenderer source, Transform sourceRoot, bool useMatrices, int[] boneMap, bool mergeSubMeshes)
 		{
 			Mesh mesh = source.sharedMesh;
 			if (mesh == null)
@@ -329,7 +357,7 @@ public class CSkinnedMeshUtility : MonoBehaviour
 			Vector3[] normals = mesh.normals;
 			Vector2[] uv = mesh.uv;
 			Color[] colors = mesh.colors;
-			int[] triangles = mesh.triangles;
+			BoneWeight[] weights = mesh.boneWeights;
 			int offset = m_lsVertices.Count;
 
 			// A channel that one part has and another lacks is filled with defaults.
@@ -347,6 +375,11 @@ public class CSkinnedMeshUtility : MonoBehaviour
 			{
 				m_bHasColors = true;
 				FillTo(m_lsColors, offset, Color.white);
+			}
+			if (weights.Length == vertices.Length && weights.Length > 0 && !m_bHasBoneWeights)
+			{
+				m_bHasBoneWeights = true;
+				FillTo(m_lsBoneWeights, offset, new BoneWeight { weight0 = 1f });
 			}
 
 			for (int i = 0; i < vertices.Length; i++)
@@ -371,12 +404,36 @@ public class CSkinnedMeshUtility : MonoBehaviour
 				{
 					m_lsColors.Add(i < colors.Length ? colors[i] : Color.white);
 				}
+				if (m_bHasBoneWeights)
+				{
+					m_lsBoneWeights.Add(i < weights.Length ? MapWeight(weights[i], boneMap) : new BoneWeight { weight0 = 1f });
+				}
 			}
 
-			for (int i = 0; i < triangles.Length; i++)
+			// Each sub-mesh of the part keeps its own material unless they are merged into one
+			for (int s = 0; s < mesh.subMeshCount; s++)
 			{
-				m_lsTriangles.Add(triangles[i] + offset);
+				if (!mergeSubMeshes || m_lsSubMeshes.Count == 0)
+				{
+					m_lsSubMeshes.Add(new List<int>());
+				}
+				List<int> target = m_lsSubMeshes[m_lsSubMeshes.Count - 1];
+				int[] triangles = mesh.GetTriangles(s);
+				for (int i = 0; i < triangles.Length; i++)
+				{
+					target.Add(triangles[i] + offset);
+				}
 			}
+		}
+
+		// The part's bone indices as indices of the combined bones
+		private static BoneWeight MapWeight(BoneWeight weight, int[] boneMap)
+		{
+			weight.boneIndex0 = weight.boneIndex0 < boneMap.Length ? boneMap[weight.boneIndex0] : 0;
+			weight.boneIndex1 = weight.boneIndex1 < boneMap.Length ? boneMap[weight.boneIndex1] : 0;
+			weight.boneIndex2 = weight.boneIndex2 < boneMap.Length ? boneMap[weight.boneIndex2] : 0;
+			weight.boneIndex3 = weight.boneIndex3 < boneMap.Length ? boneMap[weight.boneIndex3] : 0;
+			return weight;
 		}
 
 		private static void FillTo<T>(List<T> list, int count, T value)

@@ -353,6 +353,26 @@ namespace UnityEngine
 			return InverseTransformPoint(new Vector3(x, y, z));
 		}
 
+		public Matrix4x4 localToWorldMatrix
+		{
+			get { return AffineMatrix(TransformPoint); }
+		}
+
+		public Matrix4x4 worldToLocalMatrix
+		{
+			get { return AffineMatrix(InverseTransformPoint); }
+		}
+
+		// The matrix of an affine map: its images of the axes less that of the origin, then that of the origin.
+		private static Matrix4x4 AffineMatrix(Func<Vector3, Vector3> map)
+		{
+			Vector3 o = map(Vector3.zero);
+			Vector3 x = map(Vector3.right) - o;
+			Vector3 y = map(Vector3.up) - o;
+			Vector3 z = map(Vector3.forward) - o;
+			return new Matrix4x4(new Vector4(x.x, x.y, x.z, 0f), new Vector4(y.x, y.y, y.z, 0f), new Vector4(z.x, z.y, z.z, 0f), new Vector4(o.x, o.y, o.z, 1f));
+		}
+
 		public Vector3 TransformDirection(Vector3 direction)
 		{
 			return rotation * direction;

@@ -13,7 +13,11 @@ namespace UnityEngine
 
 		private Color[] m_Colors = new Color[0];
 
-		private int[] m_Triangles = new int[0];
+		private List<int[]> m_SubMeshes = new List<int[]> { new int[0] };
+
+		private BoneWeight[] m_BoneWeights = new BoneWeight[0];
+
+		private Matrix4x4[] m_Bindposes = new Matrix4x4[0];
 
 		private Bounds m_Bounds;
 
@@ -70,10 +74,47 @@ namespace UnityEngine
 			}
 		}
 
+		// All sub-meshes' triangles one after the other; setting them leaves one sub-mesh.
 		public int[] triangles
 		{
-			get { return (int[])m_Triangles.Clone(); }
-			set { m_Triangles = value == null ? new int[0] : (int[])value.Clone(); }
+			get
+			{
+				List<int> all = new List<int>();
+				foreach (int[] subMesh in m_SubMeshes)
+				{
+					all.AddRange(subMesh);
+				}
+				return all.ToArray();
+			}
+			set { m_SubMeshes = new List<int[]> { value == null ? new int[0] : (int[])value.Clone() }; }
+		}
+
+		public int subMeshCount
+		{
+			get { return m_SubMeshes.Count; }
+			set
+			{
+				while (m_SubMeshes.Count < value)
+				{
+					m_SubMeshes.Add(new int[0]);
+				}
+				if (value >= 1 && m_SubMeshes.Count > value)
+				{
+					m_SubMeshes.RemoveRange(value, m_SubMeshes.Count - value);
+				}
+			}
+		}
+
+		public BoneWeight[] boneWeights
+		{
+			get { return (BoneWeight[])m_BoneWeights.Clone(); }
+			set { m_BoneWeights = value == null ? new BoneWeight[0] : (BoneWeight[])value.Clone(); }
+		}
+
+		public Matrix4x4[] bindposes
+		{
+			get { return (Matrix4x4[])m_Bindposes.Clone(); }
+			set { m_Bindposes = value == null ? new Matrix4x4[0] : (Matrix4x4[])value.Clone(); }
 		}
 
 		public int vertexCount
@@ -98,7 +139,9 @@ namespace UnityEngine
 			m_Normals = new Vector3[0];
 			m_UV = new Vector2[0];
 			m_Colors = new Color[0];
-			m_Triangles = new int[0];
+			m_SubMeshes = new List<int[]> { new int[0] };
+			m_BoneWeights = new BoneWeight[0];
+			m_Bindposes = new Matrix4x4[0];
 			m_Bounds = new Bounds();
 		}
 
@@ -130,9 +173,14 @@ namespace UnityEngine
 			}
 		}
 
+		public int[] GetTriangles(int submesh)
+		{
+			return (int[])m_SubMeshes[submesh].Clone();
+		}
+
 		public void SetTriangles(List<int> triangles, int submesh)
 		{
-			this.triangles = triangles.ToArray();
+			m_SubMeshes[submesh] = triangles.ToArray();
 		}
 
 		public void RecalculateBounds()
@@ -153,11 +201,12 @@ namespace UnityEngine
 		public void RecalculateNormals()
 		{
 			Vector3[] result = new Vector3[m_Vertices.Length];
-			for (int i = 0; i + 2 < m_Triangles.Length; i += 3)
+			int[] all = triangles;
+			for (int i = 0; i + 2 < all.Length; i += 3)
 			{
-				int a = m_Triangles[i];
-				int b = m_Triangles[i + 1];
-				int c = m_Triangles[i + 2];
+				int a = all[i];
+				int b = all[i + 1];
+				int c = all[i + 2];
 				Vector3 n = Vector3.Cross(m_Vertices[b] - m_Vertices[a], m_Vertices[c] - m_Vertices[a]);
 				result[a] += n;
 				result[b] += n;
